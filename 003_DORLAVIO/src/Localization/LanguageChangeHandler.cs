@@ -1,0 +1,7 @@
+namespace DORLAVIO.Localization
+{
+    /// <summary>
+    /// Handler raised with the newly selected language.
+    /// </summary>
+    public delegate void LanguageChangeHandler(LanguageChangeEventArgs e);
+}

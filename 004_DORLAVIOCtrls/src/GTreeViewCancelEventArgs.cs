@@ -1,0 +1,39 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using DORLAVIO;
+using DORLAVIO.Forms;
+
+namespace DORLAVIO.Ctrls
+{
+	/// <summary>
+	/// Cancelable tree event data; the cancel flag passed in is only the starting value, which
+	/// handlers may change.
+	/// </summary>
+	public class GTreeViewCancelEventArgs : CancelEventArgs
+	{
+		private TreeViewAction action;
+		private GTreeNode node;
+		public GTreeViewCancelEventArgs(GTreeNode node, bool cancel, TreeViewAction action) : base(cancel)
+		{
+			this.node = node;
+			this.action = action;
+		}
+
+		public TreeViewAction Action
+		{
+			get
+			{
+				return this.action;
+			}
+		}
+	
+		public GTreeNode Node
+		{
+			get
+			{
+				return this.node;
+			}
+		}
+	}
+}

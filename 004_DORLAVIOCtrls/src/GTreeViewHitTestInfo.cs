@@ -1,0 +1,36 @@
+using System.Windows.Forms;
+using DORLAVIO;
+using DORLAVIO.Forms;
+
+namespace DORLAVIO.Ctrls
+{
+	/// <summary>
+	/// Immutable hit test result that pairs a node with the location that was hit.
+	/// </summary>
+	public class GTreeViewHitTestInfo
+	{
+		private TreeViewHitTestLocations loc;
+		private GTreeNode node;
+		public GTreeViewHitTestInfo(GTreeNode hitNode, TreeViewHitTestLocations hitLocation)
+		{
+			this.node = hitNode;
+			this.loc = hitLocation;
+		}
+
+		public TreeViewHitTestLocations Location
+		{
+			get
+			{
+				return this.loc;
+			}
+		}
+	
+		public GTreeNode Node
+		{
+			get
+			{
+				return this.node;
+			}
+		}
+	}
+}
