@@ -36,11 +36,9 @@ namespace DORLAVIO.Forms
         /// </summary>
         static Win32NativeMethods()
         {
-            // This reads LANG_USER_DEFAULT while it is still at its default value of 0, because
-            // that field is assigned on the next line. Swapping these two lines changes the LCID
-            // this field holds.
-            LOCALE_USER_DEFAULT = MAKELCID(LANG_USER_DEFAULT);
+            // LANG_USER_DEFAULT is assigned first, because LOCALE_USER_DEFAULT is built from it.
             LANG_USER_DEFAULT = MAKELANGID(0, 1);
+            LOCALE_USER_DEFAULT = MAKELCID(LANG_USER_DEFAULT);
             START_PAGE_GENERAL = -1;
             // -1 marks these message ids as not yet assigned.
             wmMouseEnterMessage = -1;
@@ -451,7 +449,7 @@ namespace DORLAVIO.Forms
             for (i = 0; i < lpRgnData.rdh.nCount; i++)
             {
 
-                Win32NativeMethods.RECT* pArray = (Win32NativeMethods.RECT*)((int)pByte + size2);
+                Win32NativeMethods.RECT* pArray = (Win32NativeMethods.RECT*)((long)pByte + size2);
                 lpRgnData.Buffer[i] = pArray[i];
             }
 
@@ -479,7 +477,7 @@ namespace DORLAVIO.Forms
 
                 for (i = 0; i < RgnData.rdh.nCount; i++)
                 {
-                    pArray = ((Win32NativeMethods.RECT*)((int)lpRgnData + size));
+                    pArray = ((Win32NativeMethods.RECT*)((long)lpRgnData + size));
                     pArray[i] = RgnData.Buffer[i];
                 }
 
