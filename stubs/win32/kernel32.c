@@ -44,3 +44,23 @@ EXPORT BOOL GetVersionEx(void *versionInfo) { (void)versionInfo; return FALSE; }
 EXPORT HANDLE LoadLibrary(const void *name) { (void)name; return NULL; }
 EXPORT void *GetProcAddress(HANDLE module, const char *name) { (void)module; (void)name; return NULL; }
 EXPORT BOOL FreeLibrary(HANDLE module) { (void)module; return FALSE; }
+
+/* RtlMoveMemory (CopyMemory) copies for real; the areas may overlap. The managed side passes the
+ * length as a 32-bit int, so it is read as one. */
+EXPORT void RtlMoveMemory(void *dst, const void *src, INT length)
+{
+    if (length > 0)
+        memmove(dst, src, (size_t)length);
+}
+
+/* No file is opened: NULL, not INVALID_HANDLE_VALUE, so a caller asking whether another program
+ * holds the file open (Win32NativeMethods.FileIsLocked) hears "no", which is what Linux's
+ * advisory locking gives, and a SafeFileHandle around NULL is never closed. */
+NEUTRAL HANDLE CreateFile(const char *name, DWORD access, DWORD share, void *security, DWORD disposition, DWORD flags, HANDLE templ)
+{ (void)name; (void)access; (void)share; (void)security; (void)disposition; (void)flags; (void)templ; return NULL; }
+NEUTRAL BOOL MoveFileEx(const char *from, const char *to, DWORD flags) { (void)from; (void)to; (void)flags; return FALSE; }
+NEUTRAL DWORD GetVersion(void) { return 0; }
+NEUTRAL INT MultiByteToWideChar(UINT codePage, DWORD flags, const char *src, INT srcLength, WCHAR *dst, INT dstLength)
+{ (void)codePage; (void)flags; (void)src; (void)srcLength; (void)dst; (void)dstLength; return 0; }
+NEUTRAL INT WideCharToMultiByte(UINT codePage, DWORD flags, const WCHAR *src, INT srcLength, char *dst, INT dstLength, const char *defaultChar, BOOL *usedDefault)
+{ (void)codePage; (void)flags; (void)src; (void)srcLength; (void)dst; (void)dstLength; (void)defaultChar; (void)usedDefault; return 0; }
