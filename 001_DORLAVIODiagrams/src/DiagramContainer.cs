@@ -1,4 +1,4 @@
-using WinApi = System.Windows.Forms.Win32NativeMethods;
+using WinApi = DORLAVIO.Forms.Win32NativeMethods;
 using System.Windows.Forms;
 using System;
 using System.Collections.Generic;

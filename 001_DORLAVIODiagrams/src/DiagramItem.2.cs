@@ -53,6 +53,7 @@ namespace DORLAVIO.Diagrams
 	/// </summary>
 	public enum DiagramItemStates
 	{
+		None		= 0x0,
 		Selected	= 0x4,
 		Hot			= 0x8,
 		Pressed		= 0x10,
@@ -60,6 +61,7 @@ namespace DORLAVIO.Diagrams
 		Draging   = 0x20,
         Resizing  = 0x40,
         Rotating = 0x80,
+		FreeHandlerMask = Draging | Resizing | Rotating, // the states of a drag in progress
 
 		Loading = 0x100, // Flag
 		IsMouseDown = 0x200, // Flag

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using DORLAVIO.GDI;
 using DORLAVIO.Ctrls;
+using DORLAVIO.Forms;
 
 namespace DORLAVIO.Diagrams
 {
