@@ -34,7 +34,7 @@ namespace DORLAVIO.Forms
 
 		/// <summary>
 		/// Leaves osVersion unchanged for platforms or minor versions that are not listed, such as
-		/// NT 6.3. Major versions above 6 map to Newer.
+		/// NT 6.3. Major versions above 6 map to WinNewer.
 		/// </summary>
 		static void InitOSVersion(ref FriendlyOSVersion osVersion)
 		{
@@ -77,7 +77,7 @@ namespace DORLAVIO.Forms
 							}
 							break;
 						default:
-							osVersion = FriendlyOSVersion.Newer;
+							osVersion = FriendlyOSVersion.WinNewer;
 							break;
 					}
 					break;

@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace DORLAVIO.Engine.Design
+{
+    /// <summary>
+    /// Property-grid converter of SkinNCMargins: the margins show as an expandable object.
+    /// </summary>
+    public class SkinNCMarginsConverter : ExpandableObjectConverter
+    {
+    }
+}
