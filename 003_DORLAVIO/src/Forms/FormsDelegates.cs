@@ -13,4 +13,8 @@ namespace DORLAVIO.Forms
     public delegate void AfterWndProc(ref Message m);
 
     public delegate void ShowWindowEventHandler(object sender, ShowWindowEventArgs e);
+
+    public delegate void WindowStateChangedEventHandler(object sender, WindowStateChangedEventArgs e);
+
+    public delegate void WindowStateChangingEventHandler(object sender, WindowStateChangingEventArgs e);
 }
