@@ -64,3 +64,8 @@ NEUTRAL INT MultiByteToWideChar(UINT codePage, DWORD flags, const char *src, INT
 { (void)codePage; (void)flags; (void)src; (void)srcLength; (void)dst; (void)dstLength; return 0; }
 NEUTRAL INT WideCharToMultiByte(UINT codePage, DWORD flags, const WCHAR *src, INT srcLength, char *dst, INT dstLength, const char *defaultChar, BOOL *usedDefault)
 { (void)codePage; (void)flags; (void)src; (void)srcLength; (void)dst; (void)dstLength; (void)defaultChar; (void)usedDefault; return 0; }
+
+/* No Windows module is loaded here, so no code is there to patch (APIHooker). */
+NEUTRAL HANDLE GetModuleHandle(const char *name) { (void)name; return NULL; }
+NEUTRAL BOOL VirtualProtect(void *address, size_t size, DWORD newProtect, DWORD *oldProtect)
+{ (void)address; (void)size; (void)newProtect; if (oldProtect) *oldProtect = 0; return FALSE; }

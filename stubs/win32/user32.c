@@ -94,3 +94,6 @@ NEUTRAL BOOL UpdateLayeredWindow(HWND hwnd, HDC dst, POINT *ptDst, SIZE *size, H
 { (void)hwnd; (void)dst; (void)ptDst; (void)size; (void)src; (void)ptSrc; (void)key; (void)blend; (void)flags; return FALSE; }
 NEUTRAL BOOL UpdateLayeredWindowIndirect(HWND hwnd, const void *info) { (void)hwnd; (void)info; return FALSE; }
 NEUTRAL BOOL SystemParametersInfo(UINT action, UINT param, void *value, UINT winIni) { (void)action; (void)param; (void)value; (void)winIni; return FALSE; }
+
+/* Window properties (ScrollBarAPIHookHelper): no window has one. */
+NEUTRAL HANDLE GetProp(HWND hwnd, const void *name) { (void)hwnd; (void)name; return NULL; }
