@@ -49,3 +49,7 @@ NEUTRAL BOOL PatBlt(HDC hdc, INT x, INT y, INT w, INT h, DWORD rop) { (void)hdc;
 NEUTRAL BOOL RectVisible(HDC hdc, const RECT *rect) { (void)hdc; (void)rect; return FALSE; }
 NEUTRAL BOOL StretchBlt(HDC dst, INT xd, INT yd, INT wd, INT hd, HDC src, INT xs, INT ys, INT ws, INT hs, DWORD rop)
 { (void)dst; (void)xd; (void)yd; (void)wd; (void)hd; (void)src; (void)xs; (void)ys; (void)ws; (void)hs; (void)rop; return FALSE; }
+
+/* SkinPaintEventArgs.FixAlphaChannel: no bitmap is selected into any DC here. */
+NEUTRAL HGDIOBJ GetCurrentObject(HDC dc, UINT type) { (void)dc; (void)type; return NULL; }
+NEUTRAL BOOL LPtoDP(HDC dc, POINT *points, INT count) { (void)dc; (void)points; (void)count; return FALSE; }

@@ -131,21 +131,17 @@ namespace DORLAVIO.Forms
                 return;
             }
             HandleRef hdc = new HandleRef(root.dc, root.dc.Hdc);
-            IntPtr hBitmap = IntSafeNativeMethods.GetCurrentObject(hdc, IntNativeMethods.OBJ_BITMAP);
+            IntPtr hBitmap = Win32NativeMethods.GetCurrentObject(hdc, Win32NativeMethods.OBJ_BITMAP);
             if (hBitmap == IntPtr.Zero)
             {
                 return;
             }
             // The rectangle is in the DC's logical coordinates; the bitmap wants device ones.
-            IntNativeMethods._POINT[] pts = new IntNativeMethods._POINT[2];
-            pts[0].x = rect.Left;
-            pts[0].y = rect.Top;
-            pts[1].x = rect.Right;
-            pts[1].y = rect.Bottom;
-            IntSafeNativeMethods.LPtoDP(hdc, pts, 2);
+            int[] pts = new int[] { rect.Left, rect.Top, rect.Right, rect.Bottom };
+            Win32NativeMethods.LPtoDP(hdc, pts, 2);
             using (WindowsBitmap bitmap = new WindowsBitmap(hBitmap, false))
             {
-                bitmap.FixAlpha(Rectangle.FromLTRB(pts[0].x, pts[0].y, pts[1].x, pts[1].y), 0, 0xFF);
+                bitmap.FixAlpha(Rectangle.FromLTRB(pts[0], pts[1], pts[2], pts[3]), 0, 0xFF);
             }
         }
 
