@@ -1,0 +1,280 @@
+using System;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace DORLAVIO.GDI {
+	/// <summary>
+	/// Space GDI text keeps beside the glyphs: a sixth of the font height (glyph overhang), twice
+	/// that on both sides, or none.
+	/// </summary>
+	public enum TextPaddingOptions {
+		GlyphOverhangPadding,
+		LeftAndRightPadding,
+		NoPadding
+	}
+
+	/// <summary>
+	/// Draws with GDI on a DeviceContext: shapes with WindowsPen and WindowsBrush, text with
+	/// WindowsFont, images and icons. A graphics made by FromHwnd gives its window DC back on
+	/// Dispose; one made by CreateMeasurementWindowsGraphics deletes its memory DC.
+	/// </summary>
+	public sealed class WindowsGraphics : MarshalByRefObject, IDeviceContext {
+		private DeviceContext	dc;
+		private IntPtr			hwnd;
+		private bool			releaseDC;
+		private bool			disposeDC;
+		private TextPaddingOptions textPadding;
+
+		private WindowsGraphics(DeviceContext dc) {
+			this.dc = dc;
+		}
+
+		public static WindowsGraphics FromHdc(IntPtr hdc) {
+			return new WindowsGraphics(DeviceContext.FromHdc(hdc));
+		}
+
+		public static WindowsGraphics FromHwnd(IntPtr hwnd) {
+			WindowsGraphics wg = FromHdc(IntSafeNativeMethods.GetDC(new HandleRef(null, hwnd)));
+			wg.hwnd = hwnd;
+			wg.releaseDC = true;
+			return wg;
+		}
+
+		/// <summary>
+		/// A graphics on a memory DC compatible with the screen, for measuring.
+		/// </summary>
+		public static WindowsGraphics CreateMeasurementWindowsGraphics() {
+			WindowsGraphics wg = new WindowsGraphics(DeviceContext.FromCompatibleDC(IntPtr.Zero));
+			wg.disposeDC = true;
+			return wg;
+		}
+
+		public void Dispose() {
+			if (dc == null)
+				return;
+			if (releaseDC)
+				IntSafeNativeMethods.ReleaseDC(new HandleRef(null, hwnd), new HandleRef(dc, dc.Hdc));
+			else if (disposeDC)
+				dc.Dispose();
+			dc = null;
+		}
+
+		public DeviceContext DeviceContext {
+			get { return dc; }
+		}
+
+		public IntPtr GetHdc() {
+			return dc.Hdc;
+		}
+
+		public void ReleaseHdc() {
+		}
+
+		public TextPaddingOptions TextPadding {
+			get { return textPadding; }
+			set { textPadding = value; }
+		}
+
+		private HandleRef Hdc {
+			get { return new HandleRef(dc, dc.Hdc); }
+		}
+
+		public void IntersectClip(Rectangle rect) {
+			dc.IntersectClip(rect);
+		}
+
+		/// <summary>
+		/// The colour the device shows for color; the alpha is dropped.
+		/// </summary>
+		public Color GetNearestColor(Color color) {
+			return ColorTranslator.FromWin32(IntSafeNativeMethods.GetNearestColor(Hdc, ColorTranslator.ToWin32(color)));
+		}
+
+		public void FillRectangle(WindowsBrush brush, Rectangle rect) {
+			IntNativeMethods.RECT rc = new IntNativeMethods.RECT(rect);
+			IntSafeNativeMethods.FillRect(Hdc, ref rc, new HandleRef(brush, brush.Handle));
+		}
+
+		/// <summary>
+		/// Outlines rect with the pen. GDI stops short of the right and bottom edges, so the outline
+		/// covers exactly rect (a GDI+ outline of the same rect is one pixel wider and taller).
+		/// </summary>
+		public void DrawRectangle(WindowsPen pen, Rectangle rect) {
+			DrawShape(pen, null, () => IntSafeNativeMethods.Rectangle(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom));
+		}
+
+		public void FillRoundRectangle(WindowsBrush brush, Rectangle rect, int width, int height) {
+			DrawShape(null, brush, () => IntSafeNativeMethods.RoundRect(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, width, height));
+		}
+
+		public void DrawRoundRectangle(WindowsPen pen, Rectangle rect, int width, int height) {
+			DrawShape(pen, null, () => IntSafeNativeMethods.RoundRect(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, width, height));
+		}
+
+		public void DrawAndFillEllipse(WindowsPen pen, WindowsBrush brush, Rectangle rect) {
+			DrawShape(pen, brush, () => IntSafeNativeMethods.Ellipse(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom));
+		}
+
+		public void DrawAndFillPolygon(WindowsPen pen, WindowsBrush brush, Point[] points) {
+			IntNativeMethods._POINT[] pts = new IntNativeMethods._POINT[points.Length];
+			for (int i = 0; i < points.Length; i++) {
+				pts[i].x = points[i].X;
+				pts[i].y = points[i].Y;
+			}
+			DrawShape(pen, brush, () => IntSafeNativeMethods.Polygon(Hdc, pts, pts.Length));
+		}
+
+		public void DrawPolyline(WindowsPen pen, IntNativeMethods._POINT[] points) {
+			DrawShape(pen, null, () => IntSafeNativeMethods.Polyline(Hdc, points, points.Length));
+		}
+
+		public void DrawLine(WindowsPen pen, Point p1, Point p2) {
+			DrawLine(pen, p1.X, p1.Y, p2.X, p2.Y);
+		}
+
+		public void DrawLine(WindowsPen pen, int x1, int y1, int x2, int y2) {
+			DrawShape(pen, null, () => {
+				IntSafeNativeMethods.MoveToEx(Hdc, x1, y1, IntPtr.Zero);
+				IntSafeNativeMethods.LineTo(Hdc, x2, y2);
+			});
+		}
+
+		/// <summary>
+		/// Selects the pen and the brush (or the stock null pen or brush for a missing one), draws,
+		/// and selects the previous ones back.
+		/// </summary>
+		private void DrawShape(WindowsPen pen, WindowsBrush brush, Action draw) {
+			IntPtr hPen = pen != null ? pen.HPen : IntSafeNativeMethods.GetStockObject(IntNativeMethods.NULL_PEN);
+			IntPtr hBrush = brush != null ? brush.Handle : IntSafeNativeMethods.GetStockObject(IntNativeMethods.NULL_BRUSH);
+			IntPtr oldPen = dc.SelectObject(hPen, GdiObjectType.Pen);
+			IntPtr oldBrush = dc.SelectObject(hBrush, GdiObjectType.Brush);
+			try {
+				draw();
+			} finally {
+				dc.SelectObject(oldBrush, GdiObjectType.Brush);
+				dc.SelectObject(oldPen, GdiObjectType.Pen);
+			}
+		}
+
+		public void DrawFocusRectangle(Rectangle rect) {
+			IntNativeMethods.RECT rc = new IntNativeMethods.RECT(rect);
+			IntSafeNativeMethods.DrawFocusRect(Hdc, ref rc);
+		}
+
+		public void DrawIcon(Icon icon, Rectangle rect) {
+			IntSafeNativeMethods.DrawIconEx(Hdc, rect.X, rect.Y, new HandleRef(icon, icon.Handle), rect.Width, rect.Height,
+				0, new HandleRef(null, IntPtr.Zero), IntNativeMethods.DI_NORMAL);
+		}
+
+		/// <summary>
+		/// Draws an image through GDI+ on this DC.
+		/// </summary>
+		public void DrawImage(Image image, RectangleF rect) {
+			using (Graphics g = Graphics.FromHdcInternal(dc.Hdc)) {
+				g.DrawImage(image, rect);
+			}
+		}
+
+		public void DrawImageList(ImageList imageList, Rectangle rect, int index) {
+			DrawImageList(imageList, rect.X, rect.Y, rect.Width, rect.Height, index);
+		}
+
+		/// <summary>
+		/// Draws image index of the list at (x, y); a width or height of 0 takes the list's size.
+		/// </summary>
+		public void DrawImageList(ImageList imageList, int x, int y, int width, int height, int index) {
+			DrawImageList(imageList, new Rectangle(x, y, width, height), index, IntNativeMethods.CLR_NONE, IntNativeMethods.CLR_DEFAULT, 0);
+		}
+
+		/// <summary>
+		/// ImageList_DrawEx: backColor and foreColor are COLORREFs or CLR_* values, style the ILD_*
+		/// flags (ILD_BLEND25 2, ILD_BLEND50 4 blend the image with foreColor).
+		/// </summary>
+		public void DrawImageList(ImageList imageList, Rectangle rect, int index, int backColor, int foreColor, int style) {
+			IntSafeNativeMethods.ImageList_DrawEx(new HandleRef(imageList, imageList.Handle), index, Hdc,
+				rect.X, rect.Y, rect.Width, rect.Height, backColor, foreColor, style);
+		}
+
+		/// <summary>
+		/// The left and right margins DrawText keeps for the font under TextPadding.
+		/// </summary>
+		public IntNativeMethods.DRAWTEXTPARAMS GetTextMargins(WindowsFont font) {
+			IntNativeMethods.DRAWTEXTPARAMS dtp = new IntNativeMethods.DRAWTEXTPARAMS();
+			int overhang = (int)Math.Ceiling(font.Height / 6f);
+			switch (textPadding) {
+				case TextPaddingOptions.GlyphOverhangPadding:
+					dtp.iLeftMargin = overhang;
+					dtp.iRightMargin = overhang;
+					break;
+				case TextPaddingOptions.LeftAndRightPadding:
+					dtp.iLeftMargin = overhang * 2;
+					dtp.iRightMargin = overhang * 2;
+					break;
+			}
+			return dtp;
+		}
+
+		/// <summary>
+		/// The width and height of one line of text in the font, without margins.
+		/// </summary>
+		public Size GetTextExtent(string text, WindowsFont font) {
+			IntNativeMethods.SIZE size = new IntNativeMethods.SIZE();
+			if (string.IsNullOrEmpty(text))
+				return Size.Empty;
+			IntPtr oldFont = dc.SelectObject(font.Hfont, GdiObjectType.Font);
+			try {
+				IntSafeNativeMethods.GetTextExtentPoint32(Hdc, text, text.Length, ref size);
+			} finally {
+				dc.SelectObject(oldFont, GdiObjectType.Font);
+			}
+			return new Size(size.cx, size.cy);
+		}
+
+		/// <summary>
+		/// The size DrawText would take for the text within proposedSize, margins included.
+		/// </summary>
+		public Size MeasureText(string text, WindowsFont font, Size proposedSize, IntTextFormatFlags flags) {
+			if (string.IsNullOrEmpty(text))
+				return Size.Empty;
+			IntNativeMethods.DRAWTEXTPARAMS dtp = GetTextMargins(font);
+			IntNativeMethods.RECT rc = new IntNativeMethods.RECT(new Rectangle(Point.Empty, proposedSize));
+			IntPtr oldFont = dc.SelectObject(font.Hfont, GdiObjectType.Font);
+			try {
+				IntSafeNativeMethods.DrawTextEx(Hdc, text, text.Length, ref rc, (int)(flags | IntTextFormatFlags.CalculateRectangle), dtp);
+			} finally {
+				dc.SelectObject(oldFont, GdiObjectType.Font);
+			}
+			return new Size(rc.right - rc.left + dtp.iLeftMargin + dtp.iRightMargin, rc.bottom - rc.top);
+		}
+
+		/// <summary>
+		/// Draws text in bounds with a transparent background. DrawText centres or bottom-aligns
+		/// only single-line text, so other text is moved down by measuring it first.
+		/// </summary>
+		public void DrawText(string text, WindowsFont font, Rectangle bounds, Color foreColor, IntTextFormatFlags flags) {
+			if (string.IsNullOrEmpty(text))
+				return;
+			IntNativeMethods.DRAWTEXTPARAMS dtp = GetTextMargins(font);
+			if ((flags & IntTextFormatFlags.SingleLine) == 0 &&
+				(flags & (IntTextFormatFlags.VerticalCenter | IntTextFormatFlags.Bottom)) != 0) {
+				int textHeight = MeasureText(text, font, new Size(bounds.Width, int.MaxValue), flags).Height;
+				int space = bounds.Height - textHeight;
+				if (space > 0) {
+					int dy = (flags & IntTextFormatFlags.Bottom) != 0 ? space : space / 2;
+					bounds.Y += dy;
+					bounds.Height -= dy;
+				}
+			}
+			IntNativeMethods.RECT rc = new IntNativeMethods.RECT(bounds);
+			IntPtr oldFont = dc.SelectObject(font.Hfont, GdiObjectType.Font);
+			try {
+				IntSafeNativeMethods.SetTextColor(Hdc, ColorTranslator.ToWin32(foreColor));
+				IntSafeNativeMethods.SetBkMode(Hdc, IntNativeMethods.TRANSPARENT);
+				IntSafeNativeMethods.DrawTextEx(Hdc, text, text.Length, ref rc, (int)flags, dtp);
+			} finally {
+				dc.SelectObject(oldFont, GdiObjectType.Font);
+			}
+		}
+	}
+}
