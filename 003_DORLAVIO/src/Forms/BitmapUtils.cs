@@ -111,7 +111,7 @@ namespace DORLAVIO.Forms
 		    bool result = false;
             // Size and format must match exactly. Otherwise false is returned and neither image is
             // locked.
-            if (srcBitmap.Size == destBitmap.Size && srcBitmap.PixelFormat == destBitmap.PixelFormat)
+            if (srcBitmap.Size == destBitmap.Size && srcBitmap.PixelFormat == (PixelFormat)destBitmap.PixelFormat)
             {
                 BitmapData srcData = 
                     srcBitmap.LockBits(new Rectangle(0, 0, srcBitmap.Width, srcBitmap.Height),

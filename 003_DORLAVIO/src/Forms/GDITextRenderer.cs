@@ -35,9 +35,11 @@ namespace DORLAVIO.Forms
 				throw new ArgumentNullException("dc");
 			}
 
+			// The hint is read first: a Graphics cannot be used while the wrapper holds its HDC.
+			TextRenderingHint hint = GetTextRenderingHint(dc);
 			using (WindowsGraphicsWrapper wgr = new WindowsGraphicsWrapper(dc, flags))
 			{
-				using (WindowsFont wf = WindowsFont.FromFont(font, GetTextRenderingHint(dc)))
+				using (WindowsFont wf = WindowsFont.FromFont(font, hint))
 				{
 					wgr.WindowsGraphics.DrawText(text, wf, bounds, foreColor, GetIntTextFormatFlags(flags));
 				}
@@ -64,9 +66,10 @@ namespace DORLAVIO.Forms
 				return Size.Empty;
 			}
 
+			TextRenderingHint hint = GetTextRenderingHint(dc);
 			using (WindowsGraphicsWrapper wgr = new WindowsGraphicsWrapper(dc, flags))
 			{
-				using (WindowsFont wf = WindowsFont.FromFont(font, GetTextRenderingHint(dc)))
+				using (WindowsFont wf = WindowsFont.FromFont(font, hint))
 				{
 					return wgr.WindowsGraphics.MeasureText(text, wf, proposedSize, GetIntTextFormatFlags(flags));
 				}

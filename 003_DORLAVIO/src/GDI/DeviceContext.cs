@@ -197,6 +197,10 @@ namespace DORLAVIO.GDI {
 				srcDC, srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, Blend(blendOp, sourceConstantAlpha, alphaFormat));
 		}
 
+		public bool AlphaBlend(Rectangle destRect, HandleRef srcDC, Rectangle srcRect, DORLAVIO.Forms.Win32NativeMethods.BLENDFUNCTION blend) {
+			return AlphaBlend(destRect, srcDC, srcRect, blend.BlendOp, blend.SourceConstantAlpha, blend.AlphaFormat);
+		}
+
 		/// <summary>
 		/// Blends srcRect of this DC into destRect of destDC.
 		/// </summary>
