@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
@@ -36,16 +37,21 @@ namespace Syromex.Tests
         }
 
         [Fact]
-        public void RestoringTheAlphaChannelClearsTheFillAndMakesGdiPixelsOpaque()
+        public void BufferRendersOntoGraphicsAtItsRectangleWithTheFillTransparent()
         {
-            using (var wb = new WindowsBitmap(2, 1, GDIPixelFormat.Format32bppArgb))
+            using (var target = new Bitmap(10, 10, PixelFormat.Format32bppArgb))
             {
-                wb.FillColor(Color.FromArgb(1, Color.Red));
-                // A pixel as GDI draws it: its alpha byte is 0.
-                Marshal.WriteInt32(wb.ScanLine(0), 4, 0x000000FF);
-                wb.RestoreAlphaChannel(Color.FromArgb(0, Color.Red).ToArgb());
-                Assert.Equal(0x00FF0000, Marshal.ReadInt32(wb.ScanLine(0), 0));
-                Assert.Equal(unchecked((int)0xFF0000FF), Marshal.ReadInt32(wb.ScanLine(0), 4));
+                using (Graphics g = Graphics.FromImage(target))
+                    g.Clear(Color.White);
+                using (var buffer = new BufferedDeviceContext(IntPtr.Zero, new Rectangle(5, 5, 4, 3), GDIPixelFormat.Format32bppArgb, true, Color.Red))
+                {
+                    // A blue pixel at buffer (2,1) as GDI draws it: its alpha byte is 0.
+                    Marshal.WriteInt32(buffer.Bitmap.ScanLine(1), 8, 0x000000FF);
+                    using (Graphics g = Graphics.FromImage(target))
+                        buffer.Render(g, 1.0, null);
+                }
+                Assert.Equal(Color.FromArgb(255, 0, 0, 255), target.GetPixel(7, 6));
+                Assert.Equal(Color.FromArgb(255, 255, 255, 255), target.GetPixel(5, 5));
             }
         }
 

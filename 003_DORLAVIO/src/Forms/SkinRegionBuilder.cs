@@ -111,8 +111,8 @@ namespace DORLAVIO.Forms
           stride = -stride;
         }
 
-        int* srcRow = (int*)((int)bitmapData.Scan0 + (stride * Column));
-        int* pixel = (int*)((uint)srcRow + (uint)(_bounds.X * 4));
+        int* srcRow = (int*)((byte*)bitmapData.Scan0 + (stride * Column));
+        int* pixel = (int*)((byte*)srcRow + (_bounds.X * 4));
 
         int StartX = 0;
         // Starts true so a run beginning at the first pixel gets StartX 0.
