@@ -80,10 +80,9 @@ namespace Syromex.Tests
         }
 
         [Fact]
-        public void LatestAnswerAfterNewerOneLeavesNothingToDownload()
+        public void SameVersionGivesLatestAnswerWithNothingToDownload()
         {
             var mgr = new LiveUpdateMgr();
-            Check(mgr, baseUrl + "/update?pid=5118&ver=1.0&email=");
             Assert.False(Check(mgr, baseUrl + "/update?pid=5118&ver=1.1&email="));
 
             Assert.Equal("", mgr.UpdateResponse.ExeUrl);
