@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using DORLAVIO.Engine;
 using DORLAVIO.Forms;
@@ -9,6 +13,37 @@ namespace Syromex.Tests
 {
     public class SkinTests
     {
+        [Fact]
+        public void SkinEngineLoadsAnItemWithItsMarginsColoursAndSlices()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Blue");
+            Directory.CreateDirectory(dir);
+            using (Bitmap image = new Bitmap(4, 2))
+            {
+                using (Graphics g = Graphics.FromImage(image))
+                {
+                    g.Clear(Color.Red);
+                    g.FillRectangle(Brushes.Blue, 2, 0, 2, 2);
+                }
+                image.Save(Path.Combine(dir, "Panel.png"), System.Drawing.Imaging.ImageFormat.Png);
+            }
+            File.WriteAllText(Path.Combine(dir, "Panel.xml"),
+                "<Skin><Item Name='Panel'><Graphic Name='Panel.png'/>" +
+                "<Part id='0'><Font Color='#00FF00'/><State Left='0' Top='0' Width='4' Height='2'>" +
+                "<Margins Left='1' Top='2' Right='3'/><Color>#FF0000</Color></State></Part>" +
+                "<Slice Id='right' rect='2,0,2,2'/></Item></Skin>");
+
+            Assert.True(SkinEngine.ChangeSkin(dir));
+            SkinItemState state = SkinEngine.LoadSkinPart("Panel").GetSkinState(0);
+            Bitmap slice = SkinEngine.GetSkinItem("Panel").GetSlice("right").GetImageSlice();
+
+            Assert.Equal(new[] { 1, 2, 3, 0 }, new[] { state.Margins.Left, state.Margins.Top, state.Margins.Right, state.Margins.Bottom });
+            Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), state.BackColor.ToArgb());
+            Assert.Equal(Color.FromArgb(0, 255, 0).ToArgb(), state.ForeColor.ToArgb());
+            Assert.Equal(new Size(2, 2), slice.Size);
+            Assert.Equal(Color.Blue.ToArgb(), slice.GetPixel(0, 1).ToArgb());
+        }
+
         [Fact]
         public void ScaledMarginsAreScreenUnitsAndSaveBackUnscaled()
         {
@@ -34,6 +69,21 @@ namespace Syromex.Tests
             {
                 dpi.SetValue(null, saved);
             }
+        }
+
+        [Fact]
+        public void SkinFormRaisesWindowStateChangedWithOldAndNewState()
+        {
+            const int WM_SIZE = 0x0005, SIZE_RESTORED = 0, SIZE_MINIMIZED = 1;
+            var changes = new List<string>();
+            using (SkinForm form = new SkinForm())
+            {
+                form.WindowStateChanged += (s, e) => changes.Add(e.OldState + ">" + e.NewState);
+                form.Perform(WM_SIZE, (IntPtr)SIZE_MINIMIZED, IntPtr.Zero);
+                form.Perform(WM_SIZE, (IntPtr)SIZE_RESTORED, IntPtr.Zero);
+            }
+
+            Assert.Equal(new[] { "Normal>Minimized", "Minimized>Normal" }, changes);
         }
     }
 }

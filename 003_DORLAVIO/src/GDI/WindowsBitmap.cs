@@ -50,7 +50,7 @@ namespace DORLAVIO.GDI
 		public WindowsBitmap(Image image)
 			: this()
 		{
-			PixelFormat pixelFormat = PixelFormat.Format32bppArgb;
+			PixelFormat pixelFormat = System.Drawing.Imaging.PixelFormat.Format32bppArgb;
 			Rectangle rect = new Rectangle(0, 0, image.Width, image.Height);
 			InitDibBitmap(rect.Width, rect.Height, (GDIPixelFormat)pixelFormat);
 			Bitmap bitmap = image as Bitmap;
