@@ -50,9 +50,5 @@ namespace DORLAVIO.GDI {
 				return nativeHandle;
 			}
 		}
-
-		public Color Color {
-			get { return color; }
-		}
 	}
 }
