@@ -1,0 +1,70 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using DORLAVIO.GDI;
+using Xunit;
+
+namespace Syromex.Tests
+{
+    public class GdiTests
+    {
+        [Fact]
+        public void BitmapBecomesAPremultipliedDibThatGdiPlusDrawsBack()
+        {
+            using (var src = new Bitmap(3, 2, PixelFormat.Format32bppArgb))
+            {
+                src.SetPixel(0, 0, Color.FromArgb(255, 10, 20, 30));
+                src.SetPixel(2, 1, Color.FromArgb(128, 255, 0, 255));
+                using (var wb = new WindowsBitmap(src))
+                using (var target = new Bitmap(3, 2, PixelFormat.Format32bppArgb))
+                {
+                    Assert.Equal(new Size(3, 2), wb.Size);
+                    Assert.Equal(GDIPixelFormat.Format32bppArgb, wb.PixelFormat);
+                    Assert.Equal(GDIBitmapType.DIB, wb.BitmapType);
+                    // As SkinControlPaint.DrawWindowsBitmap does: GDI+ draws a Bitmap over the DIB's bits.
+                    using (Graphics g = Graphics.FromImage(target))
+                    using (Bitmap view = wb.ToBitmap(false))
+                    {
+                        g.CompositingMode = CompositingMode.SourceCopy;
+                        g.DrawImageUnscaled(view, 0, 0);
+                    }
+                    Assert.Equal(Color.FromArgb(255, 10, 20, 30), target.GetPixel(0, 0));
+                    Assert.Equal(Color.FromArgb(128, 127, 0, 127), target.GetPixel(2, 1));
+                }
+            }
+        }
+
+        [Fact]
+        public void BufferRendersOntoGraphicsAtItsRectangleWithTheFillTransparent()
+        {
+            using (var target = new Bitmap(10, 10, PixelFormat.Format32bppArgb))
+            {
+                using (Graphics g = Graphics.FromImage(target))
+                    g.Clear(Color.White);
+                using (var buffer = new BufferedDeviceContext(IntPtr.Zero, new Rectangle(5, 5, 4, 3), GDIPixelFormat.Format32bppArgb, true, Color.Red))
+                {
+                    // A blue pixel at buffer (2,1) as GDI draws it: its alpha byte is 0.
+                    Marshal.WriteInt32(buffer.Bitmap.ScanLine(1), 8, 0x000000FF);
+                    using (Graphics g = Graphics.FromImage(target))
+                        buffer.Render(g, 1.0, null);
+                }
+                Assert.Equal(Color.FromArgb(255, 0, 0, 255), target.GetPixel(7, 6));
+                Assert.Equal(Color.FromArgb(255, 255, 255, 255), target.GetPixel(5, 5));
+            }
+        }
+
+        [Fact]
+        public void A24BitDibHasPaddedRowsAndIgnoresTheColourFill()
+        {
+            using (var wb = new WindowsBitmap(10, 2, GDIPixelFormat.Format24bppRgb))
+            {
+                Assert.Equal(GDIPixelFormat.Format24bppRgb, wb.PixelFormat);
+                Assert.Equal(32L, (long)wb.ScanLine(1) - (long)wb.ScanLine(0));
+                wb.FillColor(Color.Red);
+                Assert.Equal(0, Marshal.ReadInt32(wb.ScanLine(1), 28));
+            }
+        }
+    }
+}
