@@ -1,6 +1,5 @@
 using System;
 using DORLAVIO.Ctrls;
-using DORLAVIO.Language;
 using DORLAVIO.GDI;
 using System.Drawing.Drawing2D;
 

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-[assembly: global::System.Reflection.AssemblyVersion("2.3.2.121")]
 
 namespace DORLAVIO.Ctrls
 {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using DORLAVIO.Threading;
-using DORLAVIO.ComponentModel;
 
 namespace DORLAVIO.Ctrls
 {

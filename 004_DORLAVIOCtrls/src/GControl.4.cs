@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.Remoting;
 using System.Threading;
 using System.Windows.Forms;
-using DORLAVIO.Drawing;
 using DORLAVIO.Forms;
 
 namespace DORLAVIO.Ctrls
@@ -499,7 +498,7 @@ namespace DORLAVIO.Ctrls
                 if (!dragStarted && IsMouseDraged && Capture) {
                     // mouseDownPt holds screen coordinates, taken from messagePos at a left
                     // MouseDown, so it is converted to client coordinates before hit testing.
-                    sender = FindParentDragStartHandler(this, this.PointToClient(this.mouseDownPt));
+                    sender = FindParentDragStartHandler(this, this.PointToClient(mouseDownPt));
                     if (sender != null) {
                         dragStarted = true;
                         sender.OnDragStart(new GControlEventArgs(this));
@@ -561,7 +560,7 @@ namespace DORLAVIO.Ctrls
                 m.Result = (IntPtr)(hme.Handled ? 1 : 0);
             }
             finally {
-                this.modelMouseClosing = false;
+                modelMouseClosing = false;
                 SetState(GControlStates.DoubleClicked, false);
                 MouseButtons btnMask = MouseButtons;
                 if ((btnMask & MouseButtons.Left) != MouseButtons.Left) {

@@ -11,8 +11,6 @@ namespace DORLAVIO.Ctrls
 {
 	using DORLAVIO.Forms;
 	using DORLAVIO.Localization;
-	using DORLAVIO.Resources;
-	using CoreStrings = DORLAVIO.Core.Strings;
 
 	/// <summary>
 	/// <para>以 GDI out-of-process 的绘制方式实现 Windows 窗体控件。</para>
@@ -723,7 +721,7 @@ namespace DORLAVIO.Ctrls
 			return ex is NullReferenceException
 				   || ex is StackOverflowException
 				   || ex is OutOfMemoryException
-				   || ex is Threading.ThreadAbortException
+				   || ex is System.Threading.ThreadAbortException
 				   || ex is ExecutionEngineException
 				   || ex is IndexOutOfRangeException
 				   || ex is AccessViolationException;

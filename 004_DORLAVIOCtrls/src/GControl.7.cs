@@ -9,7 +9,6 @@ using System.Drawing.Text;
 using System.Runtime.CompilerServices;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using DORLAVIO.Drawing2D;
 using DORLAVIO.Forms;
 using DORLAVIO.Localization;
 

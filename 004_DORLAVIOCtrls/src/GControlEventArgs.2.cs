@@ -1,5 +1,4 @@
 using System;
-using DORLAVIO.Language;
 using DORLAVIO.GDI;
 
 namespace DORLAVIO.Ctrls

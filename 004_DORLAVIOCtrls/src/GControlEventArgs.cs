@@ -1,6 +1,5 @@
 using System;
 using DORLAVIO.Ctrls;
-using DORLAVIO.Language;
 
 namespace DORLAVIO.Ctrls
 {

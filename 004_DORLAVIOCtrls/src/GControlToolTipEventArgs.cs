@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using DORLAVIO.Language;
 
 namespace DORLAVIO.Ctrls
 {

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DORLAVIO.Forms;
-using DORLAVIO.Lang;
 
 namespace DORLAVIO.Ctrls{
 	/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using DORLAVIO.Language;
 using System.ComponentModel;
 using DORLAVIO.Ctrls;
 
