@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
-using DORLAVIO.Collections;
 using DORLAVIO.Design;
 using DORLAVIO.Engine;
 using DORLAVIO.Forms;

@@ -483,7 +483,7 @@ namespace DORLAVIO.Ctrls
             int x = mouseLocation.X, y = mouseLocation.Y;
             HandledMouseEventArgs hme;
 
-            hme = new HandledMouseEventArgs(this.MouseButtons, 0, x, y, 0);
+            hme = new HandledMouseEventArgs(MouseButtons, 0, x, y, 0);
 
             // While the left button is held, Hot follows whether the pointer is still over the
             // control. PressLeaving marks a press dragged outside it.

@@ -1110,7 +1110,7 @@ namespace DORLAVIO.Ctrls
 				// to be focused, or to be a visible drop-down host.
 				if (topContainer != null && topContainer != this && FocusedCore)
 				{
-					if (topContainer.Focused || topContainer is GDropDownHost && topContainer.Visible)
+					if (topContainer.Focused || topContainer is GDropDownForm && topContainer.Visible)
 					{
 						// Every focus container between this control and the top container must
 						// itself be focused, otherwise the nested focus is not active.

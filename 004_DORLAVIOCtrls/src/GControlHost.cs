@@ -693,7 +693,7 @@ namespace DORLAVIO.Ctrls
 				case NativeWindowMessage.WM_SYSKEYDOWN:
 				case NativeWindowMessage.WM_SYSCHAR:
 					ProcessCues(ref m);
-					IGControl control = this.focusedControl;
+					IFocusableGControl control = this.focusedControl;
 					if (control != null)
 					{
 						// The focused child sees key messages first; handling them or setting a
@@ -710,7 +710,7 @@ namespace DORLAVIO.Ctrls
 		#region 支缓存键盘输入
 		protected override bool IsInputKey(Keys keyData)
 		{
-			IGControl focusedCtl = this.focusedControl;
+			IFocusableGControl focusedCtl = this.focusedControl;
 			if (focusedCtl != null)
 				return focusedCtl.InvokeIsInputKey(keyData);
 			return base.IsInputKey(keyData);
@@ -731,7 +731,7 @@ namespace DORLAVIO.Ctrls
 		{
 			// Wheel messages go to the focused child first and otherwise follow the normal path
 			// through the children and the base.
-			IGControl control = this.focusedControl;
+			IFocusableGControl control = this.focusedControl;
 			if (control != null)
 			{
 				bool result = control.PreProcessMessage(ref m);
@@ -1643,7 +1643,7 @@ namespace DORLAVIO.Ctrls
 		Point ICaretHostControl.GetCaretPos()
 		{
 			Point result = new Point();
-			DORLAVIO.Forms.Win32NativeMethods.GetCaretPos(ref result);
+			DORLAVIO.Forms.Win32NativeMethods.GetCaretPos(out result);
 			return result;
 		}
 		#endregion

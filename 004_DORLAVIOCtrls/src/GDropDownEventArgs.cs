@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using GDropDownCloseReason = System.Windows.Forms.ToolStripDropDownCloseReason;
 
 namespace DORLAVIO.Ctrls
 {

@@ -6,6 +6,7 @@ namespace DORLAVIO.Ctrls
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
     using DORLAVIO.Forms;
+    using GDropDownCloseReason = System.Windows.Forms.ToolStripDropDownCloseReason;
 
     /// <summary>
     /// 提供用于在 <see cref="GControl"/> 上显示其他 <see cref="GControl"/> 或 <see cref="Control"/> 的容器。
@@ -1033,7 +1034,7 @@ namespace DORLAVIO.Ctrls
 
                 Rectangle bounds = new Rectangle();
 
-                Win32NativeMethods.GetWindowRect(new HandleRef(host, host.Handle), ref bounds);
+                Win32NativeMethods.GetWindowRect(new HandleRef(host, host.Handle), out bounds);
                 if (!bounds.Contains(pt.x, pt.y))
                 {
                     CloseActiveDropDown(host, GDropDownCloseReason.AppClicked);

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 
 
-using DORLAVIO.Core;
 using DORLAVIO.Forms;
 
 namespace DORLAVIO.Ctrls

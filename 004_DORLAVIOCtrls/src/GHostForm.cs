@@ -1674,7 +1674,7 @@ namespace DORLAVIO.Ctrls {
 		Point ICaretHostControl.GetCaretPos()
 		{
 			Point pt = new Point();
-			Win32NativeMethods.GetCaretPos(ref pt);
+			Win32NativeMethods.GetCaretPos(out pt);
 			return pt;
 		}
 		#endregion

@@ -90,7 +90,7 @@ namespace DORLAVIO.Ctrls
             foreach (var child in parent.GControls)
             {
                 if (string.Equals(child.Name, ctlName, StringComparison.CurrentCultureIgnoreCase))
-                    return child;
+                    return (Component)child;
                 if (recursion)
                 {
                     // A child that is itself a localization container searches its own children,

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Security.Permissions;
 using System.ComponentModel;
+using System.ComponentModel.Design.Serialization;
 using DORLAVIO.Forms;
 
 namespace DORLAVIO.Ctrls {

@@ -34,4 +34,12 @@ namespace DORLAVIO.Ctrls
     {
         WM_CANCELMODE = 0x001F,
     }
+
+    /// <summary>
+    /// Win32 window messages as an enum.
+    /// </summary>
+    internal enum WindowMessages
+    {
+        WM_SETCURSOR = 0x0020,
+    }
 }

@@ -1,0 +1,6 @@
+namespace DORLAVIO.Ctrls
+{
+    public delegate void GDropDownClosingEventHandler(object sender, GDropDownClosingEventArgs e);
+
+    public delegate void GDropDownClosedEventHandler(object sender, GDropDownClosedEventArgs e);
+}
