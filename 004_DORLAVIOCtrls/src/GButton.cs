@@ -814,7 +814,7 @@ namespace DORLAVIO.Ctrls
 
             SkinControlPaint.CalcButtonTextGlyphPos(this.textGlyphRelation, this.contentLayout, clientRectangle.Width, clientRectangle.Height,
                 glyphWidth, glyphHeight, textWidth, textHeight, pOffset, Padding, marginGap,
-                out glyphX, out glyphY, out textX, out textY);
+                ref glyphX, ref glyphY, ref textX, ref textY);
 
             Rectangle rectText = new Rectangle(textX, textY, textWidth, textHeight);
             Rectangle rectGlyph = new Rectangle(glyphX, glyphY, glyphWidth, glyphHeight);

@@ -831,13 +831,10 @@ namespace DORLAVIO.Ctrls
                         }
                     }
                 }
-                // If the host focus did not change, an active-control update happens only when the
-                // parent's focused control actually changes. Note that parent is read without a
-                // null check here.
-                if (!focusChanged)
-                {
-                    focusChanged = parent.FocusedControl != this;
-                }
+                // The FocusedControl setter below already notifies a change of focused control, so
+                // the notices here are sent only when the control stays the same and the host
+                // window's focus changed. Note that parent is read without a null check here.
+                focusChanged = focusChanged && parent.FocusedControl == this;
                 parent.FocusedControl = this;
                 ContainerControl containerControl = topContainer as ContainerControl;
                 if (containerControl != null)

@@ -403,7 +403,7 @@ namespace DORLAVIO.Ctrls
 
 		private void WMPaint(ref Message m)
 		{
-			using (DORLAVIO.Forms.SkinControlPaintHandler args = new DORLAVIO.Forms.SkinControlPaintHandler(this, m.WParam, this.DoubleBuffered))
+			using (DORLAVIO.Forms.SkinControlPaintWindowHandler args = new DORLAVIO.Forms.SkinControlPaintWindowHandler(this, m.WParam, IntPtr.Zero, this.DoubleBuffered, false))
 			{
 				if (!args.ClipRect.IsEmpty)
 				{
