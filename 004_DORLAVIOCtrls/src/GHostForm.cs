@@ -543,7 +543,7 @@ namespace DORLAVIO.Ctrls {
 			base.OnClientSizeChanged (e);
 			// An iconic form has a collapsed client area. Laying out then would squash the docked
 			// and anchored children.
-			if(!LayoutSuspended && IsHandleCreated && !IsIconic){
+			if(!LayoutSuspended && IsHandleCreated && WindowState != FormWindowState.Minimized){
 				PerformAnchorLayout();
 				PerformDockLayout();
 			}
