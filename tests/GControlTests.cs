@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using DORLAVIO.Ctrls;
+using Xunit;
+
+namespace Syromex.Tests
+{
+    public class GControlTests
+    {
+        /// <summary>
+        /// A host form whose window procedure the test can call, as Windows would with a message.
+        /// </summary>
+        class HostForm : GHostForm
+        {
+            public void Send(int msg, int wParam, int x, int y)
+            {
+                Message m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)((y << 16) | (x & 0xffff)));
+                WndProc(ref m);
+            }
+        }
+
+        const int WM_LBUTTONDOWN = 0x0201, WM_LBUTTONUP = 0x0202, MK_LBUTTON = 1;
+
+        static HostForm Show(params GControl[] controls)
+        {
+            GControl.UseCompatibleTextRenderingDefault = true;
+            var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
+            foreach (GControl c in controls)
+                form.GControls.Add(c);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        [Fact]
+        public void ResizingTheFormDocksAndAnchorsTheChildren()
+        {
+            var top = new GControl { Dock = DockStyle.Top, Height = 40 };
+            var left = new GControl { Dock = DockStyle.Left, Width = 80 };
+            var box = new GControl { Bounds = new Rectangle(300, 220, 80, 60), Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
+            using (var form = Show(top, left, box))
+            {
+                Assert.Equal(new Rectangle(0, 0, 400, 40), top.Bounds);
+                Assert.Equal(new Rectangle(0, 40, 80, 260), left.Bounds);
+
+                form.ClientSize = new Size(560, 380);
+                Application.DoEvents();
+
+                Assert.Equal(new Rectangle(0, 0, 560, 40), top.Bounds);
+                Assert.Equal(new Rectangle(0, 40, 80, 340), left.Bounds);
+                Assert.Equal(new Rectangle(460, 300, 80, 60), box.Bounds);
+            }
+        }
+
+        [Fact]
+        public void ClickGoesToTheControlUnderThePointOnlyWhenReleasedInside()
+        {
+            var a = new GControl { Bounds = new Rectangle(10, 10, 100, 50) };
+            var b = new GControl { Bounds = new Rectangle(200, 10, 100, 50) };
+            var clicks = new List<string>();
+            a.Click += (s, e) => clicks.Add("a");
+            b.Click += (s, e) => clicks.Add("b");
+            using (var form = Show(a, b))
+            {
+                form.Send(WM_LBUTTONDOWN, MK_LBUTTON, 250, 30);
+                form.Send(WM_LBUTTONUP, 0, 250, 30);
+                Assert.Equal(new[] { "b" }, clicks);
+
+                // Pressed inside a, released outside it: no click.
+                form.Send(WM_LBUTTONDOWN, MK_LBUTTON, 20, 20);
+                form.Send(WM_LBUTTONUP, 0, 150, 150);
+                // Pressed and released where no control is: no click either.
+                form.Send(WM_LBUTTONDOWN, MK_LBUTTON, 150, 150);
+                form.Send(WM_LBUTTONUP, 0, 150, 150);
+                Assert.Equal(new[] { "b" }, clicks);
+            }
+        }
+
+        [Fact]
+        public void TabMovesFocusToTheNextControl()
+        {
+            var a = new GControl { Bounds = new Rectangle(10, 10, 100, 30), TabIndex = 0 };
+            var b = new GControl { Bounds = new Rectangle(10, 50, 100, 30), TabIndex = 1 };
+            var events = new List<string>();
+            a.Leave += (s, e) => events.Add("a.Leave");
+            b.Enter += (s, e) => events.Add("b.Enter");
+            using (var form = Show(a, b))
+            {
+                a.Focus();
+                Assert.Same(a, form.FocusedControl);
+
+                Assert.True(((IControl)form).ProcessDialogKey(Keys.Tab));
+
+                Assert.Same(b, form.FocusedControl);
+                Assert.Equal(new[] { "a.Leave", "b.Enter" }, events);
+            }
+        }
+
+        [Fact]
+        public void InvokeFromAWorkerThreadRunsOnTheFormsThread()
+        {
+            var control = new GControl { Bounds = new Rectangle(10, 10, 50, 50) };
+            using (var form = Show(control))
+            {
+                int ranOn = 0;
+                var worker = new Thread(() => ranOn = (int)control.Invoke(new Func<int>(() => Thread.CurrentThread.ManagedThreadId)));
+                worker.Start();
+                DateTime until = DateTime.UtcNow.AddSeconds(10);
+                while (worker.IsAlive && DateTime.UtcNow < until)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(5);
+                }
+                Assert.Equal(Thread.CurrentThread.ManagedThreadId, ranOn);
+            }
+        }
+    }
+}
