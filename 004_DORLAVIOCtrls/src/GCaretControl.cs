@@ -12,15 +12,17 @@ namespace DORLAVIO.Ctrls
     public class GCaretControl
     {
         private readonly GControl owner;
-        private readonly IntPtr bitmap;
         private Size size;
         private Point position;
         private bool visible;
 
+        /// <summary>
+        /// The bitmap shape goes to the host's system caret (ICaretHostControl.CreateCaret); a
+        /// caret drawn with the control is a plain bar.
+        /// </summary>
         public GCaretControl(GControl owner, IntPtr bitmap, Size size)
         {
             this.owner = owner;
-            this.bitmap = bitmap;
             this.size = size;
         }
 
