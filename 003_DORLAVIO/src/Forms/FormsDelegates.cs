@@ -17,4 +17,7 @@ namespace DORLAVIO.Forms
     public delegate void WindowStateChangedEventHandler(object sender, WindowStateChangedEventArgs e);
 
     public delegate void WindowStateChangingEventHandler(object sender, WindowStateChangingEventArgs e);
+
+    /// <summary>Handler of the skinned Paint event of the windowless controls.</summary>
+    public delegate void SkinPaintEventHandler(object sender, SkinPaintEventArgs e);
 }
