@@ -15,6 +15,16 @@ namespace DORLAVIO.Diagrams {
 	public class DiagramContainer : GPanel, IGraphicObjectContainer {
 		public const int CM_BASE = 0xB000;
 		public const int CM_FOCUSCHANGED = CM_BASE + 7;
+		private const int WM_MOUSEACTIVATE = 0x21;
+		private const int WM_KEYFIRST = 0x100;
+		private const int WM_KEYLAST = 0x109;
+		private const int WM_MOUSEFIRST = 0x200;
+		private const int WM_MOUSEMOVE = 0x200;
+		private const int WM_LBUTTONDOWN = 0x201;
+		private const int WM_MOUSEWHEEL = 0x20A;
+		private const int WM_MOUSELAST = 0x20A;
+		private const int WM_MOUSEHOVER = 0x2A1;
+		private const int WM_MOUSELEAVE = 0x2A3;
 
 		private static Cursor handupCursor;
 		private static Cursor handdownCursor;

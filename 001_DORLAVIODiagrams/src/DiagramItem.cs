@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using DORLAVIO.Forms;
+using DORLAVIO.Ctrls;
 
 namespace DORLAVIO.Diagrams
 {

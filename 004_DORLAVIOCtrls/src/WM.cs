@@ -8,6 +8,7 @@ namespace DORLAVIO.Ctrls
     {
         public const int ACTIVATE = 0x0006;
         public const int SETCURSOR = 0x0020;
+        public const int MOUSEACTIVATE = 0x0021;
         public const int CANCELMODE = 0x001F;
         public const int NCHITTEST = 0x0084;
         public const int NCLBUTTONDOWN = 0x00A1;

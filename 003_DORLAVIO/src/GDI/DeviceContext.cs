@@ -116,6 +116,13 @@ namespace DORLAVIO.GDI {
 			IntSafeNativeMethods.OffsetWindowOrgEx(new HandleRef(this, hdc), -x, -y, IntPtr.Zero);
 		}
 
+		/// <summary>
+		/// The same move as OffsetWindowOrg, under the name the graphic-object agent uses.
+		/// </summary>
+		public void TranslateTransform(int dx, int dy) {
+			OffsetWindowOrg(dx, dy);
+		}
+
 		public void IntersectClip(Rectangle rect) {
 			IntSafeNativeMethods.IntersectClipRect(new HandleRef(this, hdc), rect.Left, rect.Top, rect.Right, rect.Bottom);
 		}
