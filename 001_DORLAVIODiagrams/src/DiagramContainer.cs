@@ -643,8 +643,11 @@ namespace DORLAVIO.Diagrams {
 			foreach (DiagramItem item in items) {
 				if (item.Selected) {
 					tmList.Add(item);
-					items.Remove(item);
 				}
+			}
+			// Removed after the loop: a removal inside it made the enumerator skip the next item.
+			foreach (DiagramItem item in tmList) {
+				items.Remove(item);
 			}
 			if (tmList.Count > 0) {
 				for (int i = tmList.Count - 1; i >= 0; i--) {
@@ -659,8 +662,11 @@ namespace DORLAVIO.Diagrams {
 			foreach (DiagramItem item in items) {
 				if (item.Selected) {
 					tmList.Add(item);
-					items.Remove(item);
 				}
+			}
+			// Removed after the loop: a removal inside it made the enumerator skip the next item.
+			foreach (DiagramItem item in tmList) {
+				items.Remove(item);
 			}
 			if (tmList.Count > 0) {
 				foreach (DiagramItem item in tmList) {
@@ -1088,8 +1094,9 @@ namespace DORLAVIO.Diagrams {
 			if (KeyNavigate) {
 				switch (keyData) {
 					case Keys.Tab:
+					case Keys.Tab | Keys.Shift: // keyData carries Shift, so Keys.Tab alone never saw Shift+Tab
 						DiagramItem curItem = FocusedItem;
-						if (SelectNextItem(curItem, (ModifierKeys & Keys.Shift) == 0, !TabNavigateOut, true)) {
+						if (SelectNextItem(curItem, (keyData & Keys.Shift) == 0, !TabNavigateOut, true)) {
 							return false;
 						}
 						ClearSelected();
@@ -1335,7 +1342,8 @@ namespace DORLAVIO.Diagrams {
 		/// 获取图象. 折算指定缩放和平移情况、折算缩放、折算图画矩形的原点位置
 		/// </summary>
 		public Bitmap GetImage(float zoom, DiagramPaintFlags flags) {
-			var size = new Size((int)Math.Round(DiagramToPixel(DiagramSize.Width)), (int)Math.Round(DiagramToPixel(DiagramSize.Height)));
+			// Sized with the zoom it draws with (DiagramToPixel would use the display zoom).
+			var size = new Size((int)Math.Round(DiagramUtils.DiagramUnitToPixel(DiagramUnit, DiagramSize.Width) * zoom), (int)Math.Round(DiagramUtils.DiagramUnitToPixel(DiagramUnit, DiagramSize.Height) * zoom));
 			Bitmap image = new Bitmap(size.Width, size.Height, PixelFormat.Format32bppArgb);
 			Graphics g = Graphics.FromImage(image);
 			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;

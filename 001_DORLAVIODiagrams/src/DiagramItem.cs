@@ -883,9 +883,9 @@ namespace DORLAVIO.Diagrams
 
                     if (Resizable)
                     {
-                        // This loop relies on the enum order placing Left through BottomRight
+                        // This loop relies on the enum order placing Left through BottomLeft
                         // contiguously, covering all eight resize handles.
-                        for (DiagramDragHandlerType handler = DiagramDragHandlerType.Left; handler <= DiagramDragHandlerType.BottomRight; handler++)
+                        for (DiagramDragHandlerType handler = DiagramDragHandlerType.Left; handler <= DiagramDragHandlerType.BottomLeft; handler++)
                         {
                             RectangleF rect = GetHandlerRect(handler, true);
                             if (rect.Contains(pt))
@@ -1744,7 +1744,7 @@ namespace DORLAVIO.Diagrams
                         }
                     }
 
-                    for (DiagramDragHandlerType type = DiagramDragHandlerType.TopLeft; type <= DiagramDragHandlerType.BottomRight; type++)
+                    for (DiagramDragHandlerType type = DiagramDragHandlerType.TopLeft; type <= DiagramDragHandlerType.BottomLeft; type++)
                     {
                         RectangleF rect = GetHandlerRect(type, true);
                         if (!rect.IsEmpty)
