@@ -2737,7 +2737,7 @@ namespace DORLAVIO.Ctrls
         ///		Whether the control is a multiline edit control
         /// </summary>
         [DefaultValue(true), Category("Behavior")]
-        public bool Multiline
+        public virtual bool Multiline
         {
             get
             {
