@@ -758,6 +758,19 @@ namespace DORLAVIO.Ctrls
         }
 
         /// <summary>
+        /// Always false: a click never activates the drop-down (WndProc answers WM_MOUSEACTIVATE with
+        /// MA_NOACTIVATE), so a control in it that takes the focus activates it itself.
+        /// </summary>
+        [Browsable(false)]
+        public bool CanMouseActivate
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
         /// 获取打开此 GDropDownForm 的控件。
         /// </summary>
         [Browsable(false)]

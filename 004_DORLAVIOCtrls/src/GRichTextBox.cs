@@ -588,7 +588,7 @@ namespace DORLAVIO.Ctrls
         protected override void Select(bool directed, bool forward)
         {
             base.Select(directed, forward);
-            GDropDownHost host = TopContainer as GDropDownHost;
+            GDropDownForm host = TopContainer as GDropDownForm;
             if (host != null && !host.CanMouseActivate && !host.Focused)
             {
                 Win32NativeMethods.SetActiveWindow(new HandleRef(this, host.Handle));
@@ -1700,7 +1700,7 @@ namespace DORLAVIO.Ctrls
             if (this.textAlign == HorizontalAlignment.Center)
             {
                 Rectangle rc = this.TextRectangle;
-                Size cs = this.CaretSize;
+                Size cs = this.GetCaretSize();
                 if (pt.Y <= rc.Y
                     && (pt.X <= rc.X || pt.X >= rc.Right - cs.Width)
                     && TextLength == 0)
@@ -3815,15 +3815,15 @@ namespace DORLAVIO.Ctrls
             }
 
             /// <summary>
-            /// Marshals the string to unmanaged memory only for the duration of the synchronous
-            /// send.
+            /// Marshals the string as UTF-16, the form text services read, to unmanaged memory only
+            /// for the duration of the synchronous send.
             /// </summary>
             public IntPtr SendMessage(int Msg, IntPtr wParam, string lParam)
             {
                 if (textServices != null)
                 {
                     IntPtr lresult;
-                    IntPtr LParam = Marshal.StringToCoTaskMemAuto(lParam);
+                    IntPtr LParam = Marshal.StringToCoTaskMemUni(lParam);
                     textServices.TxSendMessage(Msg, wParam, LParam, out lresult);
                     Marshal.FreeCoTaskMem(LParam);
                     return lresult;
