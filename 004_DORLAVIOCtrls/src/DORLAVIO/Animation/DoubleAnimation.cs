@@ -1,4 +1,3 @@
-using DORLAVIO.WinApi;
 using DORLAVIO.GDI;
 
 namespace DORLAVIO.Animation

@@ -1,5 +1,4 @@
 using System;
-using DORLAVIO.WinApi;
 using DORLAVIO.GDI;
 
 namespace DORLAVIO.Animation
