@@ -156,10 +156,16 @@ namespace DORLAVIO.Animation
                 return false;
             }
 
-            this.started = true;
             Duration duration = this.timeline.Duration;
             bool done = duration.HasTimeSpan && time >= duration.TimeSpan;
             AnimationTimeLine animation = this.timeline as AnimationTimeLine;
+            PropertySetter setter = animation != null ? animation.PropertySetter : null;
+            if (!this.started && setter != null)
+            {
+                setter.Start();
+            }
+
+            this.started = true;
             if (animation != null)
             {
                 double progress = GetProgress(animation, time, ref done);
@@ -169,6 +175,10 @@ namespace DORLAVIO.Animation
                 }
 
                 this.Invoke(animation, progress);
+                if (done && setter != null)
+                {
+                    setter.Complete();
+                }
             }
             else
             {
