@@ -14,6 +14,8 @@ namespace Syromex.Tests
             animation.PropertySetter = new DoublePropertySetter(values, (target, value) => ((List<double>)target).Add(value));
             var storyboard = new Storyboard();
             storyboard.Children.Add(animation);
+            // Mono keeps a Windows Forms timer only on a thread that already has a message queue.
+            Application.DoEvents();
             storyboard.Begin();
             for (int i = 0; i < 1000 && storyboard.IsRuning; i++)
             {
