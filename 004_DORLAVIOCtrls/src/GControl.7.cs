@@ -9,7 +9,6 @@ using System.Drawing.Text;
 using System.Runtime.CompilerServices;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using DORLAVIO.Drawing2D;
 using DORLAVIO.Forms;
 using DORLAVIO.Localization;
 
@@ -1111,7 +1110,7 @@ namespace DORLAVIO.Ctrls
 				// to be focused, or to be a visible drop-down host.
 				if (topContainer != null && topContainer != this && FocusedCore)
 				{
-					if (topContainer.Focused || topContainer is GDropDownHost && topContainer.Visible)
+					if (topContainer.Focused || topContainer is GDropDownForm && topContainer.Visible)
 					{
 						// Every focus container between this control and the top container must
 						// itself be focused, otherwise the nested focus is not active.
