@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DORLAVIO.Animation;
+using DORLAVIO.Ctrls;
 using Xunit;
 
 namespace Syromex.Tests
@@ -14,16 +15,26 @@ namespace Syromex.Tests
             animation.PropertySetter = new DoublePropertySetter(values, (target, value) => ((List<double>)target).Add(value));
             var storyboard = new Storyboard();
             storyboard.Children.Add(animation);
+            Begin(storyboard);
+            WaitForEnd(storyboard);
+            return values;
+        }
+
+        static void Begin(Storyboard storyboard)
+        {
             // Mono keeps a Windows Forms timer only on a thread that already has a message queue.
             Application.DoEvents();
             storyboard.Begin();
+        }
+
+        static void WaitForEnd(Storyboard storyboard)
+        {
             for (int i = 0; i < 1000 && storyboard.IsRuning; i++)
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(10);
             }
             Assert.False(storyboard.IsRuning);
-            return values;
         }
 
         [Fact]
@@ -41,6 +52,18 @@ namespace Syromex.Tests
             var animation = new DoubleAnimation(0, 200, Duration.Forever, FillBehavior.HoldEnd) { SpeedAcc = 4000 };
             var values = Run(animation);
             Assert.Equal(200, values[values.Count - 1]);
+        }
+
+        [Fact]
+        public void EffectPaintsTheControlOnlyWhileItRuns()
+        {
+            var control = new GControl();
+            var storyboard = new Storyboard();
+            storyboard.Children.Add(new SliderAnimation(control) { FrameCount = 4, Duration = new Duration(TimeSpan.FromMilliseconds(200)) });
+            Begin(storyboard);
+            Assert.NotNull(control.Renderer);
+            WaitForEnd(storyboard);
+            Assert.Null(control.Renderer);
         }
     }
 }
