@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
+using ContentAlignment = System.Drawing.ContentAlignment;
 namespace DORLAVIO.Ctrls;
 /// <summary>
 /// GCheckBox 的更多信息，请参阅 <see cref="CheckStateChangedEventArgs" />。

@@ -13,6 +13,7 @@ using DORLAVIO.Engine;
 
 using ListControlConvertEventArgs = System.Windows.Forms.ListControlConvertEventArgs;
 using ListControlConvertEventHandler = System.Windows.Forms.ListControlConvertEventHandler;
+using GDropDownCloseReason = System.Windows.Forms.ToolStripDropDownCloseReason;
 
 namespace DORLAVIO.Ctrls
 {
@@ -1515,7 +1516,7 @@ namespace DORLAVIO.Ctrls
         /// This class hosts the listbox to display drop down window
         /// This class decouple the messy code and encapsulates the dirty code together
         /// </summary>
-        private class DropDownWindow : GDropDownHost
+        private class DropDownWindow : GDropDownForm
         {
             /// <summary>
             /// Creates a new DropDownWindow
@@ -1577,7 +1578,7 @@ namespace DORLAVIO.Ctrls
         /// UI for Autocomplete behaviour. If uses a ListBox to display the completed items and 
         /// behaives very much like native combobox's drop down list.
         /// </summary>
-        private class AutoCompleteDropDownWindow : GDropDownHost
+        private class AutoCompleteDropDownWindow : GDropDownForm
         {
             /// <summary>
             /// Creates a new AutoCompleteDropDownWindow

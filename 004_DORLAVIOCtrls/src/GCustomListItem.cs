@@ -416,7 +416,7 @@ namespace DORLAVIO.Ctrls
 			if (flag && (labelEditor != null) && this.IsEditing)
 			{
 				Point point = this.PointToControl(labelEditor, pt);
-				if (labelEditor.HitTest(point) != GPart.None)
+				if (labelEditor.HitTest(point) != GControlHitTestCode.None)
 				{
 					flag = false;
 				}

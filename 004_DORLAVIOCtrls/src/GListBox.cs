@@ -6,7 +6,6 @@ namespace DORLAVIO.Ctrls
     using System.Globalization;
     using DORLAVIO;
     using DORLAVIO.Engine;
-    using DORLAVIO.Engine.Extend;
     using System.Drawing;
     using System.Windows.Forms;
     using DORLAVIO.Forms;

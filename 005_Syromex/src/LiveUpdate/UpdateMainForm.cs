@@ -25,7 +25,7 @@ namespace Syromex.LiveUpdate
         /// </summary>
         private System.ComponentModel.IContainer components;
 
-        private DORLAVIO.Ctrls.GWizardControl pageControl;
+        private DORLAVIO.Ctrls.GPageControl pageControl;
         private DORLAVIO.Ctrls.GWizardPage checkingPage;
         private DORLAVIO.Ctrls.GWizardPage InforPage;
         private DORLAVIO.Ctrls.GWizardPage whatsNewPage;
@@ -54,7 +54,7 @@ namespace Syromex.LiveUpdate
 
         private void InitializeComponent()
         {
-            this.pageControl = new DORLAVIO.Ctrls.GWizardControl();
+            this.pageControl = new DORLAVIO.Ctrls.GPageControl();
             this.whatsNewPage = new DORLAVIO.Ctrls.GWizardPage();
             this.btnBuy = new DORLAVIO.Ctrls.GButton();
             this.btnSetUp = new DORLAVIO.Ctrls.GButton();

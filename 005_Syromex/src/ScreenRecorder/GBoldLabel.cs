@@ -14,7 +14,7 @@ namespace Syromex.ScreenRecorder
     /// that is wrapped at spaces, indented and optionally centred.
     /// </summary>
     [ToolboxItem(true)]
-    public class GBoldLabel : GUserControl
+    public class GBoldLabel : GContainerControl
     {
         private string text;
         private bool centerText;
