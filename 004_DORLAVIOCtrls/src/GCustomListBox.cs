@@ -4582,7 +4582,7 @@ namespace DORLAVIO.Ctrls
 				{
 					return base.ForeColor;
 				}
-				return this.DefaultWindowTextColor;
+				return DefaultWindowTextColor;
 			}
 			set
 			{

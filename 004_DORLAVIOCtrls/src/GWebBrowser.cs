@@ -333,7 +333,7 @@ namespace DORLAVIO.Ctrls
                             // selection highlighting is copied completely. Otherwise only the
                             // update region is used.
                             if (MouseButtons == MouseButtons.Left)
-                                Win32NativeMethods.GetClientRect(hWnd, ref rect);
+                                Win32NativeMethods.GetClientRect(hWnd, out rect);
                             else
                                 Win32NativeMethods.GetUpdateRect(hWnd, ref rect, false);
                             if (!rect.IsEmpty)

@@ -11,6 +11,8 @@ namespace DORLAVIO.Ctrls
         /// Text measurements of one control (GLabel), kept until its text or font changes. The
         /// unconstrained size is measured once; a width that holds it needs no word break and
         /// gets that size back. Wrapped sizes are kept for the last few constraints asked for.
+        /// Text is measured with GDI+ when UseCompatibleTextRendering is set, else with GDI;
+        /// switching drops what was measured the other way.
         /// </summary>
         internal sealed class MeasureTextCache
         {
@@ -21,6 +23,20 @@ namespace DORLAVIO.Ctrls
             private Size[] constraints;
             private Size[] preferredSizes;
             private int nextCacheEntry = -1;
+            private bool useCompatibleTextRendering;
+
+            public bool UseCompatibleTextRendering
+            {
+                get { return useCompatibleTextRendering; }
+                set
+                {
+                    if (useCompatibleTextRendering != value)
+                    {
+                        useCompatibleTextRendering = value;
+                        InvalidateCache();
+                    }
+                }
+            }
 
             public void InvalidateCache()
             {
@@ -54,7 +70,7 @@ namespace DORLAVIO.Ctrls
                         }
                     }
                 }
-                Size prefSize = GDITextRenderer.MeasureText(text, font, proposedConstraints, flags, renderHint);
+                Size prefSize = Measure(text, font, proposedConstraints, flags, renderHint);
                 nextCacheEntry = (nextCacheEntry + 1) % MaxCacheSize;
                 constraints[nextCacheEntry] = proposedConstraints;
                 preferredSizes[nextCacheEntry] = prefSize;
@@ -71,9 +87,18 @@ namespace DORLAVIO.Ctrls
                 if (unconstrainedPreferredSize == InvalidSize)
                 {
                     flags &= ~TextFormatFlags.WordBreak;
-                    unconstrainedPreferredSize = GDITextRenderer.MeasureText(text, font, new Size(int.MaxValue, int.MaxValue), flags, renderHint);
+                    unconstrainedPreferredSize = Measure(text, font, new Size(int.MaxValue, int.MaxValue), flags, renderHint);
                 }
                 return unconstrainedPreferredSize;
+            }
+
+            private Size Measure(string text, Font font, Size proposedSize, TextFormatFlags flags, TextRenderingHint renderHint)
+            {
+                if (useCompatibleTextRendering)
+                {
+                    return GPTextRenderer.MeasureText(text, font, proposedSize, flags, renderHint);
+                }
+                return GDITextRenderer.MeasureText(text, font, proposedSize, flags, renderHint);
             }
         }
     }

@@ -398,8 +398,20 @@ namespace DORLAVIO.Forms
 		public static Graphics CreateMeasurementGraphics()
 		{
 			// Every call wraps the same cached measurement device context. Callers dispose the
-			// returned Graphics, as the MeasureText overloads do with using.
-			return Graphics.FromHdcInternal(WindowsGraphicsCacheManager.MeasurementGraphics.DeviceContext.Hdc);
+			// returned Graphics, as the MeasureText overloads do with using. Without a measurement
+			// DC (the Windows API stand-in gives none) a Graphics on a small bitmap measures the
+			// same way; Mono's FromHdcInternal would make no Graphics and would hand that null DC
+			// to GDI+ as its X display.
+			IntPtr hdc = WindowsGraphicsCacheManager.MeasurementGraphics.DeviceContext.Hdc;
+			return hdc != IntPtr.Zero ? Graphics.FromHdcInternal(hdc) : Graphics.FromImage(MeasurementBitmap);
+		}
+
+		[ThreadStatic]
+		private static Bitmap measurementBitmap;
+
+		private static Bitmap MeasurementBitmap
+		{
+			get { return measurementBitmap ?? (measurementBitmap = new Bitmap(1, 1)); }
 		}
 
 		/// <summary>
