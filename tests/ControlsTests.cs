@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using DORLAVIO.Ctrls;
+using Xunit;
+
+namespace Syromex.Tests
+{
+    public class ControlsTests
+    {
+        class HostForm : GHostForm
+        {
+            public void Click(int x, int y)
+            {
+                Send(0x0201, 1, x, y); // WM_LBUTTONDOWN, MK_LBUTTON
+                Send(0x0202, 0, x, y); // WM_LBUTTONUP
+            }
+
+            public void Send(int msg, int wParam, int x, int y)
+            {
+                Message m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)((y << 16) | (x & 0xffff)));
+                WndProc(ref m);
+            }
+        }
+
+        /// <summary>
+        /// Finds where a link is laid out, through the label's own hit test.
+        /// </summary>
+        class LinkLabel : GLinkLabel
+        {
+            public Point PointOf(Link link)
+            {
+                for (int x = 0; x < Width; x++)
+                    if (PointInLink(new Point(x, Height / 2)) == link)
+                        return new Point(Left + x + 2, Top + Height / 2);
+                throw new InvalidOperationException("link not laid out");
+            }
+        }
+
+        static HostForm Show(params GControl[] controls)
+        {
+            GControl.UseCompatibleTextRenderingDefault = true;
+            var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
+            foreach (GControl c in controls)
+                form.GControls.Add(c);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        [Fact]
+        public void ClickingACheckBoxTogglesItsCheckState()
+        {
+            var box = new GCheckBox { Text = "Remember", Bounds = new Rectangle(10, 10, 120, 22) };
+            var states = new List<CheckState>();
+            box.CheckStateChanged += (s, e) => states.Add(box.CheckState);
+            using (var form = Show(box))
+            {
+                form.Click(20, 20);
+                Assert.Equal(CheckState.Checked, box.CheckState);
+                form.Click(20, 20);
+                Assert.Equal(new[] { CheckState.Checked, CheckState.Unchecked }, states.ToArray());
+            }
+        }
+
+        [Fact]
+        public void ClickingALinkRaisesLinkClickedWithThatLink()
+        {
+            var label = new LinkLabel
+            {
+                Text = "<b>Note:</b> read <a href=\"http://first.example\">this</a> or <a href=\"http://second.example\">that</a>",
+                Bounds = new Rectangle(10, 10, 300, 20)
+            };
+            var clicked = new List<GLinkLabel.Link>();
+            label.LinkClicked += (s, e) => clicked.Add(e.Link);
+            using (var form = Show(label))
+            {
+                Assert.Equal(2, label.Links.Count);
+                Point second = label.PointOf(label.Links[1]);
+                form.Click(second.X, second.Y);
+                // On the plain text before the links nothing is clicked.
+                form.Click(12, 20);
+                Assert.Equal(new[] { label.Links[1] }, clicked);
+                Assert.Equal("http://second.example", clicked[0].LinkData);
+            }
+        }
+
+        [Fact]
+        public void TextWithoutLinkMarkupIsOneLinkAsAWhole()
+        {
+            var label = new GLinkLabel { Text = "www.homepage.example", AutoSize = true, Location = new Point(10, 10) };
+            var clicked = new List<GLinkLabel.Link>();
+            label.LinkClicked += (s, e) => clicked.Add(e.Link);
+            using (var form = Show(label))
+            {
+                form.Click(label.Right - 4, label.Top + label.Height / 2);
+                GLinkLabel.Link link = Assert.Single(clicked);
+                Assert.Equal(0, link.Start);
+                Assert.Equal("www.homepage.example".Length, link.Length);
+            }
+        }
+    }
+}
