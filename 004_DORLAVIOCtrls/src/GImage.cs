@@ -1270,8 +1270,15 @@ namespace DORLAVIO.Ctrls
 						if (defaultErrorImageForThread == null)
 						{
 							// Default bitmaps come from PictureBox's embedded resources and are
-							// created only on first use.
-							defaultErrorImageForThread = new Bitmap(typeof(PictureBox), "ImageInError.bmp");
+							// created only on first use. Mono's Windows Forms carries none of
+							// them, so there the control has no default image.
+							try
+							{
+								defaultErrorImageForThread = new Bitmap(typeof(PictureBox), "ImageInError.bmp");
+							}
+							catch (System.IO.FileNotFoundException)
+							{
+							}
 						}
 						defaultErrorImage = defaultErrorImageForThread;
 					}
@@ -1303,7 +1310,13 @@ namespace DORLAVIO.Ctrls
 					{
 						if (defaultInitialImageForThread == null)
 						{
-							defaultInitialImageForThread = new Bitmap(typeof(PictureBox), "PictureBox.Loading.bmp");
+							try
+							{
+								defaultInitialImageForThread = new Bitmap(typeof(PictureBox), "PictureBox.Loading.bmp");
+							}
+							catch (System.IO.FileNotFoundException)
+							{
+							}
 						}
 						defaultInitialImage = defaultInitialImageForThread;
 					}

@@ -450,8 +450,8 @@ namespace Syromex.ScreenRecorder {
 		private void MsgBox_FormClosed(object sender, FormClosedEventArgs e) {
 			if (autoClose) return;
 			// A YesNo box has no Cancel button. Closing it from the title bar therefore counts as
-			// No.
-			if (e.CloseReason == CloseReason.UserClosing && buttons == MessageBoxButtons.YesNo) {
+			// No. Mono reports a button's close as UserClosing too, so the result decides.
+			if (buttons == MessageBoxButtons.YesNo && DialogResult != System.Windows.Forms.DialogResult.Yes) {
 				DialogResult = System.Windows.Forms.DialogResult.No;
 			}
 		}

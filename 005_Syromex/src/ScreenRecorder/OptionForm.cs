@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using DORLAVIO.Ctrls;
 using DORLAVIO.Forms;
-using DORLAVIO.IO;
 using DORLAVIO.Localization;
 using Syromex.CBS.DrFone;
 
