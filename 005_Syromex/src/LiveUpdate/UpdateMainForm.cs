@@ -475,7 +475,7 @@ namespace Syromex.LiveUpdate
 				Application.ApplicationExit += new EventHandler(OnApplicationExit);
 
 				Form[] forms = new Form[Application.OpenForms.Count];
-				Application.OpenForms.CopyTo(forms, 0);
+				((System.Collections.ICollection)Application.OpenForms).CopyTo(forms, 0);
 				foreach (Form form in forms)
 				{
 					form.Close();
@@ -600,8 +600,9 @@ namespace Syromex.LiveUpdate
             UpdateResponse response = (UpdateResponse)state;
             btnSetUp.Enabled = (!string.IsNullOrEmpty(response.ExeUrl) || !string.IsNullOrEmpty(response.ExeTrialUrl));
 
-            if (CheckUpdateMethod == CheckUpdateMethod.CheckNewVersion)
+            if (CheckUpdateMethod == CheckUpdateMethod.cumAuto)
             {
+                // An automatic check stays silent when skipped or when there is no update.
                 // Skip check for using plugin application
                 bool skipCheck = LiveUpdate.iniConfig.ReadBool(UpdateConsts.SSystemSec, UpdateConsts.SSkipCheck, false);
                 if (skipCheck)

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 
 using DORLAVIO.Ctrls;
@@ -27,7 +28,7 @@ namespace Syromex.ScreenRecorder
         /// <summary>The folder of the executable, which holds the application's data files.</summary>
         public static string AppPath
         {
-            get { return Application.StartupPath; }
+            get { return Path.GetDirectoryName(typeof(Global).Assembly.Location); }
         }
 
         /// <summary>Screen pixels per 96-dpi pixel.</summary>

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+using DORLAVIO.Configuration;
+using DORLAVIO.Ctrls;
+using DORLAVIO.Engine;
+using DORLAVIO.Localization;
+using Syromex.CBS.DrFone;
+
+namespace Syromex.ScreenRecorder
+{
+    public static class Program
+    {
+        [STAThread]
+        static void Main(string[] args)
+        {
+            MainForm mainForm = Start(args);
+            // Without "-S true" the window stays hidden; the host that started the tool shows it.
+            if (PlatformUtils.ShowApp)
+            {
+                Application.Run(mainForm);
+            }
+            else
+            {
+                Application.Run();
+            }
+        }
+
+        /// <summary>
+        /// Everything up to the main window: arguments, settings, customization, language, skin
+        /// and the live-update settings; returns the main window, already set as Global.MainForm.
+        /// </summary>
+        public static MainForm Start(string[] args)
+        {
+            Application.EnableVisualStyles();
+            PlatformUtils.ParseInputArgs(args);
+            Configs configs = Configs.Instance;
+
+            CustomizeClient.Init(Path.Combine(Global.AppPath, "Customization.xml"), CustomizeClient.StringToLanguageCode(configs.LangId));
+            ML.LoadLanguages(Path.Combine(Global.AppPath, ML.DefaultLanguagesFolder), "*.xml");
+            // The language of the settings, else the one the host asked for (its ids are
+            // lower-cased so that "ENG" also finds the ENU file).
+            if (!ML.LoadLangResById(configs.LangId))
+            {
+                ML.LoadLangResById(PlatformUtils.InputLanguage.ToLowerInvariant());
+            }
+            SkinEngine.ChangeSkin(Path.Combine(Path.Combine(Global.AppPath, "Skin"), "Default"));
+            GControl.UseCompatibleTextRenderingDefault = true;
+            Syromex.LiveUpdate.LiveUpdate.iniConfig = new IniConfig(Path.Combine(Global.AppPath, "LiveUpdate.ini"));
+
+            MainForm mainForm = new MainForm();
+            Global.MainForm = mainForm;
+            CBSManager.InitCBSProduct();
+            return mainForm;
+        }
+    }
+}
