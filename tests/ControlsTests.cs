@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using DORLAVIO.Ctrls;
 using Xunit;
@@ -47,6 +48,36 @@ namespace Syromex.Tests
             form.Show();
             Application.DoEvents();
             return form;
+        }
+
+        [Fact]
+        public void PickingAComboItemRaisesSelectedIndexChangedWithItsIndex()
+        {
+            var combo = new GComboBox { Bounds = new Rectangle(10, 10, 140, 24), DropDownStyle = ComboBoxStyle.DropDownList };
+            combo.Items.AddRange(new object[] { "Apple", "Banana", "Cherry" });
+            var picked = new List<int>();
+            combo.SelectedIndexChanged += (s, e) => picked.Add(combo.SelectedIndex);
+            using (var form = Show(combo))
+            {
+                form.Click(50, 20);
+                Assert.True(combo.DroppedDown);
+
+                // The list opens in a drop-down window of its own; click its third row there.
+                Form dropDown = null;
+                foreach (Form f in Application.OpenForms)
+                    if (f is GDropDownForm && f.Visible)
+                        dropDown = f;
+                MethodInfo wndProc = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+                int y = combo.ItemHeight * 2 + combo.ItemHeight / 2 + 1;
+                foreach (int msg in new[] { 0x0200, 0x0201, 0x0202 }) // WM_MOUSEMOVE, WM_LBUTTONDOWN, WM_LBUTTONUP
+                    wndProc.Invoke(dropDown, new object[] { Message.Create(dropDown.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((y << 16) | 20)) });
+                // The list closes after the click, posted to the message queue.
+                Application.DoEvents();
+
+                Assert.Equal(new[] { 2 }, picked.ToArray());
+                Assert.Equal("Cherry", combo.Text);
+                Assert.False(combo.DroppedDown);
+            }
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using DORLAVIO.Engine;
 using DORLAVIO.Forms;
+using GDropDownCloseReason = System.Windows.Forms.ToolStripDropDownCloseReason;
 
 namespace DORLAVIO.Ctrls
 {
@@ -556,7 +557,7 @@ namespace DORLAVIO.Ctrls
 
         #endregion events
 
-        private class PopupWindow : GDropDownHost
+        private class PopupWindow : GDropDownForm
         {
             private GColorPicker owner;
 

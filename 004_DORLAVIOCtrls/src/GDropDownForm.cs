@@ -443,6 +443,15 @@ namespace DORLAVIO.Ctrls
                                     this.ExitMenuModeCore();
 
                                     base.SetVisibleCore(visible);
+                                    // The drop-down is never meant to hold the focus; where showing
+                                    // gave it the focus anyway (Mono's Form.Show does), the focus
+                                    // goes back to the window it was opened from, or keys and the
+                                    // mouse wheel would keep going to the hidden drop-down.
+                                    Control sourceWindow = this.sourceControl != null ? this.sourceControl.TopContainer as Control : null;
+                                    if (this.Focused && sourceWindow != null)
+                                    {
+                                        sourceWindow.Focus();
+                                    }
                                     if (this.ownerDropDown != null)
                                     {
                                         this.ownerDropDown.ControlMessageFilter(true);
