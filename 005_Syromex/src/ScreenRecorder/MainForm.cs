@@ -18,6 +18,7 @@ namespace Syromex.ScreenRecorder
     {
         private MenuStrip menu;
         private ToolStripMenuItem menuRegister;
+        private ToolStripMenuItem menuOptions;
         private ToolStripMenuItem menuCheckUpdate;
         private ToolStripMenuItem menuFeedback;
         private ToolStripMenuItem menuAbout;
@@ -43,6 +44,7 @@ namespace Syromex.ScreenRecorder
         {
             this.menu = new MenuStrip();
             this.menuRegister = new ToolStripMenuItem();
+            this.menuOptions = new ToolStripMenuItem();
             this.menuCheckUpdate = new ToolStripMenuItem();
             this.menuFeedback = new ToolStripMenuItem();
             this.menuAbout = new ToolStripMenuItem();
@@ -52,11 +54,14 @@ namespace Syromex.ScreenRecorder
             // 
             // menu
             // 
-            this.menu.Items.AddRange(new ToolStripItem[] { this.menuRegister, this.menuCheckUpdate, this.menuFeedback, this.menuAbout });
+            this.menu.Items.AddRange(new ToolStripItem[] { this.menuRegister, this.menuOptions, this.menuCheckUpdate, this.menuFeedback, this.menuAbout });
             this.menu.Name = "menu";
             this.menuRegister.Name = "menuRegister";
             this.menuRegister.Text = "Register";
             this.menuRegister.Click += new EventHandler(this.menuRegister_Click);
+            this.menuOptions.Name = "menuOptions";
+            this.menuOptions.Text = "Options";
+            this.menuOptions.Click += new EventHandler(this.menuOptions_Click);
             this.menuCheckUpdate.Name = "menuCheckUpdate";
             this.menuCheckUpdate.Text = "Check for updates";
             this.menuCheckUpdate.Click += new EventHandler(this.menuCheckUpdate_Click);
@@ -101,6 +106,7 @@ namespace Syromex.ScreenRecorder
         private void MainForm_LanguageChanged(object sender, EventArgs e)
         {
             menuRegister.Text = ML.GetText("Menu_Register", "Register");
+            menuOptions.Text = ML.GetText("Menu_Options", "Options");
             menuCheckUpdate.Text = ML.GetText("Menu_CheckUpdate", "Check for updates");
             menuFeedback.Text = ML.GetText("Menu_Feedback", "Feedback");
             menuAbout.Text = ML.GetText("Menu_About", "About");
@@ -112,6 +118,11 @@ namespace Syromex.ScreenRecorder
             {
                 register.ShowDialog(this);
             }
+        }
+
+        private void menuOptions_Click(object sender, EventArgs e)
+        {
+            OptionForm.ShowOption();
         }
 
         private void menuCheckUpdate_Click(object sender, EventArgs e)
