@@ -29,6 +29,7 @@ namespace Syromex.ScreenRecorder
             InitializeComponent();
             wizard.LoadXml();
             ML.Change += ML_Change;
+            CBSManager.UnRegistered += CBSManager_UnRegistered;
         }
 
         protected override void Dispose(bool disposing)
@@ -36,6 +37,7 @@ namespace Syromex.ScreenRecorder
             if (disposing)
             {
                 ML.Change -= ML_Change;
+                CBSManager.UnRegistered -= CBSManager_UnRegistered;
             }
             base.Dispose(disposing);
         }
@@ -92,6 +94,7 @@ namespace Syromex.ScreenRecorder
             this.Text = "Screen Recorder";
             this.LanguageChanged += new EventHandler(this.MainForm_LanguageChanged);
             this.WindowStateChanged += new DORLAVIO.Forms.WindowStateChangedEventHandler(PlatformUtils.ToolWindowStateChanged);
+            this.Shown += new EventHandler(this.ShowTrailHint);
             this.menu.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -117,6 +120,46 @@ namespace Syromex.ScreenRecorder
             using (RegisterForm register = new RegisterForm())
             {
                 register.ShowDialog(this);
+            }
+        }
+
+        /// <summary>
+        /// While the copy is not registered, the trial hint comes first: Buy opens the order page,
+        /// Register the registration window, Continue goes on to the main window.
+        /// </summary>
+        private void ShowTrailHint(object sender, EventArgs e)
+        {
+            if (DrFoneProductReg.Registered)
+            {
+                return;
+            }
+            TrailFormDialog result;
+            using (WAFTrailForm trail = new WAFTrailForm())
+            {
+                if (trail.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+                result = trail.TrailFormDialogResult;
+            }
+            if (result == TrailFormDialog.Buy)
+            {
+                CustomizeClient.OpenUrl(CustomizeClient.OrderPage, false);
+            }
+            else if (result == TrailFormDialog.Register)
+            {
+                menuRegister_Click(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The licence check took the registration back: the trial hint shows again.
+        /// </summary>
+        private void CBSManager_UnRegistered(object sender, EventArgs e)
+        {
+            if (Visible)
+            {
+                ShowTrailHint(this, EventArgs.Empty);
             }
         }
 
