@@ -278,7 +278,8 @@ namespace Syromex.ScreenRecorder
             }
             //设置标签图片
             var styPath = string.Format(@"\Skin\Default\{0}.png", logoName);
-            string logoPath = System.Windows.Forms.Application.StartupPath + styPath;
+            // GDI+ opens the path itself, so the separators are made the system's (a no-op on Windows).
+            string logoPath = (System.Windows.Forms.Application.StartupPath + styPath).Replace('\\', System.IO.Path.DirectorySeparatorChar);
             // Image.FromFile throws if the png is missing, so the form cannot be built without its
             // banner file.
             this.imgLogo.Image = Image.FromFile(logoPath);
