@@ -319,7 +319,7 @@ namespace Syromex.LiveUpdate
                 lblProgressMsg.Text = saveDownLoadingText;
 
 				// 预装版应用比较下载文件，如果已经下载好直接提示安装
-				if (checkFileEx && liveUpdateMgr.UpdateResponse.NewestVersion.CompareTo(LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SVersion, string.Empty)) <= 0)
+				if (checkFileEx && new Version(liveUpdateMgr.UpdateResponse.NewestVersion) <= new Version(LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SVersion, string.Empty)))
 				{
 					VirtualDownload();
 				}
@@ -416,7 +416,7 @@ namespace Syromex.LiveUpdate
 			// 预装应用，如果bi文件里面版本比较高，并且下载文件存在，直接安装下载文件
 
             string lastVersion = LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SVersion, string.Empty);
-			if (lastVersion.CompareTo(version) > 0)
+			if (!string.IsNullOrEmpty(lastVersion) && new Version(lastVersion) > new Version(version))
 			{
 				string preLastFileName = LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SSetupFile, string.Empty);
 				if (!string.IsNullOrEmpty(preLastFileName) && File.Exists(preLastFileName))
@@ -639,6 +639,7 @@ namespace Syromex.LiveUpdate
                 pageControl.ActivePage = whatsNewPage;
 
                 progressBar.Style = System.Windows.Forms.ProgressBarStyle.Blocks;
+                Show();
             }
             else if (!string.IsNullOrEmpty(response.ExeUrl) || !string.IsNullOrEmpty(response.ExeTrialUrl))
             {

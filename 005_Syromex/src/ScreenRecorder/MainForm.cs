@@ -127,7 +127,14 @@ namespace Syromex.ScreenRecorder
 
         private void menuCheckUpdate_Click(object sender, EventArgs e)
         {
-            new UpdateMainForm().CheckUpdate(CheckUpdateMethod.cumManual, CustomizeClient.PID, Application.ProductVersion, DrFoneProductReg.Email);
+            // A manual check shows the form (its checking page) while it asks, so that a failure
+            // is seen too; the form closes itself when the settings name no server.
+            UpdateMainForm update = new UpdateMainForm();
+            update.CheckUpdate(CheckUpdateMethod.cumManual, CustomizeClient.PID, Application.ProductVersion, DrFoneProductReg.Email);
+            if (!update.IsDisposed)
+            {
+                update.Show();
+            }
         }
 
         private void menuFeedback_Click(object sender, EventArgs e)

@@ -16,6 +16,11 @@ namespace Syromex.ScreenRecorder
         static void Main(string[] args)
         {
             MainForm mainForm = Start(args);
+            // The automatic update check (silent unless there is an update, skipped by [System]SkipCheck).
+            if (CustomizeClient.EnableUpdate)
+            {
+                new Syromex.LiveUpdate.UpdateMainForm().CheckUpdate(Syromex.LiveUpdate.CheckUpdateMethod.cumAuto, CustomizeClient.PID, Application.ProductVersion, DrFone.Reg.DrFoneProductReg.Email);
+            }
             // Without "-S true" the window stays hidden; the host that started the tool shows it.
             if (PlatformUtils.ShowApp)
             {
