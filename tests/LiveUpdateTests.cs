@@ -4,15 +4,22 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using DORLAVIO.Configuration;
+using DORLAVIO.Ctrls;
 using Syromex.LiveUpdate;
+using Syromex.ScreenRecorder;
 using Xunit;
 
 namespace Syromex.Tests
 {
     /// <summary>
     /// LiveUpdateMgr against the update-server stand-in (stubs/liveupdate), started on a free
-    /// port of 127.0.0.1 with a versions file offering 1.0 and 1.1.
+    /// port of 127.0.0.1 with a versions file offering 1.0 and 1.1; UpdateMainForm reads a temp
+    /// copy of LiveUpdate.ini naming that server.
     /// </summary>
     public class LiveUpdateTests : IDisposable
     {
@@ -20,6 +27,8 @@ namespace Syromex.Tests
         readonly string installer = "Setup-" + Path.GetRandomFileName() + ".exe";
         readonly Process server;
         readonly string baseUrl;
+        readonly IniConfig savedIni = LiveUpdate.LiveUpdate.iniConfig;
+        readonly SynchronizationContext savedContext = SynchronizationContext.Current;
 
         public LiveUpdateTests()
         {
@@ -36,10 +45,15 @@ namespace Syromex.Tests
             };
             server = Process.Start(start);
             baseUrl = server.StandardOutput.ReadLine().Replace("listening on ", "").TrimEnd('/');
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LiveUpdate.ini"), Path.Combine(dir, "LiveUpdate.ini"));
+            LiveUpdate.LiveUpdate.iniConfig = new IniConfig(Path.Combine(dir, "LiveUpdate.ini"));
+            LiveUpdate.LiveUpdate.iniConfig.WriteValue("System", "UpdateUrl", baseUrl + "/update?pid={0}&ver={1}&email={2}");
         }
 
         public void Dispose()
         {
+            LiveUpdate.LiveUpdate.iniConfig = savedIni;
+            SynchronizationContext.SetSynchronizationContext(savedContext);
             server.Kill();
             server.WaitForExit();
             Directory.Delete(dir, true);
@@ -102,6 +116,111 @@ namespace Syromex.Tests
             var mgr = new LiveUpdateMgr();
             Assert.True(Check(mgr, "http://127.0.0.1:" + port + "/update?pid=5118&ver=1.0&email="));
             Assert.Equal("", mgr.UpdateResponse.ExeUrl);
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        static void PumpUntil(Func<bool> done)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.ElapsedMilliseconds < 10000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>
+        /// The form, with the web client's answers posted to its thread as in the app (Mono's
+        /// WindowsFormsSynchronizationContext posts to the first thread that made one, which
+        /// need not be this test's).
+        /// </summary>
+        static UpdateMainForm NewForm()
+        {
+            var form = new UpdateMainForm();
+            IntPtr handle = form.Handle;
+            SynchronizationContext.SetSynchronizationContext(new FormContext(form));
+            return form;
+        }
+
+        sealed class FormContext : SynchronizationContext
+        {
+            readonly Control control;
+
+            public FormContext(Control control) { this.control = control; }
+
+            public override void Post(SendOrPostCallback d, object state) { control.BeginInvoke(d, new[] { state }); }
+        }
+
+        static string ActivePage(UpdateMainForm form)
+        {
+            return Field<GPageControl>(form, "pageControl").ActivePage.Name;
+        }
+
+        [Theory]
+        [InlineData("1.0", "whatsNewPage")]
+        [InlineData("1.1", "InforPage")]
+        [InlineData("1.2", "InforPage")]
+        public void FormOffersTheUpdateOnlyToAnOlderVersion(string version, string page)
+        {
+            using (var form = NewForm())
+            {
+                form.CheckUpdate(CheckUpdateMethod.cumManual, "5118", version, "");
+                PumpUntil(() => form.Visible);
+                Assert.Equal(page, ActivePage(form));
+            }
+        }
+
+        [Fact]
+        public void UpdateNowDownloadsTheNewerInstallerAndWritesTheIniKeys()
+        {
+            // An installer downloaded before for 1.9 is older than the running 1.10 (as versions,
+            // not as strings), so 1.11 is downloaded rather than the old file offered.
+            File.WriteAllText(Path.Combine(dir, "versions.txt"), "1.11 " + installer + " New\n");
+            File.WriteAllText(Path.Combine(dir, "old.exe"), "");
+            LiveUpdate.LiveUpdate.iniConfig.WriteValue("DownloadedUpdate", "Version", "1.9");
+            LiveUpdate.LiveUpdate.iniConfig.WriteValue("DownloadedUpdate", "SetupFile", Path.Combine(dir, "old.exe"));
+            var form = NewForm();
+            form.CheckUpdate(CheckUpdateMethod.cumManual, "5118", "1.10", "a@b.c");
+            PumpUntil(() => form.Visible);
+
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms)
+                    if (box is MsgBox && box.Visible) { timer.Stop(); Field<GButton>(box, "btn2").PerformClick(); return; }
+            };
+            timer.Start();
+            Field<GButton>(form, "btnSetUp").PerformClick();
+            PumpUntil(() => form.IsDisposed);
+
+            string setupFile = Path.Combine(Path.GetTempPath(), installer);
+            Assert.Equal(setupFile, LiveUpdate.LiveUpdate.iniConfig.ReadValue("DownloadedUpdate", "SetupFile", ""));
+            Assert.Equal("1.11", LiveUpdate.LiveUpdate.iniConfig.ReadValue("DownloadedUpdate", "Version", ""));
+            Assert.Equal("a@b.c", LiveUpdate.LiveUpdate.iniConfig.ReadValue("DownloadedUpdate", "Email", ""));
+            Assert.Equal(200000, new FileInfo(setupFile).Length);
+            File.Delete(setupFile);
+        }
+
+        [Fact]
+        public void AutomaticCheckShowsTheBuyAnswer()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<UpdateResponse><BuyUrl>http://127.0.0.1/buy</BuyUrl><NewestVersion>1.1</NewestVersion>"
+                + "<VersionList><UpdateVersionItem><Version>1.1</Version></UpdateVersionItem></VersionList></UpdateResponse>");
+            var response = new UpdateResponse();
+            response.Parse(doc.DocumentElement);
+            // A form not asked by CheckUpdate reads as automatic (cumAuto is 0): hidden until an answer.
+            using (var form = new UpdateMainForm())
+            {
+                form.OnGetUpdate(null, false, response);
+                Assert.True(form.Visible);
+                Assert.Equal("whatsNewPage", ActivePage(form));
+            }
         }
     }
 }
