@@ -136,8 +136,9 @@ namespace Syromex.ScreenRecorder
                     // it.
                     int productId = Convert.ToInt32(Syromex.CBS.DrFone.CustomizeClient.PID);
                     // The product id is an integer and needs no quoting. Every text value goes
-                    // through QuoteArgument.
-                    string args = string.Format("-S {0} -C {1} -A {2} -E {3} -P {4}", QuoteArgument(from), QuoteArgument(contact), QuoteArgument(logFilePath), QuoteArgument(email), productId);
+                    // through QuoteArgument. The log folder is sent only when "Attach the log file"
+                    // is ticked; otherwise -A is empty.
+                    string args = string.Format("-S {0} -C {1} -A {2} -E {3} -P {4}", QuoteArgument(from), QuoteArgument(contact), QuoteArgument(chkLogSend.Checked ? logFilePath : ""), QuoteArgument(email), productId);
 
                     ProcessStartInfo start = new ProcessStartInfo(feedBackfilePath, args);
                     // Redirection and CreateNoWindow take effect only with UseShellExecute off.
