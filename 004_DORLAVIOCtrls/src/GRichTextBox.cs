@@ -3816,14 +3816,15 @@ namespace DORLAVIO.Ctrls
 
             /// <summary>
             /// Marshals the string as UTF-16, the form text services read, to unmanaged memory only
-            /// for the duration of the synchronous send.
+            /// for the duration of the synchronous send; null goes as a null pointer (Mono's
+            /// marshaller throws on it where .NET's gives null).
             /// </summary>
             public IntPtr SendMessage(int Msg, IntPtr wParam, string lParam)
             {
                 if (textServices != null)
                 {
                     IntPtr lresult;
-                    IntPtr LParam = Marshal.StringToCoTaskMemUni(lParam);
+                    IntPtr LParam = lParam == null ? IntPtr.Zero : Marshal.StringToCoTaskMemUni(lParam);
                     textServices.TxSendMessage(Msg, wParam, LParam, out lresult);
                     Marshal.FreeCoTaskMem(LParam);
                     return lresult;

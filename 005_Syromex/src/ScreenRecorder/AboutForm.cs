@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using DORLAVIO.Ctrls;
 using Syromex.ScreenRecorder.Properties;
@@ -50,8 +51,10 @@ namespace Syromex.ScreenRecorder
             {
                 imgLogoFile = "Water30_PTG";
             }
-            string skinImage = String.Format("\\Skin\\Default\\{0}.png", imgLogoFile);
-            string imageFile = Application.StartupPath + skinImage;
+            // Built with the system's separator: GDI+ opens the file itself, so a backslash path
+            // is not found outside Windows.
+            string skinImage = Path.Combine(Path.Combine("Skin", "Default"), imgLogoFile + ".png");
+            string imageFile = Path.Combine(Application.StartupPath, skinImage);
             // Throws if the skin file is missing. Image.FromFile keeps the file locked while the
             // image is alive.
             imgLogo.Image = Image.FromFile(imageFile);

@@ -90,7 +90,7 @@ namespace Syromex.ScreenRecorder
             // 
             // btnOk
             // 
-            this.btnOk.DialogResult = System.Windows.Forms.DialogResult.Yes;
+            this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btnOk.Font = new System.Drawing.Font("Tahoma", 9F);
             this.btnOk.ForeColor = System.Drawing.Color.FromArgb(0, 163, 227);
             this.btnOk.Location = new System.Drawing.Point(132, 200);

@@ -41,7 +41,7 @@ namespace Syromex.CBS.DrFone
         private static extern IntPtr CustomizeNameEnumeratorW(int entorType, [MarshalAs(UnmanagedType.LPTStr)] string valueType, [MarshalAs(UnmanagedType.LPTStr)] string language);
 
         [DllImport("WSUtilities.dll", CharSet = CharSet.Unicode)]
-        private static extern bool EnumerateCustomizeNameW(IntPtr enumerator, [MarshalAs(UnmanagedType.LPTStr)]string value, long valueSize);
+        private static extern bool EnumerateCustomizeNameW(IntPtr enumerator, [MarshalAs(UnmanagedType.LPTStr)]StringBuilder value, long valueSize);
 
         [DllImport("WSUtilities.dll", CharSet = CharSet.Unicode)]
         private static extern void ReleaseCustomizeNameEnumerator(IntPtr enumerator);
@@ -347,14 +347,14 @@ namespace Syromex.CBS.DrFone
         {
             List<String> LangList = new List<string>();
 
-            string value = new string('\0', MAX_SETTING_LEN);
+            StringBuilder value = new StringBuilder(MAX_SETTING_LEN);
             IntPtr enumertor = CustomizeNameEnumeratorW((int)NameEnumertorType.LanguageName, String.Empty, m_currentLang.ToString());
 
             while (EnumerateCustomizeNameW(enumertor, value, MAX_SETTING_LEN))
             {
-                // The same value string is passed on every call, so each name is added as a
-                // separate copy.
-                LangList.Add(string.Copy(value));
+                // The same buffer is passed on every call (a string is immutable, and a runtime
+                // may pass it as a copy), so each name is added as a string of its own.
+                LangList.Add(value.ToString());
             }
 
             ReleaseCustomizeNameEnumerator(enumertor);
