@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using DORLAVIO.Ctrls;
@@ -29,6 +32,7 @@ namespace Syromex.ScreenRecorder
             InitializeComponent();
             wizard.LoadXml();
             ML.Change += ML_Change;
+            InitializeMirroring();
         }
 
         protected override void Dispose(bool disposing)
@@ -142,5 +146,145 @@ namespace Syromex.ScreenRecorder
                 about.ShowDialog(this);
             }
         }
+
+        #region Mirroring
+        private delegate void ShowMirroringHandle(bool connected, string deviceName, string folder);
+
+        private AirPlayManager airPlayManager;
+        private Label lblDevice;
+        private FileStream videoFile;
+        private FileStream audioFile;
+        private byte[] streamBuffer = new byte[0];
+
+        /// <summary>
+        /// The label that shows the mirroring device's name in place of the connection steps,
+        /// and the AirPlay receiver's start (at load) and stop (at close).
+        /// </summary>
+        private void InitializeMirroring()
+        {
+            this.lblDevice = new Label();
+            this.lblDevice.Dock = DockStyle.Fill;
+            this.lblDevice.Font = new Font("Tahoma", 16F, FontStyle.Bold);
+            this.lblDevice.Name = "lblDevice";
+            this.lblDevice.TextAlign = ContentAlignment.MiddleCenter;
+            this.lblDevice.Visible = false;
+            this.Controls.Add(this.lblDevice);
+            this.lblDevice.BringToFront();
+            this.Load += new EventHandler(this.MainForm_Load);
+            this.FormClosed += new FormClosedEventHandler(this.MainForm_FormClosed);
+        }
+
+        private void MainForm_Load(object sender, EventArgs e)
+        {
+            airPlayManager = new AirPlayManager();
+            airPlayManager.AirDeviceConnectedEvent = new AirDeviceConnectedHandle(AirPlay_DeviceConnected);
+            airPlayManager.AirDeviceStreamEvent = new AirDeviceStreamHandle(AirPlay_DeviceStream);
+            if (!airPlayManager.StartServer())
+            {
+                MsgBox.ShowWarn(ML.GetText("INF_AirPlayStartFail", "The AirPlay receiver could not be started."));
+            }
+        }
+
+        private void MainForm_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            if (airPlayManager != null)
+            {
+                airPlayManager.StopServer();
+                EndRecording();
+            }
+        }
+
+        /// <summary>
+        /// Runs on the receiver's thread. The current device is set before returning, since
+        /// AirPlayManager reads its model right after; the recording is started and ended here,
+        /// in the order the buffers come, and the window is changed on its own thread without
+        /// waiting (StopServer joins the receiver's thread).
+        /// </summary>
+        internal void AirPlay_DeviceConnected(bool connected, AirplayClientInfo airplayClientInfo)
+        {
+            string folder = null;
+            if (connected)
+            {
+                airPlayManager.CurrentAirplayClientInfo = airplayClientInfo;
+                StartRecording(airplayClientInfo.name);
+            }
+            else
+            {
+                folder = EndRecording();
+                airPlayManager.ClearClientInfo();
+            }
+            if (InvokeRequired)
+            {
+                BeginInvoke(new ShowMirroringHandle(ShowMirroring), new object[] { connected, airplayClientInfo.name, folder });
+            }
+            else
+            {
+                ShowMirroring(connected, airplayClientInfo.name, folder);
+            }
+        }
+
+        private void ShowMirroring(bool connected, string deviceName, string folder)
+        {
+            lblDevice.Text = connected ? deviceName : string.Empty;
+            lblDevice.Visible = connected;
+            wizard.Visible = !connected;
+            if (folder != null && Configs.Instance.OpenFolder)
+            {
+                Process.Start(folder);
+            }
+        }
+
+        /// <summary>
+        /// Video (YUV 4:2:0 full and diff frames) is appended to one file, audio (type -1000, raw
+        /// AAC) to the other.
+        /// </summary>
+        internal void AirPlay_DeviceStream(IntPtr userData, IntPtr streamData, int streamSize, int type, long timestamp, int seq)
+        {
+            FileStream file = type == -1000 ? audioFile : videoFile;
+            if (file == null || streamSize <= 0)
+            {
+                return;
+            }
+            if (streamBuffer.Length < streamSize)
+            {
+                streamBuffer = new byte[streamSize];
+            }
+            Marshal.Copy(streamData, streamBuffer, 0, streamSize);
+            file.Write(streamBuffer, 0, streamSize);
+        }
+
+        /// <summary>
+        /// Opens "name yyyy-MM-dd HH-mm-ss.yuv" and ".aac" in the output folder, after ending a
+        /// recording still open.
+        /// </summary>
+        private void StartRecording(string deviceName)
+        {
+            EndRecording();
+            string folder = Configs.Instance.SaveFolder;
+            Directory.CreateDirectory(folder);
+            string name = string.Format("{0} {1:yyyy-MM-dd HH-mm-ss}", deviceName, DateTime.Now);
+            foreach (char c in Path.GetInvalidFileNameChars())
+            {
+                name = name.Replace(c, '_');
+            }
+            videoFile = new FileStream(Path.Combine(folder, name + ".yuv"), FileMode.Create, FileAccess.Write);
+            audioFile = new FileStream(Path.Combine(folder, name + ".aac"), FileMode.Create, FileAccess.Write);
+        }
+
+        /// <summary>Closes the recording's files; returns their folder, or null when none was open.</summary>
+        private string EndRecording()
+        {
+            if (videoFile == null)
+            {
+                return null;
+            }
+            string folder = Path.GetDirectoryName(videoFile.Name);
+            videoFile.Close();
+            audioFile.Close();
+            videoFile = null;
+            audioFile = null;
+            return folder;
+        }
+        #endregion
     }
 }

@@ -146,9 +146,11 @@ namespace Syromex.ScreenRecorder
 
         private void iOS7WizardControl_VisibleChanged(object sender, EventArgs e)
         {
-            // This fires on both show and hide, so every later showing starts on tips1.
+            // This fires on both show and hide, so every later showing starts on tips1; the tips
+            // alternate only while the steps are shown.
             this.lblDesc4.Text = tips1;
             first = true;
+            this.tm.Enabled = this.Visible;
         }
 
         private void btnConnect_Click(object sender, EventArgs e)
