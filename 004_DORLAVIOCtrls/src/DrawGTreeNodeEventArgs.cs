@@ -11,15 +11,15 @@ namespace DORLAVIO.Ctrls
 	/// Event data for owner-drawing one tree node; the graphics members forward to the shared paint
 	/// args.
 	/// </summary>
-	public class DrawGTreeNodeEventArgs : EventArgs
+	public class DrawGCustomTreeNodeEventArgs : EventArgs
 	{
-		private GTreeView treeView;
+		private GCustomTreeView treeView;
 		private SkinPaintEventArgs paintargs;
-		private GTreeNode node;
+		private GCustomTreeNode node;
 		private Rectangle bounds;
 		private bool drawDefault;
 
-		public DrawGTreeNodeEventArgs(GTreeView treeView, SkinPaintEventArgs args, GTreeNode node, Rectangle bounds) : base()
+		public DrawGCustomTreeNodeEventArgs(GCustomTreeView treeView, SkinPaintEventArgs args, GCustomTreeNode node, Rectangle bounds) : base()
 		{
 			this.treeView = treeView;
 			this.paintargs = args;
@@ -31,12 +31,12 @@ namespace DORLAVIO.Ctrls
 		/// Keeps the same tree view, paint args and node and replaces only the bounds, so the clone
 		/// draws on the same device.
 		/// </summary>
-		internal DrawGTreeNodeEventArgs Clone(Rectangle bounds)
+		internal DrawGCustomTreeNodeEventArgs Clone(Rectangle bounds)
 		{
-			return new DrawGTreeNodeEventArgs(this.treeView, this.paintargs, this.node, bounds);
+			return new DrawGCustomTreeNodeEventArgs(this.treeView, this.paintargs, this.node, bounds);
 		}
 
-		public GTreeView TreeView
+		public GCustomTreeView TreeView
 		{
 			get
 			{
@@ -52,7 +52,7 @@ namespace DORLAVIO.Ctrls
 			}
 		}
 		
-		public GTreeNode Node
+		public GCustomTreeNode Node
 		{
 			get
 			{

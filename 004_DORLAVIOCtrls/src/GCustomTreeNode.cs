@@ -343,7 +343,7 @@ namespace DORLAVIO.Ctrls {
             // selected with the mouse.
             if(result && labelEditor != null) {
                 Point pt2 = PointToControl(labelEditor, pt);
-                if(labelEditor.HitTest(pt2) > GControlHitTest.Transparent) {
+                if(labelEditor.HitTest(pt2) > GControlHitTestCode.Transparent) {
                     result = false;
                 }
             }
@@ -1098,7 +1098,7 @@ namespace DORLAVIO.Ctrls {
                     // With fixed-size rows the offset is simply a multiplication. For example,
                     // with ItemHeight 20, a node 3 rows below the top node starts 60 pixels below
                     // TopNodeBounds.
-                    if(treeView.SizeMode == TreeViewItemSizeMode.FixedSize) {
+                    if(treeView.SizeMode == TreeViewSizeMode.Fixed) {
                         rItem.Offset(0, (shownIndex - top) * treeView.ItemHeight);
                     } else {
                         // With variable row heights, the heights of the visible nodes between the

@@ -110,7 +110,7 @@ namespace DORLAVIO.Ctrls {
 				GCustomTreeNode lastVisible = this[Count-1];
 
 				while (firstVisible != null) {
-					if (treeView.SizeMode != TreeViewSizeMode.Normal) {
+					if (treeView.SizeMode != TreeViewSizeMode.Fixed) {
 						effBounds.Height = firstVisible.Height;
 					}
 
@@ -451,10 +451,10 @@ namespace DORLAVIO.Ctrls {
 			get {
 				int result = 0;
 				GCustomTreeView tv = this.TreeView;
-				// In Normal size mode every row is assumed to be ItemHeight tall; other modes add
+				// In Fixed size mode every row is assumed to be ItemHeight tall; other modes add
 				// each node's own Height. This needs an attached tree view, as TreeView is read
 				// without a null check.
-				if (tv.SizeMode == TreeViewSizeMode.Normal) {
+				if (tv.SizeMode == TreeViewSizeMode.Fixed) {
 					int itemHeight = tv.ItemHeight;
 					foreach (GCustomTreeNode node in this) {
 						if (node.VisibleCore) {

@@ -23,9 +23,9 @@ namespace DORLAVIO.Ctrls
 			{
 				throw new ArgumentNullException("destinationType");
 			}
-			if (destinationType == typeof(InstanceDescriptor) && (value is GTreeNode)) 
+			if (destinationType == typeof(InstanceDescriptor) && (value is GCustomTreeNode)) 
 			{
-				GTreeNode n = (GTreeNode)value;
+				GCustomTreeNode n = (GCustomTreeNode)value;
 
 				MemberInfo member = null;
 				object[] args = null;
@@ -37,13 +37,13 @@ namespace DORLAVIO.Ctrls
 					// their child nodes.
 					if (n.Nodes.Count == 0) 
 					{
-						member = typeof(GTreeNode).GetConstructor(new Type[] {typeof(string)});
+						member = typeof(GCustomTreeNode).GetConstructor(new Type[] {typeof(string)});
 						args = new object[] {n.Text};
 					}
 					else 
 					{
-						member = typeof(GTreeNode).GetConstructor(new Type[] {typeof(string), typeof(GTreeNode[])});
-						GTreeNode[] childNodes = new GTreeNode[n.Nodes.Count];
+						member = typeof(GCustomTreeNode).GetConstructor(new Type[] {typeof(string), typeof(GCustomTreeNode[])});
+						GCustomTreeNode[] childNodes = new GCustomTreeNode[n.Nodes.Count];
 						n.Nodes.CopyTo(childNodes, 0);
 						args = new object[] {n.Text, childNodes};
 					}
@@ -52,13 +52,13 @@ namespace DORLAVIO.Ctrls
 				{
 					if (n.Nodes.Count == 0) 
 					{
-						member = typeof(GTreeNode).GetConstructor(new Type[] {typeof(string), typeof(int), typeof(int)});
+						member = typeof(GCustomTreeNode).GetConstructor(new Type[] {typeof(string), typeof(int), typeof(int)});
 						args = new object[] {n.Text, n.ImageIndex, n.SelectedImageIndex};
 					}
 					else 
 					{
-						member = typeof(GTreeNode).GetConstructor(new Type[] {typeof(string), typeof(int), typeof(int), typeof(GTreeNode[])});
-						GTreeNode[] childNodes = new GTreeNode[n.Nodes.Count];
+						member = typeof(GCustomTreeNode).GetConstructor(new Type[] {typeof(string), typeof(int), typeof(int), typeof(GCustomTreeNode[])});
+						GCustomTreeNode[] childNodes = new GCustomTreeNode[n.Nodes.Count];
 						n.Nodes.CopyTo(childNodes, 0);
 						args = new object[] {n.Text, n.ImageIndex, n.SelectedImageIndex, childNodes};
 					}

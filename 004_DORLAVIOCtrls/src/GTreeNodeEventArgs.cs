@@ -6,16 +6,16 @@ namespace DORLAVIO.Ctrls
 	/// <summary>
 	/// Plain event data carrying the tree node the event concerns.
 	/// </summary>
-	public class GTreeNodeEventArgs : EventArgs
+	public class GCustomTreeNodeEventArgs : EventArgs
 	{
-		private GTreeNode node;
+		private GCustomTreeNode node;
 
-		public GTreeNodeEventArgs(GTreeNode node)
+		public GCustomTreeNodeEventArgs(GCustomTreeNode node)
 		{
 			this.node = node;
 		}
 
-		public GTreeNode Node
+		public GCustomTreeNode Node
 		{
 			get
 			{

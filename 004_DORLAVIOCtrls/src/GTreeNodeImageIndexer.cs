@@ -5,10 +5,10 @@ namespace DORLAVIO.Ctrls
 	/// <summary>
 	/// Resolves node image indexes through the image list of the owner node's tree view.
 	/// </summary>
-	internal class GTreeNodeImageIndexer : ImageListIndexer
+	internal class GCustomTreeNodeImageIndexer : ImageListIndexer
 	{
-		private GTreeNode owner;
-		public GTreeNodeImageIndexer(GTreeNode item)
+		private GCustomTreeNode owner;
+		public GCustomTreeNodeImageIndexer(GCustomTreeNode item)
 		{
 			this.owner = item;
 		}

@@ -6,21 +6,21 @@ namespace DORLAVIO.Ctrls
 	/// <summary>
 	///  Callback definition for Before/AfterLabelEdit events.
 	/// </summary>
-	public class GTreeNodeLabelEditEventArgs : EventArgs
+	public class GCustomTreeNodeLabelEditEventArgs : EventArgs
 	{
 		/// <summary>
 		/// Starts false, so the edit goes ahead unless it is set.
 		/// </summary>
 		private bool cancelEdit;
 		private string label;
-		private readonly GTreeNode node;
+		private readonly GCustomTreeNode node;
 
 		/// <summary>
-		///  The standard constructor for GTreeNodeLabelEditEventArgs.  You can
+		///  The standard constructor for GCustomTreeNodeLabelEditEventArgs.  You can
 		///  optionally cancel a label edit operation using the CancelEdit
 		///  property.
 		/// </summary>
-		public GTreeNodeLabelEditEventArgs(GTreeNode node)
+		public GCustomTreeNodeLabelEditEventArgs(GCustomTreeNode node)
 		{
 			this.node = node;
 			// A null label marks that no new text came with this event.
@@ -28,12 +28,12 @@ namespace DORLAVIO.Ctrls
 		}
 
 		/// <summary>
-		///  The standard constructor for GTreeNodeLabelEditEventArgs.  You can
+		///  The standard constructor for GCustomTreeNodeLabelEditEventArgs.  You can
 		///  optionally cancel a label edit operation using the CancelEdit
 		///  property.  The label parameter can be used to get or set a new
 		///  label for the node we started dealing with.
 		/// </summary>
-		public GTreeNodeLabelEditEventArgs(GTreeNode node, String label)
+		public GCustomTreeNodeLabelEditEventArgs(GCustomTreeNode node, String label)
 		{
 			this.node = node;
 			// Handlers may replace the label, but the node is readonly and stays fixed.
@@ -73,7 +73,7 @@ namespace DORLAVIO.Ctrls
 		/// <summary>
 		///  Returns the node we're dealing with.
 		/// </summary>
-		public GTreeNode Node
+		public GCustomTreeNode Node
 		{
 			get
 			{

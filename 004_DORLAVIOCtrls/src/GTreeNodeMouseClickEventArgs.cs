@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using DORLAVIO.Properties;
 
 namespace DORLAVIO.Ctrls
 {
@@ -7,14 +6,14 @@ namespace DORLAVIO.Ctrls
 	/// Mouse event data that also carries the clicked node; the wheel delta passed to the base is
 	/// always zero.
 	/// </summary>
-	public class GTreeNodeMouseClickEventArgs : MouseEventArgs
+	public class GCustomTreeNodeMouseClickEventArgs : MouseEventArgs
 	{
-		private GTreeNode node = null;
+		private GCustomTreeNode node = null;
 
 		/// <summary>
-		///  The standard constructor for GTreeNodeMouseClickEventArgs
+		///  The standard constructor for GCustomTreeNodeMouseClickEventArgs
 		/// </summary>
-		public GTreeNodeMouseClickEventArgs(GTreeNode node, MouseButtons button, int clicks, int x, int y)
+		public GCustomTreeNodeMouseClickEventArgs(GCustomTreeNode node, MouseButtons button, int clicks, int x, int y)
 			: base(button, clicks, x, y, 0) 
 		{
 			this.node = node;
@@ -23,7 +22,7 @@ namespace DORLAVIO.Ctrls
 		/// <summary>
 		///  Returns the node associated with this event.
 		/// </summary>
-		public GTreeNode Node
+		public GCustomTreeNode Node
 		{
 			get
 			{

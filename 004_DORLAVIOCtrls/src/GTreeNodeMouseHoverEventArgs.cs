@@ -7,11 +7,11 @@ namespace DORLAVIO.Ctrls
 	/// Event data naming the hovered node; the node is readonly and never changes after
 	/// construction.
 	/// </summary>
-	public class GTreeNodeMouseHoverEventArgs : EventArgs
+	public class GCustomTreeNodeMouseHoverEventArgs : EventArgs
 	{
-		private readonly GTreeNode node;
+		private readonly GCustomTreeNode node;
 
-		public GTreeNodeMouseHoverEventArgs(GTreeNode node)
+		public GCustomTreeNodeMouseHoverEventArgs(GCustomTreeNode node)
 		{
 			this.node = node;
 		}
@@ -19,7 +19,7 @@ namespace DORLAVIO.Ctrls
 		/// <summary>
 		///  Returns the node associated with this event.
 		/// </summary>
-		public GTreeNode Node
+		public GCustomTreeNode Node
 		{
 			get
 			{

@@ -10,11 +10,11 @@ namespace DORLAVIO.Ctrls
 	/// Cancelable tree event data; the cancel flag passed in is only the starting value, which
 	/// handlers may change.
 	/// </summary>
-	public class GTreeViewCancelEventArgs : CancelEventArgs
+	public class GCustomTreeViewCancelEventArgs : CancelEventArgs
 	{
 		private TreeViewAction action;
-		private GTreeNode node;
-		public GTreeViewCancelEventArgs(GTreeNode node, bool cancel, TreeViewAction action) : base(cancel)
+		private GCustomTreeNode node;
+		public GCustomTreeViewCancelEventArgs(GCustomTreeNode node, bool cancel, TreeViewAction action) : base(cancel)
 		{
 			this.node = node;
 			this.action = action;
@@ -28,7 +28,7 @@ namespace DORLAVIO.Ctrls
 			}
 		}
 	
-		public GTreeNode Node
+		public GCustomTreeNode Node
 		{
 			get
 			{

@@ -5,20 +5,20 @@ using DORLAVIO.Forms;
 
 namespace DORLAVIO.Ctrls
 {
-	public class GTreeViewEventArgs : EventArgs
+	public class GCustomTreeViewEventArgs : EventArgs
 	{
 		private TreeViewAction action;
-		private GTreeNode node;
+		private GCustomTreeNode node;
 		
 		/// <summary>
 		/// Action keeps its default TreeViewAction value, Unknown, when only the node is given.
 		/// </summary>
-		public GTreeViewEventArgs(GTreeNode node)
+		public GCustomTreeViewEventArgs(GCustomTreeNode node)
 		{
 			this.node = node;
 		}
 
-		public GTreeViewEventArgs(GTreeNode node, TreeViewAction action)
+		public GCustomTreeViewEventArgs(GCustomTreeNode node, TreeViewAction action)
 		{
 			this.node = node;
 			this.action = action;
@@ -32,7 +32,7 @@ namespace DORLAVIO.Ctrls
 			}
 		}
 		
-		public GTreeNode Node
+		public GCustomTreeNode Node
 		{
 			get
 			{

@@ -7,11 +7,11 @@ namespace DORLAVIO.Ctrls
 	/// <summary>
 	/// Immutable hit test result that pairs a node with the location that was hit.
 	/// </summary>
-	public class GTreeViewHitTestInfo
+	public class GCustomTreeViewHitTestInfo
 	{
 		private TreeViewHitTestLocations loc;
-		private GTreeNode node;
-		public GTreeViewHitTestInfo(GTreeNode hitNode, TreeViewHitTestLocations hitLocation)
+		private GCustomTreeNode node;
+		public GCustomTreeViewHitTestInfo(GCustomTreeNode hitNode, TreeViewHitTestLocations hitLocation)
 		{
 			this.node = hitNode;
 			this.loc = hitLocation;
@@ -25,7 +25,7 @@ namespace DORLAVIO.Ctrls
 			}
 		}
 	
-		public GTreeNode Node
+		public GCustomTreeNode Node
 		{
 			get
 			{
