@@ -1,0 +1,4 @@
+namespace DORLAVIO.Ctrls
+{
+    public delegate void ColumnSortDirectionChangedEventHandler(object sender, ColumnSortDirectionChangedEventArgs e);
+}
