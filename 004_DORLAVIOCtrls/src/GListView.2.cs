@@ -3,9 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Security;
 
-using DORLAVIO.Collections;
-using DORLAVIO.UIStandard;
-using DORLAVIO.Local;
 using DORLAVIO.Engine;
 using DORLAVIO.Forms;
 using DORLAVIO.GDI;

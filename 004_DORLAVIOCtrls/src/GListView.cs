@@ -3,7 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using DORLAVIO.ComponentModel;
 using DORLAVIO.Forms;
 using DORLAVIO.GDI;
 
@@ -1052,7 +1051,7 @@ namespace DORLAVIO.Ctrls
 
         private void PaintGridLines( SkinPaintEventArgs e )
         {
-            if( this.gridLines == System.Windows.Forms.ListViewGridLines.None
+            if( this.gridLines == ListViewGridLines.None
                 || this.gridLinesColor.A == 0 )
                 return;
 
