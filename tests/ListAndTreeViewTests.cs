@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using DORLAVIO.Ctrls;
+using Xunit;
+
+namespace Syromex.Tests
+{
+    public class ListAndTreeViewTests
+    {
+        class HostForm : GHostForm
+        {
+            public void Send(int msg, int wParam, int x = 0, int y = 0)
+            {
+                Message m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)((y << 16) | (x & 0xffff)));
+                WndProc(ref m);
+            }
+
+            public void Key(Keys key)
+            {
+                Send(0x0100, (int)key); // WM_KEYDOWN
+            }
+        }
+
+        static HostForm Show(GControl control)
+        {
+            GControl.UseCompatibleTextRenderingDefault = true;
+            var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
+            form.GControls.Add(control);
+            form.Show();
+            Application.DoEvents();
+            control.Focus();
+            return form;
+        }
+
+        static GCustomTreeView Tree(List<string> log, out GCustomTreeNode root)
+        {
+            var tree = new GCustomTreeView { Bounds = new Rectangle(10, 10, 200, 150), LabelEdit = true };
+            root = new GCustomTreeNode("Root", new[] { new GCustomTreeNode("A"), new GCustomTreeNode("B") });
+            tree.Nodes.Add(root);
+            tree.Nodes.Add(new GCustomTreeNode("Other"));
+            tree.BeforeExpand += (s, e) => log.Add("BeforeExpand " + e.Node.Text);
+            tree.AfterExpand += (s, e) => log.Add("AfterExpand " + e.Node.Text);
+            tree.BeforeCollapse += (s, e) => log.Add("BeforeCollapse " + e.Node.Text);
+            tree.AfterCollapse += (s, e) => log.Add("AfterCollapse " + e.Node.Text);
+            tree.BeforeSelect += (s, e) => log.Add("BeforeSelect " + e.Node.Text);
+            tree.AfterSelect += (s, e) => log.Add("AfterSelect " + e.Node.Text);
+            tree.AfterLabelEdit += (s, e) => log.Add("AfterLabelEdit " + (e.Label ?? "(cancelled)"));
+            return tree;
+        }
+
+        [Fact]
+        public void ArrowKeysExpandSelectAndCollapseTreeNodesInOrder()
+        {
+            var log = new List<string>();
+            GCustomTreeNode root;
+            var tree = Tree(log, out root);
+            using (var form = Show(tree))
+            {
+                form.Key(Keys.Home);   // selects Root
+                form.Key(Keys.Right);  // expands Root
+                form.Key(Keys.Right);  // into its first child
+                form.Key(Keys.Down);   // B
+                form.Key(Keys.Left);   // back to Root
+                form.Key(Keys.Left);   // collapses Root
+
+                Assert.Equal(new[] {
+                    "BeforeSelect Root", "AfterSelect Root",
+                    "BeforeExpand Root", "AfterExpand Root",
+                    "BeforeSelect A", "AfterSelect A",
+                    "BeforeSelect B", "AfterSelect B",
+                    "BeforeSelect Root", "AfterSelect Root",
+                    "BeforeCollapse Root", "AfterCollapse Root" }, log);
+                Assert.False(root.IsExpanded);
+                Assert.Same(root, tree.SelectedNode);
+            }
+        }
+
+        [Fact]
+        public void CancellingBeforeExpandKeepsTheNodeCollapsed()
+        {
+            var log = new List<string>();
+            GCustomTreeNode root;
+            var tree = Tree(log, out root);
+            tree.BeforeExpand += (s, e) => e.Cancel = true;
+            using (var form = Show(tree))
+            {
+                form.Key(Keys.Home);
+                form.Key(Keys.Right);
+
+                Assert.False(root.IsExpanded);
+                Assert.DoesNotContain("AfterExpand Root", log);
+            }
+        }
+
+        [Fact]
+        public void ReturnAcceptsAnEditedLabelAndEscapeCancelsIt()
+        {
+            var log = new List<string>();
+            GCustomTreeNode root;
+            var tree = Tree(log, out root);
+            using (var form = Show(tree))
+            {
+                root.Expand();
+                GCustomTreeNode a = root.Nodes[0], b = root.Nodes[1];
+
+                Assert.True(b.BeginEdit());
+                form.Key(Keys.End);
+                form.Send(0x0102, '2'); // WM_CHAR to the label editor
+                form.Key(Keys.Return);
+
+                a.BeginEdit();
+                form.Send(0x0102, 'x');
+                form.Key(Keys.Escape);
+
+                Assert.Equal("B2", b.Text);
+                Assert.Equal("A", a.Text);
+                Assert.False(a.IsEditing);
+                Assert.Equal(new[] { "AfterLabelEdit B2", "AfterLabelEdit (cancelled)" },
+                    log.Where(l => l.StartsWith("AfterLabelEdit")));
+            }
+        }
+
+        [Fact]
+        public void ClickingAColumnHeaderSortsTheListViewByThatColumnThenReverses()
+        {
+            var list = new GListView { Bounds = new Rectangle(10, 10, 300, 200) };
+            list.Columns.Add(new GHeader.GHeaderItem("Name", 120));
+            list.Columns.Add(new GHeader.GHeaderItem("Kind", 80));
+            foreach (var row in new[] { "d:x", "a:y", "c:x", "b:y" })
+                list.Items.Add(row.Split(':')[0]).SubItems.Add(row.Split(':')[1]);
+            list.ColumnClick += (s, e) =>
+            {
+                SortOrder order = list.Columns[e.Column].SpinSortDirection();
+                list.Items.Sort(new GListView.GListViewItemComparer(list, e.Column, order == SortOrder.Ascending));
+            };
+            Func<string> rows = () => string.Join(" ", list.Items.Cast<GListViewItem>().Select(i => i.Text + i.SubItems[1].Text));
+            using (Show(list))
+            {
+                Click(list.Columns[1]);
+                // Equal kinds keep the order they had: d before c, a before b.
+                Assert.Equal("dx cx ay by", rows());
+
+                Click(list.Columns[1]);
+                Assert.Equal("ay by dx cx", rows());
+
+                Click(list.Columns[0]);
+                Assert.Equal("ay by cx dx", rows());
+            }
+        }
+
+        /// <summary>
+        /// A press and release on a header column, delivered to the column as the header's
+        /// non-client dispatch would.
+        /// </summary>
+        static void Click(GHeader.GHeaderItem column)
+        {
+            foreach (int msg in new[] { 0x0201, 0x0202 })
+            {
+                Message m = Message.Create(IntPtr.Zero, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((5 << 16) | 10));
+                ((IGControl)column).Perform(ref m);
+            }
+        }
+    }
+}
