@@ -151,6 +151,22 @@ namespace Syromex.Tests
             }
         }
 
+        [Fact]
+        public void SettingAColumnsSortDirectionRaisesSortDirectionChanged()
+        {
+            var header = new GHeader();
+            header.Items.Add(new GHeader.GHeaderItem("Name", 100));
+            var column = new GHeader.GHeaderItem("Size", 60);
+            header.Items.Add(column);
+            var seen = new List<string>();
+            column.SortDirectionChanged += (s, e) => seen.Add(e.ColumnIndex + " " + e.Order);
+
+            column.SortDirection = SortOrder.Descending;
+            column.SortDirection = SortOrder.Descending;
+
+            Assert.Equal(new[] { "1 Descending" }, seen);
+        }
+
         /// <summary>
         /// A press and release on a header column, delivered to the column as the header's
         /// non-client dispatch would.

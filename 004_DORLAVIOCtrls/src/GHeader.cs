@@ -77,7 +77,7 @@ namespace DORLAVIO.Ctrls
 			/// Wywoływane wraz ze zmianą kierunku sortowania kolumny.
 			/// </summary>
 			[Category("Layout")]
-			public event EventHandler SortDirectionChanged
+			public event ColumnSortDirectionChangedEventHandler SortDirectionChanged
 			{
 				add		{ Events.AddHandler(EventSortDirection, value); }
 				remove	{ Events.RemoveHandler(EventSortDirection, value); }
