@@ -1531,25 +1531,24 @@ namespace DORLAVIO.Ctrls
 							item = Items[i];
 							itemHeight = item.ItemHeight;
 
-							// The end is found only when an item starts past the bottom. If the
-							// loop runs out first, endIndex stays -1 and the method reports
-							// failure even when items are visible.
+							// The end is found when an item starts past the bottom; a list that
+							// ends inside the view ends with its last item (after the loop).
 							if (offset > rect.Bottom)	// rect的底部已经被超过，找到了结尾。
 							{
 								endIndex = i - 1;
 								break;
 							}
 
-							// startIndex is overwritten for every item from the first visible one
-							// onward, so after the loop it holds the last item that started before
-							// the cut-off, not the first visible one.
-							if (offset + itemHeight >= rect.Top) 
+							// The first item that reaches the top edge is the first visible one.
+							if (startIndex == -1 && offset + itemHeight >= rect.Top) 
 							{
 								startIndex = i;
 							}
 
 							offset += itemHeight;
 						}
+						if (endIndex == -1 && startIndex >= 0)
+							endIndex = count - 1;
 					}
 					break;
 
@@ -1574,13 +1573,15 @@ namespace DORLAVIO.Ctrls
 								break;
 							}
 
-							if (offsetX + iw >= rect.Left) 
+							if (startIndex == -1 && offsetX + iw >= rect.Left) 
 							{
 								startIndex = i;
 							}
 
 							offsetX += iw;
 						}
+						if (endIndex == -1 && startIndex >= 0)
+							endIndex = count - 1;
 					}
 					break;
 			}
