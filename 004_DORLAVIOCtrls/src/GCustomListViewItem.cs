@@ -805,17 +805,6 @@ namespace DORLAVIO.Ctrls
 			}
 		}
 
-		internal sealed class NoneExcludedImageIndexConverter : ImageIndexConverter
-		{
-			protected override bool IncludeNoneAsStandardValue
-			{
-				get
-				{
-					return false;
-				}
-			}
-		}
-
 		public override bool HasToolTip
 		{
 			get

@@ -57,7 +57,7 @@ namespace DORLAVIO.Ctrls {
                 if(thr != null && thr.IsAlive) {
                     // 杀死线程
                     this.terminated = true;
-                    WaitHandle wait = this.waitEvent;
+                    EventWaitHandle wait = this.waitEvent;
                     if(wait != null) {
                         wait.Set();
                     }
@@ -1523,8 +1523,9 @@ namespace DORLAVIO.Ctrls {
 
         public static System.Drawing.Bitmap PhotoError {
             get {
+                // The picture is kept as its PNG bytes; GDI+ reads the stream while the bitmap lives.
                 object obj = ResourceManager.GetObject("PhotoError", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         #endregion

@@ -8,7 +8,7 @@ namespace DORLAVIO.Ctrls {
     // with the /str option, or rebuild your VS project.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0"), 
      global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    public partial class GPhotoView : DORLAVIO.Ctrls.GIconListView, DORLAVIO.Engine.ISkinControl {
+    public partial class GPhotoView : DORLAVIO.Ctrls.GCustomListView, DORLAVIO.Engine.ISkinControl {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -39,8 +39,9 @@ namespace DORLAVIO.Ctrls {
         
         public static System.Drawing.Bitmap PhotoError {
             get {
+                // The picture is kept as its PNG bytes; GDI+ reads the stream while the bitmap lives.
                 object obj = ResourceManager.GetObject("PhotoError", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
     }

@@ -15,7 +15,7 @@ using DORLAVIO.Engine;
 
 namespace DORLAVIO.Ctrls {
 	[ToolboxItem(true)]
-    public partial class GPhotoView : GIconListView, ISkinControl {
+    public partial class GPhotoView : GCustomListView, ISkinControl {
         private static readonly object EventBeforeBuildThumb = new object();
         private static readonly object EventAfterBuildThumb = new object();
         private static readonly object EventThumbSizeChange = new object();
