@@ -137,16 +137,16 @@ namespace Syromex.Tests
                 list.Items.Sort(new GListView.GListViewItemComparer(list, e.Column, order == SortOrder.Ascending));
             };
             Func<string> rows = () => string.Join(" ", list.Items.Cast<GListViewItem>().Select(i => i.Text + i.SubItems[1].Text));
-            using (Show(list))
+            using (var form = Show(list))
             {
-                Click(list.Columns[1]);
+                Click(form, list.Columns[1]);
                 // Equal kinds keep the order they had: d before c, a before b.
                 Assert.Equal("dx cx ay by", rows());
 
-                Click(list.Columns[1]);
+                Click(form, list.Columns[1]);
                 Assert.Equal("ay by dx cx", rows());
 
-                Click(list.Columns[0]);
+                Click(form, list.Columns[0]);
                 Assert.Equal("ay by cx dx", rows());
             }
         }
@@ -167,16 +167,42 @@ namespace Syromex.Tests
             Assert.Equal(new[] { "1 Descending" }, seen);
         }
 
-        /// <summary>
-        /// A press and release on a header column, delivered to the column as the header's
-        /// non-client dispatch would.
-        /// </summary>
-        static void Click(GHeader.GHeaderItem column)
+        [Fact]
+        public void VisibleRangeRunsFromTheFirstToTheLastItemInView()
         {
+            var tall = new GCustomListBox { Bounds = new Rectangle(10, 10, 150, 100) };
+            for (int i = 0; i < 10; i++)
+                tall.Items.Add(new GCustomListItem { Text = "t" + i, Height = 20 });
+            var shorter = new GCustomListBox { Bounds = new Rectangle(170, 10, 150, 100) };
+            for (int i = 0; i < 3; i++)
+                shorter.Items.Add(new GCustomListItem { Text = "s" + i, Height = 20 });
+            using (var form = Show(tall))
+            {
+                form.GControls.Add(shorter);
+                int first, last;
+
+                // 96 pixels of client area hold rows 0 to 4 (row 4 in part).
+                Assert.True(tall.GetVisibleRange(out first, out last));
+                Assert.Equal(new[] { 0, 4 }, new[] { first, last });
+
+                Assert.True(shorter.GetVisibleRange(out first, out last));
+                Assert.Equal(new[] { 0, 2 }, new[] { first, last });
+            }
+        }
+
+        /// <summary>
+        /// A press and release on a header column: the host window takes the pointer position
+        /// first (as it does for every mouse message), then the header gets the press and
+        /// release as the list view's non-client dispatch would deliver them.
+        /// </summary>
+        static void Click(HostForm form, GHeader.GHeaderItem column)
+        {
+            Point p = form.PointToClient(column.PointToScreen(new Point(10, 5)));
+            form.Send(0x0200, 0, p.X, p.Y); // WM_MOUSEMOVE
             foreach (int msg in new[] { 0x0201, 0x0202 })
             {
-                Message m = Message.Create(IntPtr.Zero, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((5 << 16) | 10));
-                ((IGControl)column).Perform(ref m);
+                Message m = Message.Create(form.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), IntPtr.Zero);
+                ((IGControl)column.Parent).Perform(ref m);
             }
         }
     }
