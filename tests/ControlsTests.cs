@@ -10,21 +10,6 @@ namespace Syromex.Tests
 {
     public class ControlsTests
     {
-        class HostForm : GHostForm
-        {
-            public void Click(int x, int y)
-            {
-                Send(0x0201, 1, x, y); // WM_LBUTTONDOWN, MK_LBUTTON
-                Send(0x0202, 0, x, y); // WM_LBUTTONUP
-            }
-
-            public void Send(int msg, int wParam, int x, int y)
-            {
-                Message m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)((y << 16) | (x & 0xffff)));
-                WndProc(ref m);
-            }
-        }
-
         /// <summary>
         /// Finds where a link is laid out, through the label's own hit test.
         /// </summary>
@@ -39,17 +24,6 @@ namespace Syromex.Tests
             }
         }
 
-        static HostForm Show(params GControl[] controls)
-        {
-            GControl.UseCompatibleTextRenderingDefault = true;
-            var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
-            foreach (GControl c in controls)
-                form.GControls.Add(c);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         [Fact]
         public void PickingAComboItemRaisesSelectedIndexChangedWithItsIndex()
         {
@@ -57,7 +31,7 @@ namespace Syromex.Tests
             combo.Items.AddRange(new object[] { "Apple", "Banana", "Cherry" });
             var picked = new List<int>();
             combo.SelectedIndexChanged += (s, e) => picked.Add(combo.SelectedIndex);
-            using (var form = Show(combo))
+            using (var form = TestHostForm.ShowWith(combo))
             {
                 form.Click(50, 20);
                 Assert.True(combo.DroppedDown);
@@ -86,7 +60,7 @@ namespace Syromex.Tests
             var box = new GCheckBox { Text = "Remember", Bounds = new Rectangle(10, 10, 120, 22) };
             var states = new List<CheckState>();
             box.CheckStateChanged += (s, e) => states.Add(box.CheckState);
-            using (var form = Show(box))
+            using (var form = TestHostForm.ShowWith(box))
             {
                 form.Click(20, 20);
                 Assert.Equal(CheckState.Checked, box.CheckState);
@@ -105,7 +79,7 @@ namespace Syromex.Tests
             };
             var clicked = new List<GLinkLabel.Link>();
             label.LinkClicked += (s, e) => clicked.Add(e.Link);
-            using (var form = Show(label))
+            using (var form = TestHostForm.ShowWith(label))
             {
                 Assert.Equal(2, label.Links.Count);
                 Point second = label.PointOf(label.Links[1]);
@@ -123,7 +97,7 @@ namespace Syromex.Tests
             var label = new GLinkLabel { Text = "www.homepage.example", AutoSize = true, Location = new Point(10, 10) };
             var clicked = new List<GLinkLabel.Link>();
             label.LinkClicked += (s, e) => clicked.Add(e.Link);
-            using (var form = Show(label))
+            using (var form = TestHostForm.ShowWith(label))
             {
                 form.Click(label.Right - 4, label.Top + label.Height / 2);
                 GLinkLabel.Link link = Assert.Single(clicked);

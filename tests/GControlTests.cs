@@ -10,30 +10,7 @@ namespace Syromex.Tests
 {
     public class GControlTests
     {
-        /// <summary>
-        /// A host form whose window procedure the test can call, as Windows would with a message.
-        /// </summary>
-        class HostForm : GHostForm
-        {
-            public void Send(int msg, int wParam, int x, int y)
-            {
-                Message m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)((y << 16) | (x & 0xffff)));
-                WndProc(ref m);
-            }
-        }
-
         const int WM_LBUTTONDOWN = 0x0201, WM_LBUTTONUP = 0x0202, MK_LBUTTON = 1;
-
-        static HostForm Show(params GControl[] controls)
-        {
-            GControl.UseCompatibleTextRenderingDefault = true;
-            var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
-            foreach (GControl c in controls)
-                form.GControls.Add(c);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
 
         [Fact]
         public void ResizingTheFormDocksAndAnchorsTheChildren()
@@ -41,7 +18,7 @@ namespace Syromex.Tests
             var top = new GControl { Dock = DockStyle.Top, Height = 40 };
             var left = new GControl { Dock = DockStyle.Left, Width = 80 };
             var box = new GControl { Bounds = new Rectangle(300, 220, 80, 60), Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
-            using (var form = Show(top, left, box))
+            using (var form = TestHostForm.ShowWith(top, left, box))
             {
                 Assert.Equal(new Rectangle(0, 0, 400, 40), top.Bounds);
                 Assert.Equal(new Rectangle(0, 40, 80, 260), left.Bounds);
@@ -63,7 +40,7 @@ namespace Syromex.Tests
             var clicks = new List<string>();
             a.Click += (s, e) => clicks.Add("a");
             b.Click += (s, e) => clicks.Add("b");
-            using (var form = Show(a, b))
+            using (var form = TestHostForm.ShowWith(a, b))
             {
                 form.Send(WM_LBUTTONDOWN, MK_LBUTTON, 250, 30);
                 form.Send(WM_LBUTTONUP, 0, 250, 30);
@@ -87,7 +64,7 @@ namespace Syromex.Tests
             var events = new List<string>();
             a.Leave += (s, e) => events.Add("a.Leave");
             b.Enter += (s, e) => events.Add("b.Enter");
-            using (var form = Show(a, b))
+            using (var form = TestHostForm.ShowWith(a, b))
             {
                 a.Focus();
                 Assert.Same(a, form.FocusedControl);
@@ -103,7 +80,7 @@ namespace Syromex.Tests
         public void InvokeFromAWorkerThreadRunsOnTheFormsThread()
         {
             var control = new GControl { Bounds = new Rectangle(10, 10, 50, 50) };
-            using (var form = Show(control))
+            using (var form = TestHostForm.ShowWith(control))
             {
                 int ranOn = 0;
                 var worker = new Thread(() => ranOn = (int)control.Invoke(new Func<int>(() => Thread.CurrentThread.ManagedThreadId)));

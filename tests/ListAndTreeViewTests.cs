@@ -10,31 +10,6 @@ namespace Syromex.Tests
 {
     public class ListAndTreeViewTests
     {
-        class HostForm : GHostForm
-        {
-            public void Send(int msg, int wParam, int x = 0, int y = 0)
-            {
-                Message m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)((y << 16) | (x & 0xffff)));
-                WndProc(ref m);
-            }
-
-            public void Key(Keys key)
-            {
-                Send(0x0100, (int)key); // WM_KEYDOWN
-            }
-        }
-
-        static HostForm Show(GControl control)
-        {
-            GControl.UseCompatibleTextRenderingDefault = true;
-            var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
-            form.GControls.Add(control);
-            form.Show();
-            Application.DoEvents();
-            control.Focus();
-            return form;
-        }
-
         static GCustomTreeView Tree(List<string> log, out GCustomTreeNode root)
         {
             var tree = new GCustomTreeView { Bounds = new Rectangle(10, 10, 200, 150), LabelEdit = true };
@@ -51,13 +26,20 @@ namespace Syromex.Tests
             return tree;
         }
 
+        static TestHostForm ShowFocused(GControl control)
+        {
+            TestHostForm form = TestHostForm.ShowWith(control);
+            control.Focus();
+            return form;
+        }
+
         [Fact]
         public void ArrowKeysExpandSelectAndCollapseTreeNodesInOrder()
         {
             var log = new List<string>();
             GCustomTreeNode root;
             var tree = Tree(log, out root);
-            using (var form = Show(tree))
+            using (var form = ShowFocused(tree))
             {
                 form.Key(Keys.Home);   // selects Root
                 form.Key(Keys.Right);  // expands Root
@@ -85,7 +67,7 @@ namespace Syromex.Tests
             GCustomTreeNode root;
             var tree = Tree(log, out root);
             tree.BeforeExpand += (s, e) => e.Cancel = true;
-            using (var form = Show(tree))
+            using (var form = ShowFocused(tree))
             {
                 form.Key(Keys.Home);
                 form.Key(Keys.Right);
@@ -101,7 +83,7 @@ namespace Syromex.Tests
             var log = new List<string>();
             GCustomTreeNode root;
             var tree = Tree(log, out root);
-            using (var form = Show(tree))
+            using (var form = ShowFocused(tree))
             {
                 root.Expand();
                 GCustomTreeNode a = root.Nodes[0], b = root.Nodes[1];
@@ -137,7 +119,7 @@ namespace Syromex.Tests
                 list.Items.Sort(new GListView.GListViewItemComparer(list, e.Column, order == SortOrder.Ascending));
             };
             Func<string> rows = () => string.Join(" ", list.Items.Cast<GListViewItem>().Select(i => i.Text + i.SubItems[1].Text));
-            using (var form = Show(list))
+            using (var form = ShowFocused(list))
             {
                 Click(form, list.Columns[1]);
                 // Equal kinds keep the order they had: d before c, a before b.
@@ -176,7 +158,7 @@ namespace Syromex.Tests
             var shorter = new GCustomListBox { Bounds = new Rectangle(170, 10, 150, 100) };
             for (int i = 0; i < 3; i++)
                 shorter.Items.Add(new GCustomListItem { Text = "s" + i, Height = 20 });
-            using (var form = Show(tall))
+            using (var form = ShowFocused(tall))
             {
                 form.GControls.Add(shorter);
                 int first, last;
@@ -195,7 +177,7 @@ namespace Syromex.Tests
         /// first (as it does for every mouse message), then the header gets the press and
         /// release as the list view's non-client dispatch would deliver them.
         /// </summary>
-        static void Click(HostForm form, GHeader.GHeaderItem column)
+        static void Click(TestHostForm form, GHeader.GHeaderItem column)
         {
             Point p = form.PointToClient(column.PointToScreen(new Point(10, 5)));
             form.Send(0x0200, 0, p.X, p.Y); // WM_MOUSEMOVE
