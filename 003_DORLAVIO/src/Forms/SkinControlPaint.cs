@@ -1429,10 +1429,12 @@ namespace DORLAVIO.Forms
 
                     using (Bitmap memBmp = bmp.ToBitmap(false))
                     {
-                        // A null matrix keeps the current transform.
+                        // A null matrix keeps the current transform. The matrix is in the target's
+                        // own coordinates, so it goes before the transform the target already has
+                        // (the DC's window origin, where a DC keeps it on its Graphics).
                         if (matrix != null)
                         {
-                            targetGraphics.Transform = matrix;
+                            targetGraphics.MultiplyTransform(matrix);
                         }
                         if (opacity == 1)
                         {

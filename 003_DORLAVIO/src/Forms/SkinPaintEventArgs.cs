@@ -14,6 +14,8 @@ namespace DORLAVIO.Forms
     /// the Graphics. A Graphics cannot be used while its HDC is taken, so asking for Graphics
     /// gives that HDC back first. Args made from other args share the base surface and differ in
     /// the clip rectangle and the flags. Dispose releases only what the args made themselves.
+    /// Where GDI gives no device contexts, a DC made from the Graphics keeps it and the DC's
+    /// Graphics is the one both sides draw with (DeviceContext.FromGraphics).
     /// </summary>
     public class SkinPaintEventArgs : EventArgs, IDisposable
     {
@@ -95,10 +97,14 @@ namespace DORLAVIO.Forms
             }
             if (dcFromGraphics && dc != null)
             {
+                bool heldHdc = dc.Graphics == null;
                 dc.Dispose();
                 dc = null;
                 dcFromGraphics = false;
-                graphics.ReleaseHdc();
+                if (heldHdc)
+                {
+                    graphics.ReleaseHdc();
+                }
             }
         }
 
@@ -150,11 +156,17 @@ namespace DORLAVIO.Forms
             get
             {
                 SkinPaintEventArgs root = Root;
-                if (root.dcFromGraphics)
+                // A DC that draws through GDI+ itself (where GDI gives no DCs) holds no HDC: it is
+                // kept, with the origin, clip and saved states it made on the Graphics.
+                if (root.dcFromGraphics && root.dc.Graphics == null)
                 {
                     root.ReleaseDC();
                 }
-                if (root.graphics == null)
+                if (root.graphics == null && root.dc.Graphics != null)
+                {
+                    root.graphics = root.dc.Graphics;
+                }
+                else if (root.graphics == null)
                 {
                     root.graphics = Graphics.FromHdc(root.dc.Hdc);
                     root.ownGraphics = true;
@@ -171,7 +183,7 @@ namespace DORLAVIO.Forms
                 SkinPaintEventArgs root = Root;
                 if (root.dc == null)
                 {
-                    root.dc = DeviceContext.FromHdc(root.graphics.GetHdc());
+                    root.dc = DeviceContext.FromGraphics(root.graphics);
                     root.dcFromGraphics = true;
                 }
                 else if (root.ownGraphics && root.graphics != null)
@@ -192,7 +204,7 @@ namespace DORLAVIO.Forms
                 SkinPaintEventArgs root = Root;
                 if (root.winGraphics == null)
                 {
-                    root.winGraphics = WindowsGraphics.FromHdc(deviceContext.Hdc);
+                    root.winGraphics = deviceContext.Graphics != null ? WindowsGraphics.FromDeviceContext(deviceContext) : WindowsGraphics.FromHdc(deviceContext.Hdc);
                 }
                 root.winGraphics.DeviceContext.RenderTransparency = deviceContext.RenderTransparency;
                 root.winGraphics.DeviceContext.TextRenderingHint = textRenderingHint;

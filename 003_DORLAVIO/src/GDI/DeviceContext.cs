@@ -7,9 +7,10 @@ using System.Runtime.InteropServices;
 namespace DORLAVIO.GDI {
 	/// <summary>
 	/// A GDI device context (HDC). One made by FromCompatibleDC is a memory DC owned here and
-	/// deleted on Dispose; one made by FromHdc only wraps a DC that its owner releases.
+	/// deleted on Dispose; one made by FromHdc only wraps a DC that its owner releases. Where GDI
+	/// gives no device contexts, a DC draws through a GDI+ Graphics instead (DeviceContext.Graphics.cs).
 	/// </summary>
-	public sealed class DeviceContext : MarshalByRefObject, IDeviceContext2 {
+	public sealed partial class DeviceContext : MarshalByRefObject, IDeviceContext2 {
 		private IntPtr			hdc;
 		private bool			ownedDC;
 		private bool			renderTransparency;
@@ -25,6 +26,23 @@ namespace DORLAVIO.GDI {
 		}
 
 		/// <summary>
+		/// A DC over the HDC of a GDI+ Graphics, which its owner gives back with ReleaseHdc. Where
+		/// GDI gives no device contexts the DC keeps the Graphics instead, and the Graphics stays
+		/// usable (nothing to give back).
+		/// </summary>
+		public static DeviceContext FromGraphics(Graphics g) {
+			if (!GdiGivesNoDC)
+				return FromHdc(g.GetHdc());
+			// A Graphics whose HDC is out can't be drawn on or clipped, so the handle, which only
+			// names the Graphics here, is given back at once.
+			IntPtr hdc = g.GetHdc();
+			g.ReleaseHdc(hdc);
+			DeviceContext dc = new DeviceContext(hdc, false);
+			dc.UseGraphics(g);
+			return dc;
+		}
+
+		/// <summary>
 		/// A new memory DC compatible with hdc; IntPtr.Zero means compatible with the screen.
 		/// </summary>
 		public static DeviceContext FromCompatibleDC(IntPtr hdc) {
@@ -33,6 +51,7 @@ namespace DORLAVIO.GDI {
 		}
 
 		public void Dispose() {
+			DropGraphics();
 			if (ownedDC && hdc != IntPtr.Zero)
 				IntSafeNativeMethods.DeleteDC(new HandleRef(this, hdc));
 			hdc = IntPtr.Zero;
@@ -94,10 +113,14 @@ namespace DORLAVIO.GDI {
 		}
 
 		public IntPtr SelectObject(IntPtr hObj, GdiObjectType type) {
+			if (GdiGivesNoDC && ownedDC && type == GdiObjectType.Bitmap)
+				return SelectDib(hObj);
 			return IntSafeNativeMethods.SelectObject(new HandleRef(this, hdc), new HandleRef(null, hObj));
 		}
 
 		public int SaveHdc() {
+			if (graphics != null)
+				return SaveGraphics();
 			return IntSafeNativeMethods.SaveDC(new HandleRef(this, hdc));
 		}
 
@@ -105,7 +128,10 @@ namespace DORLAVIO.GDI {
 		/// Restores the state the last SaveHdc saved.
 		/// </summary>
 		public void RestoreHdc() {
-			IntSafeNativeMethods.RestoreDC(new HandleRef(this, hdc), -1);
+			if (graphics != null)
+				RestoreGraphics();
+			else
+				IntSafeNativeMethods.RestoreDC(new HandleRef(this, hdc), -1);
 		}
 
 		/// <summary>
@@ -113,7 +139,10 @@ namespace DORLAVIO.GDI {
 		/// window origin moves by (-x, -y).
 		/// </summary>
 		public void OffsetWindowOrg(int x, int y) {
-			IntSafeNativeMethods.OffsetWindowOrgEx(new HandleRef(this, hdc), -x, -y, IntPtr.Zero);
+			if (graphics != null)
+				graphics.TranslateTransform(x, y);
+			else
+				IntSafeNativeMethods.OffsetWindowOrgEx(new HandleRef(this, hdc), -x, -y, IntPtr.Zero);
 		}
 
 		/// <summary>
@@ -124,13 +153,20 @@ namespace DORLAVIO.GDI {
 		}
 
 		public void IntersectClip(Rectangle rect) {
-			IntSafeNativeMethods.IntersectClipRect(new HandleRef(this, hdc), rect.Left, rect.Top, rect.Right, rect.Bottom);
+			if (graphics != null)
+				graphics.IntersectClip(rect);
+			else
+				IntSafeNativeMethods.IntersectClipRect(new HandleRef(this, hdc), rect.Left, rect.Top, rect.Right, rect.Bottom);
 		}
 
 		/// <summary>
 		/// Narrows the clip to a GDI+ region, taken in this DC's logical coordinates.
 		/// </summary>
 		public void IntersectClip(Region region) {
+			if (graphics != null) {
+				graphics.IntersectClip(region);
+				return;
+			}
 			using (Bitmap bitmap = new Bitmap(1, 1))
 			using (Graphics g = Graphics.FromImage(bitmap)) {
 				if (region.IsInfinite(g))
@@ -145,14 +181,20 @@ namespace DORLAVIO.GDI {
 		}
 
 		public void ExcludeClip(Rectangle rect) {
-			IntSafeNativeMethods.ExcludeClipRect(new HandleRef(this, hdc), rect.Left, rect.Top, rect.Right, rect.Bottom);
+			if (graphics != null)
+				graphics.ExcludeClip(rect);
+			else
+				IntSafeNativeMethods.ExcludeClipRect(new HandleRef(this, hdc), rect.Left, rect.Top, rect.Right, rect.Bottom);
 		}
 
 		/// <summary>
 		/// Removes the clip region.
 		/// </summary>
 		public void ResetClip() {
-			IntSafeNativeMethods.SelectClipRgn(new HandleRef(this, hdc), new HandleRef(null, IntPtr.Zero));
+			if (graphics != null)
+				graphics.ResetClip();
+			else
+				IntSafeNativeMethods.SelectClipRgn(new HandleRef(this, hdc), new HandleRef(null, IntPtr.Zero));
 		}
 
 		/// <summary>
@@ -175,7 +217,8 @@ namespace DORLAVIO.GDI {
 		/// </summary>
 		public bool Blt(Rectangle destRect, HandleRef srcDC, Point srcLocation, int rop) {
 			return IntSafeNativeMethods.BitBlt(new HandleRef(this, hdc), destRect.X, destRect.Y, destRect.Width, destRect.Height,
-				srcDC, srcLocation.X, srcLocation.Y, rop);
+				srcDC, srcLocation.X, srcLocation.Y, rop) ||
+				rop == TernaryRasterOperations.SRCCOPY && DrawDib(graphics, srcDC.Wrapper as DeviceContext, destRect, new Rectangle(srcLocation, destRect.Size), 255, false);
 		}
 
 		/// <summary>
@@ -183,12 +226,14 @@ namespace DORLAVIO.GDI {
 		/// </summary>
 		public bool BltTo(HandleRef destDC, Rectangle destRect, Point srcLocation, int rop) {
 			return IntSafeNativeMethods.BitBlt(destDC, destRect.X, destRect.Y, destRect.Width, destRect.Height,
-				new HandleRef(this, hdc), srcLocation.X, srcLocation.Y, rop);
+				new HandleRef(this, hdc), srcLocation.X, srcLocation.Y, rop) ||
+				rop == TernaryRasterOperations.SRCCOPY && DrawDib(GraphicsOf(destDC), this, destRect, new Rectangle(srcLocation, destRect.Size), 255, false);
 		}
 
 		public bool StretchBltTo(HandleRef destDC, Rectangle destRect, Rectangle srcRect, int rop) {
 			return IntSafeNativeMethods.StretchBlt(destDC, destRect.X, destRect.Y, destRect.Width, destRect.Height,
-				new HandleRef(this, hdc), srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, rop);
+				new HandleRef(this, hdc), srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, rop) ||
+				rop == TernaryRasterOperations.SRCCOPY && DrawDib(GraphicsOf(destDC), this, destRect, srcRect, 255, false);
 		}
 
 		public bool PatBlt(int x, int y, int width, int height, int rop) {
@@ -201,7 +246,8 @@ namespace DORLAVIO.GDI {
 		/// </summary>
 		public bool AlphaBlend(Rectangle destRect, HandleRef srcDC, Rectangle srcRect, byte blendOp, byte sourceConstantAlpha, byte alphaFormat) {
 			return IntSafeNativeMethods.AlphaBlend(new HandleRef(this, hdc), destRect.X, destRect.Y, destRect.Width, destRect.Height,
-				srcDC, srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, Blend(blendOp, sourceConstantAlpha, alphaFormat));
+				srcDC, srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, Blend(blendOp, sourceConstantAlpha, alphaFormat)) ||
+				DrawDib(graphics, srcDC.Wrapper as DeviceContext, destRect, srcRect, sourceConstantAlpha, alphaFormat != 0);
 		}
 
 		public bool AlphaBlend(Rectangle destRect, HandleRef srcDC, Rectangle srcRect, DORLAVIO.Forms.Win32NativeMethods.BLENDFUNCTION blend) {
@@ -213,7 +259,8 @@ namespace DORLAVIO.GDI {
 		/// </summary>
 		public bool AlphaBlendTo(HandleRef destDC, Rectangle destRect, Rectangle srcRect, byte blendOp, byte sourceConstantAlpha, byte alphaFormat) {
 			return IntSafeNativeMethods.AlphaBlend(destDC, destRect.X, destRect.Y, destRect.Width, destRect.Height,
-				new HandleRef(this, hdc), srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, Blend(blendOp, sourceConstantAlpha, alphaFormat));
+				new HandleRef(this, hdc), srcRect.X, srcRect.Y, srcRect.Width, srcRect.Height, Blend(blendOp, sourceConstantAlpha, alphaFormat)) ||
+				DrawDib(GraphicsOf(destDC), this, destRect, srcRect, sourceConstantAlpha, alphaFormat != 0);
 		}
 
 		private static IntNativeMethods.BLENDFUNCTION Blend(byte blendOp, byte sourceConstantAlpha, byte alphaFormat) {

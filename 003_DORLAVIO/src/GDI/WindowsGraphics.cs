@@ -34,6 +34,14 @@ namespace DORLAVIO.GDI {
 			return new WindowsGraphics(DeviceContext.FromHdc(hdc));
 		}
 
+		/// <summary>
+		/// A graphics on the DC itself, which stays its owner's (for a DC that draws through its own
+		/// GDI+ Graphics, which a DC made again from its handle would not know).
+		/// </summary>
+		public static WindowsGraphics FromDeviceContext(DeviceContext dc) {
+			return new WindowsGraphics(dc);
+		}
+
 		public static WindowsGraphics FromHwnd(IntPtr hwnd) {
 			WindowsGraphics wg = FromHdc(IntSafeNativeMethods.GetDC(new HandleRef(null, hwnd)));
 			wg.hwnd = hwnd;
@@ -168,9 +176,13 @@ namespace DORLAVIO.GDI {
 		}
 
 		/// <summary>
-		/// Draws an image through GDI+ on this DC.
+		/// Draws an image through GDI+ on this DC (with the DC's own Graphics where it has one).
 		/// </summary>
 		public void DrawImage(Image image, RectangleF rect) {
+			if (dc.Graphics != null) {
+				dc.Graphics.DrawImage(image, rect);
+				return;
+			}
 			using (Graphics g = Graphics.FromHdcInternal(dc.Hdc)) {
 				g.DrawImage(image, rect);
 			}
