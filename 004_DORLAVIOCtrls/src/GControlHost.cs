@@ -567,6 +567,13 @@ namespace DORLAVIO.Ctrls
 			{
 				case NativeWindowMessage.WM_PAINT:
 				case NativeWindowMessage.WM_PRINTCLIENT:
+					// Where GDI gives no device contexts (Mono), WM_PAINT's wParam is no HDC and
+					// GetDCEx gives none: the base paints through OnPaintBackground and OnPaint.
+					if (m.Msg == NativeWindowMessage.WM_PAINT && DORLAVIO.GDI.DeviceContext.GdiGivesNoDC)
+					{
+						base.WndProc(ref m);
+						return;
+					}
 					this.WMPaint(ref m);
 					// Painting is done here for WM_PAINT and WM_PRINTCLIENT and never reaches the
 					// base handler, so the default painting does not draw over the skinned output.
