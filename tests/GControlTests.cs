@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using DORLAVIO.Ctrls;
+using DORLAVIO.Forms;
 using Xunit;
 
 namespace Syromex.Tests
@@ -115,6 +116,36 @@ namespace Syromex.Tests
                     Thread.Sleep(5);
                 }
                 Assert.Equal(Thread.CurrentThread.ManagedThreadId, ranOn);
+            }
+        }
+
+        static int DarkPixels(Bitmap image, Rectangle rect)
+        {
+            int n = 0;
+            for (int y = rect.Top; y < rect.Bottom; y++)
+                for (int x = rect.Left; x < rect.Right; x++)
+                    if (image.GetPixel(x, y).GetBrightness() < 0.8f)
+                        n++;
+            return n;
+        }
+
+        [Fact]
+        public void HostedControlsPaintInsideTheirBounds()
+        {
+            var opaque = new GLabel { Text = "WWWW", ForeColor = Color.Black, Bounds = new Rectangle(200, 40, 100, 24) };
+            var half = new GLabel { Text = "WWWW", ForeColor = Color.Black, Bounds = new Rectangle(200, 160, 100, 24), Opacity = 0.5 };
+            using (var form = Show(opaque, half))
+            using (var image = new Bitmap(400, 300))
+            {
+                using (Graphics g = Graphics.FromImage(image))
+                {
+                    g.Clear(Color.White);
+                    using (var args = new SkinPaintEventArgs(g, new Rectangle(0, 0, 400, 300)))
+                        form.PaintControl(args, form.ClientRectangle, form.ClientRectangle);
+                }
+                Assert.True(DarkPixels(image, opaque.Bounds) > 0);
+                Assert.True(DarkPixels(image, half.Bounds) > 0);
+                Assert.Equal(0, DarkPixels(image, new Rectangle(0, 0, 190, 300)));
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
+using DORLAVIO.Forms;
 using DORLAVIO.GDI;
 using Xunit;
 
@@ -64,6 +65,25 @@ namespace Syromex.Tests
                 Assert.Equal(32L, (long)wb.ScanLine(1) - (long)wb.ScanLine(0));
                 wb.FillColor(Color.Red);
                 Assert.Equal(0, Marshal.ReadInt32(wb.ScanLine(1), 28));
+            }
+        }
+
+        [Fact]
+        public void WindowsBitmapDrawnWithAMatrixKeepsTheTargetsTransform()
+        {
+            using (var wb = new WindowsBitmap(2, 2, GDIPixelFormat.Format32bppArgb))
+            using (var target = new Bitmap(20, 20, PixelFormat.Format32bppArgb))
+            using (var matrix = new Matrix())
+            {
+                wb.FillColor(Color.Red);
+                matrix.Translate(5, 0);
+                using (Graphics g = Graphics.FromImage(target))
+                {
+                    g.TranslateTransform(10, 10);
+                    SkinControlPaint.DrawWindowsBitmap(g, wb, new Rectangle(0, 0, 2, 2), 1, matrix);
+                }
+                Assert.Equal(Color.FromArgb(255, 255, 0, 0), target.GetPixel(15, 10));
+                Assert.Equal(0, target.GetPixel(5, 0).A);
             }
         }
     }
