@@ -111,7 +111,7 @@ namespace Syromex.Tests
         {
             var opaque = new GLabel { Text = "WWWW", ForeColor = Color.Black, Bounds = new Rectangle(200, 40, 100, 24) };
             var half = new GLabel { Text = "WWWW", ForeColor = Color.Black, Bounds = new Rectangle(200, 160, 100, 24), Opacity = 0.5 };
-            using (var form = Show(opaque, half))
+            using (var form = TestHostForm.ShowWith(opaque, half))
             using (var image = new Bitmap(400, 300))
             {
                 using (Graphics g = Graphics.FromImage(image))
