@@ -83,12 +83,11 @@ namespace Syromex.ScreenRecorder
             // 
             // MainForm
             // 
-            this.ClientSize = new Size(738, 390);
+            this.ClientSize = new Size(780, 430);
             this.Controls.Add(this.wizard);
             this.Controls.Add(this.menu);
             this.MainMenuStrip = this.menu;
             this.Font = new Font("Tahoma", 9F);
-            this.FullSkin = true;
             this.MaximizeBox = false;
             this.Name = "MainForm";
             this.SkinName = "TrialHintForm";
