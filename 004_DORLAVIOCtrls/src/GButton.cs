@@ -12,7 +12,7 @@ namespace DORLAVIO.Ctrls
 {
     [Designer("DORLAVIO.Ctrls.Design.GButtonBaseDesigner, DORLAVIO.Ctrls.Design"), ToolboxBitmap(typeof(Button))]
     [ToolboxItem(true), DefaultEvent("Click")]
-    public class GButton : GControl, ISkinControl, IButtonControl
+    public partial class GButton : GControl, ISkinControl, IButtonControl
     {
         #region "Fields and Constants"
         // Fields

@@ -13,7 +13,6 @@ using DORLAVIO.UIStandard;
 using DORLAVIO.Localization;
 using DORLAVIO.Engine;
 using DORLAVIO.GDI;
-using DORLAVIO.Debug;
 using DORLAVIO.Forms;
 
 namespace DORLAVIO.Ctrls

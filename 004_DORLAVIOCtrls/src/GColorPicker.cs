@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using DORLAVIO.Engine;
 using DORLAVIO.Forms;
+using GDropDownCloseReason = System.Windows.Forms.ToolStripDropDownCloseReason;
 
 namespace DORLAVIO.Ctrls
 {
@@ -78,7 +79,7 @@ namespace DORLAVIO.Ctrls
 
         private void OnLoadSkin (object sender, EventArgs e)
         {
-            RenderExtension = skinPart.GetRenderExtension ();
+            RenderExtension = skinPart.GetRenderExtension (0);
         }
 
         public void OnSkinChanged ()
@@ -556,7 +557,7 @@ namespace DORLAVIO.Ctrls
 
         #endregion events
 
-        private class PopupWindow : GDropDownHost
+        private class PopupWindow : GDropDownForm
         {
             private GColorPicker owner;
 

@@ -956,7 +956,7 @@ namespace DORLAVIO.Ctrls
                         grayPattern[i] = (short)(0x5555 << (i & 1));
                     }
 
-                    IntPtr grayBitmap = NativeMethods.IntCreateBitmapShort(8, 8, 1, 1, grayPattern);
+                    IntPtr grayBitmap = IntSafeNativeMethods.IntCreateBitmapShort(8, 8, 1, 1, grayPattern);
 
                     IntNativeMethods.LOGBRUSH lb = new IntNativeMethods.LOGBRUSH();
                     lb.lbColor = ColorTranslator.ToWin32(Color.Black);

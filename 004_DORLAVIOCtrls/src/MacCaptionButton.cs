@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace DORLAVIO.Ctrls
 {
-    internal class MacCaptionButton : Button
+    internal partial class MacCaptionButton : Button
     {
         public GButton m_owner;
         public bool isAdd = false;
