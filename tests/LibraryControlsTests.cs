@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using DORLAVIO.Ctrls;
+using Xunit;
+
+namespace Syromex.Tests
+{
+    public class LibraryControlsTests
+    {
+        /// <summary>
+        /// A host form whose window procedure the test can call, as Windows would with a message.
+        /// </summary>
+        class HostForm : GHostForm
+        {
+            public void Send(int msg, int wParam, Point p)
+            {
+                Message m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)((p.Y << 16) | (p.X & 0xffff)));
+                WndProc(ref m);
+            }
+
+            public void Click(Point p)
+            {
+                Send(WM_LBUTTONDOWN, MK_LBUTTON, p);
+                Send(WM_LBUTTONUP, 0, p);
+            }
+        }
+
+        const int WM_MOUSEMOVE = 0x0200, WM_LBUTTONDOWN = 0x0201, WM_LBUTTONUP = 0x0202, MK_LBUTTON = 1;
+
+        static HostForm Show(GControl control)
+        {
+            GControl.UseCompatibleTextRenderingDefault = true;
+            var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
+            form.GControls.Add(control);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        static Point Center(Rectangle r, Point offset)
+        {
+            return new Point(offset.X + r.X + r.Width / 2, offset.Y + r.Y + r.Height / 2);
+        }
+
+        [Fact]
+        public void ClickingATabSwitchesPagesUnlessPageChangingRefuses()
+        {
+            var tabs = new GTabControl { Bounds = new Rectangle(10, 10, 300, 200) };
+            tabs.TabPages.Add("one");
+            tabs.TabPages.Add("two");
+            var events = new List<string>();
+            bool refuse = false;
+            tabs.PageChanging += (s, e) => { events.Add("changing " + e.NewPage.Text); e.AllowChange = !refuse; };
+            tabs.SelectedIndexChanged += (s, e) => events.Add("changed " + tabs.SelectedIndex);
+            using (var form = Show(tabs))
+            {
+                Assert.Equal(0, tabs.SelectedIndex);
+                form.Click(Center(tabs.GetHeaderButtonBounds(1), tabs.Location));
+                Assert.Equal(1, tabs.SelectedIndex);
+                Assert.True(tabs.TabPages[1].Visible);
+                Assert.False(tabs.TabPages[0].Visible);
+
+                refuse = true;
+                form.Click(Center(tabs.GetHeaderButtonBounds(0), tabs.Location));
+                Assert.Equal(1, tabs.SelectedIndex);
+                Assert.True(tabs.TabPages[1].Visible);
+                Assert.Equal(new[] { "changing two", "changed 1", "changing one" }, events);
+            }
+        }
+
+        [Fact]
+        public void DraggingTheThumbPastTheEndsStopsAtTheRange()
+        {
+            var bar = new GTrackBar { Bounds = new Rectangle(10, 10, 200, 45), Minimum = 0, Maximum = 10, Value = 5 };
+            var values = new List<int>();
+            bar.ValueChanged += (s, e) => values.Add(bar.Value);
+            using (var form = Show(bar))
+            {
+                Point thumb = Center(bar.ThumbRect, bar.Location);
+                form.Send(WM_LBUTTONDOWN, MK_LBUTTON, thumb);
+                form.Send(WM_MOUSEMOVE, MK_LBUTTON, new Point(thumb.X + 500, thumb.Y));
+                form.Send(WM_MOUSEMOVE, MK_LBUTTON, new Point(thumb.X + 600, thumb.Y));
+                Assert.Equal(10, bar.Value);
+                form.Send(WM_MOUSEMOVE, MK_LBUTTON, new Point(0, thumb.Y));
+                form.Send(WM_LBUTTONUP, 0, new Point(0, thumb.Y));
+                Assert.Equal(0, bar.Value);
+                Assert.Equal(new[] { 10, 0 }, values);
+            }
+        }
+
+        [Fact]
+        public void SpinEditStepsWithinMinimumAndMaximum()
+        {
+            var spin = new GSpinEdit { Bounds = new Rectangle(10, 10, 100, 22), Minimum = -2, Maximum = 3, Increment = 2 };
+            var values = new List<int>();
+            spin.ValueChanged += (s, e) => values.Add(spin.Value);
+            using (var form = Show(spin))
+            {
+                for (int i = 0; i < 3; i++)
+                    spin.OnUpDown(GSpinEdit.BtnUpDown.Up);
+                for (int i = 0; i < 4; i++)
+                    spin.OnUpDown(GSpinEdit.BtnUpDown.Down);
+                Assert.Equal(new[] { 2, 3, 1, -1, -2 }, values);
+                Assert.Equal("-2", spin.Text);
+            }
+        }
+    }
+}
