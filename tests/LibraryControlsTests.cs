@@ -27,13 +27,14 @@ namespace Syromex.Tests
             }
         }
 
-        const int WM_MOUSEMOVE = 0x0200, WM_LBUTTONDOWN = 0x0201, WM_LBUTTONUP = 0x0202, MK_LBUTTON = 1;
+        const int WM_CHAR = 0x0102, WM_MOUSEMOVE = 0x0200, WM_LBUTTONDOWN = 0x0201, WM_LBUTTONUP = 0x0202, MK_LBUTTON = 1;
 
-        static HostForm Show(GControl control)
+        static HostForm Show(params GControl[] controls)
         {
             GControl.UseCompatibleTextRenderingDefault = true;
             var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
-            form.GControls.Add(control);
+            foreach (GControl c in controls)
+                form.GControls.Add(c);
             form.Show();
             Application.DoEvents();
             return form;
@@ -104,6 +105,22 @@ namespace Syromex.Tests
                     spin.OnUpDown(GSpinEdit.BtnUpDown.Down);
                 Assert.Equal(new[] { 2, 3, 1, -1, -2 }, values);
                 Assert.Equal("-2", spin.Text);
+            }
+        }
+
+        [Fact]
+        public void ATypedValueIsClampedWhenTheSpinEditLosesFocus()
+        {
+            var spin = new GSpinEdit { Bounds = new Rectangle(10, 10, 100, 22), Maximum = 10 };
+            var other = new GButton { Bounds = new Rectangle(10, 50, 100, 22) };
+            using (var form = Show(spin, other))
+            {
+                spin.Focus();
+                foreach (char c in "42")
+                    form.Send(WM_CHAR, c, Point.Empty);
+                other.Focus();
+                Assert.Equal(10, spin.Value);
+                Assert.Equal("10", spin.Text);
             }
         }
     }

@@ -4,7 +4,9 @@
  * and the selection, takes typed characters, Backspace, Delete and the arrow keys, answers the
  * text, length and selection messages, and tells its ITextHost of each change as the engine does
  * (invalidate, view change, EN_SELCHANGE, EN_CHANGE). It formats and draws nothing: the format
- * setters are accepted and ignored. The vtable follows Rich/ITextServicesVtbl.cs (after IUnknown's
+ * setters are accepted and ignored. Beside itself it hands out the TOM document (ITextDocument)
+ * with the selection and text ranges, for reading and setting the selection and reading a range's
+ * text. The vtable follows Rich/ITextServicesVtbl.cs (after IUnknown's
  * three) and the host's slots follow Rich/ITextHost.cs. On x86-64 and arm64 the thiscall and
  * stdcall of those declarations are the plain C convention.
  */
@@ -81,6 +83,27 @@ typedef struct { uint32_t flags, codepage; } rsettextex;
 
 static const rguid IID_IUnknown = {0x00000000, 0x0000, 0x0000, {0xC0, 0, 0, 0, 0, 0, 0, 0x46}};
 static const rguid IID_ITextServices = {0x8D33F740, 0xCF58, 0x11CE, {0xA8, 0x9D, 0x00, 0xAA, 0x00, 0x6C, 0xAD, 0xC5}};
+static const rguid IID_ITextDocument = {0x8CC497C0, 0xA1DF, 0x11CE, {0x80, 0x98, 0x00, 0xAA, 0x00, 0x47, 0xBE, 0x5D}};
+static const rguid IID_ITextSelection = {0x8CC497C1, 0xA1DF, 0x11CE, {0x80, 0x98, 0x00, 0xAA, 0x00, 0x47, 0xBE, 0x5D}};
+static const rguid IID_ITextRange = {0x8CC497C2, 0xA1DF, 0x11CE, {0x80, 0x98, 0x00, 0xAA, 0x00, 0x47, 0xBE, 0x5D}};
+
+struct TextServices;
+
+/* A TOM text range (ITextRange, and ITextSelection for the selection, which has no slots of its
+ * own): a range keeps its own character positions, the selection is the services' selection. */
+typedef struct TomRange {
+    void *const *vtbl;
+    int32_t refs;           /* a range's own; the selection counts on its services object */
+    struct TextServices *ts;
+    int32_t start, end;
+    int isSel;
+} TomRange;
+
+/* The TOM document (ITextDocument) the services object hands out beside itself. */
+typedef struct TomDocument {
+    void *const *vtbl;
+    struct TextServices *ts;
+} TomDocument;
 
 typedef struct TextServices {
     void *const *vtbl;
@@ -91,6 +114,8 @@ typedef struct TextServices {
     int32_t selMin, selMax;
     uint32_t eventMask;
     int modified;
+    TomDocument doc;
+    TomRange sel;
 } TextServices;
 
 #define HOST_FN(ts, slot) (((void **)*(ts)->host)[slot])
@@ -322,6 +347,11 @@ static int32_t ts_QueryInterface(TextServices *ts, const rguid *riid, void **ppv
 {
     if (ppv == NULL)
         return RE_POINTER;
+    if (memcmp(riid, &IID_ITextDocument, sizeof(rguid)) == 0) {
+        ts->refs++;
+        *ppv = &ts->doc;
+        return RS_OK;
+    }
     if (memcmp(riid, &IID_IUnknown, sizeof(rguid)) != 0 && memcmp(riid, &IID_ITextServices, sizeof(rguid)) != 0) {
         *ppv = NULL;
         return RE_NOINTERFACE;
@@ -565,6 +595,187 @@ static void *const ts_vtbl[] = {
     (void *)ts_TxGetCachedSize,
 };
 
+/* TOM: the document and its ranges, through which GRichTextBox reads and sets the selection
+ * (SelectionStart, SelectionLength, SelectedText) and reads the text of a range. Their vtables
+ * follow Rich/ITextDocument.cs and Rich/ITextRange.cs (dual interfaces: after IUnknown's three
+ * and IDispatch's four). Only those members do anything; the others answer E_NOTIMPL, and a
+ * range scrolls nothing into view since nothing is drawn. */
+static int32_t tom_NotImpl(void)
+{
+    return RE_NOTIMPL;
+}
+
+static int32_t range_QueryInterface(TomRange *r, const rguid *riid, void **ppv)
+{
+    if (ppv == NULL)
+        return RE_POINTER;
+    if (memcmp(riid, &IID_IUnknown, sizeof(rguid)) != 0 && memcmp(riid, &IID_ITextRange, sizeof(rguid)) != 0 &&
+        !(r->isSel && memcmp(riid, &IID_ITextSelection, sizeof(rguid)) == 0)) {
+        *ppv = NULL;
+        return RE_NOINTERFACE;
+    }
+    *ppv = r;
+    if (r->isSel)
+        r->ts->refs++;
+    else
+        r->refs++;
+    return RS_OK;
+}
+
+static uint32_t range_AddRef(TomRange *r)
+{
+    return r->isSel ? ts_AddRef(r->ts) : (uint32_t)++r->refs;
+}
+
+static uint32_t range_Release(TomRange *r)
+{
+    int32_t refs;
+    if (r->isSel)
+        return ts_Release(r->ts);
+    refs = --r->refs;
+    if (refs == 0) {
+        ts_Release(r->ts);
+        free(r);
+    }
+    return (uint32_t)refs;
+}
+
+static int32_t range_start(TomRange *r)
+{
+    return r->isSel ? r->ts->selMin : clamp(r->ts, r->start);
+}
+
+static int32_t range_end(TomRange *r)
+{
+    return r->isSel ? r->ts->selMax : clamp(r->ts, r->end);
+}
+
+static int32_t range_GetText(TomRange *r, uint16_t **pbstr)
+{
+    int32_t start = range_start(r), n = range_end(r) - start;
+    char *p = malloc(4 + ((size_t)n + 1) * sizeof(uint16_t));
+    if (p == NULL)
+        return RE_OUTOFMEMORY;
+    *(uint32_t *)p = (uint32_t)n * sizeof(uint16_t);
+    if (n)
+        memcpy(p + 4, r->ts->text + start, (size_t)n * sizeof(uint16_t));
+    ((uint16_t *)(p + 4))[n] = 0;
+    *pbstr = (uint16_t *)(p + 4);
+    return RS_OK;
+}
+
+static int32_t range_GetStart(TomRange *r, int32_t *cp)
+{
+    *cp = range_start(r);
+    return RS_OK;
+}
+
+static int32_t range_GetEnd(TomRange *r, int32_t *cp)
+{
+    *cp = range_end(r);
+    return RS_OK;
+}
+
+/* TOM's rule: a start moved past the end takes the end with it, an end moved before the start
+ * takes the start with it. Moving the selection tells the host as a selection change does. */
+static void range_set(TomRange *r, int32_t start, int32_t end)
+{
+    if (r->isSel) {
+        int32_t oldMin = r->ts->selMin, oldMax = r->ts->selMax;
+        r->ts->selMin = clamp(r->ts, start);
+        r->ts->selMax = clamp(r->ts, end);
+        changed(r->ts, 0, oldMin, oldMax);
+    } else {
+        r->start = clamp(r->ts, start);
+        r->end = clamp(r->ts, end);
+    }
+}
+
+static int32_t range_SetStart(TomRange *r, int32_t cp)
+{
+    int32_t end = range_end(r);
+    range_set(r, cp, cp > end ? cp : end);
+    return RS_OK;
+}
+
+static int32_t range_SetEnd(TomRange *r, int32_t cp)
+{
+    int32_t start = range_start(r);
+    range_set(r, cp < start ? cp : start, cp);
+    return RS_OK;
+}
+
+static int32_t range_ScrollIntoView(TomRange *r, int32_t value)
+{
+    (void)r; (void)value;
+    return RS_OK;
+}
+
+#define NI (void *)tom_NotImpl
+static void *const range_vtbl[] = {
+    (void *)range_QueryInterface, (void *)range_AddRef, (void *)range_Release,
+    NI, NI, NI, NI,                                         /* IDispatch */
+    (void *)range_GetText, NI, NI, NI, NI, NI, NI,          /* Text, Char, Duplicate, FormattedText */
+    (void *)range_GetStart, (void *)range_SetStart, (void *)range_GetEnd, (void *)range_SetEnd,
+    NI, NI, NI, NI, NI, NI,                                 /* Font, Para, StoryLength, StoryType */
+    NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, /* Collapse .. MoveEndUntil */
+    NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI, NI,         /* FindText .. SetPoint */
+    (void *)range_ScrollIntoView,
+};
+
+static int32_t doc_QueryInterface(TomDocument *d, const rguid *riid, void **ppv)
+{
+    if (ppv == NULL)
+        return RE_POINTER;
+    if (memcmp(riid, &IID_ITextDocument, sizeof(rguid)) == 0) {
+        d->ts->refs++;
+        *ppv = d;
+        return RS_OK;
+    }
+    return ts_QueryInterface(d->ts, riid, ppv);
+}
+
+static uint32_t doc_AddRef(TomDocument *d)
+{
+    return ts_AddRef(d->ts);
+}
+
+static uint32_t doc_Release(TomDocument *d)
+{
+    return ts_Release(d->ts);
+}
+
+static int32_t doc_GetSelection(TomDocument *d, TomRange **sel)
+{
+    d->ts->refs++;
+    *sel = &d->ts->sel;
+    return RS_OK;
+}
+
+static int32_t doc_Range(TomDocument *d, int32_t cp1, int32_t cp2, TomRange **range)
+{
+    TomRange *r = calloc(1, sizeof(TomRange));
+    if (r == NULL)
+        return RE_OUTOFMEMORY;
+    r->vtbl = range_vtbl;
+    r->refs = 1;
+    r->ts = d->ts;
+    r->start = cp1 < cp2 ? cp1 : cp2;
+    r->end = cp1 < cp2 ? cp2 : cp1;
+    d->ts->refs++;
+    *range = r;
+    return RS_OK;
+}
+
+static void *const doc_vtbl[] = {
+    (void *)doc_QueryInterface, (void *)doc_AddRef, (void *)doc_Release,
+    NI, NI, NI, NI,                                         /* IDispatch */
+    NI, (void *)doc_GetSelection, NI, NI, NI, NI, NI, NI,   /* Name, Selection, StoryCount, StoryRanges, Saved, DefaultTabStop */
+    NI, NI, NI, NI, NI, NI, NI, NI, NI,                     /* New .. Redo */
+    (void *)doc_Range, NI,
+};
+#undef NI
+
 EXPORT int32_t CreateTextServices(void *outer, void **host, void **ppUnk)
 {
     TextServices *ts;
@@ -577,6 +788,11 @@ EXPORT int32_t CreateTextServices(void *outer, void **host, void **ppUnk)
         return RE_OUTOFMEMORY;
     ts->vtbl = ts_vtbl;
     ts->refs = 1;
+    ts->doc.vtbl = doc_vtbl;
+    ts->doc.ts = ts;
+    ts->sel.vtbl = range_vtbl;
+    ts->sel.ts = ts;
+    ts->sel.isSel = 1;
     ts->host = host;
     ((uint32_t (*)(void *))HOST_FN(ts, HOST_ADDREF))(host);
     *ppUnk = ts;
