@@ -1,4 +1,4 @@
-using WinApi = System.Windows.Forms.Win32NativeMethods;
+using WinApi = DORLAVIO.Forms.Win32NativeMethods;
 using System.Windows.Forms;
 using System;
 using System.Collections.Generic;
@@ -15,6 +15,16 @@ namespace DORLAVIO.Diagrams {
 	public class DiagramContainer : GPanel, IGraphicObjectContainer {
 		public const int CM_BASE = 0xB000;
 		public const int CM_FOCUSCHANGED = CM_BASE + 7;
+		private const int WM_MOUSEACTIVATE = 0x21;
+		private const int WM_KEYFIRST = 0x100;
+		private const int WM_KEYLAST = 0x109;
+		private const int WM_MOUSEFIRST = 0x200;
+		private const int WM_MOUSEMOVE = 0x200;
+		private const int WM_LBUTTONDOWN = 0x201;
+		private const int WM_MOUSEWHEEL = 0x20A;
+		private const int WM_MOUSELAST = 0x20A;
+		private const int WM_MOUSEHOVER = 0x2A1;
+		private const int WM_MOUSELEAVE = 0x2A3;
 
 		private static Cursor handupCursor;
 		private static Cursor handdownCursor;
@@ -633,8 +643,11 @@ namespace DORLAVIO.Diagrams {
 			foreach (DiagramItem item in items) {
 				if (item.Selected) {
 					tmList.Add(item);
-					items.Remove(item);
 				}
+			}
+			// Removed after the loop: a removal inside it made the enumerator skip the next item.
+			foreach (DiagramItem item in tmList) {
+				items.Remove(item);
 			}
 			if (tmList.Count > 0) {
 				for (int i = tmList.Count - 1; i >= 0; i--) {
@@ -649,8 +662,11 @@ namespace DORLAVIO.Diagrams {
 			foreach (DiagramItem item in items) {
 				if (item.Selected) {
 					tmList.Add(item);
-					items.Remove(item);
 				}
+			}
+			// Removed after the loop: a removal inside it made the enumerator skip the next item.
+			foreach (DiagramItem item in tmList) {
+				items.Remove(item);
 			}
 			if (tmList.Count > 0) {
 				foreach (DiagramItem item in tmList) {
@@ -1078,8 +1094,9 @@ namespace DORLAVIO.Diagrams {
 			if (KeyNavigate) {
 				switch (keyData) {
 					case Keys.Tab:
+					case Keys.Tab | Keys.Shift: // keyData carries Shift, so Keys.Tab alone never saw Shift+Tab
 						DiagramItem curItem = FocusedItem;
-						if (SelectNextItem(curItem, (ModifierKeys & Keys.Shift) == 0, !TabNavigateOut, true)) {
+						if (SelectNextItem(curItem, (keyData & Keys.Shift) == 0, !TabNavigateOut, true)) {
 							return false;
 						}
 						ClearSelected();
@@ -1325,7 +1342,8 @@ namespace DORLAVIO.Diagrams {
 		/// 获取图象. 折算指定缩放和平移情况、折算缩放、折算图画矩形的原点位置
 		/// </summary>
 		public Bitmap GetImage(float zoom, DiagramPaintFlags flags) {
-			var size = new Size((int)Math.Round(DiagramToPixel(DiagramSize.Width)), (int)Math.Round(DiagramToPixel(DiagramSize.Height)));
+			// Sized with the zoom it draws with (DiagramToPixel would use the display zoom).
+			var size = new Size((int)Math.Round(DiagramUtils.DiagramUnitToPixel(DiagramUnit, DiagramSize.Width) * zoom), (int)Math.Round(DiagramUtils.DiagramUnitToPixel(DiagramUnit, DiagramSize.Height) * zoom));
 			Bitmap image = new Bitmap(size.Width, size.Height, PixelFormat.Format32bppArgb);
 			Graphics g = Graphics.FromImage(image);
 			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
