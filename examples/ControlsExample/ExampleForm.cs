@@ -7,10 +7,10 @@ using DORLAVIO.Ctrls;
 namespace ControlsExample
 {
     /// <summary>
-    /// One window with a splitter between two panels; the right one holds a tab control (a track
-    /// bar and a spin edit on the first page, a colour picker and a button edit on the second), a
-    /// split button with a menu, and a button that animates the track bar. Each control's event
-    /// is written to the console.
+    /// One window with a splitter between two panels: a tree view on the left; on the right a tab
+    /// control (a track bar and a spin edit on the first page, a colour picker and a button edit
+    /// on the second), a list view that sorts by the clicked column, a split button with a menu,
+    /// and a button that animates the track bar. Each control's event is written to the console.
     /// </summary>
     class ExampleForm : GHostForm
     {
@@ -20,14 +20,21 @@ namespace ControlsExample
         public ExampleForm()
         {
             Text = "DORLAVIO controls";
-            ClientSize = new Size(600, 320);
+            ClientSize = new Size(600, 400);
 
-            var left = new GPanel { Dock = DockStyle.Left, Width = 150, BackColor = Color.AliceBlue };
+            var left = new GPanel { Dock = DockStyle.Left, Width = 150 };
             var splitter = new GSplitter { Dock = DockStyle.Left };
             var right = new GPanel { Dock = DockStyle.Fill };
             splitter.SplitterMoved += (s, e) => Console.WriteLine("splitter: left panel " + left.Width + " wide");
 
-            var tabs = new GTabControl { Bounds = new Rectangle(10, 10, 400, 180) };
+            var tree = new GCustomTreeView { Dock = DockStyle.Fill };
+            tree.Nodes.Add(new GCustomTreeNode("Documents", new[] { new GCustomTreeNode("Report.txt"), new GCustomTreeNode("Notes.txt") }));
+            tree.Nodes.Add(new GCustomTreeNode("Pictures", new[] { new GCustomTreeNode("Holiday.png") }));
+            tree.AfterSelect += (s, e) => Console.WriteLine("tree view: " + e.Node.Text);
+            tree.AfterExpand += (s, e) => Console.WriteLine("tree view: " + e.Node.Text + " expanded");
+            left.GControls.Add(tree);
+
+            var tabs = new GTabControl { Bounds = new Rectangle(10, 10, 400, 160) };
             tabs.TabPages.Add("values", "Values");
             tabs.TabPages.Add("colour", "Colour");
             tabs.SelectedIndexChanged += (s, e) => Console.WriteLine("tab: " + tabs.SelectedTab.Text);
@@ -48,16 +55,29 @@ namespace ControlsExample
             var menu = new ContextMenuStrip();
             foreach (string item in new[] { "Copy", "Move", "Delete" })
                 menu.Items.Add(item, null, (s, e) => Console.WriteLine("split button: " + ((ToolStripItem)s).Text));
-            var split = new GSplitButton { Bounds = new Rectangle(10, 200, 120, 26), Text = "Action", DropDownMenu = menu };
+            var list = new GListView { Bounds = new Rectangle(10, 180, 400, 130) };
+            list.Columns.Add(new GHeader.GHeaderItem("Name", 150));
+            list.Columns.Add(new GHeader.GHeaderItem("Size", 80));
+            foreach (string[] row in new[] { new[] { "Report.txt", "12 KB" }, new[] { "Holiday.png", "2 MB" }, new[] { "Notes.txt", "1 KB" } })
+                list.Items.Add(row[0]).SubItems.Add(row[1]);
+            list.ColumnClick += (s, e) =>
+            {
+                SortOrder order = list.Columns[e.Column].SpinSortDirection();
+                list.Items.Sort(new GListView.GListViewItemComparer(list, e.Column, order == SortOrder.Ascending));
+                Console.WriteLine("list view: sorted by " + list.Columns[e.Column].Text + ", " + order);
+            };
+
+            var split = new GSplitButton { Bounds = new Rectangle(10, 320, 120, 26), Text = "Action", DropDownMenu = menu };
             split.Click += (s, e) => Console.WriteLine("split button: Action");
 
             var animation = new DoubleAnimation(0, 100, new Duration(TimeSpan.FromSeconds(1)), FillBehavior.HoldEnd);
             animation.PropertySetter = new DoublePropertySetter(trackBar, (target, value) => ((GTrackBar)target).Value = (int)value);
             storyboard.Children.Add(animation);
-            var animate = new GButton { Bounds = new Rectangle(140, 200, 120, 26), Text = "Animate" };
+            var animate = new GButton { Bounds = new Rectangle(140, 320, 120, 26), Text = "Animate" };
             animate.Click += (s, e) => storyboard.Begin();
 
             right.GControls.Add(tabs);
+            right.GControls.Add(list);
             right.GControls.Add(split);
             right.GControls.Add(animate);
             GControls.Add(left);
