@@ -9,35 +9,11 @@ namespace Syromex.Tests
 {
     public class LibraryControlsTests
     {
-        /// <summary>
-        /// A host form whose window procedure the test can call, as Windows would with a message.
-        /// </summary>
-        class HostForm : GHostForm
-        {
-            public void Send(int msg, int wParam, Point p)
-            {
-                Message m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)((p.Y << 16) | (p.X & 0xffff)));
-                WndProc(ref m);
-            }
-
-            public void Click(Point p)
-            {
-                Send(WM_LBUTTONDOWN, MK_LBUTTON, p);
-                Send(WM_LBUTTONUP, 0, p);
-            }
-        }
-
         const int WM_CHAR = 0x0102, WM_MOUSEMOVE = 0x0200, WM_LBUTTONDOWN = 0x0201, WM_LBUTTONUP = 0x0202, MK_LBUTTON = 1;
 
-        static HostForm Show(params GControl[] controls)
+        static void Click(TestHostForm form, Point p)
         {
-            GControl.UseCompatibleTextRenderingDefault = true;
-            var form = new HostForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(400, 300) };
-            foreach (GControl c in controls)
-                form.GControls.Add(c);
-            form.Show();
-            Application.DoEvents();
-            return form;
+            form.Click(p.X, p.Y);
         }
 
         static Point Center(Rectangle r, Point offset)
@@ -55,16 +31,16 @@ namespace Syromex.Tests
             bool refuse = false;
             tabs.PageChanging += (s, e) => { events.Add("changing " + e.NewPage.Text); e.AllowChange = !refuse; };
             tabs.SelectedIndexChanged += (s, e) => events.Add("changed " + tabs.SelectedIndex);
-            using (var form = Show(tabs))
+            using (var form = TestHostForm.ShowWith(tabs))
             {
                 Assert.Equal(0, tabs.SelectedIndex);
-                form.Click(Center(tabs.GetHeaderButtonBounds(1), tabs.Location));
+                Click(form, Center(tabs.GetHeaderButtonBounds(1), tabs.Location));
                 Assert.Equal(1, tabs.SelectedIndex);
                 Assert.True(tabs.TabPages[1].Visible);
                 Assert.False(tabs.TabPages[0].Visible);
 
                 refuse = true;
-                form.Click(Center(tabs.GetHeaderButtonBounds(0), tabs.Location));
+                Click(form, Center(tabs.GetHeaderButtonBounds(0), tabs.Location));
                 Assert.Equal(1, tabs.SelectedIndex);
                 Assert.True(tabs.TabPages[1].Visible);
                 Assert.Equal(new[] { "changing two", "changed 1", "changing one" }, events);
@@ -77,15 +53,15 @@ namespace Syromex.Tests
             var bar = new GTrackBar { Bounds = new Rectangle(10, 10, 200, 45), Minimum = 0, Maximum = 10, Value = 5 };
             var values = new List<int>();
             bar.ValueChanged += (s, e) => values.Add(bar.Value);
-            using (var form = Show(bar))
+            using (var form = TestHostForm.ShowWith(bar))
             {
                 Point thumb = Center(bar.ThumbRect, bar.Location);
-                form.Send(WM_LBUTTONDOWN, MK_LBUTTON, thumb);
-                form.Send(WM_MOUSEMOVE, MK_LBUTTON, new Point(thumb.X + 500, thumb.Y));
-                form.Send(WM_MOUSEMOVE, MK_LBUTTON, new Point(thumb.X + 600, thumb.Y));
+                form.Send(WM_LBUTTONDOWN, MK_LBUTTON, thumb.X, thumb.Y);
+                form.Send(WM_MOUSEMOVE, MK_LBUTTON, thumb.X + 500, thumb.Y);
+                form.Send(WM_MOUSEMOVE, MK_LBUTTON, thumb.X + 600, thumb.Y);
                 Assert.Equal(10, bar.Value);
-                form.Send(WM_MOUSEMOVE, MK_LBUTTON, new Point(0, thumb.Y));
-                form.Send(WM_LBUTTONUP, 0, new Point(0, thumb.Y));
+                form.Send(WM_MOUSEMOVE, MK_LBUTTON, 0, thumb.Y);
+                form.Send(WM_LBUTTONUP, 0, 0, thumb.Y);
                 Assert.Equal(0, bar.Value);
                 Assert.Equal(new[] { 10, 0 }, values);
             }
@@ -97,7 +73,7 @@ namespace Syromex.Tests
             var spin = new GSpinEdit { Bounds = new Rectangle(10, 10, 100, 22), Minimum = -2, Maximum = 3, Increment = 2 };
             var values = new List<int>();
             spin.ValueChanged += (s, e) => values.Add(spin.Value);
-            using (var form = Show(spin))
+            using (var form = TestHostForm.ShowWith(spin))
             {
                 for (int i = 0; i < 3; i++)
                     spin.OnUpDown(GSpinEdit.BtnUpDown.Up);
@@ -113,11 +89,11 @@ namespace Syromex.Tests
         {
             var spin = new GSpinEdit { Bounds = new Rectangle(10, 10, 100, 22), Maximum = 10 };
             var other = new GButton { Bounds = new Rectangle(10, 50, 100, 22) };
-            using (var form = Show(spin, other))
+            using (var form = TestHostForm.ShowWith(spin, other))
             {
                 spin.Focus();
                 foreach (char c in "42")
-                    form.Send(WM_CHAR, c, Point.Empty);
+                    form.Send(WM_CHAR, c);
                 other.Focus();
                 Assert.Equal(10, spin.Value);
                 Assert.Equal("10", spin.Text);
