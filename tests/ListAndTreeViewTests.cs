@@ -173,19 +173,15 @@ namespace Syromex.Tests
         }
 
         /// <summary>
-        /// A press and release on a header column: the host window takes the pointer position
-        /// first (as it does for every mouse message), then the header gets the press and
-        /// release as the list view's non-client dispatch would deliver them.
+        /// A press and release on a header column, sent to the host window, which passes them to
+        /// the list view and the list view to its non-client header.
         /// </summary>
         static void Click(TestHostForm form, GHeader.GHeaderItem column)
         {
             Point p = form.PointToClient(column.PointToScreen(new Point(10, 5)));
             form.Send(0x0200, 0, p.X, p.Y); // WM_MOUSEMOVE
-            foreach (int msg in new[] { 0x0201, 0x0202 })
-            {
-                Message m = Message.Create(form.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), IntPtr.Zero);
-                ((IGControl)column.Parent).Perform(ref m);
-            }
+            form.Send(0x0201, 1, p.X, p.Y);
+            form.Send(0x0202, 0, p.X, p.Y);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace DORLAVIO.Ctrls
 
         private void OnLoadSkin (object sender, EventArgs e)
         {
-            RenderExtension = skinPart.GetRenderExtension ();
+            RenderExtension = skinPart.GetRenderExtension (0);
         }
 
         public void OnSkinChanged ()

@@ -77,9 +77,21 @@ NEUTRAL SHORT GetKeyState(INT key) { (void)key; return 0; }
 NEUTRAL INT SetTimer(HWND hwnd, INT id, UINT elapse, void *proc) { (void)hwnd; (void)id; (void)elapse; (void)proc; return 0; }
 NEUTRAL BOOL KillTimer(HWND hwnd, INT id) { (void)hwnd; (void)id; return FALSE; }
 
-/* Messages: no window receives them and the queue is always empty. */
+/* Messages: no window receives them and the queue holds no message, but for one: there is no
+ * mouse here, so no button is ever held down, and a loop that takes messages until the left button
+ * is let go (a scroll bar's thumb drag) gets that release at once, at the point GetCursorPos gives. */
+#define WM_LBUTTONUP 0x0202
+#define PM_REMOVE 0x0001
 NEUTRAL LONG_PTR SendMessage(HWND hwnd, UINT msg, UINT_PTR wParam, LONG_PTR lParam) { (void)hwnd; (void)msg; (void)wParam; (void)lParam; return 0; }
-NEUTRAL BOOL PeekMessage(MSG *msg, HWND hwnd, UINT min, UINT max, UINT remove) { (void)msg; (void)hwnd; (void)min; (void)max; (void)remove; return FALSE; }
+NEUTRAL BOOL PeekMessage(MSG *msg, HWND hwnd, UINT min, UINT max, UINT remove)
+{
+    if (msg == NULL || hwnd != NULL || !(remove & PM_REMOVE) || ((min || max) && (min > WM_LBUTTONUP || max < WM_LBUTTONUP)))
+        return FALSE;
+    memset(msg, 0, sizeof(*msg));
+    msg->message = WM_LBUTTONUP;
+    GetCursorPos(&msg->pt);
+    return TRUE;
+}
 NEUTRAL BOOL TranslateMessage(const MSG *msg) { (void)msg; return FALSE; }
 NEUTRAL LONG_PTR DispatchMessage(const MSG *msg) { (void)msg; return 0; }
 NEUTRAL LONG_PTR DispatchMessageA(const MSG *msg) { (void)msg; return 0; }
