@@ -32,6 +32,7 @@ namespace Syromex.ScreenRecorder
             InitializeComponent();
             wizard.LoadXml();
             ML.Change += ML_Change;
+            CBSManager.UnRegistered += CBSManager_UnRegistered;
             InitializeMirroring();
         }
 
@@ -40,6 +41,7 @@ namespace Syromex.ScreenRecorder
             if (disposing)
             {
                 ML.Change -= ML_Change;
+                CBSManager.UnRegistered -= CBSManager_UnRegistered;
             }
             base.Dispose(disposing);
         }
@@ -120,6 +122,47 @@ namespace Syromex.ScreenRecorder
             using (RegisterForm register = new RegisterForm())
             {
                 register.ShowDialog(this);
+            }
+        }
+
+        /// <summary>
+        /// While the copy is not registered, the trial hint comes first (Program.Main, before the
+        /// main window): Buy opens the order page, Register the registration window, Continue goes
+        /// on to the main window.
+        /// </summary>
+        public void ShowTrailHint()
+        {
+            if (DrFoneProductReg.Registered)
+            {
+                return;
+            }
+            TrailFormDialog result;
+            using (WAFTrailForm trail = new WAFTrailForm())
+            {
+                if (trail.ShowDialog(Visible ? this : null) != DialogResult.OK)
+                {
+                    return;
+                }
+                result = trail.TrailFormDialogResult;
+            }
+            if (result == TrailFormDialog.Buy)
+            {
+                CustomizeClient.OpenUrl(CustomizeClient.OrderPage, false);
+            }
+            else if (result == TrailFormDialog.Register)
+            {
+                menuRegister_Click(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The licence check took the registration back: the trial hint shows again.
+        /// </summary>
+        private void CBSManager_UnRegistered(object sender, EventArgs e)
+        {
+            if (Visible)
+            {
+                ShowTrailHint();
             }
         }
 

@@ -24,6 +24,7 @@ namespace Syromex.ScreenRecorder
             // Without "-S true" the window stays hidden; the host that started the tool shows it.
             if (PlatformUtils.ShowApp)
             {
+                mainForm.ShowTrailHint();
                 Application.Run(mainForm);
             }
             else
