@@ -2,22 +2,17 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using DORLAVIO.Ctrls;
 using Syromex.ScreenRecorder;
 using Xunit;
+using static Syromex.Tests.TestForms;
 
 namespace Syromex.Tests
 {
     public class FeedbackTests
     {
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         [Fact]
         public void SendChecksTheEmailBeforeTheContent()
         {
@@ -25,10 +20,10 @@ namespace Syromex.Tests
             using (var form = new FeedBackForm(false))
             {
                 form.Show();
-                var email = (GTextBox)Field(form, "txtEmail");
-                var emailTip = (GLabel)Field(form, "lbEmailTip");
-                var contentTip = (GLabel)Field(form, "lbContentEmptyTip");
-                var send = (IButtonControl)Field(form, "btnSend");
+                var email = Field<GTextBox>(form, "txtEmail");
+                var emailTip = Field<GLabel>(form, "lbEmailTip");
+                var contentTip = Field<GLabel>(form, "lbContentEmptyTip");
+                var send = Field<IButtonControl>(form, "btnSend");
 
                 email.Text = "";
                 send.PerformClick();

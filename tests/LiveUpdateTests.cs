@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -13,6 +12,7 @@ using DORLAVIO.Ctrls;
 using Syromex.LiveUpdate;
 using Syromex.ScreenRecorder;
 using Xunit;
+using static Syromex.Tests.TestForms;
 
 namespace Syromex.Tests
 {
@@ -118,11 +118,6 @@ namespace Syromex.Tests
             Assert.Equal("", mgr.UpdateResponse.ExeUrl);
         }
 
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         static void PumpUntil(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
@@ -188,13 +183,7 @@ namespace Syromex.Tests
             form.CheckUpdate(CheckUpdateMethod.cumManual, "5118", "1.10", "a@b.c");
             PumpUntil(() => form.Visible);
 
-            var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form box in Application.OpenForms)
-                    if (box is MsgBox && box.Visible) { timer.Stop(); Field<GButton>(box, "btn2").PerformClick(); return; }
-            };
-            timer.Start();
+            WhenShown<MsgBox>(box => Field<GButton>(box, "btn2").PerformClick());
             Field<GButton>(form, "btnSetUp").PerformClick();
             PumpUntil(() => form.IsDisposed);
 

@@ -1,9 +1,9 @@
 using System;
-using System.Reflection;
 using System.Windows.Forms;
 using DORLAVIO.Ctrls;
 using Syromex.ScreenRecorder;
 using Xunit;
+using static Syromex.Tests.TestForms;
 
 namespace Syromex.Tests
 {
@@ -12,27 +12,12 @@ namespace Syromex.Tests
         /// <summary>Once the box shows, ticks its check box if asked and clicks the named button.</summary>
         static void WhenShown(string button, bool tickNoShow)
         {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            TestForms.WhenShown<MsgBox>(box =>
             {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form is MsgBox && form.Visible)
-                    {
-                        timer.Stop();
-                        if (tickNoShow)
-                            ((GCheckBox)Field(form, "cbNoShow")).Checked = true;
-                        ((IButtonControl)Field(form, button)).PerformClick();
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-        }
-
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+                if (tickNoShow)
+                    Field<GCheckBox>(box, "cbNoShow").Checked = true;
+                Field<IButtonControl>(box, button).PerformClick();
+            });
         }
 
         [Fact]

@@ -6,35 +6,12 @@ using DORLAVIO.Ctrls;
 using DORLAVIO.Localization;
 using Syromex.ScreenRecorder;
 using Xunit;
+using static Syromex.Tests.TestForms;
 
 namespace Syromex.Tests
 {
     public class OptionsTests
     {
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        /// <summary>Once the options dialog shows, lets the action fill it in.</summary>
-        static void WhenShown(Action<OptionForm> action)
-        {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form is OptionForm && form.Visible)
-                    {
-                        timer.Stop();
-                        action((OptionForm)form);
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-        }
-
         [Fact]
         public void OkSavesTheSettingsAndSwitchesTheLanguageCancelKeepsThem()
         {
@@ -45,25 +22,25 @@ namespace Syromex.Tests
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             try
             {
-                WhenShown(form =>
+                WhenShown<OptionForm>(form =>
                 {
-                    ((GEdit)Field(form, "edtPath")).Text = folder;
-                    ((GCheckBox)Field(form, "cbAutoOpen")).Checked = !oldOpen;
-                    GComboBox languages = (GComboBox)Field(form, "cbLanguages");
+                    Field<GEdit>(form, "edtPath").Text = folder;
+                    Field<GCheckBox>(form, "cbAutoOpen").Checked = !oldOpen;
+                    GComboBox languages = Field<GComboBox>(form, "cbLanguages");
                     languages.SelectedIndex = languages.Items.IndexOf("Deutsch");
-                    ((IButtonControl)Field(form, "btnOk")).PerformClick();
+                    Field<IButtonControl>(form, "btnOk").PerformClick();
                 });
                 Assert.True(OptionForm.ShowOption());
 
                 Configs reread = (Configs)typeof(Configs).GetMethod("Load", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
                 Assert.Equal(new object[] { "DEU", folder, !oldOpen }, new object[] { reread.LangId, reread.SaveFolder, reread.OpenFolder });
                 Assert.Equal("DEU", ML.ActiveLanguageId);
-                Assert.Equal("Optionen", ((ToolStripMenuItem)Field(mainForm, "menuOptions")).Text);
+                Assert.Equal("Optionen", Field<ToolStripMenuItem>(mainForm, "menuOptions").Text);
 
-                WhenShown(form =>
+                WhenShown<OptionForm>(form =>
                 {
-                    ((GEdit)Field(form, "edtPath")).Text = oldFolder;
-                    ((IButtonControl)Field(form, "btnCancel")).PerformClick();
+                    Field<GEdit>(form, "edtPath").Text = oldFolder;
+                    Field<IButtonControl>(form, "btnCancel").PerformClick();
                 });
                 Assert.False(OptionForm.ShowOption());
                 Assert.Equal(folder, Configs.Instance.SaveFolder);

@@ -8,6 +8,7 @@ using DrFone.Reg;
 using Syromex.CBS;
 using Syromex.ScreenRecorder;
 using Xunit;
+using static Syromex.Tests.TestForms;
 
 namespace Syromex.Tests
 {
@@ -27,8 +28,8 @@ namespace Syromex.Tests
                 {
                     if (form is MsgBox && form.Visible)
                     {
-                        messages.Add(((GBoldLabel)Field(form, "lblMessage")).LabelText);
-                        ((IButtonControl)Field(form, "btn1")).PerformClick();
+                        messages.Add(Field<GBoldLabel>(form, "lblMessage").LabelText);
+                        Field<IButtonControl>(form, "btn1").PerformClick();
                         return;
                     }
                 }
@@ -41,11 +42,6 @@ namespace Syromex.Tests
             dismiss.Dispose();
             mainForm.Dispose();
             Global.MainForm = null;
-        }
-
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         /// <summary>
@@ -67,11 +63,11 @@ namespace Syromex.Tests
             using (var form = WithoutBanner())
             {
                 form.Show();
-                var hint = (GLabel)Field(form, "gLabel_EmailHint");
+                var hint = Field<GLabel>(form, "gLabel_EmailHint");
                 Action<string, string> register = (email, code) =>
                 {
-                    ((GEdit)Field(form, "gEdit_EMail")).Text = email;
-                    ((GEdit)Field(form, "gEdit_Code")).Text = code;
+                    Field<GEdit>(form, "gEdit_EMail").Text = email;
+                    Field<GEdit>(form, "gEdit_Code").Text = code;
                     form.GetType().GetMethod("gButton_Register_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
                 };
                 register("", "");
@@ -118,7 +114,7 @@ namespace Syromex.Tests
         {
             using (var trail = new WAFTrailForm())
             {
-                trail.Shown += (s, e) => ((GButton)Field(trail, button)).PerformClick();
+                trail.Shown += (s, e) => Field<GButton>(trail, button).PerformClick();
                 Assert.Equal(result, trail.ShowDialog());
                 Assert.Equal(choice, trail.TrailFormDialogResult);
             }
