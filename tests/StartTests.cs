@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Reflection;
 using DORLAVIO.Localization;
 using Syromex.CBS.DrFone;
 using Syromex.ScreenRecorder;
@@ -23,6 +26,36 @@ namespace Syromex.Tests
             finally
             {
                 mainForm.Dispose();
+                Global.MainForm = null;
+            }
+        }
+
+        /// <summary>
+        /// A first start (no Configs.ini) saves no language, so the host's -L applies; a language
+        /// saved in Options wins over -L.
+        /// </summary>
+        [Fact]
+        public void TheSavedLanguageWinsAndWhereNoneIsSavedTheHostsApplies()
+        {
+            string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Configs configs = Configs.Instance;
+            string saved = configs.LangId;
+            try
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+                configs.LangId = ((Configs)typeof(Configs).GetMethod("Load", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null)).LangId;
+                Program.Start(new[] { "-L", "DEU", "-S", "false" }).Dispose();
+                Assert.Equal(new[] { "DEU", "DEU" }, new[] { ML.ActiveLanguageId, configs.LangId });
+
+                configs.LangId = "ENU";
+                Program.Start(new[] { "-L", "DEU", "-S", "false" }).Dispose();
+                Assert.Equal("ENU", ML.ActiveLanguageId);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+                configs.LangId = saved;
+                ML.LoadLangResById(saved);
                 Global.MainForm = null;
             }
         }

@@ -18,7 +18,8 @@ namespace Syromex.ScreenRecorder
         private static Configs instance;
 
         /// <summary>
-        /// The ML language id, e.g. "ENU".
+        /// The ML language id, e.g. "ENU"; null while none is saved (Program.Start then sets the
+        /// one it loads).
         /// </summary>
         public string LangId { get; set; }
 
@@ -66,7 +67,7 @@ namespace Syromex.ScreenRecorder
 
             IniConfig ini = new IniConfig(GetFileName());
             Configs configs = new Configs();
-            configs.LangId = ini.ReadValue(Section, "LangId", "ENU");
+            configs.LangId = ini.ReadValue(Section, "LangId", null);
             configs.OpenFolder = ini.ReadBool(Section, "OpenFolder", true);
             configs.SaveFolder = ini.ReadValue(Section, "SaveFolder", Path.Combine(videos, ProductFolder));
             return configs;

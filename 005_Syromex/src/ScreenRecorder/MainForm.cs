@@ -30,6 +30,10 @@ namespace Syromex.ScreenRecorder
         public MainForm()
         {
             InitializeComponent();
+            // The steps are laid out at 738x366 for a 6x12 font and scaled by the font they get
+            // here (Tahoma 9, about 4/3 under Mono): the window holds them at that scale.
+            SizeF font = wizard.CurrentAutoScaleDimensions;
+            ClientSize = new Size((int)(738 * font.Width / 6), menu.Height + (int)(366 * font.Height / 12));
             wizard.LoadXml();
             ML.Change += ML_Change;
             CBSManager.UnRegistered += CBSManager_UnRegistered;

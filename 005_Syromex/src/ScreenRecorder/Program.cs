@@ -21,8 +21,9 @@ namespace Syromex.ScreenRecorder
             {
                 new Syromex.LiveUpdate.UpdateMainForm().CheckUpdate(Syromex.LiveUpdate.CheckUpdateMethod.cumAuto, CustomizeClient.PID, Application.ProductVersion, DrFone.Reg.DrFoneProductReg.Email);
             }
-            // Without "-S true" the window stays hidden; the host that started the tool shows it.
-            if (PlatformUtils.ShowApp)
+            // With "-S false" the window stays hidden (the host that started the tool shows it);
+            // without -S the program shows itself.
+            if (PlatformUtils.ShowApp || !CommandLine.Parse(args).ArgPairs.ContainsKey("S"))
             {
                 mainForm.ShowTrailHint();
                 Application.Run(mainForm);
@@ -43,14 +44,16 @@ namespace Syromex.ScreenRecorder
             PlatformUtils.ParseInputArgs(args);
             Configs configs = Configs.Instance;
 
-            CustomizeClient.Init(Path.Combine(Global.AppPath, "Customization.xml"), CustomizeClient.StringToLanguageCode(configs.LangId));
             ML.LoadLanguages(Path.Combine(Global.AppPath, ML.DefaultLanguagesFolder), "*.xml");
-            // The language of the settings, else the one the host asked for (its ids are
-            // lower-cased so that "ENG" also finds the ENU file).
-            if (!ML.LoadLangResById(configs.LangId))
+            // The language saved in the settings, else the one the host asked for (its ids are
+            // lower-cased so that "ENG" also finds the ENU file), else English; the settings then
+            // name the language loaded.
+            if (!ML.LoadLangResById(configs.LangId) && !ML.LoadLangResById(PlatformUtils.InputLanguage.ToLowerInvariant()))
             {
-                ML.LoadLangResById(PlatformUtils.InputLanguage.ToLowerInvariant());
+                ML.LoadLangResById("ENU");
             }
+            configs.LangId = ML.ActiveLanguageId;
+            CustomizeClient.Init(Path.Combine(Global.AppPath, "Customization.xml"), CustomizeClient.StringToLanguageCode(configs.LangId));
             SkinEngine.ChangeSkin(Path.Combine(Path.Combine(Global.AppPath, "Skin"), "Default"));
             GControl.UseCompatibleTextRenderingDefault = true;
             Syromex.LiveUpdate.LiveUpdate.iniConfig = new IniConfig(Path.Combine(Global.AppPath, "LiveUpdate.ini"));
