@@ -67,6 +67,21 @@ namespace Syromex.Tests
             }
         }
 
+        /// <summary>A press on the track moves a large change toward the pointer, read from the screen.</summary>
+        [Fact]
+        public void PressingTheTrackRightOfTheThumbRaisesTheValue()
+        {
+            var bar = new GTrackBar { Bounds = new Rectangle(10, 10, 200, 45), Minimum = 0, Maximum = 10, Value = 0, LargeChange = 3 };
+            using (var form = TestHostForm.ShowWith(bar))
+            {
+                Point track = new Point(bar.Right - 20, Center(bar.ThumbRect, bar.Location).Y);
+                Cursor.Position = form.PointToScreen(track);
+                form.Send(WM_LBUTTONDOWN, MK_LBUTTON, track.X, track.Y);
+                form.Send(WM_LBUTTONUP, 0, track.X, track.Y);
+                Assert.Equal(3, bar.Value);
+            }
+        }
+
         [Fact]
         public void SpinEditStepsWithinMinimumAndMaximum()
         {

@@ -852,7 +852,7 @@ namespace DORLAVIO.Ctrls
         /// <summary>
         /// Text services draw first. The placeholder is then drawn over an empty box. FocusHide
         /// shows it only when unfocused, TypeHide shows it until text exists, and other styles
-        /// never show it.
+        /// never show it. Where GDI gives no device contexts, other text is drawn with GDI+.
         /// </summary>
         protected virtual void OnPaintText(SkinPaintEventArgs e)
         {
@@ -895,30 +895,22 @@ namespace DORLAVIO.Ctrls
                                 {
                                     rc.Inflate(-2, 0);
                                 }
-                                TextFormatFlags flags = TextFormatFlags.EndEllipsis | TextFormatFlags.TextBoxControl | TextFormatFlags.NoPadding;
-                                switch (TextAlign)
-                                {
-                                    case HorizontalAlignment.Center:
-                                        flags |= TextFormatFlags.HorizontalCenter;
-                                        break;
-                                    case HorizontalAlignment.Right:
-                                        flags |= TextFormatFlags.Right;
-                                        break;
-                                }
-                                if (Multiline)
-                                {
-                                    if (WordWrap)
-                                    {
-                                        flags |= TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak;
-                                    }
-                                }
-                                else
-                                {
-                                    flags |= TextFormatFlags.SingleLine;
-                                }
+                                TextFormatFlags flags = TextFormatFlags.EndEllipsis | GetTextFormatFlags();
                                 GDITextRenderer.DrawText(e.WinGraphics, placeHolder, Font, rc, PlaceHolderTextColor, flags);
                             }
                         }
+                    }
+                    else if (DeviceContext.GdiGivesNoDC && dc.Graphics != null)
+                    {
+                        // Where GDI gives no device contexts the text services draw nothing, so the
+                        // text (or a password box's password characters) is drawn with GDI+, where
+                        // the placeholder would be.
+                        if (BorderStyle != BorderStyle.None)
+                        {
+                            rc.Inflate(-2, 0);
+                        }
+                        string text = PasswordChar != '\0' ? new string(PasswordChar, TextLength) : Text.Replace('\r', '\n');
+                        GPTextRenderer.DrawText(dc.Graphics, text, Font, rc, ForeColor, GetTextFormatFlags());
                     }
                     // Set after native drawing, because GDI output does not produce alpha.
                     e.NeedFixAlpha = true;
@@ -929,6 +921,36 @@ namespace DORLAVIO.Ctrls
         protected override void OnPaintForeground(SkinPaintEventArgs e)
         {
             OnPaintText(e);
+        }
+
+        /// <summary>
+        /// The flags the text is drawn with: the alignment, word breaks in a multi-line box that
+        /// wraps, one line otherwise.
+        /// </summary>
+        private TextFormatFlags GetTextFormatFlags()
+        {
+            TextFormatFlags flags = TextFormatFlags.TextBoxControl | TextFormatFlags.NoPadding;
+            switch (TextAlign)
+            {
+                case HorizontalAlignment.Center:
+                    flags |= TextFormatFlags.HorizontalCenter;
+                    break;
+                case HorizontalAlignment.Right:
+                    flags |= TextFormatFlags.Right;
+                    break;
+            }
+            if (Multiline)
+            {
+                if (WordWrap)
+                {
+                    flags |= TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak;
+                }
+            }
+            else
+            {
+                flags |= TextFormatFlags.SingleLine;
+            }
+            return flags;
         }
         #endregion
 

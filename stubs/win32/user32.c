@@ -2,12 +2,14 @@
  * Stand-in for the Windows user32.dll (the host is Windows; this is Linux): the entry points
  * that Win32NativeMethods declares, with their Windows signatures. No window, DC, caret, timer or
  * message exists here, so each one answers "nothing happened": 0 / FALSE / NULL, and the
- * getters hand back an empty rectangle or point.
+ * getters hand back an empty rectangle or point; GetCursorPos answers where the pointer is.
  *
  * Where the managed declaration reads a LONG as an IntPtr (GetWindowLong, SetWindowLong,
  * SetClassLong), the result is declared pointer-sized here so that it fills the whole register.
  */
 #include "win32stub.h"
+#include <dlfcn.h>
+#include <pthread.h>
 
 /* Windows and window data */
 NEUTRAL LONG_PTR CallWindowProc(void *wndProc, HWND hwnd, UINT msg, UINT_PTR wParam, LONG_PTR lParam)
@@ -64,7 +66,39 @@ NEUTRAL BOOL DrawFocusRect(HDC hdc, const RECT *rect) { (void)hdc; (void)rect; r
 NEUTRAL BOOL DrawFrameControl(HDC hdc, RECT *rect, UINT type, UINT state) { (void)hdc; (void)rect; (void)type; (void)state; return FALSE; }
 NEUTRAL DWORD GetSysColor(INT index) { (void)index; return 0; }
 NEUTRAL HCURSOR SetCursor(HCURSOR cursor) { (void)cursor; return NULL; }
-NEUTRAL BOOL GetCursorPos(POINT *pt) { if (pt) pt->x = pt->y = 0; return FALSE; }
+
+/* The pointer is the X display's (DISPLAY), read as Mono's Windows Forms reads it: XQueryPointer
+ * on the root window, through libX11 loaded at the first call. Without a display: (0,0), FALSE. */
+typedef void *(*XOpenDisplayFn)(const char *);
+typedef unsigned long (*XDefaultRootWindowFn)(void *);
+typedef int (*XQueryPointerFn)(void *, unsigned long, unsigned long *, unsigned long *, int *, int *, int *, int *, unsigned int *);
+EXPORT BOOL GetCursorPos(POINT *pt)
+{
+    static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+    static void *display;
+    static XDefaultRootWindowFn rootWindow;
+    static XQueryPointerFn queryPointer;
+    unsigned long root, child;
+    int x = 0, y = 0, wx, wy;
+    unsigned int mask;
+    BOOL ok = FALSE;
+    pthread_mutex_lock(&lock);
+    if (display == NULL) {
+        void *x11 = dlopen("libX11.so.6", RTLD_NOW);
+        XOpenDisplayFn openDisplay = x11 ? (XOpenDisplayFn)dlsym(x11, "XOpenDisplay") : NULL;
+        rootWindow = x11 ? (XDefaultRootWindowFn)dlsym(x11, "XDefaultRootWindow") : NULL;
+        queryPointer = x11 ? (XQueryPointerFn)dlsym(x11, "XQueryPointer") : NULL;
+        display = openDisplay && rootWindow && queryPointer ? openDisplay(NULL) : NULL;
+    }
+    if (display != NULL)
+        ok = queryPointer(display, rootWindow(display), &root, &child, &x, &y, &wx, &wy, &mask) != 0;
+    pthread_mutex_unlock(&lock);
+    if (pt) {
+        pt->x = ok ? x : 0;
+        pt->y = ok ? y : 0;
+    }
+    return ok;
+}
 
 /* Caret, keyboard and timers */
 NEUTRAL BOOL CreateCaret(HWND hwnd, HBITMAP bitmap, INT width, INT height) { (void)hwnd; (void)bitmap; (void)width; (void)height; return FALSE; }
