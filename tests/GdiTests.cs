@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Drawing.Text;
 using System.Runtime.InteropServices;
 using DORLAVIO.Forms;
 using DORLAVIO.GDI;
@@ -85,6 +86,15 @@ namespace Syromex.Tests
                 Assert.Equal(Color.FromArgb(255, 255, 0, 0), target.GetPixel(15, 10));
                 Assert.Equal(0, target.GetPixel(5, 0).A);
             }
+        }
+
+        [Fact]
+        public void MeasuredTextIsNotEmpty()
+        {
+            // A measure that misses the text still holds its margins, the same for any text.
+            using (var font = new Font(FontFamily.GenericSansSerif, 9))
+                Assert.True(GDITextRenderer.MeasureText("Documents", font, TextRenderingHint.SystemDefault).Width >
+                    GDITextRenderer.MeasureText("D", font, TextRenderingHint.SystemDefault).Width);
         }
     }
 }

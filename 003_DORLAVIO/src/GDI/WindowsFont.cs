@@ -10,6 +10,7 @@ namespace DORLAVIO.GDI {
 	public sealed class WindowsFont : MarshalByRefObject, IDisposable {
 		private IntPtr	hFont;
 		private int		height;
+		private Font	font;
 
 		public WindowsFont(string faceName, float size, FontStyle style) {
 			using (Font font = new Font(faceName, size, style, GraphicsUnit.Point)) {
@@ -22,6 +23,8 @@ namespace DORLAVIO.GDI {
 
 		private void Create(string faceName, float size, FontStyle style, byte charSet, int quality, int height) {
 			this.height = height;
+			if (DeviceContext.GdiGivesNoDC)
+				font = new Font(faceName, size, style, GraphicsUnit.Point, charSet);
 			// The cell height in pixels is given negative, so GDI matches the character height.
 			IntNativeMethods.LOGFONT lf = new IntNativeMethods.LOGFONT();
 			lf.lfHeight = -(int)Math.Round(size * WindowsGraphicsCacheManager.MeasurementGraphics.DeviceContext.Dpi.Height / 72f);
@@ -70,10 +73,22 @@ namespace DORLAVIO.GDI {
 				IntSafeNativeMethods.DeleteObject(new HandleRef(this, hFont));
 				hFont = IntPtr.Zero;
 			}
+			if (font != null) {
+				font.Dispose();
+				font = null;
+			}
 		}
 
 		public IntPtr Hfont {
 			get { return hFont; }
+		}
+
+		/// <summary>
+		/// The GDI+ font of the same face, size and style, which WindowsGraphics draws and measures
+		/// text with where GDI gives no device contexts; null where GDI works.
+		/// </summary>
+		public Font Font {
+			get { return font; }
 		}
 
 		/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using DORLAVIO.Forms;
 
 namespace DORLAVIO.GDI {
 	/// <summary>
@@ -16,8 +17,9 @@ namespace DORLAVIO.GDI {
 
 	/// <summary>
 	/// Draws with GDI on a DeviceContext: shapes with WindowsPen and WindowsBrush, text with
-	/// WindowsFont, images and icons. A graphics made by FromHwnd gives its window DC back on
-	/// Dispose; one made by CreateMeasurementWindowsGraphics deletes its memory DC.
+	/// WindowsFont, images and icons. Where GDI gives no device contexts it measures text with
+	/// GDI+. A graphics made by FromHwnd gives its window DC back on Dispose; one made by
+	/// CreateMeasurementWindowsGraphics deletes its memory DC.
 	/// </summary>
 	public sealed class WindowsGraphics : MarshalByRefObject, IDeviceContext {
 		private DeviceContext	dc;
@@ -234,6 +236,8 @@ namespace DORLAVIO.GDI {
 			IntNativeMethods.SIZE size = new IntNativeMethods.SIZE();
 			if (string.IsNullOrEmpty(text))
 				return Size.Empty;
+			if (DeviceContext.GdiGivesNoDC)
+				return MeasureString(text, font, new Size(int.MaxValue, int.MaxValue), IntTextFormatFlags.SingleLine);
 			IntPtr oldFont = dc.SelectObject(font.Hfont, GdiObjectType.Font);
 			try {
 				IntSafeNativeMethods.GetTextExtentPoint32(Hdc, text, text.Length, ref size);
@@ -250,6 +254,10 @@ namespace DORLAVIO.GDI {
 			if (string.IsNullOrEmpty(text))
 				return Size.Empty;
 			IntNativeMethods.DRAWTEXTPARAMS dtp = GetTextMargins(font);
+			if (DeviceContext.GdiGivesNoDC) {
+				Size size = MeasureString(text, font, new Size(Math.Max(0, proposedSize.Width - dtp.iLeftMargin - dtp.iRightMargin), proposedSize.Height), flags);
+				return new Size(size.Width + dtp.iLeftMargin + dtp.iRightMargin, size.Height);
+			}
 			IntNativeMethods.RECT rc = new IntNativeMethods.RECT(new Rectangle(Point.Empty, proposedSize));
 			IntPtr oldFont = dc.SelectObject(font.Hfont, GdiObjectType.Font);
 			try {
@@ -258,6 +266,30 @@ namespace DORLAVIO.GDI {
 				dc.SelectObject(oldFont, GdiObjectType.Font);
 			}
 			return new Size(rc.right - rc.left + dtp.iLeftMargin + dtp.iRightMargin, rc.bottom - rc.top);
+		}
+
+		/// <summary>
+		/// Where GDI gives no device contexts: the size of the text laid out by GDI+ as DrawText
+		/// draws it there, without margins, on the DC's Graphics or else on a measurement Graphics.
+		/// </summary>
+		private Size MeasureString(string text, WindowsFont font, Size proposedSize, IntTextFormatFlags flags) {
+			Graphics g = dc.Graphics ?? GPTextRenderer.CreateMeasurementGraphics();
+			try {
+				using (StringFormat format = GPTextRenderer.TextFormatToStringFormat((TextFormatFlags)flags))
+					return Size.Ceiling(g.MeasureString(SingleLineText(text, flags), font.Font, proposedSize, format));
+			} finally {
+				if (g != dc.Graphics)
+					g.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// DrawText keeps single-line text on one line: its line breaks break nothing.
+		/// </summary>
+		private static string SingleLineText(string text, IntTextFormatFlags flags) {
+			if ((flags & IntTextFormatFlags.SingleLine) == 0)
+				return text;
+			return text.Replace("\r\n", " ").Replace('\r', ' ').Replace('\n', ' ');
 		}
 
 		/// <summary>
