@@ -89,6 +89,25 @@ namespace Syromex.Tests
         }
 
         [Fact]
+        public void WindowsGraphicsOnAGraphicsFillsInTheBrushsColourWithinTheRectangle()
+        {
+            using (var target = new Bitmap(10, 10, PixelFormat.Format32bppArgb))
+            using (Graphics g = Graphics.FromImage(target))
+            {
+                g.Clear(Color.White);
+                using (DeviceContext dc = DeviceContext.FromGraphics(g))
+                using (WindowsGraphics wg = WindowsGraphics.FromDeviceContext(dc))
+                using (var brush = new WindowsSolidBrush(dc, Color.Red))
+                    wg.FillRectangle(brush, new Rectangle(2, 3, 4, 5));
+                g.Flush();
+                Assert.Equal(Color.Red.ToArgb(), target.GetPixel(2, 3).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), target.GetPixel(5, 7).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), target.GetPixel(6, 7).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), target.GetPixel(5, 8).ToArgb());
+            }
+        }
+
+        [Fact]
         public void MeasuredTextIsNotEmpty()
         {
             // A measure that misses the text still holds its margins, the same for any text.

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DORLAVIO.Forms;
@@ -17,8 +18,9 @@ namespace DORLAVIO.GDI {
 
 	/// <summary>
 	/// Draws with GDI on a DeviceContext: shapes with WindowsPen and WindowsBrush, text with
-	/// WindowsFont, images and icons. Where GDI gives no device contexts it measures text with
-	/// GDI+. A graphics made by FromHwnd gives its window DC back on Dispose; one made by
+	/// WindowsFont, images and icons. Where GDI gives no device contexts it draws with the DC's
+	/// GDI+ Graphics instead (in the pen's and brush's colour, the pen's width), and measures text
+	/// with GDI+. A graphics made by FromHwnd gives its window DC back on Dispose; one made by
 	/// CreateMeasurementWindowsGraphics deletes its memory DC.
 	/// </summary>
 	public sealed class WindowsGraphics : MarshalByRefObject, IDeviceContext {
@@ -102,6 +104,11 @@ namespace DORLAVIO.GDI {
 		}
 
 		public void FillRectangle(WindowsBrush brush, Rectangle rect) {
+			if (dc.Graphics != null) {
+				using (Brush b = new SolidBrush(brush.Color))
+					dc.Graphics.FillRectangle(b, rect);
+				return;
+			}
 			IntNativeMethods.RECT rc = new IntNativeMethods.RECT(rect);
 			IntSafeNativeMethods.FillRect(Hdc, ref rc, new HandleRef(brush, brush.Handle));
 		}
@@ -111,19 +118,23 @@ namespace DORLAVIO.GDI {
 		/// covers exactly rect (a GDI+ outline of the same rect is one pixel wider and taller).
 		/// </summary>
 		public void DrawRectangle(WindowsPen pen, Rectangle rect) {
-			DrawShape(pen, null, () => IntSafeNativeMethods.Rectangle(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom));
+			DrawShape(pen, null, () => IntSafeNativeMethods.Rectangle(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom),
+				path => path.AddRectangle(new Rectangle(rect.X, rect.Y, rect.Width - 1, rect.Height - 1)));
 		}
 
 		public void FillRoundRectangle(WindowsBrush brush, Rectangle rect, int width, int height) {
-			DrawShape(null, brush, () => IntSafeNativeMethods.RoundRect(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, width, height));
+			DrawShape(null, brush, () => IntSafeNativeMethods.RoundRect(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, width, height),
+				path => AddRoundRectangle(path, rect, width, height));
 		}
 
 		public void DrawRoundRectangle(WindowsPen pen, Rectangle rect, int width, int height) {
-			DrawShape(pen, null, () => IntSafeNativeMethods.RoundRect(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, width, height));
+			DrawShape(pen, null, () => IntSafeNativeMethods.RoundRect(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, width, height),
+				path => AddRoundRectangle(path, rect, width, height));
 		}
 
 		public void DrawAndFillEllipse(WindowsPen pen, WindowsBrush brush, Rectangle rect) {
-			DrawShape(pen, brush, () => IntSafeNativeMethods.Ellipse(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom));
+			DrawShape(pen, brush, () => IntSafeNativeMethods.Ellipse(Hdc, rect.Left, rect.Top, rect.Right, rect.Bottom),
+				path => path.AddEllipse(rect.X, rect.Y, rect.Width - 1, rect.Height - 1));
 		}
 
 		public void DrawAndFillPolygon(WindowsPen pen, WindowsBrush brush, Point[] points) {
@@ -132,11 +143,12 @@ namespace DORLAVIO.GDI {
 				pts[i].x = points[i].X;
 				pts[i].y = points[i].Y;
 			}
-			DrawShape(pen, brush, () => IntSafeNativeMethods.Polygon(Hdc, pts, pts.Length));
+			DrawShape(pen, brush, () => IntSafeNativeMethods.Polygon(Hdc, pts, pts.Length), path => path.AddPolygon(points));
 		}
 
 		public void DrawPolyline(WindowsPen pen, IntNativeMethods._POINT[] points) {
-			DrawShape(pen, null, () => IntSafeNativeMethods.Polyline(Hdc, points, points.Length));
+			DrawShape(pen, null, () => IntSafeNativeMethods.Polyline(Hdc, points, points.Length),
+				path => path.AddLines(Array.ConvertAll(points, p => new Point(p.x, p.y))));
 		}
 
 		public void DrawLine(WindowsPen pen, Point p1, Point p2) {
@@ -147,14 +159,29 @@ namespace DORLAVIO.GDI {
 			DrawShape(pen, null, () => {
 				IntSafeNativeMethods.MoveToEx(Hdc, x1, y1, IntPtr.Zero);
 				IntSafeNativeMethods.LineTo(Hdc, x2, y2);
-			});
+			}, path => path.AddLine(x1, y1, x2, y2));
 		}
 
 		/// <summary>
 		/// Selects the pen and the brush (or the stock null pen or brush for a missing one), draws,
-		/// and selects the previous ones back.
+		/// and selects the previous ones back. Where the DC has a Graphics, the shape that addShape
+		/// makes is filled and outlined with it instead.
 		/// </summary>
-		private void DrawShape(WindowsPen pen, WindowsBrush brush, Action draw) {
+		private void DrawShape(WindowsPen pen, WindowsBrush brush, Action draw, Action<GraphicsPath> addShape) {
+			if (dc.Graphics != null) {
+				using (GraphicsPath path = new GraphicsPath()) {
+					addShape(path);
+					if (brush != null) {
+						using (Brush b = new SolidBrush(brush.Color))
+							dc.Graphics.FillPath(b, path);
+					}
+					if (pen != null) {
+						using (Pen p = new Pen(pen.Color, Math.Max(1, pen.Width)))
+							dc.Graphics.DrawPath(p, path);
+					}
+				}
+				return;
+			}
 			IntPtr hPen = pen != null ? pen.HPen : IntSafeNativeMethods.GetStockObject(IntNativeMethods.NULL_PEN);
 			IntPtr hBrush = brush != null ? brush.Handle : IntSafeNativeMethods.GetStockObject(IntNativeMethods.NULL_BRUSH);
 			IntPtr oldPen = dc.SelectObject(hPen, GdiObjectType.Pen);
@@ -167,12 +194,34 @@ namespace DORLAVIO.GDI {
 			}
 		}
 
+		/// <summary>
+		/// The rounded rectangle RoundRect draws: rect less its right and bottom edges, with corner
+		/// ellipses width by height.
+		/// </summary>
+		private static void AddRoundRectangle(GraphicsPath path, Rectangle rect, int width, int height) {
+			int w = Math.Max(1, Math.Min(width, rect.Width - 1));
+			int h = Math.Max(1, Math.Min(height, rect.Height - 1));
+			path.AddArc(rect.Left, rect.Top, w, h, 180, 90);
+			path.AddArc(rect.Right - 1 - w, rect.Top, w, h, 270, 90);
+			path.AddArc(rect.Right - 1 - w, rect.Bottom - 1 - h, w, h, 0, 90);
+			path.AddArc(rect.Left, rect.Bottom - 1 - h, w, h, 90, 90);
+			path.CloseFigure();
+		}
+
 		public void DrawFocusRectangle(Rectangle rect) {
+			if (dc.Graphics != null) {
+				ControlPaint.DrawFocusRectangle(dc.Graphics, rect);
+				return;
+			}
 			IntNativeMethods.RECT rc = new IntNativeMethods.RECT(rect);
 			IntSafeNativeMethods.DrawFocusRect(Hdc, ref rc);
 		}
 
 		public void DrawIcon(Icon icon, Rectangle rect) {
+			if (dc.Graphics != null) {
+				dc.Graphics.DrawIcon(icon, rect);
+				return;
+			}
 			IntSafeNativeMethods.DrawIconEx(Hdc, rect.X, rect.Y, new HandleRef(icon, icon.Handle), rect.Width, rect.Height,
 				0, new HandleRef(null, IntPtr.Zero), IntNativeMethods.DI_NORMAL);
 		}
@@ -203,9 +252,15 @@ namespace DORLAVIO.GDI {
 
 		/// <summary>
 		/// ImageList_DrawEx: backColor and foreColor are COLORREFs or CLR_* values, style the ILD_*
-		/// flags (ILD_BLEND25 2, ILD_BLEND50 4 blend the image with foreColor).
+		/// flags (ILD_BLEND25 2, ILD_BLEND50 4 blend the image with foreColor). Where the DC has a
+		/// Graphics, the list's image is drawn with it as it is.
 		/// </summary>
 		public void DrawImageList(ImageList imageList, Rectangle rect, int index, int backColor, int foreColor, int style) {
+			if (dc.Graphics != null) {
+				imageList.Draw(dc.Graphics, rect.X, rect.Y, rect.Width != 0 ? rect.Width : imageList.ImageSize.Width,
+					rect.Height != 0 ? rect.Height : imageList.ImageSize.Height, index);
+				return;
+			}
 			IntSafeNativeMethods.ImageList_DrawEx(new HandleRef(imageList, imageList.Handle), index, Hdc,
 				rect.X, rect.Y, rect.Width, rect.Height, backColor, foreColor, style);
 		}
@@ -294,12 +349,20 @@ namespace DORLAVIO.GDI {
 
 		/// <summary>
 		/// Draws text in bounds with a transparent background. DrawText centres or bottom-aligns
-		/// only single-line text, so other text is moved down by measuring it first.
+		/// only single-line text, so other text is moved down by measuring it first. Where the DC
+		/// has a Graphics, the text is drawn with it inside the margins, laid out as the flags say.
 		/// </summary>
 		public void DrawText(string text, WindowsFont font, Rectangle bounds, Color foreColor, IntTextFormatFlags flags) {
 			if (string.IsNullOrEmpty(text))
 				return;
 			IntNativeMethods.DRAWTEXTPARAMS dtp = GetTextMargins(font);
+			if (dc.Graphics != null) {
+				RectangleF layout = new RectangleF(bounds.X + dtp.iLeftMargin, bounds.Y, bounds.Width - dtp.iLeftMargin - dtp.iRightMargin, bounds.Height);
+				using (StringFormat format = GPTextRenderer.TextFormatToStringFormat((TextFormatFlags)flags))
+				using (Brush brush = new SolidBrush(foreColor))
+					dc.Graphics.DrawString(SingleLineText(text, flags), font.Font, brush, layout, format);
+				return;
+			}
 			if ((flags & IntTextFormatFlags.SingleLine) == 0 &&
 				(flags & (IntTextFormatFlags.VerticalCenter | IntTextFormatFlags.Bottom)) != 0) {
 				int textHeight = MeasureText(text, font, new Size(bounds.Width, int.MaxValue), flags).Height;

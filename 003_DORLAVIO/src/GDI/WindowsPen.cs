@@ -43,6 +43,14 @@ namespace DORLAVIO.GDI {
 			}
 		}
 
+		public Color Color {
+			get { return color; }
+		}
+
+		public int Width {
+			get { return width; }
+		}
+
 		public IntPtr HPen {
 			get {
 				if (nativeHandle == IntPtr.Zero)
