@@ -122,7 +122,7 @@ namespace DORLAVIO.Ctrls
 
         private static void DrawTicks(DeviceContext dc, Rectangle[] ticks, Color color)
         {
-            using (WindowsGraphics wg = WindowsGraphics.FromHdc(dc.Hdc))
+            using (WindowsGraphics wg = WindowsGraphics.FromDeviceContext(dc))
             using (WindowsSolidBrush brush = new WindowsSolidBrush(dc, color))
             {
                 foreach (Rectangle tick in ticks)
