@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Drawing.Text;
 using System.Runtime.InteropServices;
 using DORLAVIO.Forms;
 using DORLAVIO.GDI;
@@ -85,6 +86,34 @@ namespace Syromex.Tests
                 Assert.Equal(Color.FromArgb(255, 255, 0, 0), target.GetPixel(15, 10));
                 Assert.Equal(0, target.GetPixel(5, 0).A);
             }
+        }
+
+        [Fact]
+        public void WindowsGraphicsOnAGraphicsFillsInTheBrushsColourWithinTheRectangle()
+        {
+            using (var target = new Bitmap(10, 10, PixelFormat.Format32bppArgb))
+            using (Graphics g = Graphics.FromImage(target))
+            {
+                g.Clear(Color.White);
+                using (DeviceContext dc = DeviceContext.FromGraphics(g))
+                using (WindowsGraphics wg = WindowsGraphics.FromDeviceContext(dc))
+                using (var brush = new WindowsSolidBrush(dc, Color.Red))
+                    wg.FillRectangle(brush, new Rectangle(2, 3, 4, 5));
+                g.Flush();
+                Assert.Equal(Color.Red.ToArgb(), target.GetPixel(2, 3).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), target.GetPixel(5, 7).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), target.GetPixel(6, 7).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), target.GetPixel(5, 8).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void MeasuredTextIsNotEmpty()
+        {
+            // A measure that misses the text still holds its margins, the same for any text.
+            using (var font = new Font(FontFamily.GenericSansSerif, 9))
+                Assert.True(GDITextRenderer.MeasureText("Documents", font, TextRenderingHint.SystemDefault).Width >
+                    GDITextRenderer.MeasureText("D", font, TextRenderingHint.SystemDefault).Width);
         }
     }
 }
