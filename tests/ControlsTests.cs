@@ -55,6 +55,31 @@ namespace Syromex.Tests
         }
 
         [Fact]
+        public void AfterAColourIsPickedFromThePaletteTheFocusIsBackOnThePicker()
+        {
+            var picker = new GColorPicker { Location = new Point(10, 10) };
+            using (var form = TestHostForm.ShowWith(picker))
+            {
+                form.Click(20, 20);
+                Assert.True(picker.DroppedDown);
+
+                // Click a colour of the palette's second row in its drop-down window.
+                Form dropDown = null;
+                foreach (Form f in Application.OpenForms)
+                    if (f is GDropDownForm && f.Visible)
+                        dropDown = f;
+                MethodInfo wndProc = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+                foreach (int msg in new[] { 0x0200, 0x0201, 0x0202 }) // WM_MOUSEMOVE, WM_LBUTTONDOWN, WM_LBUTTONUP
+                    wndProc.Invoke(dropDown, new object[] { Message.Create(dropDown.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((82 << 16) | 30)) });
+                Application.DoEvents();
+
+                Assert.False(picker.DroppedDown);
+                Assert.True(form.Focused);
+                Assert.True(picker.Focused);
+            }
+        }
+
+        [Fact]
         public void ClickingACheckBoxTogglesItsCheckState()
         {
             var box = new GCheckBox { Text = "Remember", Bounds = new Rectangle(10, 10, 120, 22) };

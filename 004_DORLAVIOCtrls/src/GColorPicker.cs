@@ -490,8 +490,9 @@ namespace DORLAVIO.Ctrls
                     // drop-down reach the palette.
                     colorPanel.Font = Font;
                     popupWnd.Opacity = Opacity;
-                    // Opens directly below the control, in screen coordinates.
-                    popupWnd.Show (PointToScreen (new Point (0, Height)));
+                    // Opens directly below the control, in screen coordinates, as the control's
+                    // drop-down: it gives the focus back to the control when it closes.
+                    popupWnd.Show (this, PointToScreen (new Point (0, Height)));
                 } else
                     popupWnd.Hide ();
             }
