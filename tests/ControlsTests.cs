@@ -58,6 +58,9 @@ namespace Syromex.Tests
         public void AfterAColourIsPickedFromThePaletteTheFocusIsBackOnThePicker()
         {
             var picker = new GColorPicker { Location = new Point(10, 10) };
+            var notices = new List<string>();
+            picker.GotFocus += (s, e) => notices.Add("got");
+            picker.LostFocus += (s, e) => notices.Add("lost");
             using (var form = TestHostForm.ShowWith(picker))
             {
                 form.Click(20, 20);
@@ -76,6 +79,7 @@ namespace Syromex.Tests
                 Assert.False(picker.DroppedDown);
                 Assert.True(form.Focused);
                 Assert.True(picker.Focused);
+                Assert.Equal("got", notices[notices.Count - 1]);
             }
         }
 

@@ -445,11 +445,15 @@ namespace DORLAVIO.Ctrls
                                     base.SetVisibleCore(visible);
                                     // The drop-down is never meant to hold the focus; where showing
                                     // gave it the focus anyway (Mono's Form.Show does), the focus
-                                    // goes back to the window it was opened from, or keys and the
-                                    // mouse wheel would keep going to the hidden drop-down.
+                                    // goes back to the control it was opened from and its window, or
+                                    // keys and the mouse wheel would keep going to the hidden
+                                    // drop-down. The control comes first, while its window is still
+                                    // without the focus: selecting it then tells it again that it has
+                                    // the focus, which its window told it that it lost.
                                     Control sourceWindow = this.sourceControl != null ? this.sourceControl.TopContainer as Control : null;
                                     if (this.Focused && sourceWindow != null)
                                     {
+                                        this.sourceControl.Focus();
                                         sourceWindow.Focus();
                                     }
                                     if (this.ownerDropDown != null)
