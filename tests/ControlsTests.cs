@@ -24,6 +24,22 @@ namespace Syromex.Tests
             }
         }
 
+        /// <summary>
+        /// Clicks the open drop-down window at (x, y) of its client area; it closes after the click,
+        /// posted to the message queue.
+        /// </summary>
+        static void ClickOpenDropDown(int x, int y)
+        {
+            Form dropDown = null;
+            foreach (Form f in Application.OpenForms)
+                if (f is GDropDownForm && f.Visible)
+                    dropDown = f;
+            MethodInfo wndProc = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (int msg in new[] { 0x0200, 0x0201, 0x0202 }) // WM_MOUSEMOVE, WM_LBUTTONDOWN, WM_LBUTTONUP
+                wndProc.Invoke(dropDown, new object[] { Message.Create(dropDown.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((y << 16) | x)) });
+            Application.DoEvents();
+        }
+
         [Fact]
         public void PickingAComboItemRaisesSelectedIndexChangedWithItsIndex()
         {
@@ -37,16 +53,7 @@ namespace Syromex.Tests
                 Assert.True(combo.DroppedDown);
 
                 // The list opens in a drop-down window of its own; click its third row there.
-                Form dropDown = null;
-                foreach (Form f in Application.OpenForms)
-                    if (f is GDropDownForm && f.Visible)
-                        dropDown = f;
-                MethodInfo wndProc = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
-                int y = combo.ItemHeight * 2 + combo.ItemHeight / 2 + 1;
-                foreach (int msg in new[] { 0x0200, 0x0201, 0x0202 }) // WM_MOUSEMOVE, WM_LBUTTONDOWN, WM_LBUTTONUP
-                    wndProc.Invoke(dropDown, new object[] { Message.Create(dropDown.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((y << 16) | 20)) });
-                // The list closes after the click, posted to the message queue.
-                Application.DoEvents();
+                ClickOpenDropDown(20, combo.ItemHeight * 2 + combo.ItemHeight / 2 + 1);
 
                 Assert.Equal(new[] { 2 }, picked.ToArray());
                 Assert.Equal("Cherry", combo.Text);
@@ -67,14 +74,7 @@ namespace Syromex.Tests
                 Assert.True(picker.DroppedDown);
 
                 // Click a colour of the palette's second row in its drop-down window.
-                Form dropDown = null;
-                foreach (Form f in Application.OpenForms)
-                    if (f is GDropDownForm && f.Visible)
-                        dropDown = f;
-                MethodInfo wndProc = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
-                foreach (int msg in new[] { 0x0200, 0x0201, 0x0202 }) // WM_MOUSEMOVE, WM_LBUTTONDOWN, WM_LBUTTONUP
-                    wndProc.Invoke(dropDown, new object[] { Message.Create(dropDown.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((82 << 16) | 30)) });
-                Application.DoEvents();
+                ClickOpenDropDown(30, 82);
 
                 Assert.False(picker.DroppedDown);
                 Assert.True(form.Focused);
