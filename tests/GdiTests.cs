@@ -108,6 +108,31 @@ namespace Syromex.Tests
         }
 
         [Fact]
+        public void AButtonDrawnThroughDrawFrameControlOnADCOverAGraphicsMarksOnlyItsRectangle()
+        {
+            using (var target = new Bitmap(20, 20, PixelFormat.Format32bppArgb))
+            using (Graphics g = Graphics.FromImage(target))
+            {
+                g.Clear(Color.Transparent);
+                using (DeviceContext dc = DeviceContext.FromGraphics(g))
+                {
+                    Win32NativeMethods.RECT rect = Win32NativeMethods.RECT.FromXYWH(4, 5, 10, 8);
+                    Assert.True(Win32NativeMethods.DrawFrameControl(new HandleRef(null, dc.Hdc), ref rect, IntNativeMethods.DFC_BUTTON, IntNativeMethods.DFCS_BUTTONPUSH));
+                }
+                g.Flush();
+                int inside = 0;
+                for (int y = 0; y < 20; y++)
+                    for (int x = 0; x < 20; x++)
+                        if (target.GetPixel(x, y).A != 0)
+                        {
+                            Assert.True(x >= 4 && x < 14 && y >= 5 && y < 13, "marked outside at " + x + "," + y);
+                            inside++;
+                        }
+                Assert.True(inside > 0);
+            }
+        }
+
+        [Fact]
         public void MeasuredTextIsNotEmpty()
         {
             // A measure that misses the text still holds its margins, the same for any text.

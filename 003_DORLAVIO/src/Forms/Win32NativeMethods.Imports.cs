@@ -1,6 +1,9 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using DORLAVIO.GDI;
 using Microsoft.Win32.SafeHandles;
 
 namespace DORLAVIO.Forms
@@ -157,14 +160,55 @@ namespace DORLAVIO.Forms
         [DllImport("user32.dll")]
         public static extern bool ScrollWindowEx(HandleRef hWnd, int dx, int dy, COMRECT prcScroll, COMRECT prcClip, IntPtr hrgnUpdate, COMRECT prcUpdate, int flags);
 
-        [DllImport("user32.dll")]
-        public static extern bool DrawEdge(HandleRef hDC, ref RECT rect, int edge, int flags);
+        [DllImport("user32.dll", EntryPoint = "DrawEdge")]
+        private static extern bool DrawEdgeNative(HandleRef hDC, ref RECT rect, int edge, int flags);
+
+        /// <summary>
+        /// DrawEdge. Where the DC draws through a GDI+ Graphics (GDI gives no DCs), the edge is
+        /// drawn on it by ControlPaint: the edge and side bits are Border3DStyle's and Border3DSide's.
+        /// </summary>
+        public static bool DrawEdge(HandleRef hDC, ref RECT rect, int edge, int flags)
+        {
+            Graphics g = DeviceContext.GraphicsOf(hDC);
+            if (g == null)
+                return DrawEdgeNative(hDC, ref rect, edge, flags);
+            ControlPaint.DrawBorder3D(g, rect.ToRectangle(), (Border3DStyle)edge, (Border3DSide)(flags & (int)Border3DSide.All));
+            return true;
+        }
 
         [DllImport("user32.dll")]
         public static extern bool DrawFocusRect(HandleRef hDC, ref RECT rect);
 
-        [DllImport("user32.dll")]
-        public static extern bool DrawFrameControl(HandleRef hDC, ref RECT rect, int type, int state);
+        [DllImport("user32.dll", EntryPoint = "DrawFrameControl")]
+        private static extern bool DrawFrameControlNative(HandleRef hDC, ref RECT rect, int type, int state);
+
+        /// <summary>
+        /// DrawFrameControl. Where the DC draws through a GDI+ Graphics (GDI gives no DCs), the
+        /// button or scroll button is drawn on it by ControlPaint: the DFCS state bits inactive,
+        /// pushed, checked and flat are ButtonState's, and a scroll part is a ScrollButton.
+        /// </summary>
+        public static bool DrawFrameControl(HandleRef hDC, ref RECT rect, int type, int state)
+        {
+            Graphics g = DeviceContext.GraphicsOf(hDC);
+            if (g == null)
+                return DrawFrameControlNative(hDC, ref rect, type, state);
+            Rectangle r = rect.ToRectangle();
+            ButtonState buttonState = (ButtonState)(state & (int)ButtonState.All);
+            int part = state & 0xFF;
+            if (type == (int)DFC.DFC_SCROLL)
+                ControlPaint.DrawScrollButton(g, r, (ScrollButton)part, buttonState);
+            else if (type != IntNativeMethods.DFC_BUTTON)
+                return false;
+            else if (part == IntNativeMethods.DFCS_BUTTONPUSH)
+                ControlPaint.DrawButton(g, r, buttonState);
+            else if (part == IntNativeMethods.DFCS_BUTTONRADIO)
+                ControlPaint.DrawRadioButton(g, r, buttonState);
+            else if (part == IntNativeMethods.DFCS_BUTTON3STATE)
+                ControlPaint.DrawMixedCheckBox(g, r, buttonState);
+            else
+                ControlPaint.DrawCheckBox(g, r, buttonState);
+            return true;
+        }
 
         [DllImport("user32.dll")]
         public static extern int GetSysColor(int nIndex);

@@ -50,7 +50,7 @@ namespace DORLAVIO.GDI {
 		/// The Graphics of the DC given by handle (its wrapper, or a DC with a Graphics known by that
 		/// handle), or null.
 		/// </summary>
-		private static Graphics GraphicsOf(HandleRef dc) {
+		internal static Graphics GraphicsOf(HandleRef dc) {
 			DeviceContext wrapper = dc.Wrapper as DeviceContext;
 			if (wrapper != null && wrapper.graphics != null)
 				return wrapper.graphics;
