@@ -20,8 +20,11 @@ namespace Syromex.Tests
             string oldLang = configs.LangId, oldFolder = configs.SaveFolder;
             bool oldOpen = configs.OpenFolder;
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             try
             {
+                // The settings are saved into a folder of the test's own, not the user's.
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
                 WhenShown<OptionForm>(form =>
                 {
                     Field<GEdit>(form, "edtPath").Text = folder;
@@ -50,7 +53,7 @@ namespace Syromex.Tests
                 configs.LangId = oldLang;
                 configs.SaveFolder = oldFolder;
                 configs.OpenFolder = oldOpen;
-                Configs.Save();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
                 ML.LoadLangResById(oldLang);
                 mainForm.Dispose();
                 Global.MainForm = null;
