@@ -106,23 +106,42 @@ namespace Syromex.Tests
             return n;
         }
 
+        /// <summary>Paints the form's controls on a white image of its client size.</summary>
+        static Bitmap PaintOnWhite(TestHostForm form)
+        {
+            var image = new Bitmap(400, 300);
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                g.Clear(Color.White);
+                using (var args = new SkinPaintEventArgs(g, new Rectangle(0, 0, 400, 300)))
+                    form.PaintControl(args, form.ClientRectangle, form.ClientRectangle);
+            }
+            return image;
+        }
+
         [Fact]
         public void HostedControlsPaintInsideTheirBounds()
         {
             var opaque = new GLabel { Text = "WWWW", ForeColor = Color.Black, Bounds = new Rectangle(200, 40, 100, 24) };
             var half = new GLabel { Text = "WWWW", ForeColor = Color.Black, Bounds = new Rectangle(200, 160, 100, 24), Opacity = 0.5 };
             using (var form = TestHostForm.ShowWith(opaque, half))
-            using (var image = new Bitmap(400, 300))
+            using (Bitmap image = PaintOnWhite(form))
             {
-                using (Graphics g = Graphics.FromImage(image))
-                {
-                    g.Clear(Color.White);
-                    using (var args = new SkinPaintEventArgs(g, new Rectangle(0, 0, 400, 300)))
-                        form.PaintControl(args, form.ClientRectangle, form.ClientRectangle);
-                }
                 Assert.True(DarkPixels(image, opaque.Bounds) > 0);
                 Assert.True(DarkPixels(image, half.Bounds) > 0);
                 Assert.Equal(0, DarkPixels(image, new Rectangle(0, 0, 190, 300)));
+            }
+        }
+
+        [Fact]
+        public void AButtonDrawsItsTextInTheMiddleNotAtItsTopLeft()
+        {
+            var button = new GButton { Text = "Action", ForeColor = Color.Black, Bounds = new Rectangle(100, 100, 200, 40) };
+            using (var form = TestHostForm.ShowWith(button))
+            using (Bitmap image = PaintOnWhite(form))
+            {
+                Assert.Equal(0, DarkPixels(image, new Rectangle(105, 105, 50, 30)));
+                Assert.True(DarkPixels(image, new Rectangle(170, 105, 60, 30)) > 0);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace DORLAVIO.Ctrls
         private DialogResult dialogResult;
         private static readonly object EVENT_CHECKEDCHANGED = new object();
         internal GControlSkinHelper backgroundPart;
-        private TextGlyphRelation textGlyphRelation;
+        private TextGlyphRelation textGlyphRelation = TextGlyphRelation.TextBeforeGlyph;
         private GControlSkinHelper glyphPart;
         private short groupIndex;
         private GButtonStates states;

@@ -39,7 +39,7 @@ public class GCheckBox : GControl, Engine.ISkinControl
 		WordWrap = 0x10,
 		NoShiftHandle = 0x20
 	}
-	private global::DORLAVIO.Forms.TextGlyphRelation textGlyphRelation;
+	private global::DORLAVIO.Forms.TextGlyphRelation textGlyphRelation = global::DORLAVIO.Forms.TextGlyphRelation.TextBeforeImage;
 	private ContentAlignment contentLayout = ContentAlignment.MiddleLeft;
 	private DORLAVIO.Forms.TextEffect textEffect;
 	private GControlSkinHelper skinPart;
