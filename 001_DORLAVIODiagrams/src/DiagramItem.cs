@@ -1878,7 +1878,7 @@ namespace DORLAVIO.Diagrams
                 bufferGraphics.Transform = globel;
             }
 
-            bufferGraphics.ScaleTransform(zoom, zoom);
+            bufferGraphics.ScaleTransform(zoom, zoom, System.Drawing.Drawing2D.MatrixOrder.Append);
             PaintTo(bufferGraphics, flags);
             return image;
         }
