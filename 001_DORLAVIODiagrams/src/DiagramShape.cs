@@ -40,7 +40,7 @@ namespace DORLAVIO.Diagrams
 
 			using(Pen pen = new Pen(ForeColor, 1F))
 			{
-				args.Graphics.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
+				args.Graphics.DrawRectangle(pen, rect.X, rect.Y, rect.Width - 1, rect.Height - 1);
 			}
 
 			// The base call runs after the shape is drawn, so anything it paints sits above the
@@ -70,7 +70,7 @@ namespace DORLAVIO.Diagrams
 
 			using(Pen pen = new Pen(ForeColor, 1F))
 			{
-				args.Graphics.DrawEllipse(pen, rect.X, rect.Y, rect.Width, rect.Height);
+				args.Graphics.DrawEllipse(pen, rect.X, rect.Y, rect.Width - 1, rect.Height - 1);
 			}
 
 			base.OnPaint(args);
