@@ -132,6 +132,8 @@ namespace DORLAVIO.Diagrams
 				Point pt = new Point(
 					Win32NativeMethods.Util.SignedLOWORD(m.LParam),
 					Win32NativeMethods.Util.SignedHIWORD(m.LParam));
+				if (m.Msg == WM_MOUSELAST)
+					pt = parent.PointToClient(pt);
 				GraphicObject ctrl;
 				if (capCtrl != null)
 				{
