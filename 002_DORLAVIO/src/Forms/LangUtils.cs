@@ -15,13 +15,13 @@ namespace DORLAVIO.Forms
 		const double SingleResolution = 9.999999999999999E-05;
 		
 		/// <summary>
-		/// An Epsilon of 0 means "pick one": the larger of the absolute tolerance 1E-16 and that
-		/// value scaled by the smaller magnitude, e.g. A=1E6, B=1E6+1E-11 gives epsilon 1E-10 and
+		/// An Epsilon of 0 means "pick one": the larger of the absolute tolerance 1E-12 and that
+		/// value scaled by the smaller magnitude, e.g. A=1E6, B=1E6+1E-7 gives epsilon 1E-6 and
 		/// counts as equal.
 		/// </summary>
 		public static bool SameValue(double A, double B, double Epsilon) {
 			if (Epsilon == 0)
-				Epsilon = Math.Max(Math.Min(Math.Abs(A), Math.Abs(B)) * ExtendedResolution, ExtendedResolution);
+				Epsilon = Math.Max(Math.Min(Math.Abs(A), Math.Abs(B)) * DoubleResolution, DoubleResolution);
 
 			if (A > B)
 				return ((A - B) <= Epsilon);

@@ -18,15 +18,15 @@ namespace DORLAVIO.Localization
 		private const double FloatEpsilon = 9.999999999999999E-05;
 
 		/// <summary>
-		/// A zero tolerance is replaced by a relative one, the smaller magnitude times 1E-16, with
-		/// a floor of 1E-16. For example, 1e6 against 1e6 gives a tolerance of about 1e-10. A NaN
+		/// A zero tolerance is replaced by a relative one, the smaller magnitude times 1E-12, with
+		/// a floor of 1E-12. For example, 1e6 against 1e6 gives a tolerance of about 1e-6. A NaN
 		/// operand makes every comparison false, so AreEqual returns false.
 		/// </summary>
 		public static bool AreEqual(double first, double second, double tolerance)
 		{
 			if (tolerance == 0.0)
 			{
-				tolerance = Math.Max(Math.Min(Math.Abs(first), Math.Abs(second)) * DoubleEpsilon, DoubleEpsilon);
+				tolerance = Math.Max(Math.Min(Math.Abs(first), Math.Abs(second)) * MediumEpsilon, MediumEpsilon);
 			}
 			if (first > second)
 			{

@@ -134,13 +134,13 @@ namespace DORLAVIO.Forms
 		}
 
 		/// <summary>
-		/// Epsilon 0 means the tolerance is scaled to the smaller magnitude, for example 1e-16 ×
-		/// min(|A|, |B|), and it is never below 1e-16.
+		/// Epsilon 0 means the tolerance is scaled to the smaller magnitude, for example 1e-12 ×
+		/// min(|A|, |B|), and it is never below 1e-12.
 		/// </summary>
 		public static bool SameValue(double A, double B, double Epsilon)
 		{
 			if (Epsilon == 0) {
-				Epsilon = Math.Max(Math.Min(Math.Abs(A), Math.Abs(B)) * ExtendedResolution, ExtendedResolution);
+				Epsilon = Math.Max(Math.Min(Math.Abs(A), Math.Abs(B)) * DoubleResolution, DoubleResolution);
 			}
 
 			if (A > B) {
