@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Diagnostics;
 using System.Security.Principal;
 
 namespace DORLAVIO.Forms
@@ -127,9 +128,21 @@ namespace DORLAVIO.Forms
 						break;
 				}
 
-				// OSBits comes from the same pointer size that is tested here, so 64 bits with a
-				// size of at most 4 can never hold, and IsWoW64 is always false.
-				IsWoW64 = (OSBits == OSBits.OS64Bits) && (Marshal.SizeOf(typeof(IntPtr)) <= 4);
+				// A 32-bit process may run under WoW64 on a 64-bit system; in that case the system
+				// is reported as 64 bits.
+				bool wow64 = false;
+				try
+				{
+					if (Marshal.SizeOf(typeof(IntPtr)) == 4 && !IsWow64Process(Process.GetCurrentProcess().Handle, out wow64))
+						wow64 = false;
+				}
+				catch (EntryPointNotFoundException)
+				{
+					wow64 = false;
+				}
+				IsWoW64 = wow64;
+				if (IsWoW64)
+					OSBits = OSBits.OS64Bits;
 			}
 		}
 
@@ -159,8 +172,9 @@ namespace DORLAVIO.Forms
             if (IsWindows)
             {
                 // RtlGetVersion reports the real kernel version, unlike Environment.OSVersion. If
-                // that call fails, os is set to null and the switch below throws.
-                GetOSVersionEx(out os);
+                // that call fails, Environment.OSVersion is used instead.
+                if (!GetOSVersionEx(out os))
+                    os = Environment.OSVersion;
             }
 
 			switch (os.Platform)
@@ -323,6 +337,9 @@ namespace DORLAVIO.Forms
 
         [DllImport(@"kernel32.dll", CallingConvention = CallingConvention.Winapi)]
         public static extern void GetNativeSystemInfo(ref SYSTEM_INFO lpSystemInfo);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool IsWow64Process(IntPtr hProcess, out bool wow64Process);
 
 		public static readonly FriendlyOSVersion OSVersion;
 		public static readonly FriendlyOSType OSType;
