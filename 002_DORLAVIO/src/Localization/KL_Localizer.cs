@@ -126,19 +126,19 @@ namespace DORLAVIO.Localization
                 return null;
             }
 
-            // The first lookup goes by the element type alone; the resource name is not used in
+            // The first lookup goes by the resource name alone; the element type is not used in
             // it.
             element = SelectElement(
                 string.Format(
                     KS_XPathStrings.ChooseNamed,
                     HAS_Strings.LocalizationElement,
                     HAS_Strings.ControlElement,
-                    elementType));
+                    resourceID));
             if (element != null) {
                 return element;
             }
 
-            // This typed lookup is used only when the lookup by type alone finds nothing.
+            // This typed lookup is used only when the lookup by name alone finds nothing.
             element = SelectElement(
                 string.Format(
                     KS_XPathStrings.ChooseControl, 
@@ -484,6 +484,7 @@ namespace DORLAVIO.Localization
             // here.
             if ((localizationElement == null) ||
                 !SH_XmlStrings.AreEqual(localizationElement.Name, HAS_Strings.LocalizationElement)) {
+                m_Document = null;
                 return false;
             }
 
@@ -694,14 +695,17 @@ namespace DORLAVIO.Localization
                 break;
             
             case TypeCode.SByte:
-            // Byte, SByte, Int16 and UInt16 are all converted to Int32. Reflection throws
-            // ArgumentException when the boxed Int32 does not match the property type.
+            // Byte, SByte, Int16 and UInt16 are all read as Int32 and then converted to the
+            // property's type code before being set.
             case TypeCode.Byte:
             case TypeCode.Int16:
             case TypeCode.UInt16:
             case TypeCode.Int32:
                 if (!string.IsNullOrEmpty(newValue)) {
-                    instancePropertyOrField.SetValue(controlInstance, SH_XmlStrings.ToInt32(newValue), null);
+                    instancePropertyOrField.SetValue(controlInstance,
+                        Convert.ChangeType(SH_XmlStrings.ToInt32(newValue),
+                            Type.GetTypeCode(instancePropertyOrField.PropertyType),
+                            CultureInfo.InvariantCulture), null);
                     return true;
                 }
                 break;
