@@ -288,7 +288,7 @@ public class LanguageItem
     /// <summary>
     /// A document that is already loaded short-circuits to true, so a second Load never re-reads
     /// the source. The stream takes priority over the package, and the package over the plain file.
-    /// If none of them applies, an empty document is left in place.
+    /// If none of them gives a language root, the document is dropped and a later Load tries again.
     /// </summary>
     public bool Load(Stream stream,bool preload)
     {
@@ -322,7 +322,7 @@ public class LanguageItem
             if (xmlDoc != null)
             {
                 XmlElement root = xmlDoc.DocumentElement;
-                if (SameText(root.Name,StrLanguageRootNodeName))
+                if (root != null && SameText(root.Name,StrLanguageRootNodeName))
                 {
                     id = GetXmlNodeAttribute(root,"Id");
                     name = GetXmlNodeAttribute(root,"Name");
@@ -370,6 +370,8 @@ public class LanguageItem
                     if (preload)
                         xmlDoc = null;
                 }
+                else
+                    xmlDoc = null;
             }
         }
         return res;
