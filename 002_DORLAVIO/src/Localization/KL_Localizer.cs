@@ -1451,11 +1451,11 @@ namespace DORLAVIO.Localization
                 m_OriginalName           = child.GetAttribute(HAS_Strings.OriginalNameAttribute);
                 m_LocalizedGenericFamily = child.GetAttribute(HAS_Strings.GenericFontAttribute);
                 m_LocalizedCustomFamily  = child.GetAttribute(HAS_Strings.CustomFontAttribute);
-                // TryParse uses the current culture. A missing or unreadable size gives 0 and its
+                // TryParse reads the invariant culture. A missing or unreadable size gives 0 and its
                 // result is ignored. With a reference size of 0, only a base font of size 0 would
                 // have its size replaced.
-                bool ret2  = float.TryParse(child.GetAttribute(HAS_Strings.OriginalSizeAttribute), out m_ReferenceSize);
-                bool ret = float.TryParse(child.GetAttribute(HAS_Strings.NewSizeAttribute), out m_Size);
+                bool ret2  = float.TryParse(child.GetAttribute(HAS_Strings.OriginalSizeAttribute), NumberStyles.Float, CultureInfo.InvariantCulture, out m_ReferenceSize);
+                bool ret = float.TryParse(child.GetAttribute(HAS_Strings.NewSizeAttribute), NumberStyles.Float, CultureInfo.InvariantCulture, out m_Size);
             } // YIN
 
             /// <summary>

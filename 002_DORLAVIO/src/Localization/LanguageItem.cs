@@ -1113,8 +1113,8 @@ public class LanguageItem
             from = node.GetAttribute("From");
             to = node.GetAttribute("To");
             failTo = node.GetAttribute("FailTo");
-            float.TryParse(node.GetAttribute("FromSize"),out fromSize);
-            float.TryParse(node.GetAttribute("ToSize"),out toSize);
+            float.TryParse(node.GetAttribute("FromSize"),NumberStyles.Float,CultureInfo.InvariantCulture,out fromSize);
+            float.TryParse(node.GetAttribute("ToSize"),NumberStyles.Float,CultureInfo.InvariantCulture,out toSize);
         }
 
         /// <summary>

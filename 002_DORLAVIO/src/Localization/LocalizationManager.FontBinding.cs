@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.Xml;
 
 namespace DORLAVIO.Localization
@@ -29,8 +30,8 @@ namespace DORLAVIO.Localization
 
                 // Unparseable sizes become 0. With SourceSize at 0, only 0-point fonts would
                 // match, so in practice the size is kept.
-                bool sourceValue = float.TryParse(element.GetAttribute("SourceSize"), out _sourceSize);
-                bool overrideValue = float.TryParse(element.GetAttribute("OverrideSize"), out _overrideSize);
+                bool sourceValue = float.TryParse(element.GetAttribute("SourceSize"), NumberStyles.Float, CultureInfo.InvariantCulture, out _sourceSize);
+                bool overrideValue = float.TryParse(element.GetAttribute("OverrideSize"), NumberStyles.Float, CultureInfo.InvariantCulture, out _overrideSize);
             }
 
             /// <summary>
