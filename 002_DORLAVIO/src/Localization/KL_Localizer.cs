@@ -788,8 +788,8 @@ namespace DORLAVIO.Localization
 
             instanceType = controlInstance.GetType();
 
-            // Fields are tried before properties. A field receives the raw string with no
-            // conversion, so a field of any other type throws on assignment.
+            // Fields are tried before properties. A field that is not a string receives the
+            // value converted to its type.
             fieldInfo = instanceType.GetField(fieldOrPropertyName, 
                                               BindingFlags.IgnoreCase | 
                                               BindingFlags.Instance | 
@@ -797,7 +797,8 @@ namespace DORLAVIO.Localization
                                               BindingFlags.Public | 
                                               BindingFlags.NonPublic);
             if (fieldInfo != null) {
-                fieldInfo.SetValue(controlInstance, newValue);
+                fieldInfo.SetValue(controlInstance, fieldInfo.FieldType.IsAssignableFrom(typeof(string))
+                    ? newValue : TypeDescriptor.GetConverter(fieldInfo.FieldType).ConvertFromString(newValue));
                 return true;
             }
 

@@ -496,7 +496,7 @@ public class LanguageItem
                 if (!String.IsNullOrEmpty(propValue))
                 {
                     int intVal = StrToInt(propValue);
-                    propInfo.SetValue(instance,intVal,null);
+                    propInfo.SetValue(instance,Convert.ChangeType(intVal,Type.GetTypeCode(propInfo.PropertyType)),null);
                     res =  true;
                 }
                 break;
@@ -589,7 +589,8 @@ public class LanguageItem
 
     /// <summary>
     /// Names are matched case-sensitively, and properties are checked before fields. A matching
-    /// field is always assigned the raw string. Any exception is traced and reported as false.
+    /// field that is not a string gets the string converted to its type. Any exception is traced
+    /// and reported as false.
     /// </summary>
     private bool SetObjectProp(Object instance, string propName, string propValue)
     {
@@ -614,7 +615,8 @@ public class LanguageItem
                 {
                     if (String.Equals(item.Name,propName))
                     {
-                        item.SetValue(instance,propValue);
+                        item.SetValue(instance,item.FieldType.IsAssignableFrom(typeof(string))
+                            ? propValue : TypeDescriptor.GetConverter(item.FieldType).ConvertFromString(propValue));
                         return true;
                     }
                 }

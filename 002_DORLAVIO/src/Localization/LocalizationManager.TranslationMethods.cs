@@ -147,10 +147,10 @@ namespace DORLAVIO.Localization
                 case TypeCode.Int32:
                     if (!string.IsNullOrEmpty(text))
                     {
-                        // All integer types up to Int32 are parsed as int. Boxing an int into an
-                        // SByte, Byte, Int16 or UInt16 property makes SetValue throw.
+                        // All integer types up to Int32 are parsed as int, then converted to the
+                        // property's own integer type before assignment.
                         int intValue = TranslateUtilities.GetIntFromString(text);
-                        property.SetValue(target, intValue, null);
+                        property.SetValue(target, Convert.ChangeType(intValue, Type.GetTypeCode(property.PropertyType)), null);
                         result = true;
                     }
                     break;
@@ -230,7 +230,10 @@ namespace DORLAVIO.Localization
                                                         BindingFlags.NonPublic);
             if (field != null)
             {
-                field.SetValue(target, text);
+                object fieldValue = field.FieldType.IsAssignableFrom(typeof(string))
+                    ? text
+                    : TypeDescriptor.GetConverter(field.FieldType).ConvertFromString(text);
+                field.SetValue(target, fieldValue);
                 return true;
             }
 

@@ -642,7 +642,7 @@ namespace DORLAVIO.Localization
 
 
         /// <summary>
-        /// A field is set with the raw string, so only string-typed fields accept it; properties go
+        /// A field that is not a string is set with the value converted to its type; properties go
         /// through the type conversion above.
         /// </summary>
         private bool SetFieldOrPropValue(object AComponent, string AFieldOrPropName, string Value)
@@ -651,7 +651,8 @@ namespace DORLAVIO.Localization
             FieldInfo fi = objType.GetField(AFieldOrPropName, BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             if (fi != null)
             {
-                fi.SetValue(AComponent, Value);
+                fi.SetValue(AComponent, fi.FieldType.IsAssignableFrom(typeof(string))
+                    ? Value : TypeDescriptor.GetConverter(fi.FieldType).ConvertFromString(Value));
                 return true;
             }
             else
