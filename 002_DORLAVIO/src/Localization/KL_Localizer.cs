@@ -398,9 +398,13 @@ namespace DORLAVIO.Localization
         {
             CultureInfo info;
 
-            // The CultureInfo constructor throws for an LCID it does not know, so the empty-string
-            // branch below is never reached.
-            info = new CultureInfo(culture);
+            // The CultureInfo constructor throws for an LCID it does not know; that gives "".
+            try {
+                info = new CultureInfo(culture);
+            }
+            catch (ArgumentException) {
+                return "";
+            }
             if (info != null) {
                 return info.Name;
             }

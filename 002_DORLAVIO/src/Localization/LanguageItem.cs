@@ -87,19 +87,18 @@ public class LanguageItem
     {
         if (String.IsNullOrEmpty(formName))
             return null;
-        // The class-named node is tried first. The @Name form is only a fallback when no element
-        // is named after the class.
-        XmlElement tag = QueryTag(String.Format("/ml:{0}/ml:{1}/ml:{2}",StrLanguageRootNodeName,StrLanguageFormsNodeName,className));
+        // The @Name form is tried first, so forms of one class get their own elements. The
+        // class-named node is the fallback when no element carries the form's name.
+        XmlElement tag = QueryTag(String.Format("/ml:{0}/ml:{1}/ml:{2}[@Name='{3}']",StrLanguageRootNodeName,StrLanguageFormsNodeName,
+            className,formName));
+        // newTagStyle only ever goes from false to true, so one match in the @Name style
+        // switches GetTagComponentName to read "name" attributes for the rest of this item's
+        // life.
+        if (!newTagStyle)
+            newTagStyle = tag != null;
         if (tag == null)
         {
-            tag = QueryTag(String.Format("/ml:{0}/ml:{1}/ml:{2}[@Name='{3}']",StrLanguageRootNodeName,StrLanguageFormsNodeName,
-                className,formName));
-            // newTagStyle only ever goes from false to true, so one match in the @Name style
-            // switches GetTagComponentName to read "name" attributes for the rest of this item's
-            // life.
-            if (!newTagStyle)
-                newTagStyle = tag != null;
-            return tag;
+            return QueryTag(String.Format("/ml:{0}/ml:{1}/ml:{2}",StrLanguageRootNodeName,StrLanguageFormsNodeName,className));
         }
         else
         {

@@ -161,27 +161,26 @@ namespace DORLAVIO.Localization
                 return null;
             }
 
-            // Example: a form of type MainForm is looked up as
-            // //ns:LanguageResource/ns:Forms/ns:MainForm.
-            XmlElement elementFound = FindApplicableElement(string.Format("//ns:{0}/ns:{1}/ns:{2}",
-                                                            LanguageResourceName, NameResourceForms, formType));
-            if (elementFound != null)
-            {
-                return elementFound;
-            }
-
             // formName is inserted into the query between single quotes, so a name that itself
             // contains a quote makes the XPath invalid.
-            elementFound = FindApplicableElement(string.Format("//ns:{0}/ns:{1}/ns:{2}[@Name='{3}']",
+            XmlElement elementFound = FindApplicableElement(string.Format("//ns:{0}/ns:{1}/ns:{2}[@Name='{3}']",
                                                  LanguageResourceName, NameResourceForms, formType, formName));
-            // Only the named fallback query can set the flag. Matches by type alone leave it as it
+            // Only the named query can set the flag. Matches by type alone leave it as it
             // is.
             if (!_hasNamedElements)
             {
                 _hasNamedElements = elementFound != null;
             }
 
-            return elementFound;
+            if (elementFound != null)
+            {
+                return elementFound;
+            }
+
+            // Example: a form of type MainForm is looked up as
+            // //ns:LanguageResource/ns:Forms/ns:MainForm.
+            return FindApplicableElement(string.Format("//ns:{0}/ns:{1}/ns:{2}",
+                                                            LanguageResourceName, NameResourceForms, formType));
         }
 
         /// <summary>
@@ -373,8 +372,15 @@ namespace DORLAVIO.Localization
         private string GetCultureName(int lcid)
         {
             // The CultureInfo constructor throws for an unknown LCID rather than returning null.
-            CultureInfo cu = new CultureInfo(lcid);
-            return cu == null ? "" : cu.Name;
+            try
+            {
+                CultureInfo cu = new CultureInfo(lcid);
+                return cu == null ? "" : cu.Name;
+            }
+            catch (ArgumentException)
+            {
+                return "";
+            }
         }
 
         /// <summary>
@@ -438,6 +444,7 @@ namespace DORLAVIO.Localization
             XmlElement root = _xmlDoc.DocumentElement;
             if (root == null || !TranslateUtilities.AreEqual(root.Name, LanguageResourceName))
             {
+                _xmlDoc = null;
                 return false;
             }
 

@@ -174,23 +174,22 @@ namespace DORLAVIO.Localization
         }
 
         /// <summary>
-        /// Looks under Forms for an element named after the control's type, then for one of that
-        /// type with a matching Name attribute.
+        /// Looks under Forms for an element of the control's type with a matching Name attribute,
+        /// then for one named after the type.
         /// </summary>
         private XmlElement FindFormNode(Control AControl)
         {
             if (string.IsNullOrEmpty(AControl.Name))
                 return null;
 
-            XmlElement ret = GetFormNode(string.Format("/ml:{0}/ml:{1}/ml:{2}", StrLanguageRootNodeName, StrLanguageFormsNodeName, AControl.GetType().Name));
+            XmlElement ret = GetFormNode(string.Format("/ml:{0}/ml:{1}/ml:{2}[@Name='{3}']", StrLanguageRootNodeName, StrLanguageFormsNodeName, AControl.GetType().Name, AControl.Name));
+            // Once any lookup succeeds by Name attribute, the flag stays set, and
+            // GetTagComponentName reads child names from "name" attributes from then on.
+            if (!bXMLComponentAttribute)
+                bXMLComponentAttribute = ret != null;
             if (ret == null)
             {
-                ret = GetFormNode(string.Format("/ml:{0}/ml:{1}/ml:{2}[@Name='{3}']", StrLanguageRootNodeName, StrLanguageFormsNodeName, AControl.GetType().Name, AControl.Name));
-                // Once any lookup succeeds by Name attribute, the flag stays set, and
-                // GetTagComponentName reads child names from "name" attributes from then on.
-                if (!bXMLComponentAttribute)
-                    bXMLComponentAttribute = ret != null;
-                return ret;
+                return GetFormNode(string.Format("/ml:{0}/ml:{1}/ml:{2}", StrLanguageRootNodeName, StrLanguageFormsNodeName, AControl.GetType().Name));
             }
             return ret;
         }
@@ -327,8 +326,15 @@ namespace DORLAVIO.Localization
 
         private string Lang_CurLanguageName(int langId)
         {
-            CultureInfo Cinfo = new CultureInfo(langId);
-            return Cinfo == null ? "" : Cinfo.Name;
+            try
+            {
+                CultureInfo Cinfo = new CultureInfo(langId);
+                return Cinfo == null ? "" : Cinfo.Name;
+            }
+            catch (ArgumentException)
+            {
+                return "";
+            }
         }
 
         /// <summary>
