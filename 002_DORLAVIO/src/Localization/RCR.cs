@@ -80,7 +80,7 @@ namespace DORLAVIO.Localization
 				// A single archive file
 				if (File.Exists(path))
 				{
-					LoadArchive(path, key, searchPattern);
+					LoadArchive(path, searchPattern, key);
 				}
 
 				// Files in the folder
@@ -164,8 +164,12 @@ namespace DORLAVIO.Localization
 			{
 				current = resources[index];
 			}
+			else
+			{
+				current = NullResource.Value;
+			}
 			selectedIndex = index;
-			bool loaded = current.Z(false);
+			bool loaded = current != null && current.Z(false);
 			LocalizationManager.OnLocalizationChanged(new LocalizationEventArgs(current));
 			return loaded;
 		}
