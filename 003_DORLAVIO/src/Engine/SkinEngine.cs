@@ -282,8 +282,7 @@ namespace DORLAVIO.Engine
 		/// <summary>
 		/// Tries the current reader first, then falls back to looking for packages in the expanded
 		/// skin directory. Only when a package holds the skin does the engine swap to the package
-		/// reader. The swap writes the field directly, so the SkinReader setter's SendSkinChanged
-		/// is not raised here.
+		/// reader. The swap goes through the SkinReader setter, which raises SendSkinChanged.
 		/// </summary>
 		public static bool ChangeSkin(string Skin, string pkgPassword, string pkgExtension)
 		{
@@ -294,7 +293,7 @@ namespace DORLAVIO.Engine
 				PackageSkinReader newReader = new PackageSkinReader(ExpandedSkinDir, pkgPassword, pkgExtension);
 				if (newReader.ChangeSkin(Skin))
 				{
-					_skinReader = newReader;
+					SkinReader = newReader;
 					result = true;
 				}
 			}
@@ -1346,11 +1345,12 @@ namespace DORLAVIO.Engine
 					{
 						if (zipEntry.IsFile && string.Equals(zipEntry.Name, imageEntryName, StringComparison.CurrentCultureIgnoreCase))
 						{
-							// Decodes from the entry's stream before the using block closes it.
-							// Image.FromStream normally needs its stream to stay alive for later
-							// use of the image, so callers should not count on the image staying
-							// valid after this returns.
-							Image img = Image.FromStream(zipInput, false, false);
+							// Copies the entry into a seekable memory stream that stays alive with
+							// the image, since Image.FromStream needs its stream for later use.
+							MemoryStream imageData = new MemoryStream();
+							zipInput.CopyTo(imageData);
+							imageData.Position = 0;
+							Image img = Image.FromStream(imageData, false, false);
 							return img;
 						}
 					}
