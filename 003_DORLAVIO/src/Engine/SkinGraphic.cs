@@ -128,7 +128,7 @@ namespace DORLAVIO.Engine
         /// <summary>
         /// Draws with GDI on a device context, and switches to GDI+ when the context asks for
         /// transparency or the pen or brush colour is not fully opaque, since only the GDI+ path
-        /// takes the alpha into account.
+        /// takes the alpha into account. An ellipse with a brush but no valid pen also goes to GDI+.
         /// </summary>
         public bool Draw(IDeviceContext DC, Rectangle rect, SkinRenderStyle renderStyle, Color shadowColor)
         {
@@ -153,7 +153,8 @@ namespace DORLAVIO.Engine
             // even in Grayscale or SingleColor style.
             if (supportTransparency ||
                 (Pen.IsValid && Pen.Color.A < 255) ||
-                (Brush.IsValid && Brush.Color.A < 255))
+                (Brush.IsValid && Brush.Color.A < 255) ||
+                (_type == SkinGraphicType.Ellipse && !Pen.IsValid && Brush.IsValid))
             {
                 // The HDC must be released in finally; if the GDI+ draw throws while it is held,
                 // the device context stays locked.
@@ -220,7 +221,7 @@ namespace DORLAVIO.Engine
                             result = true;
                             break;
                         // The ellipse is drawn only when the pen is valid, and the fill comes in
-                        // the same call; with no valid pen nothing is drawn at all.
+                        // the same call; with no valid pen a filled ellipse is drawn by the GDI+ path.
                         case SkinGraphicType.Ellipse:
                             if (Pen.IsValid)
                                 G.DrawAndFillEllipse(pen, brush, rect);
