@@ -504,14 +504,14 @@ namespace DORLAVIO.Engine
                 return _Scaled;
             }
             // Toggling rewrites the stored raw values. CalcBoundsRect and the display properties
-            // also scale on use, so turning this on both converts the values and keeps scaling
-            // them.
+            // also scale on use, so turning this on converts screen values back to unscaled ones,
+            // and turning it off converts them to screen values.
             set
             {
                 if (value != _Scaled)
                 {
                     _Scaled = value;
-                    if (value)
+                    if (!value)
                     {
                         SkinUtils.ScaleVarToScreen(ref _x);
                         SkinUtils.ScaleVarToScreen(ref _y);
