@@ -663,9 +663,9 @@ namespace DORLAVIO.Engine
                             Rectangle lRect = new Rectangle(0, 0, Width, Height);
                             // The result reflects only the last tile painted; earlier failures are
                             // not reported.
-                            for (int lyc = 0; lyc <= lRows; lyc++)
+                            for (int lyc = 0; lyc < lRows; lyc++)
                             {
-                                for (int lxc = 0; lxc <= lCols; lxc++)
+                                for (int lxc = 0; lxc < lCols; lxc++)
                                 {
                                     lRect.X = destRect.X + lxc * lRect.Width;
                                     lRect.Y = destRect.Y + lyc * lRect.Height;
