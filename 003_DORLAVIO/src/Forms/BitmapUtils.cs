@@ -22,13 +22,8 @@ namespace DORLAVIO.Forms
 		public static IntPtr ScanLine(BitmapData bitmapData, int row)
 		{
 			int stride = bitmapData.Stride;
-			// A negative stride makes the row count from the other end. Row 0 of 100 becomes row
-			// 99, stepped by the positive stride.
-			if (stride < 0)
-			{
-				row = bitmapData.Height - row - 1;
-				stride = -stride;
-			}
+			// A negative stride keeps row 0 at Scan0; later rows lie at lower addresses, stepped by
+			// the negative stride.
 			return bitmapData.Scan0 + row * stride;
 		}
 		
@@ -77,15 +72,16 @@ namespace DORLAVIO.Forms
 				destBitmap.LockBits(destRect, ImageLockMode.ReadWrite, srcBitmap.PixelFormat);
 			try
 			{
-				// The absolute strides make rows be walked downward from Scan0.
-				int srcStride = Math.Abs(srcData.Stride), destStride = Math.Abs(destData.Stride);
-				int srcOffset = BytesPerScanline(srcRect.Left, bpp, 32);
+				// Scan0 is the first row; the signed strides step to the next row either way.
+				int srcStride = srcData.Stride, destStride = destData.Stride;
+				int srcOffset = BytesPerScanline(srcRect.Left, bpp, 8);
+				int rowBytes = BytesPerScanline(srcRect.Width, bpp, 8);
 				for (int i = 0; i < srcRect.Height; i++)
 				{
 					IntPtr srcScanLine = srcData.Scan0 + (srcStride * (i + srcRect.Top)) + srcOffset;
 					IntPtr destScanLine = destData.Scan0 + (destStride * i);
 					Win32NativeMethods.CopyMemory(new HandleRef(null, destScanLine),
-						new HandleRef(null, srcScanLine), destStride);
+						new HandleRef(null, srcScanLine), rowBytes);
 				}
 				// Set only after every row is copied. Any exception still unlocks both images in
 				// finally.
@@ -119,7 +115,7 @@ namespace DORLAVIO.Forms
                 BitmapData destData = destBitmap.LockBits();
                 try
                 {
-                    int srcStride = Math.Abs(srcData.Stride), destStride = destData.Stride;
+                    int srcStride = srcData.Stride, destStride = destData.Stride;
                     for (int i = 0; i < srcData.Height; i++)
                     {
                         IntPtr srcScanLine = srcData.Scan0 + (srcStride * i);

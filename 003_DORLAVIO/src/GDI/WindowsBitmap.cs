@@ -174,7 +174,7 @@ namespace DORLAVIO.GDI
 					if (src_stride < 0)
 					{
 						int dst_offset = 0;
-						byte* src_scan = ((byte*)(void*)(IntPtr)bitmapData.Scan0) + ((height - 1) * src_abs_stride);
+						byte* src_scan = (byte*)(void*)(IntPtr)bitmapData.Scan0;
 						for (int y = 0; y < height; y++)
 						{
 							DORLAVIO.Forms.Win32NativeMethods.CopyMemory((IntPtr)(((byte*)(void*)(IntPtr)bitmapData2.Scan0) + dst_offset), (IntPtr)src_scan, src_abs_stride);
