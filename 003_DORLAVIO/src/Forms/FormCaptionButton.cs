@@ -301,7 +301,7 @@ namespace DORLAVIO.Forms {
 						if ( _hitTest == Win32NativeMethods.HTSYSMENU ) {
 						    //系统菜单总是不会有状态的
 						    state = _owner.GetCaptionSkin(_skinPartId, Enabled,
-						        _owner.NCActive, false, false);
+						        false, false, _owner.NCActive);
 						} else {
 							// The pressed look is shown only while the cursor is also over the
 							// button.
