@@ -236,9 +236,9 @@ namespace DORLAVIO.Forms
           break;
 
         case SkinStretchMode.Right:
-          // Only Left and Top of RectOut are used later with offsets; Right and Bottom add the
-          // full size to the offset, so they stand past the destination edge.
-          RectOut = new Rectangle((_DestRect.Width - _destMargins.Right), 0, _DestRect.Width, _DestRect.Height);
+          // RectOut covers only the right margin strip, so its Right and Bottom match the
+          // destination edges.
+          RectOut = new Rectangle((_DestRect.Width - _destMargins.Right), 0, _destMargins.Right, _DestRect.Height);
           break;
 
         case SkinStretchMode.Top:
@@ -246,7 +246,7 @@ namespace DORLAVIO.Forms
           break;
 
         case SkinStretchMode.Bottom:
-          RectOut = new Rectangle(0, _DestRect.Height - _destMargins.Bottom, _DestRect.Width, _DestRect.Height);
+          RectOut = new Rectangle(0, _DestRect.Height - _destMargins.Bottom, _DestRect.Width, _destMargins.Bottom);
           break;
 
         default:
