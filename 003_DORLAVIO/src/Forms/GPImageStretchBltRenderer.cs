@@ -24,6 +24,7 @@ namespace DORLAVIO.Forms
 		private Rectangle					_DestRect;
 		private SkinStretchMode			_SkinStretchMode;
 		private System.Drawing.Imaging.ImageAttributes	_ImageAttr;
+		private SkinMargins				_origSrcMargins, _origDestMargins;
 
 		/// <summary>
 		/// Stores the source slice and margins only; nothing is drawn until Blt supplies a canvas
@@ -36,6 +37,8 @@ namespace DORLAVIO.Forms
 			_srcRect = srcRect;
 			_srcMargins = srcMargins;
 			_destMargins = destMargins;
+			_origSrcMargins = srcMargins;
+			_origDestMargins = destMargins;
 			_transMode = transMode;
 			_transColor = transColor;
 
@@ -56,6 +59,8 @@ namespace DORLAVIO.Forms
 			_DestGP = Canvas;
 			_DestRect = DestRect;
 			_SkinStretchMode = SkinStretchMode;
+			_srcMargins = new SkinMargins(_origSrcMargins);
+			_destMargins = new SkinMargins(_origDestMargins);
 			double dRatio;
 			// The "Target" sizes are the stretchable middle parts, what is left after taking away
 			// both margins.
@@ -199,7 +204,7 @@ namespace DORLAVIO.Forms
 							// Every RGB input weight is zero and the last row adds fixed values,
 							// so each pixel becomes newColor while keeping its shape through the
 							// alpha channel.
-							float nFNewAlpha = (float)newColor.A / sourceConstantAlpha;
+							float nFNewAlpha = ( newColor.A / 255f ) * ( sourceConstantAlpha / 255f );
 							float nFNewRed = newColor.R / 255f;
 							float nFNewGreen = newColor.G / 255f;
 							float nFNewBlue = newColor.B / 255f;
@@ -356,14 +361,14 @@ namespace DORLAVIO.Forms
 					break;
 				case SkinStretchMode.Right:
 					iFixedDest = new Rectangle( _DestRect.Width - _destMargins.Right,
-						0, _DestRect.Width, _DestRect.Height );
+						0, _destMargins.Right, _DestRect.Height );
 					break;
 				case SkinStretchMode.Top:
 					iFixedDest = new Rectangle( 0, 0, _DestRect.Width, _destMargins.Top );
 					break;
 				case SkinStretchMode.Bottom:
 					iFixedDest = new Rectangle( 0, _DestRect.Height - _destMargins.Bottom,
-						_DestRect.Width, _DestRect.Height );
+						_DestRect.Width, _destMargins.Bottom );
 					break;
 				default:
 					iFixedDest = new Rectangle( 0, 0, _DestRect.Width, _DestRect.Height );
