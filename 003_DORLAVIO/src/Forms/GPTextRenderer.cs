@@ -386,9 +386,8 @@ namespace DORLAVIO.Forms
 			StringFormat strFormat = TextFormatToStringFormat(flags);
 
 			SizeF s = dc.MeasureString(text, font, proposedSize, strFormat);
-			// ToSize truncates rather than rounding up, so 10.6 by 14.2 gives 10 by 14. The other
-			// overloads use Ceiling.
-			return s.ToSize();
+			// Ceiling rounds up, so 10.6 by 14.2 gives 11 by 15, as in the other overloads.
+			return Size.Ceiling(s);
 		}
 
 		/// <summary>
