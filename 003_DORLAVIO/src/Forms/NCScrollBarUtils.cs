@@ -101,7 +101,7 @@ namespace DORLAVIO.Forms
                 if (bHBar)
                     if (bVBar)
                     {
-                        HBarRect.X = rc.Left + w;
+                        HBarRect.X = rc.Left;
                         HBarRect.Y = rc.Bottom;
                         HBarRect.Width = rc.Width;
                         HBarRect.Height = h;
@@ -221,7 +221,8 @@ namespace DORLAVIO.Forms
             // and owned by the system afterwards, so it is not returned.
             if (nRegion == Win32NativeMethods.ERROR)
             {
-                hRgn = nSaveRgn;
+                hRgn = Win32NativeMethods.CreateRectRgn(Rect.left, Rect.top, Rect.right, Rect.bottom);
+                Win32NativeMethods.DeleteObject(new HandleRef(null, nSaveRgn));
                 if (ExcludeScrollBarRgn(HWnd, hRgn, false))
                 {
                     Win32NativeMethods.SetWindowRgn(hRef, new HandleRef(null, hRgn), false);
