@@ -26,10 +26,11 @@ namespace DORLAVIO.Ctrls
 
         private GControl control;
         /// <summary>
-        /// The base behaviour is not called, so FrameChanged handlers on this item never run.
+        /// The base behaviour raises FrameChanged; a live control is then repainted.
         /// </summary>
         protected override void OnFrameChanged(EventArgs e)
         {
+            base.OnFrameChanged(e);
             if (control != null)
             {
                 control.Invalidate();

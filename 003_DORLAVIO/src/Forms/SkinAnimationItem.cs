@@ -151,8 +151,9 @@ using DORLAVIO.Engine;
 
     protected override void OnFrameChanged(EventArgs e)
     {
-        // This override replaces the base one, so FrameChanged subscribers are not raised here. It
-        // only queues a repaint of a live control.
+        // This override raises FrameChanged through the base one. It also queues a repaint of a
+        // live control.
+        base.OnFrameChanged(e);
         if (control != null && control.Created)
         {
             if (control.IsHandleCreated) control.Invalidate();
