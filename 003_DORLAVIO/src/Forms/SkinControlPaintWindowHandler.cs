@@ -35,7 +35,7 @@ namespace DORLAVIO.Forms
                 // caller's DC to its prior state.
                 savedDC = Win32NativeMethods.SaveDC(targetDC);
 				clipRect = new Rectangle(0, 0, control.Width, control.Height);
-				Rectangle ncBounds = Win32NativeMethods.MapClientToWindow(targetHandle, clipRect);
+				Rectangle ncBounds = Win32NativeMethods.MapClientToWindow(targetHandle, control.ClientRectangle);
 				if (ncOnly)
 					Win32NativeMethods.ExcludeClipRect(targetDC, ncBounds);
 				// Shifting the origin by the client position makes window coordinates land
