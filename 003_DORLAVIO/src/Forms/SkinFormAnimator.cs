@@ -282,7 +282,7 @@ namespace DORLAVIO.Forms
 				// which a window region would clip.
 				if(form.AllowTransparency)
 				{
-					Win32NativeMethods.SetWindowRgn(formHRef, Win32NativeMethods.NullHandleRef, false);
+					SaveWindowRegion();
 				}
 			}
 
