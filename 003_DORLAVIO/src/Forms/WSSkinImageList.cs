@@ -121,6 +121,11 @@ namespace DORLAVIO.Forms
                     foreach (SkinItemSlice slice in skinItem.Slices)
                     {
                         sliceImage = slice.GetImageSlice(imageList.ImageSize);
+                        // Stops at the first slice with no image, so later slices are not added.
+                        if (sliceImage == null)
+                        {
+                            break;
+                        }
                         // Only a colour with nonzero alpha is keyed out, so Color.Transparent
                         // never is.
                         if (slice.TransparentColor.A != 0)
@@ -133,6 +138,7 @@ namespace DORLAVIO.Forms
                         arryImages[i] = sliceImage;
                         i++;
                     }
+                    Array.Resize(ref arryImages, i);
                     imageList.Images.AddRange(arryImages);
                 }
                 else
