@@ -94,8 +94,11 @@ namespace DORLAVIO.Forms {
 		/// <param name="afterWndProc">所有处理函数都调用过之后，才会调用这个方法</param>
 		public void SubClass( IntPtr hwnd, WndProcHandler newWndProc, AfterWndProc afterWndProc ) {
 			// Any existing hook is removed first, so one instance hooks at most one window at a
-			// time.
+			// time. A hook that cannot be removed stays in place and no new window is hooked.
 			UnSubClass();
+			if ( Hooked ) {
+				return;
+			}
 			this.hwnd = hwnd;
 			this.newWndProc = newWndProc;
 			this.afterWndProc = afterWndProc;
@@ -116,10 +119,13 @@ namespace DORLAVIO.Forms {
 				// Otherwise a procedure installed later would be cut out of the chain.
 				if ( currentWndProc == ptr ) {
 					Win32NativeMethods.SetWindowLong( hwndRef, Win32NativeMethods.GWL_WNDPROC, new HandleRef(null, oldWndProc ) );
+				} else {
+					// The hook is still in the chain, so the old procedure is kept for forwarding.
+					return;
 				}
 			}
-			// The fields are reset even when restoring was skipped, so Hooked reports false
-			// afterwards.
+			// The fields are reset once the hook is out of the chain or the window is gone, so
+			// Hooked reports false afterwards.
 			oldWndProc = IntPtr.Zero;
 			hwnd = IntPtr.Zero;
 		}
