@@ -489,10 +489,12 @@ namespace DORLAVIO.GDI {
 		/// </summary>
 		/// <returns></returns>
 		public WindowsBitmap ReleaseBitmap() {
-			// The caller takes ownership of the bitmap. memDC may still have it selected, and
+			// The caller takes ownership of the bitmap. memDC gets its original bitmap back, and
 			// later calls that read memBitmap will fail.
 			RestoreAlphaChannel();
 
+			if (memDC != null && memBitmap != null)
+				memDC.SelectObject(oldBitmap, GdiObjectType.Bitmap);
 			WindowsBitmap temp = memBitmap;
 			memBitmap = null;
 			return temp;
