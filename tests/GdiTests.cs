@@ -33,7 +33,7 @@ namespace Syromex.Tests
                         g.DrawImageUnscaled(view, 0, 0);
                     }
                     Assert.Equal(Color.FromArgb(255, 10, 20, 30), target.GetPixel(0, 0));
-                    Assert.Equal(Color.FromArgb(128, 127, 0, 127), target.GetPixel(2, 1));
+                    Assert.Equal(Color.FromArgb(128, 253, 0, 253), target.GetPixel(2, 1));
                 }
             }
         }

@@ -625,9 +625,11 @@ namespace DORLAVIO.GDI
 		{
 			BitmapData bitmapData = this.LockBits();
 			// This Bitmap reads this object's pixel memory directly instead of holding its own
-			// copy.
+			// copy. A 32-bit DIB holds premultiplied pixels, so GDI+ is told so.
+			PixelFormat format = bitmapData.PixelFormat == System.Drawing.Imaging.PixelFormat.Format32bppArgb
+				? System.Drawing.Imaging.PixelFormat.Format32bppPArgb : bitmapData.PixelFormat;
 			Bitmap retBitmap = new Bitmap(bitmapData.Width, bitmapData.Height,
-				bitmapData.Stride, bitmapData.PixelFormat, bitmapData.Scan0);
+				bitmapData.Stride, format, bitmapData.Scan0);
 			if (ownedBits)
 			{
 				// The copy owns its pixels, so it stays usable after this WindowsBitmap is
