@@ -46,12 +46,12 @@ namespace DORLAVIO.GDI
 		}
 
 		/// <summary>
-		/// Returns a new solid brush with this brush's device context and color.
+		/// Returns a new pattern brush with this brush's device context and pattern bitmap.
 		/// </summary>
 		/// <returns>The new brush.</returns>
 		public override object Clone()
 		{
-			return new WindowsSolidBrush(DC, Color);
+			return new WindowsPatternBrush(DC, this.hbmp);
 		}
 					
 		public override string ToString()
