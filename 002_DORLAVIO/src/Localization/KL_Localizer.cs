@@ -876,9 +876,11 @@ namespace DORLAVIO.Localization
             if (!collectionElement.HasAttributes && !string.IsNullOrEmpty(text)) {
                 list.Clear();
                 reader = new StringReader(text);
-                // Reading stops at the first empty line, so lines after a blank one are dropped.
-                while (!string.IsNullOrEmpty(line = reader.ReadLine())) {
-                    list.Add(line);
+                // Lines are trimmed and empty ones skipped, as indented XML text has them.
+                while ((line = reader.ReadLine()) != null) {
+                    line = line.Trim();
+                    if (line.Length > 0)
+                        list.Add(line);
                 }
                 return returnValue;
             }

@@ -150,7 +150,9 @@ public class LanguageItem
     {
         // The first try treats the form name and component name as element names. The second try
         // matches by class element plus @Name, using "*" for any class that is not given.
-        XmlElement tag = QueryTag(String.Format("/ml:{0}/ml:Forms/ml:{1}/ml:{2}",StrLanguageRootNodeName,formName,compName));
+        XmlElement tag = null;
+        if (!String.IsNullOrEmpty(formName) && !String.IsNullOrEmpty(compName))
+            tag = QueryTag(String.Format("/ml:{0}/ml:Forms/ml:{1}/ml:{2}",StrLanguageRootNodeName,formName,compName));
         if (tag==null)
         {
             if (String.IsNullOrEmpty(formClassName))
@@ -634,8 +636,8 @@ public class LanguageItem
     }
 
     /// <summary>
-    /// An element with no attributes and non-empty text is read as a plain list, one item per line,
-    /// stopping at the first empty line. Otherwise each existing item is paired by index with
+    /// An element with no attributes and non-empty text is read as a plain list, one trimmed item
+    /// per line, skipping empty lines. Otherwise each existing item is paired by index with
     /// compTag.ChildNodes, and non-element nodes still take up an index. Every original item is
     /// re-added, in order.
     /// </summary>
@@ -651,8 +653,11 @@ public class LanguageItem
 	        while (true)
 	        {
 	            string value = reader.ReadLine();
-	            if (String.IsNullOrEmpty(value))
+	            if (value == null)
 	                break;
+	            value = value.Trim();
+	            if (value.Length == 0)
+	                continue;
 	            list.Add(value);
 	        }
         }

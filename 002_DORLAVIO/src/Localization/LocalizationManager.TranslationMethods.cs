@@ -264,16 +264,18 @@ namespace DORLAVIO.Localization
             IList list = (IList)items;
             string text = element.InnerText;
 
-            // Reading stops at the first empty line, so lines after a blank line are dropped.
+            // Lines are trimmed and empty ones skipped, as indented XML text has them.
             if (!element.HasAttributes && !string.IsNullOrEmpty(text))
             {
                 // One item per line
                 list.Clear();
                 StringReader reader = new StringReader(text);
                 string line;
-                while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+                while ((line = reader.ReadLine()) != null)
                 {
-                    list.Add(line);
+                    line = line.Trim();
+                    if (line.Length > 0)
+                        list.Add(line);
                 }
 
                 return found;

@@ -232,7 +232,9 @@ namespace DORLAVIO.Localization
         private XmlElement FindComponentNode(string ownClass, string ownName, string compClass,
             string compName)
         {
-            XmlElement ret = GetFormNode(string.Format("/ml:{0}/ml:Forms/ml:{1}/ml:{2}", StrLanguageRootNodeName, ownName, compName));
+            XmlElement ret = null;
+            if (!string.IsNullOrEmpty(ownName) && !string.IsNullOrEmpty(compName))
+                ret = GetFormNode(string.Format("/ml:{0}/ml:Forms/ml:{1}/ml:{2}", StrLanguageRootNodeName, ownName, compName));
             if (ret == null)
             {
                 if (string.IsNullOrEmpty(ownClass))
@@ -715,7 +717,7 @@ namespace DORLAVIO.Localization
 
         /// <summary>
         /// Translates a list-like component. Plain text without attributes replaces the list with
-        /// its lines, stopping at the first empty line. Otherwise items are matched to child nodes
+        /// its trimmed lines, skipping empty lines. Otherwise items are matched to child nodes
         /// by position, and every original item is re-added in order.
         /// </summary>
         private bool LoadTagChildCompLang(ContainerControl AFormOrFrame, object AComponent, XmlElement componentLanguageNode, bool withChild, bool withCustom)
@@ -732,7 +734,9 @@ namespace DORLAVIO.Localization
                 while (true)
                 {
                     string line = StrReader.ReadLine();
-                    if (string.IsNullOrEmpty(line)) break;
+                    if (line == null) break;
+                    line = line.Trim();
+                    if (line.Length == 0) continue;
                     AList.Add(line);
                 }
                 return ret;
