@@ -100,8 +100,8 @@ namespace DORLAVIO.Animation
 		internal protected override Clock AllocateClock()
 		{
 			// With no initial speed, the progress speed is cleared and the acceleration is
-			// converted if set, or cleared if not. With an initial speed, only that speed is
-			// converted and the acceleration is left unchanged.
+			// converted if set, or cleared if not. With an initial speed, that speed is
+			// converted and the acceleration is converted if set, or cleared if not.
 			if (double.IsNaN(initialSpeed))
             {
                 this.ProgressInitialSpeed = double.NaN;
@@ -126,6 +126,7 @@ namespace DORLAVIO.Animation
                 if (length != 0)
                 {
                     this.ProgressInitialSpeed = this.initialSpeed / length * 100;
+                    this.ProgressSpeedAcc = double.IsNaN(speedAcc) ? double.NaN : speedAcc / length * 100;
                 }
             }
 
