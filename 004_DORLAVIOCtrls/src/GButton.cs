@@ -552,6 +552,10 @@ namespace DORLAVIO.Ctrls
                 glyphSize = glyphSkin.DisplaySize;
                 textFont = glyphSkin.GetFont(textFont, ref defColor);
             }
+            else if (image != null)
+            {
+                glyphSize = image.Size;
+            }
             else
             {
                 glyphSize = Size.Empty;
