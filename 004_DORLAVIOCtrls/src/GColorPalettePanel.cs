@@ -119,7 +119,7 @@ namespace DORLAVIO.Ctrls
         {
             // Adding one Spacing before dividing accounts for the last cell having no gap after
             // it: width 136 and padding 6 give (124 + 4) / 16 = 8 columns.
-            return (this.Width - this.Padding.Left - this.Padding.Right + Spacing) / (colorSize.Width + Spacing);
+            return Math.Max(1, (this.Width - this.Padding.Left - this.Padding.Right + Spacing) / (colorSize.Width + Spacing));
         }
         /// <summary>
         /// 根据颜色列表和颜色列数，计算合适的显示区域大小
@@ -390,6 +390,11 @@ namespace DORLAVIO.Ctrls
                     // SelSize must follow Spacing for hit testing; the constructor therefore sets
                     // Spacing after creating _rectInfo.
                     _rectInfo.SelSize = new Size(colorSize.Width + _Spacing, colorSize.Height + _Spacing);
+                    if (AutoLayout)
+                    {
+                        columnNum = GetColumnNum();
+                    }
+                    _rectInfo.ReSize(rectType);
                     //会导致Sys显示的变化，所以应该重绘
                     Invalidate();
                 }
