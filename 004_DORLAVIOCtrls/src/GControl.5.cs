@@ -635,7 +635,7 @@ namespace DORLAVIO.Ctrls
 				if (GetState(GControlStates.Pressed)) {
 					this.Pressed = false;
 					if (this.Hot) {
-						if (!this.ClientRectangle.Contains(MousePosition))
+						if (!this.ClientRectangle.Contains(PointToClient(MousePosition)))
 							OnMouseLeave(e);
 					}
 				}
@@ -900,8 +900,10 @@ namespace DORLAVIO.Ctrls
 			// Every GControl ancestor with HandleMessage set sees DragStarted. The walk stops at
 			// the first parent that is not a GControl.
 			while (parent != null) {
-				if (parent.HandleMessage)
+				if (parent.HandleMessage) {
 					parent.OnDragStarted(drgevent);
+					break;
+				}
 				parent = parent.Parent as GControl;
 			}
 		}
