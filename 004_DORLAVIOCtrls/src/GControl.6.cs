@@ -1212,7 +1212,7 @@ namespace DORLAVIO.Ctrls
         // SystemColors.Control if it runs out of parents.
         if (color.A == 0)
         {
-          color = SystemColors.Control;
+          color = Color.Empty;
           IGControlContainer parentInternal = this.ParentInternal;
           while (color.A == 0)
           {
