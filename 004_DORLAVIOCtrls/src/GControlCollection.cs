@@ -425,7 +425,16 @@ namespace DORLAVIO.Ctrls {
 				return;
 			}
 
+			if (this.innerList.Contains(value)) {
+				this.SetChildIndex(value, index);
+				return;
+			}
+
 			if (agent.IsClientContainer) {
+
+				if (value.Parent != null) {
+					value.Parent.GControls.Remove(value);
+				}
 
 				GControlEventArgs e = new GControlEventArgs(value, index);
 				if (owner != null) {
@@ -447,6 +456,10 @@ namespace DORLAVIO.Ctrls {
 					owner.OnGControlAdded(e);
 				}
 			} else {
+
+				if (value.Parent != null) {
+					value.Parent.NCGControls.Remove(value);
+				}
 
 				innerList.Insert(index, value);
 				if (owner != null) {
