@@ -1373,13 +1373,13 @@ namespace DORLAVIO.Ctrls
 		{
 			// A docked child changes the space left for its siblings, so any request from it
 			// reruns the whole dock layout; undocked children only affect the scroll range when
-			// AutoSize is on.
+			// AutoSize or AutoScroll is on.
 			if (force || childControl.Dock != DockStyle.None)
 			{
 				this.PerformDockLayout();
 				return;
 			}
-			if (this.AutoSize)
+			if (this.AutoSize || this.AutoScroll)
 				this.ApplyScrollbarChanges(this.AutoScroll);
 		}
 		protected override void OnLayout(LayoutEventArgs e)
