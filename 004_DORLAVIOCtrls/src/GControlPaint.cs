@@ -429,6 +429,8 @@ namespace DORLAVIO.Ctrls
             // the bar.
             APosition = Math.Max(APosition, AMin);
             APosition = Math.Min(APosition, AMax);
+            if (AMax == AMin)
+                AMax = AMin + 1;
             using (WindowsGraphicsWrapper wgw = new WindowsGraphicsWrapper(DC, TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform))
             {
                 WindowsGraphics winGraphics = wgw.WindowsGraphics;

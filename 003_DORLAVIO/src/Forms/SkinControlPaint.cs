@@ -408,6 +408,8 @@ namespace DORLAVIO.Forms
             // Clamping keeps the percent within 0..100 and the filled part inside the bar.
             APosition = Math.Max(APosition, AMin);
             APosition = Math.Min(APosition, AMax);
+            if (AMax == AMin)
+                AMax = AMin + 1;
             IntPtr dc = DC.GetHdc();
             try
             {
