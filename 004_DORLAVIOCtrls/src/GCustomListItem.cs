@@ -760,7 +760,7 @@ namespace DORLAVIO.Ctrls
 			}
 			set
 			{
-				if (Selectable != value)
+				if (GetState(GCustomListItemStates.Selectable) != value)
 				{
 					SetState(GCustomListItemStates.Selectable, value);
 					// Pressable follows Selectable, so a non-selectable item does not show a
