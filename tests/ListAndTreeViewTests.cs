@@ -61,6 +61,14 @@ namespace Syromex.Tests
         }
 
         [Fact]
+        public void NodeCountsTakeInGrandchildren()
+        {
+            var root = new GCustomTreeNode("Root", new[] { new GCustomTreeNode("A", new[] { new GCustomTreeNode("A1") }), new GCustomTreeNode("B") });
+            Assert.Equal(2, root.GetNodeCount(false));
+            Assert.Equal(3, root.GetNodeCount(true));
+        }
+
+        [Fact]
         public void CancellingBeforeExpandKeepsTheNodeCollapsed()
         {
             var log = new List<string>();

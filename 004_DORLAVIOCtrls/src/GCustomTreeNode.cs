@@ -553,7 +553,7 @@ namespace DORLAVIO.Ctrls {
             if(nodes != null) {
                 numNodes = nodes.Count;
                 if(includeSubTrees) {
-                    for(int i = 0; i < numNodes; i++) {
+                    for(int i = 0; i < nodes.Count; i++) {
                         numNodes += nodes[i].GetNodeCount(true);
                     }
                 }
@@ -2254,10 +2254,10 @@ namespace DORLAVIO.Ctrls {
             }
             set {
                 if(value != GetNodeState(GCustomTreeNodeStates.Selectable)) {
-                    SetNodeState(GCustomTreeNodeStates.Selectable, value);
                     if(!value) {
                         IsSelected = false;
                     }
+                    SetNodeState(GCustomTreeNodeStates.Selectable, value);
                     // Pressable follows Selectable, so a node that cannot be selected also shows
                     // no pressed look.
                     Pressable = value;
