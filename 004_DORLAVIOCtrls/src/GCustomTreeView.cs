@@ -22,6 +22,7 @@ namespace DORLAVIO.Ctrls
         private const string DefaultCheckBoxSkin = "CheckBox";
         private const int MaxIndent = 32000;
         private static int MinIndent = 5;
+        private static bool staticSizesScaled;
         protected static int InsertMarkSize = 6;
         private GCustomTreeView.GCustomTreeViewStyles treeStyles;
         private TreeViewDrawMode drawMode;
@@ -1693,7 +1694,7 @@ namespace DORLAVIO.Ctrls
             try {
                 bool flag = false;
                 // Multi-select: the current node is dropped first without events, then each
-                // visible selected node is cleared; SelectedNodeChanged fires once at the end, and
+                // selected node is cleared; SelectedNodeChanged fires once at the end, and
                 // only if something changed.
                 this.ChangeSelectedNode(null, TreeViewAction.Unknown, false, false, false);
                 GCustomTreeNode gCustomTreeNode = this.FirstNode;
@@ -1702,9 +1703,9 @@ namespace DORLAVIO.Ctrls
                         flag = true;
                         gCustomTreeNode.IsSelectedInternal = false;
                     }
-                    // Only visible nodes are walked, so selected nodes inside collapsed branches
-                    // keep their selection.
-                    gCustomTreeNode = gCustomTreeNode.NextVisibleNode;
+                    // Every node is walked, collapsed branches included, so no hidden node keeps
+                    // its selection.
+                    gCustomTreeNode = gCustomTreeNode.NextAnyNode;
                 }
                 if (raiseSelectionChanged && flag) {
                     this.OnSelectedNodeChanged(EventArgs.Empty);
@@ -2043,6 +2044,10 @@ namespace DORLAVIO.Ctrls
             GCustomTreeNode nodeAt = this.GetNodeAt(pt);
             TreeViewHitTestLocations treeViewHitTestLocations = TreeViewHitTestLocations.None;
             if (nodeAt != null) {
+                if (this.VirtualScroll) {
+                    Point autoScrollPosition = this.AutoScrollPosition;
+                    pt.Offset(autoScrollPosition.X, autoScrollPosition.Y);
+                }
                 Rectangle itemBounds = nodeAt.GetItemBounds(this);
                 Rectangle rectangle;
                 Rectangle rectangle2;
@@ -2093,9 +2098,8 @@ namespace DORLAVIO.Ctrls
                     }
                 }
             }
-            // The node found is not stored in the result; only the hit location flags are
-            // returned.
-            return new GCustomTreeViewHitTestInfo(null, treeViewHitTestLocations);
+            // The node found is returned together with the hit location flags.
+            return new GCustomTreeViewHitTestInfo(nodeAt, treeViewHitTestLocations);
         }
         /// <summary>返回有关树视图控件中的指定的坐标处是什么部分的信息。</summary>
         /// <returns>GCustomTreeViewHitTestInfo 它包含关于特定位置的信息。</returns>
@@ -3427,10 +3431,13 @@ namespace DORLAVIO.Ctrls
             }
             this.iconSpacing = (byte)Math.Round((double)((float)this.iconSpacing * factor.Width));
             this.checkBoxSpacing = (short)Math.Round((double)((float)this.checkBoxSpacing * factor.Width));
-            // InsertMarkSize and MinIndent are static, so every scaled instance changes them for
-            // all tree views in the process, and scaling twice compounds the factor.
-            GCustomTreeView.InsertMarkSize = (int)Math.Round((double)((float)GCustomTreeView.InsertMarkSize * factor.Width));
-            GCustomTreeView.MinIndent = (int)Math.Round((double)((float)GCustomTreeView.MinIndent * factor.Width));
+            // InsertMarkSize and MinIndent are static and shared by all tree views in the
+            // process, so they are scaled only once.
+            if (!GCustomTreeView.staticSizesScaled) {
+                GCustomTreeView.staticSizesScaled = true;
+                GCustomTreeView.InsertMarkSize = (int)Math.Round((double)((float)GCustomTreeView.InsertMarkSize * factor.Width));
+                GCustomTreeView.MinIndent = (int)Math.Round((double)((float)GCustomTreeView.MinIndent * factor.Width));
+            }
         }
 
         [Flags]
