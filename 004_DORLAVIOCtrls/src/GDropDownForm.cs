@@ -360,7 +360,7 @@ namespace DORLAVIO.Ctrls
                             }
                             // The drop-down that was active before this one becomes its owner;
                             // this is what builds the nested chain.
-                            this.ownerDropDown = lastActiveDropDown;
+                            this.ownerDropDown = lastActiveDropDown != this ? lastActiveDropDown : this.ownerDropDown;
 
                             if (this.ownerDropDown != null)
                             {
@@ -1014,12 +1014,9 @@ namespace DORLAVIO.Ctrls
                                 }
                             }
 
-                            // The message is swallowed only when the dispatch returned non-zero;
-                            // otherwise it also continues to its original target.
-                            if (retval != IntPtr.Zero)
-                            {
-                                return true;
-                            }
+                            // The message has been handled by the drop-down, so it is swallowed
+                            // whatever the dispatch returned.
+                            return true;
                         }
                         break;
                 }
