@@ -837,6 +837,7 @@ namespace DORLAVIO.Ctrls {
 			base.DestroyHandle();
 			if(this.imeContext!=null){
 				this.imeContext.Dispose();
+				this.imeContext = null;
 			}
 		}
 
