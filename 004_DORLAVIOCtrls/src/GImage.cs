@@ -179,6 +179,13 @@ namespace DORLAVIO.Ctrls
 				// cancelled completion and stops the read chain.
 				if (cancellationPending)
 				{
+					try
+					{
+						((WebRequest) result.AsyncState).EndGetResponse(result).Close();
+					}
+					catch (Exception)
+					{
+					}
 					PostCompleted(null, true);
 					return;
 				}
@@ -204,6 +211,13 @@ namespace DORLAVIO.Ctrls
 			{
 				if (cancellationPending)
 				{
+					try
+					{
+						((Stream) result.AsyncState).Close();
+					}
+					catch (Exception)
+					{
+					}
 					PostCompleted(null, true);
 					return;
 				}
@@ -1174,7 +1188,15 @@ namespace DORLAVIO.Ctrls
                     return skinHelper.Animation.FrameCount;
                 } 
                 else if (image != null)
-                    return image.GetFrameCount(FrameDimension.Time);
+                {
+                    try
+                    {
+                        return image.GetFrameCount(FrameDimension.Time);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
 
                 // No skin animation and no image counts as a single static frame.
                 return 1;
