@@ -4858,12 +4858,12 @@ namespace DORLAVIO.Ctrls
 			{
 				if (value != selectionMode) 
 				{
-					selectionMode = value;
 					// Changing the mode discards the anchor, and switching to single or none also
-					// clears all selection.
+					// clears all selection, before the new mode is stored.
 					extendStartIndex = -1;
 					if (value == SelectionMode.One || value == SelectionMode.None)
 						ClearSelected ();
+					selectionMode = value;
 					Invalidate();
 				}
 			}

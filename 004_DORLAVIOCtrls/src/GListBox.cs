@@ -5403,12 +5403,12 @@ namespace DORLAVIO.Ctrls
             {
                 if (value != this.selectionMode)
                 {
-                    this.selectionMode = value;
-                    this.extendStartIndex = -1;
                     if (value == SelectionMode.One || value == SelectionMode.None)
                     {
                         ClearSelected();
                     }
+                    this.selectionMode = value;
+                    this.extendStartIndex = -1;
                     Invalidate();
                 }
             }
