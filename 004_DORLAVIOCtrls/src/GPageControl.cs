@@ -131,7 +131,7 @@ namespace DORLAVIO.Ctrls
             {
                 // The first page added becomes active only if the collection is empty and nothing
                 // is active. Every later page stays hidden.
-                if (this.pages.Count == 0 && this.activePage == null)
+                if (this.pages.Count == 1 && this.activePage == null)
                 {
                     this.ActivePage = page;
                 }
@@ -154,7 +154,14 @@ namespace DORLAVIO.Ctrls
             // last page when any page is in the collection.
             if (e.Control == ActivePage)
             {
-                ActivePage = null;
+                if (this.pages.Count == 1)
+                {
+                    this.activePage = null;
+                }
+                else
+                {
+                    ActivePage = e.Control == this.pages[this.pages.Count - 1] ? this.pages[this.pages.Count - 2] : null;
+                }
             }
         }
 
