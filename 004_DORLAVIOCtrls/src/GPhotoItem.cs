@@ -491,13 +491,12 @@ namespace DORLAVIO.Ctrls
                 {
                     try
                     {
-                        using (Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
-                        {
-                            // The property setter is used so any earlier image is disposed and the
-                            // photo date gets filled in. The stream is closed afterwards even
-                            // though the image was decoded from it.
-                            this.Image = Image.FromStream(stream, false, false);
-                        }
+                        // The file is read into memory so it is not held open. The memory stream
+                        // stays open for the life of the image, as GDI+ requires.
+                        Stream stream = new MemoryStream(File.ReadAllBytes(filename));
+                        // The property setter is used so any earlier image is disposed and the
+                        // photo date gets filled in.
+                        this.Image = Image.FromStream(stream, false, false);
                     }
                     catch
                     {
