@@ -19,6 +19,7 @@ namespace DORLAVIO.Ctrls
 		private int id;
 		private int fileSize;
 		private GPhotoListItemStates states;
+		private readonly object stateLock = new object();
 
 		public GPhotoListItem()
 		{
@@ -62,15 +63,19 @@ namespace DORLAVIO.Ctrls
 		private bool GetStates(GPhotoListItemStates stateMask)
 		{
 			// True only when every bit in the mask is set, not just any one of them.
-			return (states & stateMask) == stateMask;
+			lock (stateLock) {
+				return (states & stateMask) == stateMask;
+			}
 		}
 
 		private void SetStates(GPhotoListItemStates stateMask, bool value)
 		{
-			if (value)
-				states |= stateMask;
-			else
-				states &= ~stateMask;
+			lock (stateLock) {
+				if (value)
+					states |= stateMask;
+				else
+					states &= ~stateMask;
+			}
 		}
 
 		public void RebuildThumb()
@@ -98,10 +103,10 @@ namespace DORLAVIO.Ctrls
 		{
 			GPhotoListView view = this.PhotoView;
 			if (CanBuildThumb && view != null) {
-				WaitForPaint();
 				// OnPaintIconImage skips drawing while this flag is set, so painting and building
 				// never touch thumbImage at the same time.
 				BuildingThumb = true;
+				WaitForPaint();
 				try {
 					BuildThumbnail();
 				}
@@ -188,8 +193,8 @@ namespace DORLAVIO.Ctrls
 						// The image reads from the open stream, so the stream is closed only in
 						// finally, after the thumbnail has been drawn.
 						image = System.Drawing.Image.FromStream(stream, false, false);
-						if (PhotoView.NeedPhotoTime && photoTime != DateTime.MinValue) {
-                            photoTime = GetPhotoDate(this.image, ExifTagNames.ExifDTOrig, FileModTime);
+						if (PhotoView.NeedPhotoTime && photoTime == DateTime.MinValue) {
+                            photoTime = GetPhotoDate(image, ExifTagNames.ExifDTOrig, FileModTime);
 						}
 						BuildThumbnail(image);
 					}
@@ -449,8 +454,13 @@ namespace DORLAVIO.Ctrls
 
 		protected virtual void OnPaintIconImage(SkinPaintEventArgs e, Rectangle iconRect)
 		{
-			if (!BuildingThumb) {
-	            PaintingThumb = true;
+			bool canPaint;
+			lock (stateLock) {
+				canPaint = !BuildingThumb;
+				if (canPaint)
+					PaintingThumb = true;
+			}
+			if (canPaint) {
 	            try {
 					if (thumbImage != null) {
 	                    e.Graphics.DrawImage(thumbImage, iconRect, new Rectangle(0, 0, thumbImage.Width, thumbImage.Height), GraphicsUnit.Pixel);
