@@ -149,7 +149,9 @@ namespace DORLAVIO.Ctrls
 			int iGridWidth = iconSize.Width + iconSpacing.Width;
 			int iGridHeight = iconSize.Height + iconSpacing.Height;
 
-			// ignore points that lie outside the spacing gaps
+			// ignore points that lie in the padding or outside the spacing gaps
+			if (ptView.X < 0 || ptView.Y < 0)
+				return -1;
 			if (ptView.X % iGridWidth >= iconSize.Width)
 				return -1;
 			if (ptView.Y % iGridHeight >= iconSize.Height)

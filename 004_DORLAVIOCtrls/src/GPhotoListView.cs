@@ -371,7 +371,7 @@ namespace DORLAVIO.Ctrls {
             int slotWidth = itemSize.Width + this.iconSpacing.Width;
             int slotHeight = itemSize.Height + this.iconSpacing.Height;
 
-            if(fix.X % slotWidth < itemSize.Width && fix.Y % slotHeight < itemSize.Height) {
+            if(fix.X >= 0 && fix.Y >= 0 && fix.X % slotWidth < itemSize.Width && fix.Y % slotHeight < itemSize.Height) {
                 int COL = fix.X / slotWidth;
                 int ROW = fix.Y / slotHeight;
 
@@ -827,7 +827,7 @@ namespace DORLAVIO.Ctrls {
                             if(this.GetSelected(i) != bSel) {
                                 this.SetSelected(i, bSel);
 
-                                changed = bSel;
+                                changed = true;
                             }
                         }
 
