@@ -148,7 +148,7 @@ namespace DORLAVIO.Ctrls {
         }
 
         protected bool ShouldSerializeIconMargins() {
-            return (iconMargins.Left > 0 && iconMargins.Top > 0 && iconMargins.Right > 0 && iconMargins.Bottom > 0);
+            return iconMargins != Padding.Empty;
         }
 
         internal bool InitImageList() {
@@ -777,10 +777,14 @@ namespace DORLAVIO.Ctrls {
                     owner.BeginUpdate();
                     try {
                         base.Clear();
-                        // After the items are cleared, the image list is re-initialised only when
-                        // it holds more than one image.
-                        if (img.Images.Count > 1)
+                        // After the items are cleared, the image list is emptied and re-initialised
+                        // only when it holds more than one image.
+                        if (img.Images.Count > 1) {
+                            img.Images.Clear();
+                            if (owner.SmallImageList != null)
+                                owner.SmallImageList.Images.Clear();
                             owner.InitImageList();
+                        }
                     }
                     finally {
                         owner.EndUpdate();
