@@ -264,7 +264,8 @@ namespace DORLAVIO.Ctrls
 						Rectangle barRectangle = bounds;
 						ProgressBarRenderer.DrawHorizontalBar(e.WinGraphics, ref barRectangle);
 						// Example: width 100, Value 25 and range 0..100 give a 25-pixel fill.
-						int chunkWidth = (int)((double)barRectangle.Width * ((double)this.Value / (double)(this.Maximum - this.Minimum)));
+						int range = this.Maximum - this.Minimum;
+						int chunkWidth = range > 0 ? (int)((double)barRectangle.Width * ((double)(this.Value - this.Minimum) / (double)range)) : 0;
 						barRectangle.Width = chunkWidth;
 						ProgressBarRenderer.DrawHorizontalChunks(e.WinGraphics, barRectangle);
 					}
@@ -273,7 +274,8 @@ namespace DORLAVIO.Ctrls
 				{
 					Rectangle barRectangle = bounds;
 					ProgressBarRenderer.DrawVerticalBar(e.WinGraphics, ref barRectangle);
-					int chunkHeight = (int)((double)barRectangle.Height * ((double)this.Value / (double)(this.Maximum - this.Minimum)));
+					int range = this.Maximum - this.Minimum;
+					int chunkHeight = range > 0 ? (int)((double)barRectangle.Height * ((double)(this.Value - this.Minimum) / (double)range)) : 0;
 					barRectangle.Height = chunkHeight;
 					ProgressBarRenderer.DrawHorizontalChunks(e.WinGraphics, barRectangle);
 				}
