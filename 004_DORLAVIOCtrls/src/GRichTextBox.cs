@@ -597,7 +597,7 @@ namespace DORLAVIO.Ctrls
 
         public void MoveCaretToPos(int pos)
         {
-            SetSelection(0, pos);
+            SetSelection(pos, pos);
         }
 
         public void Clear()
@@ -1550,7 +1550,7 @@ namespace DORLAVIO.Ctrls
                     if (!string.IsNullOrEmpty(dbclickLinkText))
                     {
                         CharacterRange charRange = new CharacterRange(
-                            clickedLinkcp.cpMin, clickedLinkcp.Length);
+                            enlink.charrange.cpMin, enlink.charrange.Length);
                         LinkMouseEventArgs linkEventArg = new LinkMouseEventArgs(
                             dbclickLinkText, charRange);
                         this.OnLinkDoubleClicked(linkEventArg);
@@ -4964,12 +4964,12 @@ namespace DORLAVIO.Ctrls
             if (flags == GetSetTextFlags.All)
             {
                 gette.flags = 0; // GT_DEFAULT
-                len = TextLength * 2;
+                len = (TextLength + 1) * 2;
             }
             else
             {
                 gette.flags = 2; // GT_SELECTION
-                len = SelectionLength * 2;
+                len = (SelectionLength + 1) * 2;
             }
 
             gette.codepage = 1200;
@@ -5454,9 +5454,10 @@ namespace DORLAVIO.Ctrls
 
                     SendMessage(1097, (IntPtr)flags, p1);
 
+                    // Copies the native struct back so that es64 carries the error value written
+                    // during the stream.
+                    Marshal.PtrToStructure(p1, es64);
                     Marshal.FreeCoTaskMem(p1);
-                    // Reads the error from the local es64 copy, not from p1. The error written by
-                    // the native side into p1 is freed with p1 before this line.
                     es.dwError = GetErrorValue64(es64);
                 }
                 else
@@ -5466,6 +5467,7 @@ namespace DORLAVIO.Ctrls
 
                     SendMessage(1097, (IntPtr)flags, p1);
 
+                    Marshal.PtrToStructure(p1, es);
                     Marshal.FreeCoTaskMem(p1);
                 }
                 UpdateMaxLength();
