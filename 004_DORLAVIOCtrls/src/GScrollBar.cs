@@ -658,15 +658,15 @@ namespace DORLAVIO.Ctrls
 										// Snaps the value to a page multiple counted from Minimum,
 										// then moves the thumb to that snapped value so it jumps
 										// page by page.
-										newValue = Minimum + (int)Math.Round((double)newValue / pageSize) * pageSize;
-										thumbPos = (int)Math.Round(
+										newValue = Minimum + (int)Math.Round((double)(newValue - Minimum) / pageSize) * pageSize;
+										thumbPos = MaxPosition == Minimum ? 0 : (int)Math.Round(
 											(double)(sp.ScrollArea - sp.ThumbSize) * (newValue - Minimum) / (MaxPosition - Minimum));
 									}
 									else if (!Smooth)
 									{
 										// In non-Smooth mode the thumb moves only in whole value
 										// steps. Smooth mode leaves it exactly under the mouse.
-										thumbPos = (int)Math.Round(
+										thumbPos = MaxPosition == Minimum ? 0 : (int)Math.Round(
 											(double)(sp.ScrollArea - sp.ThumbSize) * (newValue - Minimum) / (MaxPosition - Minimum));
 									}
 									newValue = CorrectToRange(newValue);
