@@ -66,7 +66,8 @@ namespace DORLAVIO.Ctrls
         {
             skinHelper.Dispose();
             base.Dispose(disposing);
-            button.Dispose();
+            if (disposing)
+                button?.Dispose();
         }
 
         protected override void AdjustClientRect(ref Rectangle rect)

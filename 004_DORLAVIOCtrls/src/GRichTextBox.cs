@@ -1345,15 +1345,15 @@ namespace DORLAVIO.Ctrls
             return (ch >= '0' && ch <= '9');
         }
         /// <summary>
-        /// Non-digit chars are swallowed after base processing, so handlers attached to base still
-        /// see them. Pasted text is filtered only by OnTextChanged.
+        /// Non-digit chars other than control chars are swallowed after base processing, so
+        /// handlers attached to base still see them. Pasted text is filtered only by OnTextChanged.
         /// </summary>
         protected override void OnKeyPressHandler(KeyPressEventArgs e)
         {
             base.OnKeyPressHandler(e);
             if (this.NumberOnly)
             {
-                if (!IsNumberChar(e.KeyChar))
+                if (!char.IsControl(e.KeyChar) && !IsNumberChar(e.KeyChar))
                 {
                     e.Handled = true;
                     return;

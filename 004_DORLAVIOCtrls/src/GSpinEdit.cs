@@ -544,9 +544,9 @@ namespace DORLAVIO.Ctrls
 
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
-			// Only digits and '-' reach the base handler, and '-' is accepted at any position. Any
-			// other character is marked handled.
-			if (e.KeyChar != '-' && (e.KeyChar < '0' || e.KeyChar > '9'))
+			// Only digits, '-' and control characters reach the base handler, and '-' is accepted
+			// at any position. Any other character is marked handled.
+			if (!char.IsControl(e.KeyChar) && e.KeyChar != '-' && (e.KeyChar < '0' || e.KeyChar > '9'))
 			{
 				e.Handled = true;
 			}
@@ -646,8 +646,11 @@ namespace DORLAVIO.Ctrls
 				}
 			}
 			base.Dispose(disposing);
-			btnUp.Dispose();
-			btnDown.Dispose();
+			if (disposing)
+			{
+				btnUp?.Dispose();
+				btnDown?.Dispose();
+			}
 		}
 
 		protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
