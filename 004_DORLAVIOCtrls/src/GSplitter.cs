@@ -108,6 +108,12 @@ namespace DORLAVIO.Ctrls
                 splitBarHelper.Dispose();
             }
 
+            if (splitterMessageFilter != null)
+            {
+                Application.RemoveMessageFilter(splitterMessageFilter);
+                splitterMessageFilter = null;
+            }
+
             base.Dispose(disposing);
         }
 
