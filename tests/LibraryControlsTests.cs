@@ -48,6 +48,25 @@ namespace Syromex.Tests
         }
 
         [Fact]
+        public void RemovingTheSelectedTabSelectsTheFirstAndShowsIt()
+        {
+            var tabs = new GTabControl { Bounds = new Rectangle(10, 10, 300, 200) };
+            tabs.TabPages.Add("one");
+            tabs.TabPages.Add("two");
+            tabs.TabPages.Add("three");
+            using (var form = TestHostForm.ShowWith(tabs))
+            {
+                tabs.SelectedIndex = 1;
+                var changed = new List<int>();
+                tabs.SelectedIndexChanged += (s, e) => changed.Add(tabs.SelectedIndex);
+                tabs.TabPages.RemoveAt(1);
+                Assert.Equal(0, tabs.SelectedIndex);
+                Assert.True(tabs.TabPages[0].Visible);
+                Assert.Equal(new[] { 0 }, changed);
+            }
+        }
+
+        [Fact]
         public void DraggingTheThumbPastTheEndsStopsAtTheRange()
         {
             var bar = new GTrackBar { Bounds = new Rectangle(10, 10, 200, 45), Minimum = 0, Maximum = 10, Value = 5 };

@@ -1699,7 +1699,8 @@ namespace DORLAVIO.Ctrls
                     lines.Clear();
                     rect.Location = new Point(dockingClientRect.Left, dockingStart.Y);
                     rect.Height = maxHeight;
-                    lines.Add(new Line(0, rect, this, items));
+                    if (items.Count > 0)
+                        lines.Add(new Line(0, rect, this, items));
                     return new Size(dockingStart.X - dockingClientRect.X, (dockingStart.Y - dockingClientRect.Y) + maxHeight);
                 }
             }
@@ -1813,7 +1814,8 @@ namespace DORLAVIO.Ctrls
                     lines.Clear();
                     lineRect.Location = new Point(dockingStart.X, dockingClientRect.Top);
                     lineRect.Width = maxWidth;
-                    lines.Add(new Line(0, lineRect, this, items));
+                    if (items.Count > 0)
+                        lines.Add(new Line(0, lineRect, this, items));
                     return new Size((dockingStart.X - dockingClientRect.X) + maxWidth, (dockingStart.Y - dockingClientRect.Y));
                 }
             }
@@ -1932,7 +1934,8 @@ namespace DORLAVIO.Ctrls
                     lineRect.Location = new Point(dockingClientRect.Left, dockingStart.Y - lineRect.Height);
                     Line newLine = new Line(0, lineRect, this, items);
                     lines.Clear();
-                    lines.Add(newLine);
+                    if (items.Count > 0)
+                        lines.Add(newLine);
                 }
                 // After this shift, the highest row starts at the area top. For example, with area
                 // top 0, bottom 50 and two rows of height 20, dockingStart.Y ends at 30 and the
@@ -2082,14 +2085,15 @@ namespace DORLAVIO.Ctrls
                     lineRect.Width = maxWidth;
                     Line newLine = new Line(0, lineRect, this, items);
                     lines.Clear();
-                    lines.Add(newLine);
+                    if (items.Count > 0)
+                        lines.Add(newLine);
                 }
-                // This is applied to the lines after the slot reordering. In wrap mode the
-                // rectangles were already moved by the same amount before the reordering. In
-                // single-line mode it is the only shift.
+                // This is applied only in single-line mode. In wrap mode the buttons and
+                // rectangles were already moved by the same amount before the reordering.
                 Point offset1 = new Point(dockingClientRect.Left - (dockingStart.X - maxWidth), 0);
-                foreach (Line line in lines)
-                    line.Offset(offset1);
+                if (!wrapContents)
+                    foreach (Line line in lines)
+                        line.Offset(offset1);
                 return new Size(dockingClientRect.Right - dockingStart.X + maxWidth, dockingStart.Y - dockingClientRect.Y);
             }
             /// <summary>
@@ -2533,7 +2537,7 @@ namespace DORLAVIO.Ctrls
             }
             /// <summary>
             /// The removal version of the same pattern follows. If the selected button itself is
-            /// removed, the selection falls back to index 0, or to -1 when no buttons remain.
+            /// removed, the selection is cleared to -1, and the tab control then selects index 0.
             /// </summary>
             protected override void OnGControlRemoving(GControlEventArgs e)
             {
@@ -2549,10 +2553,6 @@ namespace DORLAVIO.Ctrls
                 {
                     if (this.GControls.Contains(beforeAddOrRemoveSelectedItem))
                         selectedIndex = GControls.IndexOf(beforeAddOrRemoveSelectedItem);
-                    else if (this.GControls.Count > 0)
-                    {
-                        selectedIndex = 0;
-                    }
                     else
                         selectedIndex = -1;
                     beforeAddOrRemoveSelectedItem = null;
@@ -3217,7 +3217,7 @@ namespace DORLAVIO.Ctrls
             get { return imageList; }
             // The handlers from the old list are detached, and new ones are attached to the new
             // list. Disposing the list clears the property. IniImageList also attaches handlers,
-            // so one list can end up with two of each.
+            // so the setter detaches first and each list keeps one of each.
             set
             {
                 if (imageList != value && this.imageList != value)
@@ -3238,6 +3238,8 @@ namespace DORLAVIO.Ctrls
                     this.header.ResumeLayout(true);
                     if (value != null)
                     {
+                        value.RecreateHandle -= handler1;
+                        value.Disposed -= handler2;
                         value.RecreateHandle += handler1;
                         value.Disposed += handler2;
                     }
@@ -3651,9 +3653,9 @@ namespace DORLAVIO.Ctrls
                         break;
                     case TabAlignment.Bottom:
                         {
-                            // The header is placed from the header's current height, not from the
-                            // preferred height it is resized to just below.
-                            Point location = new Point(rect.X, rect.Height - header.Height);
+                            // The header is placed from the preferred height it is resized to
+                            // just below.
+                            Point location = new Point(rect.X, rect.Bottom - prefer.Height);
                             location.Offset(header.Margin.Left, -header.Margin.Bottom);
                             header.Padding = new Padding(activeExpand.Right, activeExpand.Bottom, activeExpand.Left, activeExpand.Top);
                             header.SetBounds(location.X, location.Y, rect.Width - header.Margin.Horizontal, prefer.Height);
@@ -3750,6 +3752,12 @@ namespace DORLAVIO.Ctrls
         {
             base.OnGControlRemoving(e);
             header.GControls.RemoveAt(this.GControls.IndexOf(e.Control));
+        }
+        protected override void OnGControlRemoved(GControlEventArgs e)
+        {
+            base.OnGControlRemoved(e);
+            if (this.SelectedIndex == -1 && this.TabCount > 0)
+                this.SelectedIndex = 0;
         }
         protected override void OnPaintBackground(SkinPaintEventArgs e)
         {
