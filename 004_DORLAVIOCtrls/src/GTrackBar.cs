@@ -1705,8 +1705,8 @@ namespace DORLAVIO.Ctrls
                 // The skin change can alter every element size, so size and layout are both
                 // recomputed.
                 skinHelper.SkinName = value;
-                AdjustSize();
                 ReCalcElement();
+                AdjustSize();
                 Invalidate();
             }
         }
