@@ -577,7 +577,7 @@ namespace DORLAVIO.Ctrls
                     // maxWidth -1 marks the cached widest-row width as stale; it is measured again
                     // the next time MaxItemWidth or CalcExtent needs it.
                     this.maxWidth = -1;
-                    this.UpdateHorizontalExtent();
+                    this.UpdateExtent();
                 }
             }
         }
@@ -639,12 +639,12 @@ namespace DORLAVIO.Ctrls
             }
             set {
                 if (value != this.selectionMode) {
-                    this.selectionMode = value;
                     this.extendStartNode = null;
-                    // 仅在设置适当的值后,执行清除操作
+                    // 在设置新值之前执行清除操作,以便清除所有多选节点
                     if (value == SelectionMode.One || value == SelectionMode.None) {
                         this.ClearSelected();
                     }
+                    this.selectionMode = value;
                     this.Invalidate();
                 }
             }
@@ -1515,6 +1515,12 @@ namespace DORLAVIO.Ctrls
             if (node == this.selectedNode) {
                 this.selectedNode = null;
             }
+            if (node == this.pressedNode) {
+                this.pressedNode = null;
+            }
+            if (node == this.extendStartNode) {
+                this.extendStartNode = null;
+            }
             if (node.parent != null) {
                 base.GControls.Remove(node);
             }
@@ -2016,6 +2022,9 @@ namespace DORLAVIO.Ctrls
                 // cannot be under the point.
                 if (rectangle.Top > num) {
                     break;
+                }
+                if (this.sizeMode != TreeViewSizeMode.Fixed) {
+                    rectangle.Height = gCustomTreeNode.Height;
                 }
                 if (rectangle.Contains(pt)) {
                     return gCustomTreeNode;

@@ -157,6 +157,12 @@ namespace DORLAVIO.Ctrls {
       if( node == selectedNode ) {
         selectedNode = null;
       }
+      if( node == pressedNode ) {
+        pressedNode = null;
+      }
+      if( node == extendStartNode ) {
+        extendStartNode = null;
+      }
 
       // Must come last: EndEdit above may still need the node's view.
       node.treeView = null;
@@ -747,7 +753,7 @@ namespace DORLAVIO.Ctrls {
         if( value != HorizontalScrollbar ) {
           SetTreeStyle( GTreeViewStyles.HorizontalScrollbar, value );
           maxWidth = -1;
-          UpdateHorizontalExtent();
+          UpdateExtent();
         }
       }
     }
@@ -809,7 +815,6 @@ namespace DORLAVIO.Ctrls {
       }
       set {
         if( value != selectionMode ) {
-          selectionMode = value;
           extendStartNode = null;
           // Switching to single or no selection drops every multi-selection flag. Every mode
           // change also forgets the Shift anchor.
@@ -817,6 +822,7 @@ namespace DORLAVIO.Ctrls {
               value == SelectionMode.None ) {
             ClearSelected();
           }
+          selectionMode = value;
           Invalidate();
         }
       }
@@ -1884,6 +1890,9 @@ namespace DORLAVIO.Ctrls {
       for( GTreeNode node = TopNode; node != null; node = node.NextVisibleNode ) {
         if( bounds.Top > clientRect.Bottom ) {
           break;
+        }
+        if( sizeMode != TreeViewSizeMode.Fixed ) {
+          bounds.Height = node.NodeHeight;
         }
         if( bounds.Contains( pt ) ) {
           return node;
