@@ -281,9 +281,10 @@ namespace DORLAVIO.Ctrls
             protected override void OnDocumentCompleted(WebBrowserDocumentCompletedEventArgs e)
             {
                 base.OnDocumentCompleted(e);
-                // A Scroll handler is added on every completed document, so the owner repaints
+                // A Scroll handler is added on every completed HTML document, so the owner repaints
                 // when the page scrolls.
-                this.Document.Window.Scroll += new HtmlElementEventHandler(Window_Scroll);
+                if (this.Document != null && this.Document.Window != null)
+                    this.Document.Window.Scroll += new HtmlElementEventHandler(Window_Scroll);
                 HookChildWnd();
                 this.owner.Invalidate();
             }
