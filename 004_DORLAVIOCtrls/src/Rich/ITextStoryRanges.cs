@@ -16,6 +16,12 @@ namespace DORLAVIO.Ctrls.Rich
   public interface ITextStoryRanges : IEnumerable
   {
     /// <summary>
+    /// Returns an enumerator over the story ranges; occupies the first slot of the native interface.
+    /// </summary>
+    [DispId(-4)]
+    new IEnumerator GetEnumerator();
+
+    /// <summary>
     /// The default member is Item, so indexing the interface maps to this method.
     /// </summary>
     [return: MarshalAs(UnmanagedType.Interface)]
