@@ -27,6 +27,9 @@ namespace Syromex.Tests
             Assert.Equal(DialogResult.Cancel, MsgBox.Show("Continue?", MessageBoxButtons.OKCancel));
             WhenShown("btn1", false);
             Assert.Equal(DialogResult.OK, MsgBox.Show("Continue?", MessageBoxButtons.OKCancel));
+            // A bold tag left open gives no label to end the text on; the box still shows.
+            WhenShown("btn1", false);
+            Assert.Equal(DialogResult.OK, MsgBox.Show("<b>Continue?", MessageBoxButtons.OKCancel));
         }
 
         [Fact]

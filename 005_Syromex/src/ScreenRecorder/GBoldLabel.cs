@@ -327,7 +327,13 @@ namespace Syromex.ScreenRecorder
 
         private void BuildLabels()
         {
+            GControl[] oldControls = new GControl[Controls.Count];
+            Controls.CopyTo(oldControls, 0);
             Controls.Clear();
+            foreach (GControl oldControl in oldControls)
+            {
+                oldControl.Dispose();
+            }
             labels.Clear();
             lineCount = 1;
             string s = "";
@@ -510,7 +516,7 @@ namespace Syromex.ScreenRecorder
                 {
                     // A run with no space that is not a space-preceded bold word is cut character
                     // by character to fit.
-                    while (label.Width > w)
+                    while (label.Width > w && label.Text.Length > 1)
                     {
                         label.Text = label.Text.Remove(label.Text.Length - 1);
                         continue;
@@ -598,6 +604,11 @@ namespace Syromex.ScreenRecorder
                         }
                     }
                 }
+            }
+
+            if (labels.Count == 0)
+            {
+                return;
             }
 
             label = (GLabel)labels[labels.Count - 1];
