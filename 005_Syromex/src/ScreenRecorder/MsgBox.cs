@@ -448,6 +448,9 @@ namespace Syromex.ScreenRecorder {
 		}
 
 		private void MsgBox_FormClosed(object sender, FormClosedEventArgs e) {
+			lock (lockObj) {
+				msgBoxList.Remove(this);
+			}
 			if (autoClose) return;
 			// A YesNo box has no Cancel button. Closing it from the title bar therefore counts as
 			// No. Mono reports a button's close as UserClosing too, so the result decides.
