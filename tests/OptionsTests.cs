@@ -47,6 +47,12 @@ namespace Syromex.Tests
                 });
                 Assert.False(OptionForm.ShowOption());
                 Assert.Equal(folder, Configs.Instance.SaveFolder);
+
+                // A saved language that is not offered keeps its id on OK.
+                configs.LangId = "XXX";
+                WhenShown<OptionForm>(form => Field<IButtonControl>(form, "btnOk").PerformClick());
+                Assert.True(OptionForm.ShowOption());
+                Assert.Equal("XXX", Configs.Instance.LangId);
             }
             finally
             {

@@ -102,7 +102,7 @@ namespace Syromex.ScreenRecorder
             {
                 Configs.Instance.SaveFolder = edtPath.Text;
                 Configs.Instance.OpenFolder = cbAutoOpen.Checked;
-                Configs.Instance.LangId = GetLangIdByLocalName(cbLanguages.SelectedItem.ToString());
+                Configs.Instance.LangId = cbLanguages.SelectedItem != null ? GetLangIdByLocalName(cbLanguages.SelectedItem.ToString()) : Configs.Instance.LangId;
                 Configs.Save();
                 // Language resources and customization data are reloaded right after saving, so
                 // text shown from now on uses the new id.
