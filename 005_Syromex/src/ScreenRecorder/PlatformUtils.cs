@@ -310,7 +310,7 @@ namespace Syromex.ScreenRecorder
                     new HandleRef(mainForm, IntPtr.Zero),
                     0, 0,
                     0, 0,
-                    0x297u);
+                    0x213u);
             }
             else if (e.OldState == FormWindowState.Minimized)
             {
