@@ -1,5 +1,5 @@
 // DORLAVIO.Drawing and DORLAVIO.Flyover are named in using lines (Win32NativeMethods.cs,
-// WindowStateChangeAnimator.cs, 004 GControl.4.cs) but hold nothing the code uses; a namespace
+// WindowStateChangeAnimator.cs, 004 GControl.InputMessages.cs) but hold nothing the code uses; a namespace
 // exists only with a type in it.
 namespace DORLAVIO.Drawing
 {
