@@ -47,8 +47,8 @@ namespace DORLAVIO.Diagrams
 		/// </summary>
 		private void MoveItem(GraphicObject item, int fromIndex, int toIndex)
 		{
-			int num = toIndex - fromIndex;
-			if (num == -1 || num == 1)
+			int distance = toIndex - fromIndex;
+			if (distance == -1 || distance == 1)
 			{
 				innerList[fromIndex] = innerList[toIndex];
 			}
@@ -56,7 +56,7 @@ namespace DORLAVIO.Diagrams
 			{
 				int sourceIndex = 0;
 				int destinationIndex = 0;
-				if (num > 0)
+				if (distance > 0)
 				{
 					sourceIndex = fromIndex + 1;
 					destinationIndex = fromIndex;
@@ -65,9 +65,9 @@ namespace DORLAVIO.Diagrams
 				{
 					sourceIndex = toIndex;
 					destinationIndex = toIndex + 1;
-					num = -num;
+					distance = -distance;
 				}
-				Copy(innerList, sourceIndex, innerList, destinationIndex, num);
+				Copy(innerList, sourceIndex, innerList, destinationIndex, distance);
 			}
 			innerList[toIndex] = item;
 		}
@@ -93,12 +93,12 @@ namespace DORLAVIO.Diagrams
 
 		public virtual int GetChildIndex(GraphicObject child, bool throwException)
 		{
-			int num = IndexOf(child);
-			if (num == -1 & throwException)
+			int index = IndexOf(child);
+			if (index == -1 & throwException)
 			{
 				throw new ArgumentException("Control Not Child");
 			}
-			return num;
+			return index;
 		}
 
 		public int GetChildIndex(GraphicObject child)

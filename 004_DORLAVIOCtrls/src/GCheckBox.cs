@@ -663,11 +663,11 @@ public class GCheckBox : GControl, Engine.ISkinControl
 		{
 			Size clientSize = ClientSize;
 			Size checkSize = CheckSize;
-			int num = spacing;
+			int gap = spacing;
 			// With no box there is no gap between box and text, so spacing is not subtracted.
 			if (checkSize.IsEmpty)
 			{
-				num = 0;
+				gap = 0;
 			}
 			switch (textGlyphRelation)
 			{
@@ -675,11 +675,11 @@ public class GCheckBox : GControl, Engine.ISkinControl
 			case global::DORLAVIO.Forms.TextGlyphRelation.ImageAboveText:
 				// Stacked layout: height left for text is client height minus padding, spacing and
 				// box height. Example: 24 high, padding 0, spacing 4, box 13 leaves 7.
-				result = new Size(clientSize.Width - Padding.Horizontal, clientSize.Height - Padding.Vertical - num - checkSize.Height);
+				result = new Size(clientSize.Width - Padding.Horizontal, clientSize.Height - Padding.Vertical - gap - checkSize.Height);
 				break;
 			case global::DORLAVIO.Forms.TextGlyphRelation.TextBeforeImage:
 			case global::DORLAVIO.Forms.TextGlyphRelation.ImageBeforeText:
-				result = new Size(clientSize.Width - Padding.Horizontal - num - checkSize.Width, clientSize.Height - Padding.Vertical);
+				result = new Size(clientSize.Width - Padding.Horizontal - gap - checkSize.Width, clientSize.Height - Padding.Vertical);
 				break;
 			default:
 				result = clientSize;
@@ -716,19 +716,19 @@ public class GCheckBox : GControl, Engine.ISkinControl
 	protected override Size GetPreferredSizeCore(Size proposedSize)
 	{
 		Font font = Font;
-		Font font2 = font;
+		Font textFont = font;
 		Engine.SkinItemState skinItemState = LoadSkinState();
 		if (skinItemState != null)
 		{
 			Color fontColor = Color.Empty;
 			// A skin may supply its own font; a new font created this way must be disposed, while
 			// the control's own Font must not.
-			font2 = skinItemState.GetFont(font2, ref fontColor);
+			textFont = skinItemState.GetFont(textFont, ref fontColor);
 		}
-		Size textSize = GetTextSize(null, font2, GetTextFormatFlags());
-		if (font2 != font)
+		Size textSize = GetTextSize(null, textFont, GetTextFormatFlags());
+		if (textFont != font)
 		{
-			font2.Dispose();
+			textFont.Dispose();
 		}
 		Size checkSize = CheckSize;
 		switch (textGlyphRelation)
@@ -881,29 +881,29 @@ public class GCheckBox : GControl, Engine.ISkinControl
 		_ = Pressed;
 		Color color = ForeColor;
 		Font font = Font;
-		Font font2 = font;
+		Font textFont = font;
 		Size checkSize = CheckSize;
 		Engine.SkinItemState skinItemState = LoadSkinState();
 		if (skinItemState != null)
 		{
 			skinPart.InitAnimate(skinItemState, Animated);
 			checkSize = skinItemState.DisplaySize;
-			font2 = skinItemState.GetFont(font2, ref color);
+			textFont = skinItemState.GetFont(textFont, ref color);
 		}
 		Rectangle clientRectangle = ClientRectangle;
 		TextFormatFlags textFormatFlags = GetTextFormatFlags();
-		Size textSize = GetTextSize(args, font2, textFormatFlags);
+		Size textSize = GetTextSize(args, textFont, textFormatFlags);
 		int width = textSize.Width;
 		int height = textSize.Height;
 		int x = 0;
 		int y = 0;
-		int x2 = 0;
-		int y2 = 0;
-		global::DORLAVIO.Forms.SkinControlPaint.CalcButtonTextGlyphPos(textGlyphRelation, contentLayout, clientRectangle.Width, clientRectangle.Height, checkSize.Width, checkSize.Height, width, height, Point.Empty, Padding, Spacing, ref x, ref y, ref x2, ref y2);
+		int textX = 0;
+		int textY = 0;
+		global::DORLAVIO.Forms.SkinControlPaint.CalcButtonTextGlyphPos(textGlyphRelation, contentLayout, clientRectangle.Width, clientRectangle.Height, checkSize.Width, checkSize.Height, width, height, Point.Empty, Padding, Spacing, ref x, ref y, ref textX, ref textY);
 		Rectangle rect = new Rectangle(x, y, checkSize.Width, checkSize.Height);
 		// The text rectangle is clipped to the client area so drawing and the focus frame stay
 		// within the control.
-		Rectangle rectangle = Rectangle.FromLTRB(x2, y2, Math.Min(x2 + width, clientRectangle.Right), Math.Min(y2 + height, clientRectangle.Bottom));
+		Rectangle rectangle = Rectangle.FromLTRB(textX, textY, Math.Min(textX + width, clientRectangle.Right), Math.Min(textY + height, clientRectangle.Bottom));
 		if (skinItemState != null)
 		{
 			skinItemState.Draw(args.WinGraphics, rect, skinPart.AnimationFrame);
@@ -917,11 +917,11 @@ public class GCheckBox : GControl, Engine.ISkinControl
 		{
 			if (textEffect == global::DORLAVIO.Forms.TextEffect.None)
 			{
-				global::DORLAVIO.Forms.GPTextRenderer.DrawText(args.Graphics, Text, font2, rectangle, color, textFormatFlags);
+				global::DORLAVIO.Forms.GPTextRenderer.DrawText(args.Graphics, Text, textFont, rectangle, color, textFormatFlags);
 			}
 			else
 			{
-				GControlPaint.DrawTextEffect(args.Graphics, Text, font2, rectangle, textEffect, color, ShadowColor, ShadowColor2, ShadowOffset, ShadowOffset2, textFormatFlags);
+				GControlPaint.DrawTextEffect(args.Graphics, Text, textFont, rectangle, textEffect, color, ShadowColor, ShadowColor2, ShadowOffset, ShadowOffset2, textFormatFlags);
 			}
 			// Only opaque text is flagged for alpha repair in compatible rendering; translucent
 			// colours leave the flag as it is.
@@ -935,19 +935,19 @@ public class GCheckBox : GControl, Engine.ISkinControl
 			if (textEffect == global::DORLAVIO.Forms.TextEffect.None)
 			{
 				IDeviceContext deviceContext = args.WinGraphics;
-				global::DORLAVIO.Forms.GDITextRenderer.DrawText(deviceContext, Text, font2, rectangle, color, textFormatFlags);
+				global::DORLAVIO.Forms.GDITextRenderer.DrawText(deviceContext, Text, textFont, rectangle, color, textFormatFlags);
 			}
 			else
 			{
-				GControlPaint.DrawTextEffect(args, Text, font2, rectangle, textEffect, color, ShadowColor, ShadowColor2, ShadowOffset, ShadowOffset2, textFormatFlags);
+				GControlPaint.DrawTextEffect(args, Text, textFont, rectangle, textEffect, color, ShadowColor, ShadowColor2, ShadowOffset, ShadowOffset2, textFormatFlags);
 			}
 			// GDI text drawing does not keep alpha, so this path always flags alpha repair.
 			args.NeedFixAlpha = true;
 		}
 		// A skin-supplied font is disposed only after all text drawing has finished with it.
-		if (font2 != font)
+		if (textFont != font)
 		{
-			font2.Dispose();
+			textFont.Dispose();
 		}
 		if (Focused && ShowFocusCues)
 		{

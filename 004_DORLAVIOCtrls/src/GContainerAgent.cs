@@ -288,8 +288,8 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
         {
             // Maps the point through screen coordinates into the top container's client space;
             // with no top container the point comes back unchanged.
-            Point pt2 = owner.PointToScreen(pt);
-            return top.PointToClient(pt2);
+            Point screenPt = owner.PointToScreen(pt);
+            return top.PointToClient(screenPt);
         }
 
         return pt;
@@ -623,12 +623,12 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
     private void DoDockControl(IGControl control, DockStyle dock, ref Rectangle parentClientRect)
     {
         Rectangle dockRect = parentClientRect;
-        Size size2 = control.Size;
+        Size controlSize = control.Size;
         bool dockWithMargin = control.DockWithMargin;
         if (dockWithMargin)
         {
-            size2.Width += control.Margin.Horizontal;
-            size2.Height += control.Margin.Vertical;
+            controlSize.Width += control.Margin.Horizontal;
+            controlSize.Height += control.Margin.Vertical;
         }
 
         // A negative width, left from earlier docking that over-filled the area, is replaced by
@@ -636,12 +636,12 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
         if ((dockRect.Width < 0) || (dock == DockStyle.Left) || (dock == DockStyle.Right))
         {
             //宽度确定了
-            dockRect.Width = size2.Width;
+            dockRect.Width = controlSize.Width;
         }
         if ((dockRect.Height < 0) || (dock == DockStyle.Top) || (dock == DockStyle.Bottom))
         {
             //高度确定了
-            dockRect.Height = size2.Height;
+            dockRect.Height = controlSize.Height;
         }
 
         switch (dock)
@@ -755,8 +755,8 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
         {
             for (int i = 0; i < sameDocks.Count; i++)
             {
-                GControl control2 = (GControl)sameDocks[i];
-                this.DoDockControl(control2, dock, ref clientRect);
+                GControl dockedControl = (GControl)sameDocks[i];
+                this.DoDockControl(dockedControl, dock, ref clientRect);
             }
         }
     }
@@ -893,7 +893,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
             ctl = null;
         }
 
-        bool wrap2 = false;
+        bool wrapped = false;
 
         IGControl start = ctl;
         // Walks the flattened tab order from the start control. With wrap off it stops at the end.
@@ -909,11 +909,11 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
                     break;
                 }
 
-                if (wrap2)
+                if (wrapped)
                 {
                     return false;
                 }
-                wrap2 = true;
+                wrapped = true;
             }
             else if (ctl.CanSelect)
             {
@@ -966,10 +966,10 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
                 // own focus; the boundary container is always entered.
                 if (ictl == container || !IsFocusManagingContainerControl(pctl)) //（边界容器）允许重头搜索（铁定打入）或（非容器）不是焦点容器
                 {
-                    IGControl ctl2 = GetFirstChildControlInTabOrder(pctl, true);
-                    if (ctl2 != null)
+                    IGControl firstChild = GetFirstChildControlInTabOrder(pctl, true);
+                    if (firstChild != null)
                     {
-                        return ctl2;
+                        return firstChild;
                     }
                 }
             }
@@ -1313,8 +1313,8 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
                     {
                         // The hit point is moved into the child's coordinate space before
                         // searching one level deeper.
-                        Point pt2 = new Point(pt.X - control.Left, pt.Y - control.Top);
-                        GControl ret = ControlAtPoint(container, pt2, allLevel) as GControl;
+                        Point childPt = new Point(pt.X - control.Left, pt.Y - control.Top);
+                        GControl ret = ControlAtPoint(container, childPt, allLevel) as GControl;
                         if (ret != null)
                         {
                             return ret;
@@ -1352,8 +1352,8 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
                     IGControlContainer subContainer = control as IGControlContainer;
                     if (subContainer != null)
                     {
-                        Point pt2 = new Point(pt.X - control.Left, pt.Y - control.Top);
-                        IGControl subRet = ControlAtPoint(subContainer, pt2, recursive) as IGControl;
+                        Point childPt = new Point(pt.X - control.Left, pt.Y - control.Top);
+                        IGControl subRet = ControlAtPoint(subContainer, childPt, recursive) as IGControl;
                         if (subRet != null)
                         {
                             return subRet;
@@ -1380,8 +1380,8 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
                 IGControlContainer subContainer = ctl as IGControlContainer;
                 if (subContainer != null)
                 {
-                    Point pt2 = ctl.ParentToClient(pt);
-                    IGControl subCtl = GetAllowDropControlAtPoint(subContainer, pt2, recursive);
+                    Point childPt = ctl.ParentToClient(pt);
+                    IGControl subCtl = GetAllowDropControlAtPoint(subContainer, childPt, recursive);
                     if (subCtl != null)
                     {
                         //注意：即便子容器不允许拖放也可以尝试他的子孙控件

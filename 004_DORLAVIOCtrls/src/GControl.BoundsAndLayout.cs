@@ -60,12 +60,12 @@ namespace DORLAVIO.Ctrls
 
 		protected virtual Size SizeFromClientSize(Size clientSize)
 		{
-			Size sz0 = this.Size;
-			Size sz1 = this.ClientSize;
+			Size currentSize = this.Size;
+			Size currentClientSize = this.ClientSize;
 
 			// Keeps the current non-client margin: the new size is the client size plus the
 			// difference between Size and ClientSize.
-			return new Size(clientSize.Width + sz0.Width - sz1.Width, clientSize.Height + sz0.Height - sz1.Height);
+			return new Size(clientSize.Width + currentSize.Width - currentClientSize.Width, clientSize.Height + currentSize.Height - currentClientSize.Height);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Advanced)]

@@ -351,9 +351,9 @@ namespace DORLAVIO.Ctrls
 		public override string ToString()
 		{
 			string text = base.ToString();
-			string text2 = Text;
-			if (!string.IsNullOrEmpty(text2))
-				return text + ", Text: " + text2;
+			string controlText = Text;
+			if (!string.IsNullOrEmpty(controlText))
+				return text + ", Text: " + controlText;
 			return text;
 		}
 

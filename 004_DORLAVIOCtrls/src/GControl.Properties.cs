@@ -745,8 +745,8 @@ namespace DORLAVIO.Ctrls
           Rectangle oldExtensionRect = this.RenderClientRectangle;
           this.Properties.SetPadding(PropRenderExtension, value);
           Rectangle newExtensionRect = this.RenderClientRectangle;
-          Rectangle rect3 = Rectangle.Union(oldExtensionRect, newExtensionRect);
-          this.Invalidate(rect3, GControlInvalidateFlags.DiscardCache | GControlInvalidateFlags.NoClipToBounds);
+          Rectangle invalidRect = Rectangle.Union(oldExtensionRect, newExtensionRect);
+          this.Invalidate(invalidRect, GControlInvalidateFlags.DiscardCache | GControlInvalidateFlags.NoClipToBounds);
         }
       }
     }

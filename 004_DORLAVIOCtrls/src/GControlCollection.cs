@@ -162,15 +162,15 @@ namespace DORLAVIO.Ctrls {
 			}
 			// GetChildIndex throws when child is not in this collection, so MoveItem never
 			// receives -1 as fromIndex.
-			int num = this.GetChildIndex(child);
-			if (num != newIndex) {
+			int currentIndex = this.GetChildIndex(child);
+			if (currentIndex != newIndex) {
 				int count = this.Count;
 				// An index past the end or -1 means "move to the last slot"; with 5 children,
 				// newIndex 9 becomes 4.
 				if (newIndex >= count || newIndex == -1) {
 					newIndex = count - 1;
 				}
-				this.MoveItem(child, num, newIndex);
+				this.MoveItem(child, currentIndex, newIndex);
 			}
 		}
 
@@ -182,11 +182,11 @@ namespace DORLAVIO.Ctrls {
 		/// <param name="child"></param>
 		/// <param name="throwException"></param>
 		public virtual int GetChildIndex(GControl child, bool throwException) {
-			int num = this.IndexOf(child);
-			if (num == -1 && throwException) {
+			int index = this.IndexOf(child);
+			if (index == -1 && throwException) {
 				throw new ArgumentException("Control Not Child");
 			}
-			return num;
+			return index;
 		}
 
 		/// <summary>
@@ -227,11 +227,11 @@ namespace DORLAVIO.Ctrls {
 		/// <param name="child"></param>
 		/// <param name="throwException"></param>
 		public int GetChildIndex(IGControl child, bool throwException) {
-			int num = this.IndexOf(child);
-			if (num == -1 && throwException) {
+			int index = this.IndexOf(child);
+			if (index == -1 && throwException) {
 				throw new ArgumentException("Control Not Child");
 			}
-			return num;
+			return index;
 		}
 
 		/// <summary>
@@ -314,15 +314,15 @@ namespace DORLAVIO.Ctrls {
 		/// <returns></returns>
 		public bool Remove(IGControl value) {
 
-			bool flag = false;
+			bool removed = false;
 			if (value != null) {
 				int index = this.innerList.IndexOf(value);
 				if (index >= 0) {
 					this.RemoveItem(index, value);
-					flag = true;
+					removed = true;
 				}
 			}
-			return flag;
+			return removed;
 		}
 		#endregion
 
@@ -506,15 +506,15 @@ namespace DORLAVIO.Ctrls {
 		/// <param name="value"></param>
 		/// <returns></returns>
 		public virtual bool Remove(GControl value) {
-			bool flag = false;
+			bool removed = false;
 			if (value != null) {
 				int index = this.innerList.IndexOf(value);
 				if (index >= 0) {
 					this.RemoveItem(index, value);
-					flag = true;
+					removed = true;
 				}
 			}
-			return flag;
+			return removed;
 		}
 
 		/// <summary>

@@ -214,24 +214,24 @@ namespace DORLAVIO.Ctrls
             }
             // The low four bits of style are passed to DrawEdge as the edge kind. The remaining
             // bits of style are merged with sides into the flags argument.
-            int num = ((int)style) & 15;
-            int num2 = ((int)sides) | (((int)style) & -16);
+            int edgeKind = ((int)style) & 15;
+            int edgeFlags = ((int)sides) | (((int)style) & -16);
             Win32NativeMethods.RECT rect = Win32NativeMethods.RECT.FromXYWH(x, y, width, height);
             // If style carries the 0x2000 bit, the rectangle grows by
             // SystemInformation.Border3DSize on every side. The bit is cleared before the flags
             // reach DrawEdge.
-            if ((num2 & 0x2000) == 0x2000)
+            if ((edgeFlags & 0x2000) == 0x2000)
             {
                 Size size = SystemInformation.Border3DSize;
                 rect.left -= size.Width;
                 rect.right += size.Width;
                 rect.top -= size.Height;
                 rect.bottom += size.Height;
-                num2 &= ~0x2000;
+                edgeFlags &= ~0x2000;
             }
             using (WindowsGraphicsWrapper wg = new WindowsGraphicsWrapper(g, TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform))
             {
-                Win32NativeMethods.DrawEdge(new HandleRef(wg, wg.WindowsGraphics.DeviceContext.Hdc), ref rect, num, num2);
+                Win32NativeMethods.DrawEdge(new HandleRef(wg, wg.WindowsGraphics.DeviceContext.Hdc), ref rect, edgeKind, edgeFlags);
             }
         }
 
@@ -556,10 +556,10 @@ namespace DORLAVIO.Ctrls
                         try
                         {
                             winGraphics.DeviceContext.IntersectClip(rect);
-                            Color color2 = ForeColor;
-                            Font font2 = AState2.GetFont(font, ref color2);
-                            DrawPercentText(DC, font2, color2, ARect, szPercentText);
-                            font2.Dispose();
+                            Color textColor = ForeColor;
+                            Font textFont = AState2.GetFont(font, ref textColor);
+                            DrawPercentText(DC, textFont, textColor, ARect, szPercentText);
+                            textFont.Dispose();
                         }
                         finally
                         {
@@ -570,10 +570,10 @@ namespace DORLAVIO.Ctrls
                         try
                         {
                             winGraphics.DeviceContext.IntersectClip(rect);
-                            Color color2 = ForeColor;
-                            Font font2 = AState1.GetFont(font, ref color2);
-                            DrawPercentText(DC, font2, color2, ARect, szPercentText);
-                            font2.Dispose();
+                            Color textColor = ForeColor;
+                            Font textFont = AState1.GetFont(font, ref textColor);
+                            DrawPercentText(DC, textFont, textColor, ARect, szPercentText);
+                            textFont.Dispose();
                         }
                         finally
                         {
@@ -593,12 +593,12 @@ namespace DORLAVIO.Ctrls
                     {
                         winGraphics.DeviceContext.IntersectClip(rect);
                         AState2.Draw(DC, ARect);
-                        Color color2 = ForeColor;
+                        Color textColor = ForeColor;
                         if (ADrawPercentText)
                         {
-                            Font font2 = AState2.GetFont(font, ref color2);
-                            DrawPercentText(DC, font2, color2, ARect, szPercentText);
-                            font2.Dispose();
+                            Font textFont = AState2.GetFont(font, ref textColor);
+                            DrawPercentText(DC, textFont, textColor, ARect, szPercentText);
+                            textFont.Dispose();
                         }
                     }
                     finally
@@ -614,10 +614,10 @@ namespace DORLAVIO.Ctrls
                         AState1.Draw(DC, ARect);
                         if (ADrawPercentText)
                         {
-                            Color color2 = ForeColor;
-                            Font font2 = AState1.GetFont(font, ref color2);
-                            DrawPercentText(DC, font2, color2, ARect, szPercentText);
-                            font2.Dispose();
+                            Color textColor = ForeColor;
+                            Font textFont = AState1.GetFont(font, ref textColor);
+                            DrawPercentText(DC, textFont, textColor, ARect, szPercentText);
+                            textFont.Dispose();
                         }
                     }
                     finally

@@ -2517,12 +2517,12 @@ namespace DORLAVIO.Ctrls
 								if (!this.FullZebras && i > itemCount - 1)
 									break;
 
-								Rectangle rect2 = new Rectangle(x, y, rect.Width, itemHeight);
+								Rectangle stripeRect = new Rectangle(x, y, rect.Width, itemHeight);
 								// Parity is by item index, so item 0 uses OddLineColor and a
 								// stripe keeps its color as it scrolls.
 								Brush brush = (i & 1) == 0 ? oddBrush : evenBrush;
 								if (brush != null)
-									e.Graphics.FillRectangle(brush, rect2);
+									e.Graphics.FillRectangle(brush, stripeRect);
 								y += itemHeight;
 							}
 						}
@@ -2564,10 +2564,10 @@ namespace DORLAVIO.Ctrls
 								if (!this.FullZebras && i > itemCount - 1)
 									break;
 
-								Rectangle rect2 = new Rectangle(x, y, rect.Width, itemHeight);
+								Rectangle stripeRect = new Rectangle(x, y, rect.Width, itemHeight);
 								WindowsBrush brush = (i & 1) == 0 ? oddBrush : evenBrush;
 								if (brush != null)
-									e.WinGraphics.FillRectangle (brush, rect2);
+									e.WinGraphics.FillRectangle (brush, stripeRect);
 								y += itemHeight;
 							}
 						}
@@ -2595,14 +2595,14 @@ namespace DORLAVIO.Ctrls
 			int top = this.TopIndex;
 			if(top >= 0)
 			{
-				int num = items.Count;
+				int itemCount = items.Count;
 				switch(this.alignment)
 				{
 					case GListBoxAlignment.Top:
 						// Painting starts at the top visible item and stops at the first item
 						// starting below the clip, so the cost grows with the visible items, not
 						// the list length.
-						for (int i = top; i < num; i++)
+						for (int i = top; i < itemCount; i++)
 						{
 							GCustomListItem item = items[i];
 
@@ -2625,7 +2625,7 @@ namespace DORLAVIO.Ctrls
 						}
 						break;
 					case GListBoxAlignment.Left:
-						for (int i = top; i < num; i++)
+						for (int i = top; i < itemCount; i++)
 						{
 							GCustomListItem item = items[i];
 
@@ -2936,13 +2936,13 @@ namespace DORLAVIO.Ctrls
 			{
 				bool multiSelection = IsMultiSelectionMode;
 
-				int num = selectedIndex;
+				int affectedIndex = selectedIndex;
 				// In single mode the previous item is deselected and SelectItem fires for it
 				// before the new item is selected. In multi mode the old item keeps its state
 				// unless clearItemState is set.
-				if (num >= 0 && selectedIndex < items.Count) 
+				if (affectedIndex >= 0 && selectedIndex < items.Count) 
 				{
-					GCustomListItem item = items[num];
+					GCustomListItem item = items[affectedIndex];
 					if (multiSelection)
 					{
 						if (clearItemState)
@@ -2954,14 +2954,14 @@ namespace DORLAVIO.Ctrls
 
 						// SSelectedItem 值改变事件。
 						GCustomListSelectItemEventArgs e = new GCustomListSelectItemEventArgs(
-							num, items[num], false);
+							affectedIndex, items[affectedIndex], false);
 						e.Item.FireSelectedChanged(e);
 						OnSelectItem (e);
 					}
 				}
 
 				selectedIndex = index;
-				num = selectedIndex;
+				affectedIndex = selectedIndex;
 
 				if (changeSelStartIndex)
 				{
@@ -2971,9 +2971,9 @@ namespace DORLAVIO.Ctrls
 				// The selection caches are marked dirty before the item events fire, so handlers
 				// that read SelectedItems see the new state.
 				SelectedDirty();
-				if (num >= 0) 
+				if (affectedIndex >= 0) 
 				{
-					GCustomListItem item = items[num];
+					GCustomListItem item = items[affectedIndex];
 					if (multiSelection)
 					{
 						if (changeItemState)
@@ -2983,7 +2983,7 @@ namespace DORLAVIO.Ctrls
 					{
 						item.SetSelected(true, false);
 						GCustomListSelectItemEventArgs e = new GCustomListSelectItemEventArgs(
-							num, items [num], true);
+							affectedIndex, items [affectedIndex], true);
 						e.Item.FireSelectedChanged(e);
 						OnSelectItem (e);
 					}
@@ -4719,10 +4719,10 @@ namespace DORLAVIO.Ctrls
 
 				if (value != hotlightIndex) 
 				{
-					int num = hotlightIndex;
-					if (num >= 0 && num < Items.Count) 
+					int oldHotIndex = hotlightIndex;
+					if (oldHotIndex >= 0 && oldHotIndex < Items.Count) 
 					{
-						items[num].Invalidate ();
+						items[oldHotIndex].Invalidate ();
 					}
 					hotlightIndex = value;
 					if (value >= 0 && value < Items.Count) 

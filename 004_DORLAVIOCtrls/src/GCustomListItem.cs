@@ -410,18 +410,18 @@ namespace DORLAVIO.Ctrls
 
 		protected override bool CanDragStart(Point pt)
 		{
-			bool flag = base.CanDragStart(pt);
+			bool canStart = base.CanDragStart(pt);
 			// A press that lands on the open editor goes to text selection and does not start a
 			// drag.
-			if (flag && (labelEditor != null) && this.IsEditing)
+			if (canStart && (labelEditor != null) && this.IsEditing)
 			{
 				Point point = this.PointToControl(labelEditor, pt);
 				if (labelEditor.HitTest(point) != GControlHitTestCode.None)
 				{
-					flag = false;
+					canStart = false;
 				}
 			}
-			return flag;
+			return canStart;
 		}
 
 		protected virtual void OnBeforeLabelEdit(LabelEditEventArgs e)
@@ -983,11 +983,11 @@ namespace DORLAVIO.Ctrls
 				}
 				else
 				{
-					GCustomListItemCheckEventArgs args1 = new GCustomListItemCheckEventArgs(this, this.Index, e.NewState, e.OldState);
-					list.FireItemCheck(args1);
+					GCustomListItemCheckEventArgs itemCheckArgs = new GCustomListItemCheckEventArgs(this, this.Index, e.NewState, e.OldState);
+					list.FireItemCheck(itemCheckArgs);
 					// ItemCheck handlers may change the new value, and that value is then applied.
-					if (args1.NewValue != e.NewState)
-						e.NewState = args1.NewValue;
+					if (itemCheckArgs.NewValue != e.NewState)
+						e.NewState = itemCheckArgs.NewValue;
 
 					OnCheckedChanged(e);
 					if (list.CheckBoxSelectMode)

@@ -342,8 +342,8 @@ namespace DORLAVIO.Ctrls {
             // A drag must not start when the press lands on the label editor, so text can be
             // selected with the mouse.
             if(result && labelEditor != null) {
-                Point pt2 = PointToControl(labelEditor, pt);
-                if(labelEditor.HitTest(pt2) > GControlHitTestCode.Transparent) {
+                Point editorPoint = PointToControl(labelEditor, pt);
+                if(labelEditor.HitTest(editorPoint) > GControlHitTestCode.Transparent) {
                     result = false;
                 }
             }
@@ -1234,12 +1234,12 @@ namespace DORLAVIO.Ctrls {
             #region Calculate rect
 
             // Calculates the bounds of the plus/minus.
-            int number = SkinUtils.ScaleVarToScreen(7);
+            int glyphOffset = SkinUtils.ScaleVarToScreen(7);
             APlus = ItemRect;
             // The glyph sits in the indent column just before the node's own column, offset by 7
             // scaled pixels. For example, with Indent 19, indentIndex 2 and no leading check box,
             // X = Left + 7 + 19.
-            APlus.X = leftPos + number + treeView.Indent * (indentIndex - 1);
+            APlus.X = leftPos + glyphOffset + treeView.Indent * (indentIndex - 1);
             // Top-level nodes without root lines have no column for a glyph, so the plus/minus
             // rectangle is empty and no glyph or line is drawn for them.
             if(node.Level != 0 ||
@@ -1626,10 +1626,10 @@ namespace DORLAVIO.Ctrls {
         #region OnVisibleChanged
 
         protected override void OnVisibleChanged(EventArgs e) {
-            BooleanPropertyChangedEventArgs e2 = e as BooleanPropertyChangedEventArgs;
+            BooleanPropertyChangedEventArgs visibleArgs = e as BooleanPropertyChangedEventArgs;
             // Only a real visibility change, which comes with BooleanPropertyChangedEventArgs,
             // makes the view rebuild its shown indices and top node.
-            if(e2 != null && treeView != null) {
+            if(visibleArgs != null && treeView != null) {
                 treeView.ShownIndexDirty = true;
                 treeView.TopNodeDirty = true;
                 treeView.Invalidate();

@@ -39,11 +39,11 @@ namespace DORLAVIO.Ctrls {
 					return 1;
 				}
 
-				GCustomTreeNode node1 = (GCustomTreeNode)x;
-				GCustomTreeNode node2 = (GCustomTreeNode)y;
+				GCustomTreeNode nodeX = (GCustomTreeNode)x;
+				GCustomTreeNode nodeY = (GCustomTreeNode)y;
 				// StringSort makes hyphens and apostrophes count like other symbols instead of
 				// being mostly ignored as in word sort.
-				return System.Windows.Forms.Application.CurrentCulture.CompareInfo.Compare(node1.Text, node2.Text, CompareOptions.StringSort);
+				return System.Windows.Forms.Application.CurrentCulture.CompareInfo.Compare(nodeX.Text, nodeY.Text, CompareOptions.StringSort);
 			} // Compare
 		}
 

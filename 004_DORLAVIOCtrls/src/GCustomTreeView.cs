@@ -151,16 +151,16 @@ namespace DORLAVIO.Ctrls
         protected Size ScrollRange {
             get {
                 Rectangle paddingClientRectangle = this.PaddingClientRectangle;
-                int num = paddingClientRectangle.Width;
-                int num2 = paddingClientRectangle.Height;
+                int scrollWidth = paddingClientRectangle.Width;
+                int scrollHeight = paddingClientRectangle.Height;
                 Size autoScrollMinSize = this.AutoScrollMinSize;
-                if (autoScrollMinSize.Width > num) {
-                    num = autoScrollMinSize.Width;
+                if (autoScrollMinSize.Width > scrollWidth) {
+                    scrollWidth = autoScrollMinSize.Width;
                 }
-                if (autoScrollMinSize.Height > num2) {
-                    num2 = autoScrollMinSize.Height;
+                if (autoScrollMinSize.Height > scrollHeight) {
+                    scrollHeight = autoScrollMinSize.Height;
                 }
-                return new Size(num, num2);
+                return new Size(scrollWidth, scrollHeight);
             }
         }
         protected override Size DefaultSize {
@@ -181,8 +181,8 @@ namespace DORLAVIO.Ctrls
                 return this.drawMode;
             }
             set {
-                bool flag = value != this.drawMode;
-                if (flag) {
+                bool modeChanged = value != this.drawMode;
+                if (modeChanged) {
                     this.drawMode = value;
                     this.Invalidate();
                 }
@@ -308,17 +308,17 @@ namespace DORLAVIO.Ctrls
                 if (this.TopNodeDirty) {
                     this.UpdateTopNode();
                 }
-                int num = this.TopShownIndex;
+                int topShownIndex = this.TopShownIndex;
                 Rectangle result;
                 // Gives Rectangle.Empty both when there is no top node (-1) and when its index is
                 // 0, which means shown indexes were not assigned yet.
-                if (num <= 0) {
+                if (topShownIndex <= 0) {
                     result = Rectangle.Empty;
                 } else {
                     Rectangle displayRectangle = this.DisplayRectangle;
                     Rectangle paddingClientRectangle = this.PaddingClientRectangle;
                     Rectangle clientRectangle = this.ClientRectangle;
-                    int num2 = this.ItemHeight;
+                    int nodeHeight = this.ItemHeight;
                     Point autoScrollPosition = this.AutoScrollPosition;
                     int y;
                     if (this.VirtualScroll) {
@@ -330,10 +330,10 @@ namespace DORLAVIO.Ctrls
                         y = (int)this.topNodeOffset;
                     }
                     if (this.sizeMode != TreeViewSizeMode.Fixed && this.topNode != null) {
-                        num2 = this.topNode.Height;
+                        nodeHeight = this.topNode.Height;
                     }
-                    Rectangle rectangle = new Rectangle(displayRectangle.Left, y, displayRectangle.Width, num2);
-                    result = rectangle;
+                    Rectangle topBounds = new Rectangle(displayRectangle.Left, y, displayRectangle.Width, nodeHeight);
+                    result = topBounds;
                 }
                 return result;
             }
@@ -348,15 +348,15 @@ namespace DORLAVIO.Ctrls
             }
             set {
                 if (value != this.hotLightNode) {
-                    bool flag = false;
+                    bool skinnedNodeChanged = false;
                     if (this.hotLightNode != null && this.hotLightNode.HasBackgroundSkin) {
-                        flag = true;
+                        skinnedNodeChanged = true;
                     }
                     this.hotLightNode = value;
                     if (this.hotLightNode != null && this.hotLightNode.HasBackgroundSkin) {
-                        flag = true;
+                        skinnedNodeChanged = true;
                     }
-                    if (flag || this.HotTracking || (!this.HotlightBackColor.IsEmpty && !this.HotlightForeColor.IsEmpty)) {
+                    if (skinnedNodeChanged || this.HotTracking || (!this.HotlightBackColor.IsEmpty && !this.HotlightForeColor.IsEmpty)) {
                         this.Invalidate();
                     }
                     this.OnHotLightNodeChanged(EventArgs.Empty);
@@ -457,8 +457,8 @@ namespace DORLAVIO.Ctrls
                 return this.GetTreeStyle(GCustomTreeView.GCustomTreeViewStyles.ShowNodeToolTips);
             }
             set {
-                bool flag = value != this.ShowNodeToolTips;
-                if (flag) {
+                bool changed = value != this.ShowNodeToolTips;
+                if (changed) {
                     this.SetTreeStyle(GCustomTreeView.GCustomTreeViewStyles.ShowNodeToolTips, value);
                 }
             }
@@ -494,30 +494,30 @@ namespace DORLAVIO.Ctrls
                 // A stored height above 0 wins; otherwise the height is the tallest of the image
                 // lists, the plus/minus glyph and the font height plus 3 scaled pixels, so text is
                 // never clipped.
-                int num = this.itemHeight;
+                int contentHeight = this.itemHeight;
                 int result;
-                if (num > 0) {
-                    result = num;
+                if (contentHeight > 0) {
+                    result = contentHeight;
                 } else {
                     if (this.imageList != null && this.stateImageList != null) {
                         Size imageSize = this.imageList.ImageSize;
-                        num = Math.Max(imageSize.Height, this.stateImageList.ImageSize.Height);
+                        contentHeight = Math.Max(imageSize.Height, this.stateImageList.ImageSize.Height);
                     } else {
                         if (this.imageList != null) {
-                            Size imageSize2 = this.imageList.ImageSize;
-                            num = imageSize2.Height;
+                            Size imageListSize = this.imageList.ImageSize;
+                            contentHeight = imageListSize.Height;
                         } else {
                             if (this.stateImageList != null) {
-                                Size imageSize3 = this.stateImageList.ImageSize;
-                                num = imageSize3.Height;
+                                Size stateImageSize = this.stateImageList.ImageSize;
+                                contentHeight = stateImageSize.Height;
                             }
                         }
                     }
                     if (this.ShowPlusMinus) {
                         Size plusMinusSize = this.PlusMinusSize;
-                        num = Math.Max(num, plusMinusSize.Height);
+                        contentHeight = Math.Max(contentHeight, plusMinusSize.Height);
                     }
-                    result = Math.Max(num, base.FontHeight + SkinUtils.ScaleVarToScreen(3));
+                    result = Math.Max(contentHeight, base.FontHeight + SkinUtils.ScaleVarToScreen(3));
                 }
                 return result;
             }
@@ -1118,13 +1118,13 @@ namespace DORLAVIO.Ctrls
             }
             set {
                 if (value != this.imageList) {
-                    EventHandler value2 = new EventHandler(this.DetachImageList);
+                    EventHandler detachHandler = new EventHandler(this.DetachImageList);
                     if (this.imageList != null) {
-                        this.imageList.Disposed -= value2;
+                        this.imageList.Disposed -= detachHandler;
                     }
                     this.imageList = value;
                     if (value != null) {
-                        value.Disposed += value2;
+                        value.Disposed += detachHandler;
                     }
                     this.AutoSetItemHeight();
                     this.Invalidate();
@@ -1141,13 +1141,13 @@ namespace DORLAVIO.Ctrls
             }
             set {
                 if (value != this.stateImageList) {
-                    EventHandler value2 = new EventHandler(this.DetachStateImageList);
+                    EventHandler detachHandler = new EventHandler(this.DetachStateImageList);
                     if (this.stateImageList != null) {
-                        this.stateImageList.Disposed -= value2;
+                        this.stateImageList.Disposed -= detachHandler;
                     }
                     this.stateImageList = value;
                     if (value != null) {
-                        value.Disposed += value2;
+                        value.Disposed += detachHandler;
                     }
                     this.AutoSetItemHeight();
                     this.Invalidate();
@@ -1447,18 +1447,18 @@ namespace DORLAVIO.Ctrls
         protected override void OnGControlAdded(GControlEventArgs e)
         {
             base.OnGControlAdded(e);
-            GCustomTreeNode gCustomTreeNode = e.Control as GCustomTreeNode;
-            if (gCustomTreeNode != null) {
-                this.OnAddNode(gCustomTreeNode);
+            GCustomTreeNode node = e.Control as GCustomTreeNode;
+            if (node != null) {
+                this.OnAddNode(node);
             }
         }
         /// <summary>移除一个已存在的子控件集合 </summary>
         protected override void OnGControlRemoved(GControlEventArgs e)
         {
             base.OnGControlRemoved(e);
-            GCustomTreeNode gCustomTreeNode = e.Control as GCustomTreeNode;
-            if (gCustomTreeNode != null) {
-                this.OnRemoveNode(gCustomTreeNode);
+            GCustomTreeNode node = e.Control as GCustomTreeNode;
+            if (node != null) {
+                this.OnRemoveNode(node);
             }
         }
         /// <summary>在树视图中添加一个节点 </summary>
@@ -1471,8 +1471,8 @@ namespace DORLAVIO.Ctrls
             if (node.parent == null) {
                 base.GControls.Add(node);
                 if (node.HasChildrenCore) {
-                    foreach (GCustomTreeNode gCustomTreeNode in node.nodes) {
-                        this.OnAddNode(gCustomTreeNode);
+                    foreach (GCustomTreeNode child in node.nodes) {
+                        this.OnAddNode(child);
                     }
                     return;
                 }
@@ -1676,12 +1676,12 @@ namespace DORLAVIO.Ctrls
             if (!this.CheckBoxSelectMode) {
                 return;
             }
-            GCustomTreeNode gCustomTreeNode = this.FirstNode;
-            while (gCustomTreeNode != null) {
+            GCustomTreeNode node = this.FirstNode;
+            while (node != null) {
                 // Walks every node, collapsed ones too, and makes each check state equal its
                 // selection.
-                gCustomTreeNode.Checked = gCustomTreeNode.IsSelectedInternal;
-                gCustomTreeNode = gCustomTreeNode.NextAnyNode;
+                node.Checked = node.IsSelectedInternal;
+                node = node.NextAnyNode;
             }
         }
         protected void InnerClearSelected(bool raiseSelectionChanged)
@@ -1698,22 +1698,22 @@ namespace DORLAVIO.Ctrls
             }
             this.BeginUpdate();
             try {
-                bool flag = false;
+                bool changed = false;
                 // Multi-select: the current node is dropped first without events, then each
                 // selected node is cleared; SelectedNodeChanged fires once at the end, and
                 // only if something changed.
                 this.ChangeSelectedNode(null, TreeViewAction.Unknown, false, false, false);
-                GCustomTreeNode gCustomTreeNode = this.FirstNode;
-                while (gCustomTreeNode != null) {
-                    if (gCustomTreeNode.IsSelectedInternal) {
-                        flag = true;
-                        gCustomTreeNode.IsSelectedInternal = false;
+                GCustomTreeNode node = this.FirstNode;
+                while (node != null) {
+                    if (node.IsSelectedInternal) {
+                        changed = true;
+                        node.IsSelectedInternal = false;
                     }
                     // Every node is walked, collapsed branches included, so no hidden node keeps
                     // its selection.
-                    gCustomTreeNode = gCustomTreeNode.NextAnyNode;
+                    node = node.NextAnyNode;
                 }
-                if (raiseSelectionChanged && flag) {
+                if (raiseSelectionChanged && changed) {
                     this.OnSelectedNodeChanged(EventArgs.Empty);
                 }
             } finally {
@@ -1731,16 +1731,16 @@ namespace DORLAVIO.Ctrls
             }
             this.BeginUpdate();
             try {
-                GCustomTreeNode gCustomTreeNode = this.FirstVisibleNode;
-                bool flag = false;
-                while (gCustomTreeNode != null) {
-                    if (!gCustomTreeNode.IsSelectedInternal && gCustomTreeNode.Selectable) {
-                        flag = true;
-                        gCustomTreeNode.IsSelectedInternal = true;
+                GCustomTreeNode node = this.FirstVisibleNode;
+                bool changed = false;
+                while (node != null) {
+                    if (!node.IsSelectedInternal && node.Selectable) {
+                        changed = true;
+                        node.IsSelectedInternal = true;
                     }
-                    gCustomTreeNode = gCustomTreeNode.NextVisibleNode;
+                    node = node.NextVisibleNode;
                 }
-                if (flag) {
+                if (changed) {
                     this.OnSelectedNodeChanged(EventArgs.Empty);
                 }
             } finally {
@@ -1782,8 +1782,8 @@ namespace DORLAVIO.Ctrls
             // AfterCheck.
             if (!e.Cancel) {
                 node.CheckStateInternal = newState;
-                GCustomTreeViewEventArgs e2 = new GCustomTreeViewEventArgs(node);
-                this.OnAfterCheck(e2);
+                GCustomTreeViewEventArgs afterCheckArgs = new GCustomTreeViewEventArgs(node);
+                this.OnAfterCheck(afterCheckArgs);
             }
         }
         internal void UpdateShownIndex()
@@ -1808,57 +1808,57 @@ namespace DORLAVIO.Ctrls
                     return -1;
                 }
             }
-            int num = node.shownIndex;
-            if (num <= 0) {
+            int currentIndex = node.shownIndex;
+            if (currentIndex <= 0) {
                 return -1;
             }
             while ((node = node.NextVisibleNode) != null) {
-                node.shownIndex = ++num;
+                node.shownIndex = ++currentIndex;
             }
-            return num;
+            return currentIndex;
         }
         internal void UpdateChildsShownIndex(GCustomTreeNode parentNode)
         {
-            GCustomTreeNode gCustomTreeNode = parentNode.FirstVisibleNode;
+            GCustomTreeNode child = parentNode.FirstVisibleNode;
             GCustomTreeNode nextNode = parentNode.NextNode;
-            if (gCustomTreeNode == null) {
+            if (child == null) {
                 return;
             }
             // An index of 0 or less means the indexes were never assigned, so there is nothing
             // consistent to continue from.
-            if (gCustomTreeNode.shownIndex <= 0) {
+            if (child.shownIndex <= 0) {
                 return;
             }
             // Renumbers only the children of parentNode, starting one after the parent, and stops
             // at the parent's next sibling; nodes after that sibling keep their old indexes, so
             // callers must renumber the rest themselves when the count of shown nodes changes.
-            int num = gCustomTreeNode.shownIndex = parentNode.shownIndex + 1;
+            int childIndex = child.shownIndex = parentNode.shownIndex + 1;
             if (this.topNode != null && !this.TopNodeDirty) {
-                int num2;
+                int endIndex;
                 if (nextNode != null) {
-                    num2 = nextNode.shownIndex;
+                    endIndex = nextNode.shownIndex;
                 } else {
-                    num2 = int.MaxValue;
+                    endIndex = int.MaxValue;
                 }
                 // If the top node lies inside the renumbered range its index may have moved, so
                 // the top node is recomputed lazily on the next read.
-                if (this.topNode.shownIndex >= num && this.topNode.shownIndex <= num2) {
+                if (this.topNode.shownIndex >= childIndex && this.topNode.shownIndex <= endIndex) {
                     this.TopNodeDirty = true;
                 }
             }
             if (nextNode == null) {
-                while ((gCustomTreeNode = gCustomTreeNode.NextVisibleNode) != null) {
-                    num++;
-                    gCustomTreeNode.shownIndex = num;
+                while ((child = child.NextVisibleNode) != null) {
+                    childIndex++;
+                    child.shownIndex = childIndex;
                 }
                 return;
             }
-            while ((gCustomTreeNode = gCustomTreeNode.NextVisibleNode) != null) {
-                if (gCustomTreeNode == nextNode) {
+            while ((child = child.NextVisibleNode) != null) {
+                if (child == nextNode) {
                     return;
                 }
-                num++;
-                gCustomTreeNode.shownIndex = num;
+                childIndex++;
+                child.shownIndex = childIndex;
             }
         }
         private void UpdateTopNode()
@@ -1880,51 +1880,51 @@ namespace DORLAVIO.Ctrls
             Rectangle paddingClientRectangle = this.PaddingClientRectangle;
             Rectangle clientRectangle = this.ClientRectangle;
             Point autoScrollPosition = this.AutoScrollPosition;
-            GCustomTreeNode gCustomTreeNode = startNode;
+            GCustomTreeNode node = startNode;
             if (this.sizeMode == TreeViewSizeMode.Fixed) {
-                int num = this.ItemHeight;
-                int num2 = 0;
-                if (autoScrollPosition.Y > num) {
+                int rowHeight = this.ItemHeight;
+                int targetIndex = 0;
+                if (autoScrollPosition.Y > rowHeight) {
                     // Fixed mode: counts the whole rows above the view. Example: row height 16,
                     // scroll 40 gives (40-16-1)/16 = 1, so the offset becomes top - 40 + 16 and
                     // the node with shown index 2 becomes the top node. Values up to one row high
                     // give 0, so the first node stays on top.
-                    num2 = (autoScrollPosition.Y - num - 1) / num;
+                    targetIndex = (autoScrollPosition.Y - rowHeight - 1) / rowHeight;
                 }
-                this.topNodeOffset = (short)(paddingClientRectangle.Top - autoScrollPosition.Y + num2 * num);
-                num2++;
+                this.topNodeOffset = (short)(paddingClientRectangle.Top - autoScrollPosition.Y + targetIndex * rowHeight);
+                targetIndex++;
                 // Shown indexes are 1-based and contiguous, so the loop walks forward from
                 // startNode until its index equals the target row; if the start node is already
                 // past that row the walk never matches and the top node is cleared below.
-                int num3 = gCustomTreeNode.shownIndex;
-                while (gCustomTreeNode != null) {
-                    if (num3 == num2) {
-                        this.topNode = gCustomTreeNode;
+                int index = node.shownIndex;
+                while (node != null) {
+                    if (index == targetIndex) {
+                        this.topNode = node;
                         this.TopNodeDirty = false;
                         return;
                     }
-                    num3++;
-                    gCustomTreeNode = gCustomTreeNode.NextVisibleNode;
+                    index++;
+                    node = node.NextVisibleNode;
                 }
             } else {
-                int num3 = gCustomTreeNode.shownIndex;
+                int index = node.shownIndex;
                 // Variable mode: sums the node heights from topNodePos and picks the first node
                 // whose bottom reaches the scroll position. topNodePos is reset to 0 by
                 // UpdateTopNode() and kept between calls, so scrolling forward from the current
                 // top node does not rescan from the first node.
-                int num = this.topNodePos;
-                while (gCustomTreeNode != null) {
-                    int height = gCustomTreeNode.Height;
-                    if (num + height >= autoScrollPosition.Y) {
-                        this.topNode = gCustomTreeNode;
+                int nodePos = this.topNodePos;
+                while (node != null) {
+                    int height = node.Height;
+                    if (nodePos + height >= autoScrollPosition.Y) {
+                        this.topNode = node;
                         this.TopNodeDirty = false;
-                        this.topNodePos = num;
-                        this.topNodeOffset = (short)(paddingClientRectangle.Top - autoScrollPosition.Y + num);
+                        this.topNodePos = nodePos;
+                        this.topNodeOffset = (short)(paddingClientRectangle.Top - autoScrollPosition.Y + nodePos);
                         return;
                     }
-                    num += height;
-                    num3++;
-                    gCustomTreeNode = gCustomTreeNode.NextVisibleNode;
+                    nodePos += height;
+                    index++;
+                    node = node.NextVisibleNode;
                 }
             }
             // Reached only when no visible node covers the scroll position; the top node is
@@ -1940,59 +1940,59 @@ namespace DORLAVIO.Ctrls
             Rectangle paddingClientRectangle = this.PaddingClientRectangle;
             Rectangle clientRectangle = this.ClientRectangle;
             Point autoScrollPosition = this.AutoScrollPosition;
-            GCustomTreeNode gCustomTreeNode = startNode;
+            GCustomTreeNode node = startNode;
             if (this.sizeMode == TreeViewSizeMode.Fixed) {
-                int num = this.ItemHeight;
-                int num2 = 0;
-                if (autoScrollPosition.Y > num) {
-                    num2 = (autoScrollPosition.Y - num - 1) / num;
+                int rowHeight = this.ItemHeight;
+                int targetIndex = 0;
+                if (autoScrollPosition.Y > rowHeight) {
+                    targetIndex = (autoScrollPosition.Y - rowHeight - 1) / rowHeight;
                 }
-                this.topNodeOffset = (short)(paddingClientRectangle.Top - autoScrollPosition.Y + num2 * num);
-                num2++;
-                int num3 = gCustomTreeNode.shownIndex;
+                this.topNodeOffset = (short)(paddingClientRectangle.Top - autoScrollPosition.Y + targetIndex * rowHeight);
+                targetIndex++;
+                int index = node.shownIndex;
                 // Fixed mode, scrolling up: counts the shown index down while walking back, so the
                 // target row is found without a pass from the first node.
-                while (gCustomTreeNode != null) {
-                    if (num3 == num2) {
-                        this.topNode = gCustomTreeNode;
+                while (node != null) {
+                    if (index == targetIndex) {
+                        this.topNode = node;
                         this.TopNodeDirty = false;
                         return;
                     }
-                    num3--;
-                    gCustomTreeNode = gCustomTreeNode.PrevVisibleNode;
+                    index--;
+                    node = node.PrevVisibleNode;
                 }
             } else {
                 // Variable mode, scrolling up: walks back from the current top node and takes each
                 // earlier node while its top is still at or below the scroll position, keeping
                 // topNodePos equal to the summed height above the chosen node.
-                int num = this.topNodePos;
-                int topShownIndex = gCustomTreeNode.shownIndex;
-                int num3 = topShownIndex;
-                int num4 = num;
-                while (gCustomTreeNode != null) {
-                    gCustomTreeNode = gCustomTreeNode.PrevVisibleNode;
-                    if (gCustomTreeNode == null) {
+                int startPos = this.topNodePos;
+                int topShownIndex = node.shownIndex;
+                int index = topShownIndex;
+                int nodePos = startPos;
+                while (node != null) {
+                    node = node.PrevVisibleNode;
+                    if (node == null) {
                         // If the first step back already stops (no earlier node, or the earlier
                         // node is above the view), the top node is unchanged and only its offset
                         // moves by the scroll distance; dy is negative here, so the offset grows.
-                        if (num3 == topShownIndex) {
+                        if (index == topShownIndex) {
                             this.topNodeOffset = (short)(this.topNodeOffset - dy);
                         }
                         return;
                     }
-                    int height = gCustomTreeNode.Height;
-                    if (num4 < autoScrollPosition.Y) {
-                        if (num3 == topShownIndex) {
+                    int height = node.Height;
+                    if (nodePos < autoScrollPosition.Y) {
+                        if (index == topShownIndex) {
                             this.topNodeOffset = (short)(this.topNodeOffset - dy);
                         }
                         return;
                     }
-                    this.topNode = gCustomTreeNode;
+                    this.topNode = node;
                     this.TopNodeDirty = false;
-                    this.topNodePos = num4 - height;
-                    this.topNodeOffset = (short)(paddingClientRectangle.Top - autoScrollPosition.Y + num4 - height);
-                    num4 -= height;
-                    num3--;
+                    this.topNodePos = nodePos - height;
+                    this.topNodeOffset = (short)(paddingClientRectangle.Top - autoScrollPosition.Y + nodePos - height);
+                    nodePos -= height;
+                    index--;
                 }
             }
             this.topNode = null;
@@ -2006,33 +2006,33 @@ namespace DORLAVIO.Ctrls
         public GCustomTreeNode GetNodeAt(Point pt)
         {
             Rectangle clientRectangle = this.ClientRectangle;
-            int num = clientRectangle.Bottom;
+            int bottom = clientRectangle.Bottom;
             if (this.VirtualScroll) {
                 Point autoScrollPosition = this.AutoScrollPosition;
                 // Under virtual scrolling the point and the bottom limit are moved into the same
                 // shifted coordinates that TopNodeBounds uses, so Contains compares like with
                 // like.
                 pt.Offset(autoScrollPosition.X, autoScrollPosition.Y);
-                num += autoScrollPosition.Y;
+                bottom += autoScrollPosition.Y;
             }
-            Rectangle rectangle = this.TopNodeBounds;
+            Rectangle rowBounds = this.TopNodeBounds;
             int height = this.ItemHeight;
-            for (GCustomTreeNode gCustomTreeNode = this.TopNode; gCustomTreeNode != null; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
+            for (GCustomTreeNode node = this.TopNode; node != null; node = node.NextVisibleNode) {
                 // Stops at the first row that starts below the visible bottom; nodes further down
                 // cannot be under the point.
-                if (rectangle.Top > num) {
+                if (rowBounds.Top > bottom) {
                     break;
                 }
                 if (this.sizeMode != TreeViewSizeMode.Fixed) {
-                    rectangle.Height = gCustomTreeNode.Height;
+                    rowBounds.Height = node.Height;
                 }
-                if (rectangle.Contains(pt)) {
-                    return gCustomTreeNode;
+                if (rowBounds.Contains(pt)) {
+                    return node;
                 }
                 if (this.sizeMode == TreeViewSizeMode.Fixed) {
-                    rectangle.Y += height;
+                    rowBounds.Y += height;
                 } else {
-                    rectangle.Y += gCustomTreeNode.Height;
+                    rowBounds.Y += node.Height;
                 }
             }
             return null;
@@ -2058,31 +2058,31 @@ namespace DORLAVIO.Ctrls
                     pt.Offset(autoScrollPosition.X, autoScrollPosition.Y);
                 }
                 Rectangle itemBounds = nodeAt.GetItemBounds(this);
-                Rectangle rectangle;
-                Rectangle rectangle2;
-                Rectangle rectangle3;
-                Rectangle rectangle4;
-                Rectangle rectangle5;
-                nodeAt.CalcItemRects(this, itemBounds, out rectangle, out rectangle2, out rectangle3, out rectangle4, out rectangle5);
-                if (rectangle.Contains(pt)) {
+                Rectangle plusMinusRect;
+                Rectangle stateRect;
+                Rectangle iconRect;
+                Rectangle textRect;
+                Rectangle itemRect;
+                nodeAt.CalcItemRects(this, itemBounds, out plusMinusRect, out stateRect, out iconRect, out textRect, out itemRect);
+                if (plusMinusRect.Contains(pt)) {
                     treeViewHitTestLocations = TreeViewHitTestLocations.PlusMinus;
                 } else {
-                    if (rectangle3.Contains(pt)) {
+                    if (iconRect.Contains(pt)) {
                         treeViewHitTestLocations = TreeViewHitTestLocations.Image;
                     } else {
-                        if (rectangle2.Contains(pt)) {
+                        if (stateRect.Contains(pt)) {
                             treeViewHitTestLocations = TreeViewHitTestLocations.StateImage;
                         } else {
-                            if (rectangle4.Contains(pt)) {
+                            if (textRect.Contains(pt)) {
                                 treeViewHitTestLocations = TreeViewHitTestLocations.Label;
                             } else {
                                 // A point between the parts of the row, left of the label, counts
                                 // as Indent; right of the label it counts as RightOfLabel;
                                 // otherwise the location stays None.
-                                if (pt.X < rectangle4.Left) {
+                                if (pt.X < textRect.Left) {
                                     treeViewHitTestLocations = TreeViewHitTestLocations.Indent;
                                 } else {
-                                    if (pt.X > rectangle4.Right) {
+                                    if (pt.X > textRect.Right) {
                                         treeViewHitTestLocations = TreeViewHitTestLocations.RightOfLabel;
                                     }
                                 }
@@ -2192,28 +2192,28 @@ namespace DORLAVIO.Ctrls
             // VisSize of the top-level collection gives the total scroll height; it is kept at
             // zero or more.
             int height = Math.Max(0, this.nodes.VisSize);
-            int num = 0;
+            int extentWidth = 0;
             if (this.HorizontalScrollbar) {
-                num = this.horizontalExtent;
-                if (num == 0) {
+                extentWidth = this.horizontalExtent;
+                if (extentWidth == 0) {
                     if (forceRecalc) {
                         this.maxWidth = -1;
                     }
                     // Uses the cached width when it is valid; otherwise it measures all visible
                     // nodes, and a result of 0 or less gives no horizontal scroll range.
                     if (this.maxWidth > -1) {
-                        num = this.maxWidth;
+                        extentWidth = this.maxWidth;
                     } else {
                         this.maxWidth = this.ComputeMaxItemWidth(this.maxWidth, forceRecalc);
                         if (this.maxWidth > 0) {
-                            num = this.maxWidth;
+                            extentWidth = this.maxWidth;
                         } else {
-                            num = 0;
+                            extentWidth = 0;
                         }
                     }
                 }
             }
-            return new Size(num, height);
+            return new Size(extentWidth, height);
         }
         public void UpdateExtent()
         {
@@ -2238,30 +2238,30 @@ namespace DORLAVIO.Ctrls
             if (!this.HorizontalScrollbar || this.LayoutSuspended) {
                 return;
             }
-            int num = this.horizontalExtent;
-            if (num == 0) {
-                num = Math.Max(this.MaxItemWidth, 0);
+            int extentWidth = this.horizontalExtent;
+            if (extentWidth == 0) {
+                extentWidth = Math.Max(this.MaxItemWidth, 0);
             }
-            this.AutoScrollMinSize = new Size(num, this.AutoScrollMinSize.Height);
+            this.AutoScrollMinSize = new Size(extentWidth, this.AutoScrollMinSize.Height);
         }
         internal int ComputeMaxItemWidth(int oldMax, bool forceRecalc)
         {
-            int num = 0;
-            GCustomTreeNode gCustomTreeNode = this.FirstVisibleNode;
-            Rectangle bounds = this.GetBounds(gCustomTreeNode);
-            while (gCustomTreeNode != null) {
+            int widest = 0;
+            GCustomTreeNode node = this.FirstVisibleNode;
+            Rectangle bounds = this.GetBounds(node);
+            while (node != null) {
                 if (this.sizeMode != TreeViewSizeMode.Fixed) {
-                    bounds.Height = gCustomTreeNode.Height;
+                    bounds.Height = node.Height;
                 }
-                int maxWidth = gCustomTreeNode.GetMaxWidth(this, bounds, forceRecalc);
-                if (maxWidth > num) {
-                    num = maxWidth;
+                int maxWidth = node.GetMaxWidth(this, bounds, forceRecalc);
+                if (maxWidth > widest) {
+                    widest = maxWidth;
                 }
-                gCustomTreeNode = gCustomTreeNode.NextVisibleNode;
+                node = node.NextVisibleNode;
             }
             // The result is never smaller than oldMax, so passing the current cache only lets the
             // width grow; callers pass -1 to measure from scratch.
-            return Math.Max(oldMax, num);
+            return Math.Max(oldMax, widest);
         }
         internal void RecalcMaxWidth()
         {
@@ -2281,20 +2281,20 @@ namespace DORLAVIO.Ctrls
                 return;
             }
             if (this.maxWidth > -1) {
-                int num = 0;
+                int childrenWidth = 0;
                 if (node.HasChildrenCore) {
-                    num = node.Nodes.ComputeMaxItemWidth(0);
+                    childrenWidth = node.Nodes.ComputeMaxItemWidth(0);
                 }
                 // On collapse the cache is dropped only if the hidden children could have been the
                 // widest; on expand it only grows to the new children's width, which avoids a full
                 // measurement.
                 if (!isExpand) {
-                    if (num >= this.maxWidth) {
+                    if (childrenWidth >= this.maxWidth) {
                         this.maxWidth = -1;
                     }
                 } else {
-                    if (num > this.maxWidth) {
-                        this.maxWidth = num;
+                    if (childrenWidth > this.maxWidth) {
+                        this.maxWidth = childrenWidth;
                     }
                 }
             }
@@ -2315,17 +2315,17 @@ namespace DORLAVIO.Ctrls
                 if (this.sizeMode != TreeViewSizeMode.Fixed) {
                     topNodeBounds.Height = node.Height;
                 }
-                int num = node.GetMaxWidth(this, topNodeBounds, false);
+                int nodeWidth = node.GetMaxWidth(this, topNodeBounds, false);
                 if (removing) {
                     // Removing a node that is at least as wide as the cache may shrink the widest
                     // width, so the cache is dropped; adding one only raises it.
-                    if (num >= this.maxWidth) {
+                    if (nodeWidth >= this.maxWidth) {
                         this.maxWidth = -1;
                         return;
                     }
                 } else {
-                    if (num > this.maxWidth) {
-                        this.maxWidth = num;
+                    if (nodeWidth > this.maxWidth) {
+                        this.maxWidth = nodeWidth;
                     }
                 }
             }
@@ -2367,36 +2367,36 @@ namespace DORLAVIO.Ctrls
             if (se.ScrollOrientation != ScrollOrientation.VerticalScroll) {
                 return;
             }
-            int num = 0;
+            int lineHeight = 0;
             // Line scrolling needs one row height: in Fixed mode that is ItemHeight; in Variable
             // mode it is the top node's height when scrolling down, or the height of the node just
             // above it when scrolling up, because that is the row that comes into view.
             if (this.SizeMode == TreeViewSizeMode.Fixed) {
-                num = this.ItemHeight;
+                lineHeight = this.ItemHeight;
             } else {
-                GCustomTreeNode gCustomTreeNode = this.TopNode;
-                if (gCustomTreeNode != null) {
+                GCustomTreeNode node = this.TopNode;
+                if (node != null) {
                     if (se.NewValue >= se.OldValue) {
-                        num = gCustomTreeNode.Height;
+                        lineHeight = node.Height;
                     } else {
-                        gCustomTreeNode = gCustomTreeNode.PrevVisibleNode;
-                        if (gCustomTreeNode != null) {
-                            num = gCustomTreeNode.Height;
+                        node = node.PrevVisibleNode;
+                        if (node != null) {
+                            lineHeight = node.Height;
                         }
                     }
                 }
             }
             // With no usable row height (no top node, or no node above it) the scroll value is
             // left untouched, which also keeps the division below from getting a zero divisor.
-            if (num <= 0) {
+            if (lineHeight <= 0) {
                 return;
             }
             Rectangle clientRectangle = this.ClientRectangle;
             Padding padding = this.Padding;
-            int num2 = se.NewValue - se.OldValue;
+            int scrollDelta = se.NewValue - se.OldValue;
             GCustomTreeNode topNode = this.TopNode;
-            int num3 = this.topNodeOffset;
-            int num4 = num3 - num2;
+            int topOffset = this.topNodeOffset;
+            int newTopOffset = topOffset - scrollDelta;
             // Near either end of the range no snapping is done, so the first row and the last row
             // can still be reached exactly even when the total height is not a multiple of the row
             // height.
@@ -2406,7 +2406,7 @@ namespace DORLAVIO.Ctrls
             if (se.NewValue >= this.MaxScrollPosition.Y - padding.Bottom) {
                 return;
             }
-            se.NewValue = se.NewValue - ((num4 - clientRectangle.Top) / num * num - num4) - clientRectangle.Top;
+            se.NewValue = se.NewValue - ((newTopOffset - clientRectangle.Top) / lineHeight * lineHeight - newTopOffset) - clientRectangle.Top;
         }
         protected override void OnScroll(ScrollEventArgs se)
         {
@@ -2467,21 +2467,21 @@ namespace DORLAVIO.Ctrls
                 Rectangle clipRectangle = e.ClipRectangle;
                 Rectangle topNodeBounds = this.TopNodeBounds;
                 int itemHeight = this.ItemHeight;
-                GCustomTreeNode gCustomTreeNode = this.TopNode;
-                while (gCustomTreeNode != null) {
+                GCustomTreeNode node = this.TopNode;
+                while (node != null) {
                     // Paints from the top node down and stops at the first row starting below the
                     // clip area, so the cost grows with the visible rows, not with the tree size.
                     if (topNodeBounds.Top > clipRectangle.Bottom) {
                         break;
                     }
-                    int num = (this.sizeMode != TreeViewSizeMode.Fixed) ? gCustomTreeNode.Height : topNodeBounds.Height;
-                    topNodeBounds.Height = num;
+                    int nodeHeight = (this.sizeMode != TreeViewSizeMode.Fixed) ? node.Height : topNodeBounds.Height;
+                    topNodeBounds.Height = nodeHeight;
                     // Each painted node gets its row bounds stored here; code that reads a node's
                     // bounds therefore sees the values of the last paint.
-                    gCustomTreeNode.SetBoundsInternal(topNodeBounds.X, topNodeBounds.Y, topNodeBounds.Width, num);
-                    this.DoPaintNode(e, gCustomTreeNode, topNodeBounds);
-                    topNodeBounds.Y += num;
-                    gCustomTreeNode = gCustomTreeNode.NextVisibleNode;
+                    node.SetBoundsInternal(topNodeBounds.X, topNodeBounds.Y, topNodeBounds.Width, nodeHeight);
+                    this.DoPaintNode(e, node, topNodeBounds);
+                    topNodeBounds.Y += nodeHeight;
+                    node = node.NextVisibleNode;
                 }
                 // The insert mark is drawn after all rows so that no node background paints over
                 // it.
@@ -2518,33 +2518,33 @@ namespace DORLAVIO.Ctrls
             if (!e.Handled && !this.Pressed) {
                 if (this.ClientRectangle.Contains(e.Location)) {
                     bool mouseInCheckBox = false;
-                    GCustomTreeNode gCustomTreeNode = this.GetNodeAt(e.Location);
-                    if (gCustomTreeNode != null && gCustomTreeNode.Enabled) {
+                    GCustomTreeNode hotNode = this.GetNodeAt(e.Location);
+                    if (hotNode != null && hotNode.Enabled) {
                         Point location = e.Location;
                         if (this.VirtualScroll) {
                             Point autoScrollPosition = this.AutoScrollPosition;
                             location.Offset(autoScrollPosition.X, autoScrollPosition.Y);
                         }
-                        Rectangle itemBounds = gCustomTreeNode.GetItemBounds(this);
-                        Rectangle rectangle;
-                        Rectangle rectangle2;
-                        Rectangle rectangle3;
-                        Rectangle rectangle4;
-                        Rectangle rectangle5;
-                        gCustomTreeNode.CalcItemRects(this, itemBounds, out rectangle, out rectangle2, out rectangle3, out rectangle4, out rectangle5);
-                        if (this.CheckBoxes && this.CheckOnClick && gCustomTreeNode.CheckBoxEnabled && gCustomTreeNode.CheckOnClick) {
-                            mouseInCheckBox = rectangle2.Contains(location);
+                        Rectangle itemBounds = hotNode.GetItemBounds(this);
+                        Rectangle plusMinusRect;
+                        Rectangle stateRect;
+                        Rectangle iconRect;
+                        Rectangle textRect;
+                        Rectangle itemRect;
+                        hotNode.CalcItemRects(this, itemBounds, out plusMinusRect, out stateRect, out iconRect, out textRect, out itemRect);
+                        if (this.CheckBoxes && this.CheckOnClick && hotNode.CheckBoxEnabled && hotNode.CheckOnClick) {
+                            mouseInCheckBox = stateRect.Contains(location);
                         }
                         // Without a background skin or full-row select, a node is hot only when
-                        // the mouse is over the rectangle5 area returned by CalcItemRects, not
+                        // the mouse is over the itemRect area returned by CalcItemRects, not
                         // over the empty part of the row.
-                        if (!gCustomTreeNode.HasBackgroundSkin && !this.FullRowSelect && !rectangle5.Contains(location)) {
-                            gCustomTreeNode = null;
+                        if (!hotNode.HasBackgroundSkin && !this.FullRowSelect && !itemRect.Contains(location)) {
+                            hotNode = null;
                         }
                     }
-                    this.HotLightNode = gCustomTreeNode;
-                    if (gCustomTreeNode != null) {
-                        this.OnNodeMouseHover(new GCustomTreeNodeMouseHoverEventArgs(gCustomTreeNode));
+                    this.HotLightNode = hotNode;
+                    if (hotNode != null) {
+                        this.OnNodeMouseHover(new GCustomTreeNodeMouseHoverEventArgs(hotNode));
                     }
                     this.MouseInCheckBox = mouseInCheckBox;
                 } else {
@@ -2576,34 +2576,34 @@ namespace DORLAVIO.Ctrls
                             location.Offset(autoScrollPosition.X, autoScrollPosition.Y);
                         }
                         Rectangle itemBounds = nodeAt.GetItemBounds(this);
-                        Rectangle rectangle;
-                        Rectangle rectangle2;
-                        Rectangle rectangle3;
-                        Rectangle rectangle4;
-                        Rectangle rectangle5;
-                        nodeAt.CalcItemRects(this, itemBounds, out rectangle, out rectangle2, out rectangle3, out rectangle4, out rectangle5);
+                        Rectangle plusMinusRect;
+                        Rectangle stateRect;
+                        Rectangle iconRect;
+                        Rectangle textRect;
+                        Rectangle itemRect;
+                        nodeAt.CalcItemRects(this, itemBounds, out plusMinusRect, out stateRect, out iconRect, out textRect, out itemRect);
                         // The glyph and label areas are stretched to the full row height, and the
                         // glyph area by 3 pixels on each side, to make them easier to hit.
-                        rectangle.Y = itemBounds.Y;
-                        rectangle.Height = itemBounds.Height;
-                        rectangle.Inflate(3, 0);
-                        rectangle4.Y = itemBounds.Y;
-                        rectangle4.Height = itemBounds.Height;
+                        plusMinusRect.Y = itemBounds.Y;
+                        plusMinusRect.Height = itemBounds.Height;
+                        plusMinusRect.Inflate(3, 0);
+                        textRect.Y = itemBounds.Y;
+                        textRect.Height = itemBounds.Height;
                         // A press on the check box only records the node; the state toggles on
                         // mouse up, and only if the release is still inside the check box.
-                        if (this.CheckBoxes && this.CheckOnClick && nodeAt.CheckBoxEnabled && nodeAt.CheckOnClick && rectangle2.Contains(location)) {
+                        if (this.CheckBoxes && this.CheckOnClick && nodeAt.CheckBoxEnabled && nodeAt.CheckOnClick && stateRect.Contains(location)) {
                             this.pressedNode = nodeAt;
-                            pressedCheckBox = rectangle2.Contains(location);
+                            pressedCheckBox = stateRect.Contains(location);
                             e.Handled = true;
                         } else {
-                            if (this.ShowPlusMinus && nodeAt.HasChildren && rectangle.Contains(location)) {
+                            if (this.ShowPlusMinus && nodeAt.HasChildren && plusMinusRect.Contains(location)) {
                                 this.pressedNode = nodeAt;
                                 if (nodeAt.ClickExpand) {
                                     nodeAt.IsExpanded = !nodeAt.IsExpanded;
                                 }
                                 e.Handled = true;
                             } else {
-                                if ((nodeAt.Selectable && nodeAt.HasBackgroundSkin) || this.FullRowSelect || (location.X >= rectangle5.Left && location.X <= rectangle5.Right)) {
+                                if ((nodeAt.Selectable && nodeAt.HasBackgroundSkin) || this.FullRowSelect || (location.X >= itemRect.Left && location.X <= itemRect.Right)) {
                                     // On a double click the expanded state is set from what it was
                                     // at the first press, so the toggle made by the first click of
                                     // the pair is not simply undone.
@@ -2632,27 +2632,27 @@ namespace DORLAVIO.Ctrls
         protected override void OnGotFocus(EventArgs e)
         {
             base.OnGotFocus(e);
-            GCustomTreeNodeStateChangedEventArgs e2 = new GCustomTreeNodeStateChangedEventArgs(null, true);
-            GCustomTreeNode gCustomTreeNode = this.FirstVisibleNode;
-            while (gCustomTreeNode != null) {
-                if (gCustomTreeNode.IsSelectedInternal) {
-                    e2.Node = gCustomTreeNode;
-                    gCustomTreeNode.FireOwnerFocusChanged(e2);
+            GCustomTreeNodeStateChangedEventArgs stateArgs = new GCustomTreeNodeStateChangedEventArgs(null, true);
+            GCustomTreeNode node = this.FirstVisibleNode;
+            while (node != null) {
+                if (node.IsSelectedInternal) {
+                    stateArgs.Node = node;
+                    node.FireOwnerFocusChanged(stateArgs);
                 }
-                gCustomTreeNode = gCustomTreeNode.NextVisibleNode;
+                node = node.NextVisibleNode;
             }
         }
         protected override void OnLostFocus(EventArgs e)
         {
             base.OnLostFocus(e);
-            GCustomTreeNodeStateChangedEventArgs e2 = new GCustomTreeNodeStateChangedEventArgs(null, false);
-            GCustomTreeNode gCustomTreeNode = this.FirstVisibleNode;
-            while (gCustomTreeNode != null) {
-                if (gCustomTreeNode.IsSelectedInternal) {
-                    e2.Node = gCustomTreeNode;
-                    gCustomTreeNode.FireOwnerFocusChanged(e2);
+            GCustomTreeNodeStateChangedEventArgs stateArgs = new GCustomTreeNodeStateChangedEventArgs(null, false);
+            GCustomTreeNode node = this.FirstVisibleNode;
+            while (node != null) {
+                if (node.IsSelectedInternal) {
+                    stateArgs.Node = node;
+                    node.FireOwnerFocusChanged(stateArgs);
                 }
-                gCustomTreeNode = gCustomTreeNode.NextVisibleNode;
+                node = node.NextVisibleNode;
             }
         }
         protected override void OnMouseUpHandler(HandledMouseEventArgs e)
@@ -2666,35 +2666,35 @@ namespace DORLAVIO.Ctrls
                         location.Offset(autoScrollPosition.X, autoScrollPosition.Y);
                     }
                     Rectangle itemBounds = nodeAt.GetItemBounds(this);
-                    Rectangle rectangle;
-                    Rectangle rectangle2;
-                    Rectangle rectangle3;
-                    Rectangle rectangle4;
-                    Rectangle rectangle5;
-                    nodeAt.CalcItemRects(this, itemBounds, out rectangle, out rectangle2, out rectangle3, out rectangle4, out rectangle5);
-                    rectangle.Y = itemBounds.Y;
-                    rectangle.Height = itemBounds.Height;
-                    rectangle.Inflate(3, 0);
-                    rectangle4.Y = itemBounds.Y;
-                    rectangle4.Height = itemBounds.Height;
-                    if (rectangle4.Width == 0) {
-                        rectangle4.Width = 8;
+                    Rectangle plusMinusRect;
+                    Rectangle stateRect;
+                    Rectangle iconRect;
+                    Rectangle textRect;
+                    Rectangle itemRect;
+                    nodeAt.CalcItemRects(this, itemBounds, out plusMinusRect, out stateRect, out iconRect, out textRect, out itemRect);
+                    plusMinusRect.Y = itemBounds.Y;
+                    plusMinusRect.Height = itemBounds.Height;
+                    plusMinusRect.Inflate(3, 0);
+                    textRect.Y = itemBounds.Y;
+                    textRect.Height = itemBounds.Height;
+                    if (textRect.Width == 0) {
+                        textRect.Width = 8;
                     }
-                    if (this.CheckBoxes && this.CheckOnClick && nodeAt.CheckBoxEnabled && nodeAt.CheckOnClick && rectangle2.Contains(location)) {
-                        bool flag = nodeAt.CheckBoxBounds.Contains(location);
-                        if (flag && this.PressedCheckBox) {
+                    if (this.CheckBoxes && this.CheckOnClick && nodeAt.CheckBoxEnabled && nodeAt.CheckOnClick && stateRect.Contains(location)) {
+                        bool inCheckBox = nodeAt.CheckBoxBounds.Contains(location);
+                        if (inCheckBox && this.PressedCheckBox) {
                             this.ToggleCheckState(nodeAt, TreeViewAction.ByMouse);
                         }
                         e.Handled = true;
                     } else {
-                        if (this.ShowPlusMinus && nodeAt.HasChildren && rectangle.Contains(location)) {
+                        if (this.ShowPlusMinus && nodeAt.HasChildren && plusMinusRect.Contains(location)) {
                             e.Handled = true;
                         } else {
-                            if ((nodeAt.Selectable && nodeAt.HasBackgroundSkin) || this.FullRowSelect || (location.X >= rectangle5.Left && location.X <= rectangle5.Right)) {
+                            if ((nodeAt.Selectable && nodeAt.HasBackgroundSkin) || this.FullRowSelect || (location.X >= itemRect.Left && location.X <= itemRect.Right)) {
                                 // A second plain click on the already selected node starts label
                                 // editing after one double-click interval, so a real double click,
                                 // which stops the timer, does not begin an edit.
-                                if (!this.DoubleClicked && GControl.ModifierKeys == Keys.None && nodeAt == this.selectedNode && this.LabelEdit && rectangle4.Contains(location) && this.Focused && !this.IsMouseDraged) {
+                                if (!this.DoubleClicked && GControl.ModifierKeys == Keys.None && nodeAt == this.selectedNode && this.LabelEdit && textRect.Contains(location) && this.Focused && !this.IsMouseDraged) {
                                     this.KillEditTimer();
                                     Timer timer = new Timer();
                                     this.EditTimer = timer;
@@ -2731,11 +2731,11 @@ namespace DORLAVIO.Ctrls
             // The field is cleared without the setter, so the hot node is recomputed after the
             // scroll without repainting the old one.
             this.hotLightNode = null;
-            int num = this.ItemHeight;
-            if (!e.Handled && SystemInformation.MouseWheelScrollLines > 0 && num > 0) {
+            int rowHeight = this.ItemHeight;
+            if (!e.Handled && SystemInformation.MouseWheelScrollLines > 0 && rowHeight > 0) {
                 // The wheel is turned into pixels: rows per notch times row height. Example: one
                 // notch of 120 with 3 lines and 16-pixel rows scrolls 48 pixels.
-                HandledMouseEventArgs handledMouseEventArgs = new HandledMouseEventArgs(e.Button, e.Clicks, e.X, e.Y, num * (e.Delta / SystemInformation.MouseWheelScrollDelta) * SystemInformation.MouseWheelScrollLines);
+                HandledMouseEventArgs handledMouseEventArgs = new HandledMouseEventArgs(e.Button, e.Clicks, e.X, e.Y, rowHeight * (e.Delta / SystemInformation.MouseWheelScrollDelta) * SystemInformation.MouseWheelScrollLines);
                 base.OnMouseWheelHandler(handledMouseEventArgs);
                 e.Handled = handledMouseEventArgs.Handled;
             } else {
@@ -2820,44 +2820,44 @@ namespace DORLAVIO.Ctrls
         protected override void OnKeyDownHandler(KeyEventArgs e)
         {
             if (!e.Handled) {
-                GCustomTreeNode gCustomTreeNode = this.SelectedNode;
-                if (gCustomTreeNode == null) {
-                    gCustomTreeNode = this.FirstVisibleNode;
+                GCustomTreeNode currentNode = this.SelectedNode;
+                if (currentNode == null) {
+                    currentNode = this.FirstVisibleNode;
                 }
-                if (gCustomTreeNode != null) {
+                if (currentNode != null) {
                     if (this.extendStartNode == null) {
-                        this.extendStartNode = gCustomTreeNode;
+                        this.extendStartNode = currentNode;
                     }
                     // The anchor index is read once, before the move, so Shift together with the
                     // arrows extends or shrinks the range around the same anchor.
                     int shownIndex = this.extendStartNode.shownIndex;
-                    bool flag = (e.Modifiers & Keys.Shift) == Keys.Shift;
-                    bool flag2 = (e.Modifiers & Keys.Control) == Keys.Control;
+                    bool shiftPressed = (e.Modifiers & Keys.Shift) == Keys.Shift;
+                    bool ctrlPressed = (e.Modifiers & Keys.Control) == Keys.Control;
                     switch (e.KeyCode) {
                         case Keys.Up: {
-                            GCustomTreeNode gCustomTreeNode2 = gCustomTreeNode.PrevVisibleNode;
-                            while (gCustomTreeNode2 != null && !gCustomTreeNode2.Selectable) {
-                                gCustomTreeNode2 = gCustomTreeNode2.PrevVisibleNode;
+                            GCustomTreeNode targetNode = currentNode.PrevVisibleNode;
+                            while (targetNode != null && !targetNode.Selectable) {
+                                targetNode = targetNode.PrevVisibleNode;
                             }
-                            if (gCustomTreeNode2 != null) {
+                            if (targetNode != null) {
                                 if (this.IsMultiSelectionMode) {
-                                    if (!flag && !flag2) {
+                                    if (!shiftPressed && !ctrlPressed) {
                                         this.InnerClearSelected(false);
                                     } else {
                                         // Moving back toward the anchor with Shift unselects the
                                         // node being left behind.
-                                        if (flag && gCustomTreeNode.shownIndex > shownIndex) {
-                                            this.SetSelected(gCustomTreeNode, TreeViewAction.ByKeyboard, false, false);
+                                        if (shiftPressed && currentNode.shownIndex > shownIndex) {
+                                            this.SetSelected(currentNode, TreeViewAction.ByKeyboard, false, false);
                                         }
                                     }
                                 }
                                 // The start index is reset only for a plain move; with Shift or
                                 // Ctrl the anchor stays.
-                                this.ChangeSelectedNode(gCustomTreeNode2, TreeViewAction.ByKeyboard, false, false, !flag2 && !flag);
+                                this.ChangeSelectedNode(targetNode, TreeViewAction.ByKeyboard, false, false, !ctrlPressed && !shiftPressed);
                                 // With Ctrl alone the focus moves but the selection is left as it
                                 // is, so nodes can be skipped without being selected.
-                                if (!flag2 || flag) {
-                                    gCustomTreeNode2.IsSelectedInternal = true;
+                                if (!ctrlPressed || shiftPressed) {
+                                    targetNode.IsSelectedInternal = true;
                                 }
                                 this.OnSelectedNodeChanged(EventArgs.Empty);
                                 e.Handled = true;
@@ -2865,23 +2865,23 @@ namespace DORLAVIO.Ctrls
                             break;
                         }
                         case Keys.Down: {
-                            GCustomTreeNode gCustomTreeNode2 = gCustomTreeNode.NextVisibleNode;
-                            while (gCustomTreeNode2 != null && !gCustomTreeNode2.Selectable) {
-                                gCustomTreeNode2 = gCustomTreeNode2.NextVisibleNode;
+                            GCustomTreeNode targetNode = currentNode.NextVisibleNode;
+                            while (targetNode != null && !targetNode.Selectable) {
+                                targetNode = targetNode.NextVisibleNode;
                             }
-                            if (gCustomTreeNode2 != null) {
+                            if (targetNode != null) {
                                 if (this.IsMultiSelectionMode) {
-                                    if (!flag && !flag2) {
+                                    if (!shiftPressed && !ctrlPressed) {
                                         this.InnerClearSelected(false);
                                     } else {
-                                        if (flag && gCustomTreeNode.shownIndex < shownIndex) {
-                                            this.SetSelected(gCustomTreeNode, TreeViewAction.ByKeyboard, false, false);
+                                        if (shiftPressed && currentNode.shownIndex < shownIndex) {
+                                            this.SetSelected(currentNode, TreeViewAction.ByKeyboard, false, false);
                                         }
                                     }
                                 }
-                                this.ChangeSelectedNode(gCustomTreeNode2, TreeViewAction.ByKeyboard, false, false, !flag2 && !flag);
-                                if (!flag2 || flag) {
-                                    gCustomTreeNode2.IsSelectedInternal = true;
+                                this.ChangeSelectedNode(targetNode, TreeViewAction.ByKeyboard, false, false, !ctrlPressed && !shiftPressed);
+                                if (!ctrlPressed || shiftPressed) {
+                                    targetNode.IsSelectedInternal = true;
                                 }
                                 this.OnSelectedNodeChanged(EventArgs.Empty);
                                 e.Handled = true;
@@ -2889,43 +2889,43 @@ namespace DORLAVIO.Ctrls
                             break;
                         }
                         case Keys.Right: {
-                            GCustomTreeNode gCustomTreeNode2 = gCustomTreeNode;
-                            if (gCustomTreeNode2 == null) {
+                            GCustomTreeNode targetNode = currentNode;
+                            if (targetNode == null) {
                                 this.ChangeSelectedNode(this.FirstVisibleNode, TreeViewAction.ByKeyboard, true, true, true);
                                 break;
                             }
-                            if (!gCustomTreeNode2.IsExpanded && gCustomTreeNode2.HasChildren) {
-                                if (gCustomTreeNode2.ClickExpand) {
-                                    gCustomTreeNode2.Expand();
+                            if (!targetNode.IsExpanded && targetNode.HasChildren) {
+                                if (targetNode.ClickExpand) {
+                                    targetNode.Expand();
                                     break;
                                 }
                                 break;
                             } else {
-                                gCustomTreeNode2 = gCustomTreeNode2.FirstVisibleNode;
-                                while (gCustomTreeNode2 != null && !gCustomTreeNode2.Selectable) {
-                                    gCustomTreeNode2 = gCustomTreeNode2.NextVisibleNode;
+                                targetNode = targetNode.FirstVisibleNode;
+                                while (targetNode != null && !targetNode.Selectable) {
+                                    targetNode = targetNode.NextVisibleNode;
                                 }
-                                if (gCustomTreeNode2 != null) {
-                                    this.ChangeSelectedNode(gCustomTreeNode2, TreeViewAction.ByKeyboard, true, true, true);
+                                if (targetNode != null) {
+                                    this.ChangeSelectedNode(targetNode, TreeViewAction.ByKeyboard, true, true, true);
                                     break;
                                 }
                             }
                             break;
                         }
                         case Keys.Left: {
-                            GCustomTreeNode gCustomTreeNode2 = gCustomTreeNode;
-                            if (gCustomTreeNode2 == null) {
+                            GCustomTreeNode targetNode = currentNode;
+                            if (targetNode == null) {
                                 this.ChangeSelectedNode(this.FirstVisibleNode, TreeViewAction.ByKeyboard, true, true, true);
                                 break;
                             }
-                            if (gCustomTreeNode2.IsExpanded) {
-                                if (gCustomTreeNode2.IsExpanded && gCustomTreeNode2.ClickExpand) {
-                                    gCustomTreeNode2.Collapse();
+                            if (targetNode.IsExpanded) {
+                                if (targetNode.IsExpanded && targetNode.ClickExpand) {
+                                    targetNode.Collapse();
                                     break;
                                 }
                                 break;
                             } else {
-                                GCustomTreeNode parentNode = gCustomTreeNode2.ParentNode;
+                                GCustomTreeNode parentNode = targetNode.ParentNode;
                                 if (parentNode != null && parentNode.Selectable) {
                                     this.ChangeSelectedNode(parentNode, TreeViewAction.ByKeyboard, true, true, true);
                                     break;
@@ -2934,35 +2934,35 @@ namespace DORLAVIO.Ctrls
                             break;
                         }
                         case Keys.Home: {
-                            GCustomTreeNode gCustomTreeNode2 = this.FirstVisibleNode;
-                            while (gCustomTreeNode2 != null && !gCustomTreeNode2.Selectable) {
-                                gCustomTreeNode2 = gCustomTreeNode2.NextVisibleNode;
+                            GCustomTreeNode targetNode = this.FirstVisibleNode;
+                            while (targetNode != null && !targetNode.Selectable) {
+                                targetNode = targetNode.NextVisibleNode;
                             }
-                            if (gCustomTreeNode2 != null && gCustomTreeNode2 != this.selectedNode) {
+                            if (targetNode != null && targetNode != this.selectedNode) {
                                 if (this.IsMultiSelectionMode) {
-                                    if (!flag && !flag2) {
+                                    if (!shiftPressed && !ctrlPressed) {
                                         this.InnerClearSelected(false);
                                     } else {
-                                        if (flag && shownIndex > 0) {
+                                        if (shiftPressed && shownIndex > 0) {
                                             // Shift+Home selects from the first visible node
                                             // through the anchor and unselects everything after
                                             // it.
-                                            for (GCustomTreeNode gCustomTreeNode3 = this.FirstVisibleNode; gCustomTreeNode3 != null && gCustomTreeNode3.shownIndex <= shownIndex; gCustomTreeNode3 = gCustomTreeNode3.NextVisibleNode) {
-                                                if (gCustomTreeNode3.Selectable) {
-                                                    this.SetSelected(gCustomTreeNode3, TreeViewAction.ByKeyboard, true, false);
+                                            for (GCustomTreeNode rangeNode = this.FirstVisibleNode; rangeNode != null && rangeNode.shownIndex <= shownIndex; rangeNode = rangeNode.NextVisibleNode) {
+                                                if (rangeNode.Selectable) {
+                                                    this.SetSelected(rangeNode, TreeViewAction.ByKeyboard, true, false);
                                                 }
                                             }
-                                            for (GCustomTreeNode gCustomTreeNode3 = this.extendStartNode.NextVisibleNode; gCustomTreeNode3 != null; gCustomTreeNode3 = gCustomTreeNode3.NextVisibleNode) {
-                                                if (gCustomTreeNode3.Selectable) {
-                                                    this.SetSelected(gCustomTreeNode3, TreeViewAction.ByKeyboard, false, false);
+                                            for (GCustomTreeNode rangeNode = this.extendStartNode.NextVisibleNode; rangeNode != null; rangeNode = rangeNode.NextVisibleNode) {
+                                                if (rangeNode.Selectable) {
+                                                    this.SetSelected(rangeNode, TreeViewAction.ByKeyboard, false, false);
                                                 }
                                             }
                                         }
                                     }
                                 }
-                                this.ChangeSelectedNode(gCustomTreeNode2, TreeViewAction.ByKeyboard, false, false, !flag2 && !flag);
-                                if (!flag2 || flag) {
-                                    gCustomTreeNode2.IsSelectedInternal = true;
+                                this.ChangeSelectedNode(targetNode, TreeViewAction.ByKeyboard, false, false, !ctrlPressed && !shiftPressed);
+                                if (!ctrlPressed || shiftPressed) {
+                                    targetNode.IsSelectedInternal = true;
                                 }
                                 this.OnSelectedNodeChanged(EventArgs.Empty);
                                 e.Handled = true;
@@ -2970,32 +2970,32 @@ namespace DORLAVIO.Ctrls
                             break;
                         }
                         case Keys.End: {
-                            GCustomTreeNode gCustomTreeNode2 = this.LastVisibleNode;
-                            while (gCustomTreeNode2 != null && !gCustomTreeNode2.Selectable) {
-                                gCustomTreeNode2 = gCustomTreeNode2.PrevVisibleNode;
+                            GCustomTreeNode targetNode = this.LastVisibleNode;
+                            while (targetNode != null && !targetNode.Selectable) {
+                                targetNode = targetNode.PrevVisibleNode;
                             }
-                            if (gCustomTreeNode2 != null && gCustomTreeNode2 != this.selectedNode) {
+                            if (targetNode != null && targetNode != this.selectedNode) {
                                 if (this.IsMultiSelectionMode) {
-                                    if (!flag && !flag2) {
+                                    if (!shiftPressed && !ctrlPressed) {
                                         this.InnerClearSelected(false);
                                     } else {
-                                        if (flag && shownIndex > 0) {
-                                            for (GCustomTreeNode gCustomTreeNode3 = this.FirstVisibleNode; gCustomTreeNode3 != null && gCustomTreeNode3.shownIndex < shownIndex; gCustomTreeNode3 = gCustomTreeNode3.NextVisibleNode) {
-                                                if (gCustomTreeNode3.Selectable) {
-                                                    this.SetSelected(gCustomTreeNode3, TreeViewAction.ByKeyboard, false, false);
+                                        if (shiftPressed && shownIndex > 0) {
+                                            for (GCustomTreeNode rangeNode = this.FirstVisibleNode; rangeNode != null && rangeNode.shownIndex < shownIndex; rangeNode = rangeNode.NextVisibleNode) {
+                                                if (rangeNode.Selectable) {
+                                                    this.SetSelected(rangeNode, TreeViewAction.ByKeyboard, false, false);
                                                 }
                                             }
-                                            for (GCustomTreeNode gCustomTreeNode3 = this.extendStartNode; gCustomTreeNode3 != null; gCustomTreeNode3 = gCustomTreeNode3.NextVisibleNode) {
-                                                if (gCustomTreeNode3.Selectable) {
-                                                    this.SetSelected(gCustomTreeNode3, TreeViewAction.ByKeyboard, true, false);
+                                            for (GCustomTreeNode rangeNode = this.extendStartNode; rangeNode != null; rangeNode = rangeNode.NextVisibleNode) {
+                                                if (rangeNode.Selectable) {
+                                                    this.SetSelected(rangeNode, TreeViewAction.ByKeyboard, true, false);
                                                 }
                                             }
                                         }
                                     }
                                 }
-                                this.ChangeSelectedNode(gCustomTreeNode2, TreeViewAction.ByKeyboard, false, false, !flag2 && !flag);
-                                if (!flag2 || flag) {
-                                    gCustomTreeNode2.IsSelectedInternal = true;
+                                this.ChangeSelectedNode(targetNode, TreeViewAction.ByKeyboard, false, false, !ctrlPressed && !shiftPressed);
+                                if (!ctrlPressed || shiftPressed) {
+                                    targetNode.IsSelectedInternal = true;
                                 }
                                 this.OnSelectedNodeChanged(EventArgs.Empty);
                                 e.Handled = true;
@@ -3183,34 +3183,34 @@ namespace DORLAVIO.Ctrls
                                     // unselected, the range is filled in, and one change event is
                                     // raised for all of it.
                                     if (shownIndex < curNode.shownIndex) {
-                                        for (GCustomTreeNode gCustomTreeNode = this.FirstVisibleNode; gCustomTreeNode != null && gCustomTreeNode.shownIndex < shownIndex; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
-                                            if (gCustomTreeNode.IsSelectedInternal && this.SetSelected(gCustomTreeNode, TreeViewAction.ByMouse, false, false)) {
+                                        for (GCustomTreeNode node = this.FirstVisibleNode; node != null && node.shownIndex < shownIndex; node = node.NextVisibleNode) {
+                                            if (node.IsSelectedInternal && this.SetSelected(node, TreeViewAction.ByMouse, false, false)) {
                                                 raiseSelectionChanged = true;
                                             }
                                         }
-                                        for (GCustomTreeNode gCustomTreeNode = this.extendStartNode; gCustomTreeNode != null && gCustomTreeNode.shownIndex <= curNode.shownIndex; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
-                                            if (!gCustomTreeNode.IsSelectedInternal && this.SetSelected(gCustomTreeNode, TreeViewAction.ByMouse, true, false)) {
+                                        for (GCustomTreeNode node = this.extendStartNode; node != null && node.shownIndex <= curNode.shownIndex; node = node.NextVisibleNode) {
+                                            if (!node.IsSelectedInternal && this.SetSelected(node, TreeViewAction.ByMouse, true, false)) {
                                                 raiseSelectionChanged = true;
                                             }
                                         }
-                                        for (GCustomTreeNode gCustomTreeNode = curNode.NextVisibleNode; gCustomTreeNode != null; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
-                                            if (gCustomTreeNode.IsSelectedInternal && this.SetSelected(gCustomTreeNode, TreeViewAction.ByMouse, false, false)) {
+                                        for (GCustomTreeNode node = curNode.NextVisibleNode; node != null; node = node.NextVisibleNode) {
+                                            if (node.IsSelectedInternal && this.SetSelected(node, TreeViewAction.ByMouse, false, false)) {
                                                 raiseSelectionChanged = true;
                                             }
                                         }
                                     } else {
-                                        for (GCustomTreeNode gCustomTreeNode = this.FirstVisibleNode; gCustomTreeNode != null && gCustomTreeNode.shownIndex < curNode.shownIndex; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
-                                            if (gCustomTreeNode.IsSelectedInternal && this.SetSelected(gCustomTreeNode, TreeViewAction.ByMouse, false, false)) {
+                                        for (GCustomTreeNode node = this.FirstVisibleNode; node != null && node.shownIndex < curNode.shownIndex; node = node.NextVisibleNode) {
+                                            if (node.IsSelectedInternal && this.SetSelected(node, TreeViewAction.ByMouse, false, false)) {
                                                 raiseSelectionChanged = true;
                                             }
                                         }
-                                        for (GCustomTreeNode gCustomTreeNode = curNode; gCustomTreeNode != null && gCustomTreeNode.shownIndex <= shownIndex; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
-                                            if (!gCustomTreeNode.IsSelectedInternal && this.SetSelected(gCustomTreeNode, TreeViewAction.ByMouse, true, false)) {
+                                        for (GCustomTreeNode node = curNode; node != null && node.shownIndex <= shownIndex; node = node.NextVisibleNode) {
+                                            if (!node.IsSelectedInternal && this.SetSelected(node, TreeViewAction.ByMouse, true, false)) {
                                                 raiseSelectionChanged = true;
                                             }
                                         }
-                                        for (GCustomTreeNode gCustomTreeNode = this.extendStartNode.NextVisibleNode; gCustomTreeNode != null; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
-                                            if (gCustomTreeNode.IsSelectedInternal && this.SetSelected(gCustomTreeNode, TreeViewAction.ByMouse, false, false)) {
+                                        for (GCustomTreeNode node = this.extendStartNode.NextVisibleNode; node != null; node = node.NextVisibleNode) {
+                                            if (node.IsSelectedInternal && this.SetSelected(node, TreeViewAction.ByMouse, false, false)) {
                                                 raiseSelectionChanged = true;
                                             }
                                         }
@@ -3237,20 +3237,20 @@ namespace DORLAVIO.Ctrls
                                 }
                             } else {
                                 if (curNode.Selectable) {
-                                    bool flag2 = this.pressedNode == curNode;
+                                    bool isPressedNode = this.pressedNode == curNode;
                                     // Plain click: the press clears all other nodes unless the
                                     // node was already the pressed node, and the release does the
                                     // same after a press elsewhere, so the work is done once per
                                     // click.
-                                    if (isMouseDown ^ flag2) {
+                                    if (isMouseDown ^ isPressedNode) {
                                         bool raiseSelectionChanged = false;
-                                        for (GCustomTreeNode gCustomTreeNode = this.FirstVisibleNode; gCustomTreeNode != null && gCustomTreeNode.shownIndex < curNode.shownIndex; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
-                                            if (gCustomTreeNode.IsSelectedInternal && this.SetSelected(gCustomTreeNode, TreeViewAction.ByMouse, false, false)) {
+                                        for (GCustomTreeNode node = this.FirstVisibleNode; node != null && node.shownIndex < curNode.shownIndex; node = node.NextVisibleNode) {
+                                            if (node.IsSelectedInternal && this.SetSelected(node, TreeViewAction.ByMouse, false, false)) {
                                                 raiseSelectionChanged = true;
                                             }
                                         }
-                                        for (GCustomTreeNode gCustomTreeNode = curNode.NextVisibleNode; gCustomTreeNode != null; gCustomTreeNode = gCustomTreeNode.NextVisibleNode) {
-                                            if (gCustomTreeNode.IsSelectedInternal && this.SetSelected(gCustomTreeNode, TreeViewAction.ByMouse, false, false)) {
+                                        for (GCustomTreeNode node = curNode.NextVisibleNode; node != null; node = node.NextVisibleNode) {
+                                            if (node.IsSelectedInternal && this.SetSelected(node, TreeViewAction.ByMouse, false, false)) {
                                                 raiseSelectionChanged = true;
                                             }
                                         }

@@ -433,10 +433,10 @@ namespace DORLAVIO.Ctrls
                                     const int AW_BLEND = 0x00080000;
                                     const int AW_HIDE = 0x00010000;
 
-                                    var flag = AW_BLEND;
-                                    flag |= AW_HIDE;
+                                    var hideFlags = AW_BLEND;
+                                    hideFlags |= AW_HIDE;
 
-                                    Win32NativeMethods.AnimateWindow(new HandleRef(this, this.Handle), 100/*ms*/, flag);
+                                    Win32NativeMethods.AnimateWindow(new HandleRef(this, this.Handle), 100/*ms*/, hideFlags);
                                     // The filter is removed before the base hide, so messages
                                     // arriving during the hide are not filtered for a window that
                                     // is closing.

@@ -164,10 +164,10 @@ namespace DORLAVIO.Ctrls
 				if (owner != null)
 					state = owner.LoadSkinState(SkinPartHeaderItem.Normal, enabled, hot, pressed);
 
-				Font font = Font; Font font2 = Font; Color foreColor = this.ForeColor;
+				Font font = Font; Font textFont = Font; Color foreColor = this.ForeColor;
 				if (state != null)
 				{
-					font2 = state.GetFont(font2, ref foreColor);
+					textFont = state.GetFont(textFont, ref foreColor);
 					state.Draw(e.WinGraphics, ClientRect);
 
 					// strzałka kierunku sortowania
@@ -176,9 +176,9 @@ namespace DORLAVIO.Ctrls
 					{
 						// GetFont may return a new font; the previous one is disposed only when it
 						// was replaced, and the base Font is never disposed.
-						Font old = font2;
-						font2 = state.GetFont(font2, ref foreColor);
-						if (font2 != old)
+						Font old = textFont;
+						textFont = state.GetFont(textFont, ref foreColor);
+						if (textFont != old)
 							old.Dispose();
 
 						int width = state.Width;
@@ -262,7 +262,7 @@ namespace DORLAVIO.Ctrls
 
 				if (UseCompatibleTextRendering)
 				{
-					GPTextRenderer.DrawText(e.Graphics, this.Text, font2, textRect, foreColor, format);
+					GPTextRenderer.DrawText(e.Graphics, this.Text, textFont, textRect, foreColor, format);
 					// GDI+ text with a fully opaque colour still needs an alpha fix; translucent
 					// text does not.
 					if (foreColor.A == 255)
@@ -270,13 +270,13 @@ namespace DORLAVIO.Ctrls
 				}
 				else
 				{
-					GDITextRenderer.DrawText(e.WinGraphics, this.Text, font2, textRect, foreColor, format);
+					GDITextRenderer.DrawText(e.WinGraphics, this.Text, textFont, textRect, foreColor, format);
 					e.NeedFixAlpha = true;
 				}
 
-				// font2 is disposed only when a skin state replaced the control's own font.
-				if (font2 != font)
-					font2.Dispose();
+				// textFont is disposed only when a skin state replaced the control's own font.
+				if (textFont != font)
+					textFont.Dispose();
 
 				// Arrow
 				if (sortDirection != SortOrder.None)

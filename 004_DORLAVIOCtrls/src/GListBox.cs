@@ -103,9 +103,9 @@ namespace DORLAVIO.Ctrls
             /// </summary>
             public static int CreateMask()
             {
-                int num = lastMask;
+                int mask = lastMask;
                 lastMask = lastMask << 1;
-                return num;
+                return mask;
             }
 
             /// <summary>
@@ -141,13 +141,13 @@ namespace DORLAVIO.Ctrls
                 {
                     return virtualIndex;
                 }
-                int num = -1;
+                int matchIndex = -1;
                 for (int i = 0; i < this.count; i++)
                 {
                     if ((this.entries[i].state & stateMask) != 0)
                     {
-                        num++;
-                        if (num == virtualIndex)
+                        matchIndex++;
+                        if (matchIndex == virtualIndex)
                         {
                             return i;
                         }
@@ -167,15 +167,15 @@ namespace DORLAVIO.Ctrls
                 {
                     return this.count;
                 }
-                int num = 0;
+                int matchCount = 0;
                 for (int i = 0; i < this.count; i++)
                 {
                     if ((this.entries[i].state & stateMask) != 0)
                     {
-                        num++;
+                        matchCount++;
                     }
                 }
-                return num;
+                return matchCount;
             }
 
             /// <summary>
@@ -242,15 +242,15 @@ namespace DORLAVIO.Ctrls
             /// </summary>
             public int IndexOf(object item, int stateMask)
             {
-                int num = -1;
+                int virtualIndex = -1;
                 for (int i = 0; i < this.count; i++)
                 {
                     if ((stateMask == 0) || ((this.entries[i].state & stateMask) != 0))
                     {
-                        num++;
+                        virtualIndex++;
                         if (this.entries[i].item.Equals(item))
                         {
-                            return num;
+                            return virtualIndex;
                         }
                     }
                 }
@@ -263,15 +263,15 @@ namespace DORLAVIO.Ctrls
             /// </summary>
             public int IndexOfIdentifier(object identifier, int stateMask)
             {
-                int num = -1;
+                int virtualIndex = -1;
                 for (int i = 0; i < this.count; i++)
                 {
                     if ((stateMask == 0) || ((this.entries[i].state & stateMask) != 0))
                     {
-                        num++;
+                        virtualIndex++;
                         if (this.entries[i] == identifier)
                         {
-                            return num;
+                            return virtualIndex;
                         }
                     }
                 }
@@ -436,9 +436,9 @@ namespace DORLAVIO.Ctrls
                     item2 = ((Entry)item2).item;
                 }
                 string itemText = this.listControl.GetItemText(item1);
-                string str2 = this.listControl.GetItemText(item2);
+                string otherItemText = this.listControl.GetItemText(item2);
                 System.Globalization.CompareInfo compareInfo = System.Windows.Forms.Application.CurrentCulture.CompareInfo;
-                return compareInfo.Compare(itemText, str2, System.Globalization.CompareOptions.StringSort);
+                return compareInfo.Compare(itemText, otherItemText, System.Globalization.CompareOptions.StringSort);
             }
 
             public int Version
@@ -876,12 +876,12 @@ namespace DORLAVIO.Ctrls
                 this.owner.BeginUpdate();
                 try
                 {
-                    int num = this.owner.Items.Count;
-                    for (int i = 0; i < num; i++)
+                    int itemCount = this.owner.Items.Count;
+                    for (int i = 0; i < itemCount; i++)
                     {
                         this.owner.UpdateMaxItemWidth(this.InnerArray.GetItem(i, 0), true);
                     }
-                    for (int j = num - 1; j >= 0; j--)
+                    for (int j = itemCount - 1; j >= 0; j--)
                     {
                         this.RemoveAt(j);
                     }
@@ -1843,8 +1843,8 @@ namespace DORLAVIO.Ctrls
             internal CheckState GetCheckedState(int index)
             {
                 bool itemState = this.owner.GetItemState(index, CheckedItemMask);
-                bool flag2 = this.owner.GetItemState(index, IndeterminateItemMask);
-                if (flag2)
+                bool isIndeterminate = this.owner.GetItemState(index, IndeterminateItemMask);
+                if (isIndeterminate)
                 {
                     return CheckState.Indeterminate;
                 }
@@ -1868,34 +1868,34 @@ namespace DORLAVIO.Ctrls
             internal void SetCheckedState(int index, CheckState value)
             {
                 bool state;
-                bool flag2;
+                bool indeterminate;
                 switch (value)
                 {
                     case CheckState.Unchecked:
                         state = false;
-                        flag2 = false;
+                        indeterminate = false;
                         break;
 
                     case CheckState.Indeterminate:
                         state = false;
-                        flag2 = true;
+                        indeterminate = true;
                         break;
 
                     case CheckState.Checked:
                         state = true;
-                        flag2 = false;
+                        indeterminate = false;
                         break;
 
                     default:
                         state = false;
-                        flag2 = false;
+                        indeterminate = false;
                         break;
                 }
                 // Read but not used afterwards.
-                bool flag3 = this.owner.GetItemState(index, CheckedItemMask);
-                bool flag4 = this.owner.GetItemState(index, IndeterminateItemMask);
+                bool wasChecked = this.owner.GetItemState(index, CheckedItemMask);
+                bool wasIndeterminate = this.owner.GetItemState(index, IndeterminateItemMask);
                 this.owner.SetItemState(index, CheckedItemMask, state);
-                this.owner.SetItemState(index, IndeterminateItemMask, flag2);
+                this.owner.SetItemState(index, IndeterminateItemMask, indeterminate);
                 if (this.owner.CheckBoxSelectMode)
                 {
                     this.owner.SetSelected(index, state);
@@ -2292,10 +2292,10 @@ namespace DORLAVIO.Ctrls
             {
                 int nStartIndex = 0;
                 int nEndIndex = 0;
-                Point pt1 = new Point(rect.X + rect.Width / 2, rect.Top);
-                Point pt2 = new Point(rect.X + rect.Width / 2, rect.Bottom);
-                nStartIndex = this.FindNearestIndex(SearchDirectionHint.Down, pt1);
-                nEndIndex = this.FindNearestIndex(SearchDirectionHint.Up, pt2);
+                Point topCenter = new Point(rect.X + rect.Width / 2, rect.Top);
+                Point bottomCenter = new Point(rect.X + rect.Width / 2, rect.Bottom);
+                nStartIndex = this.FindNearestIndex(SearchDirectionHint.Down, topCenter);
+                nEndIndex = this.FindNearestIndex(SearchDirectionHint.Up, bottomCenter);
                 SelectByRange(nStartIndex, nEndIndex);
             }
         }
@@ -2955,8 +2955,8 @@ namespace DORLAVIO.Ctrls
         {
             if (this.CheckBoxes)
             {
-                Rectangle item = this.GetItemRect(index);
-                return GetCheckBoxRect(item);
+                Rectangle itemRect = this.GetItemRect(index);
+                return GetCheckBoxRect(itemRect);
             }
             return Rectangle.Empty;
         }

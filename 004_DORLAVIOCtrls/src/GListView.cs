@@ -584,32 +584,32 @@ namespace DORLAVIO.Ctrls
                     return 1;
                 }
 
-                GListViewItem x1 = (GListViewItem)x;
-                GListViewItem y1 = (GListViewItem)y;
+                GListViewItem xItem = (GListViewItem)x;
+                GListViewItem yItem = (GListViewItem)y;
 
-                string x2 = null;
-                string y2 = null;
-                if (this.columnIndex < x1.SubItemCount)
+                string xText = null;
+                string yText = null;
+                if (this.columnIndex < xItem.SubItemCount)
                 {
-                    x2 = x1.SubItems[this.columnIndex].Text;
+                    xText = xItem.SubItems[this.columnIndex].Text;
                 }
 
-                if (this.columnIndex < y1.SubItemCount)
+                if (this.columnIndex < yItem.SubItemCount)
                 {
-                    y2 = y1.SubItems[this.columnIndex].Text;
+                    yText = yItem.SubItems[this.columnIndex].Text;
                 }
 
                 // A missing sub item compares as a null string, which string.Compare orders before
                 // any other string. For example, with asc = -1 a result of 1 becomes -1, so the
                 // order is reversed.
-                int compareResult = string.Compare(x2, y2)*this.asc;
+                int compareResult = string.Compare(xText, yText)*this.asc;
 
                 // Equal texts fall back to the cached indexes so that equal rows keep their order,
                 // which makes the sort stable. This only happens while the cache is valid, which
                 // OnBeforeSort guarantees by refreshing it first.
                 if (compareResult == 0 && !this.listView.Items.indexDirty)
                 {
-                    compareResult = x1.cachedIndex - y1.cachedIndex;
+                    compareResult = xItem.cachedIndex - yItem.cachedIndex;
                 }
                 return compareResult;
             }
@@ -1064,7 +1064,7 @@ namespace DORLAVIO.Ctrls
             Rectangle rcStart = new Rectangle(rc.Left - scrollPos.X, this.topItemY, 0, rc.Height);
 
             WindowsPen pen = null;
-            Pen pen2 = null;
+            Pen gdiPlusPen = null;
             // An opaque colour with no transparency is drawn with a GDI pen; any other case uses a
             // GDI+ pen. GControlPaint.DrawLine uses whichever pen is not null.
             if (this.gridLinesColor.A==255 && !e.RenderTransparency)
@@ -1073,7 +1073,7 @@ namespace DORLAVIO.Ctrls
             }
             else
             {
-                pen2 = new Pen(gridLinesColor, 1);
+                gdiPlusPen = new Pen(gridLinesColor, 1);
             }
 
             int lastDrawY = 0;
@@ -1115,7 +1115,7 @@ namespace DORLAVIO.Ctrls
                         {
                             var start = new Point(left, y);
                             var end = new Point(right, y);
-                            GControlPaint.DrawLine(e, pen, pen2, start, end);
+                            GControlPaint.DrawLine(e, pen, gdiPlusPen, start, end);
                         }
                     }
                 }
@@ -1160,7 +1160,7 @@ namespace DORLAVIO.Ctrls
                     
                     if (y >= rcClient.Top && y <= rcClient.Bottom)
                     {
-                        GControlPaint.DrawLine(e, pen, pen2, start, end);
+                        GControlPaint.DrawLine(e, pen, gdiPlusPen, start, end);
                         // lastDrawY records the last line drawn, which sets where the vertical
                         // lines end when there is no vertical scroll.
                         lastDrawY= y;
@@ -1207,7 +1207,7 @@ namespace DORLAVIO.Ctrls
 
                 if (x >= rcClient.Left && x <= rcClient.Right)
                 {
-                    GControlPaint.DrawLine(e, pen, pen2, start, end);
+                    GControlPaint.DrawLine(e, pen, gdiPlusPen, start, end);
                 }
                 int columnCount = this.Columns.Count;
                 
@@ -1227,14 +1227,14 @@ namespace DORLAVIO.Ctrls
                     end = new Point( x, bottom );
                     if( x >= rcClient.Left && x <= rcClient.Right )
                     {
-                        GControlPaint.DrawLine(e, pen, pen2, start, end);
+                        GControlPaint.DrawLine(e, pen, gdiPlusPen, start, end);
                     }
                 }
             }
 
-            if (pen2 != null)
+            if (gdiPlusPen != null)
             {
-                pen2.Dispose();
+                gdiPlusPen.Dispose();
             }
             if (pen != null)
             {

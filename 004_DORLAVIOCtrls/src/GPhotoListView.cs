@@ -759,57 +759,57 @@ namespace DORLAVIO.Ctrls {
         public override void SelectByRect(Rectangle rect) {
             // 大边框拖拉选择
             if(rect.Width > 0 && rect.Height > 0) {
-                int index1 = 0, index2 = 0;
+                int startIndex = 0, endIndex = 0;
                 Point leftTop = rect.Location;
                 Point rightBottom = new Point(rect.Right, rect.Bottom);
 
                 // 获取矩形框四角项目的索引
                 switch(this.Alignment) {
                 case ListViewAlignment.Top:
-                    index1 = this.IndexFromPoint(leftTop);
-                    if(index1 < 0) {
-                        index1 = this.FindNearestIndex(SearchDirectionHint.Right, leftTop);
+                    startIndex = this.IndexFromPoint(leftTop);
+                    if(startIndex < 0) {
+                        startIndex = this.FindNearestIndex(SearchDirectionHint.Right, leftTop);
                     }
-                    if(index1 < 0) {
-                        index1 = this.FindNearestIndex(SearchDirectionHint.Down, leftTop);
+                    if(startIndex < 0) {
+                        startIndex = this.FindNearestIndex(SearchDirectionHint.Down, leftTop);
                     }
 
-                    index2 = this.IndexFromPoint(rightBottom);
-                    if(index2 < 0) {
-                        index2 = this.FindNearestIndex(SearchDirectionHint.Left, rightBottom);
+                    endIndex = this.IndexFromPoint(rightBottom);
+                    if(endIndex < 0) {
+                        endIndex = this.FindNearestIndex(SearchDirectionHint.Left, rightBottom);
                     }
-                    if(index2 < 0) {
-                        index2 = this.FindNearestIndex(SearchDirectionHint.Up, rightBottom);
+                    if(endIndex < 0) {
+                        endIndex = this.FindNearestIndex(SearchDirectionHint.Up, rightBottom);
                     }
                     break;
 
                 case ListViewAlignment.Left:
-                    index1 = this.IndexFromPoint(leftTop);
-                    if(index1 < 0) {
-                        index1 = this.FindNearestIndex(SearchDirectionHint.Down, leftTop);
+                    startIndex = this.IndexFromPoint(leftTop);
+                    if(startIndex < 0) {
+                        startIndex = this.FindNearestIndex(SearchDirectionHint.Down, leftTop);
                     }
-                    if(index1 < 0) {
-                        index1 = this.FindNearestIndex(SearchDirectionHint.Right, leftTop);
+                    if(startIndex < 0) {
+                        startIndex = this.FindNearestIndex(SearchDirectionHint.Right, leftTop);
                     }
 
-                    index2 = this.IndexFromPoint(rightBottom);
-                    if(index2 < 0) {
-                        index2 = this.FindNearestIndex(SearchDirectionHint.Up, rightBottom);
+                    endIndex = this.IndexFromPoint(rightBottom);
+                    if(endIndex < 0) {
+                        endIndex = this.FindNearestIndex(SearchDirectionHint.Up, rightBottom);
                     }
-                    if(index2 < 0) {
-                        index2 = this.FindNearestIndex(SearchDirectionHint.Left, rightBottom);
+                    if(endIndex < 0) {
+                        endIndex = this.FindNearestIndex(SearchDirectionHint.Left, rightBottom);
                     }
                     break;
                 }
                 
                 // 如果起始为空，那就都为空啦。
-                if(index2 >= index1 && index1 >= 0) {
+                if(endIndex >= startIndex && startIndex >= 0) {
                     Boolean changed = false;
 
                     this.BeginUpdate();
                     try {
                         // 避免索引折线，先处理空隙区域
-                        for(int i = 0; i < index1; i++) {
+                        for(int i = 0; i < startIndex; i++) {
                             if(this.GetSelected(i)) {
                                 changed = true;
                                 this.SetSelected(i, false);
@@ -818,9 +818,9 @@ namespace DORLAVIO.Ctrls {
 
                         // 矩形框内的项目判断是否相交，大于圆或大于方都算作满足要求
                         // （好像我到现在才看见原版显示的问题）
-                        for(int i = index1; i <= index2; i++) {
-                            Rectangle item = this.GetItemRect(i);
-                            Rectangle inter = item;
+                        for(int i = startIndex; i <= endIndex; i++) {
+                            Rectangle itemRect = this.GetItemRect(i);
+                            Rectangle inter = itemRect;
                             inter.Intersect(rect);
 
                             Boolean bSel = (inter.Width * inter.Height) >= 400;
@@ -832,7 +832,7 @@ namespace DORLAVIO.Ctrls {
                         }
 
                         // 尾段也清空吧
-                        for(int i = index2 + 1; i < this.Items.Count; i++) {
+                        for(int i = endIndex + 1; i < this.Items.Count; i++) {
                             if(this.GetSelected(i)) {
                                 changed = true;
                                 this.SetSelected(i, false);
@@ -840,7 +840,7 @@ namespace DORLAVIO.Ctrls {
                         }
                         
                         // 设置焦点
-                        this.SetSelectedIndex(index1, false, false, false);
+                        this.SetSelectedIndex(startIndex, false, false, false);
 
                         if(changed) {
                             this.OnSelectionChanged(EventArgs.Empty);
@@ -875,17 +875,17 @@ namespace DORLAVIO.Ctrls {
             Point startPt = clientRect.Location;
             int ptX = 0;
             int ptY = 0;
-            int width2 = 0;
+            int cellWidth = 0;
             int height = 0;
 
             foreach(GControl control in this.GControls) {
                 ptX = startPt.X;
                 ptY = startPt.Y;
-                width2 = itemSize.Width;
+                cellWidth = itemSize.Width;
                 height = itemSize.Height;
                 
                 // 右边不能超过边界，所以移动到下一行。
-                if(maxItemHeight > 0 && startPt.X + width2 > clientRect.Right) {
+                if(maxItemHeight > 0 && startPt.X + cellWidth > clientRect.Right) {
                     startPt.X = clientRect.Left;
                     ptX = startPt.X;
 
@@ -896,7 +896,7 @@ namespace DORLAVIO.Ctrls {
                 }
 
                 control.SetBoundsInternal(ptX, ptY, itemSize.Width, itemSize.Height);
-                startPt.X += width2 + this.iconSpacing.Width;
+                startPt.X += cellWidth + this.iconSpacing.Width;
                 maxItemHeight = Math.Max(height, maxItemHeight);
             }
 
@@ -921,16 +921,16 @@ namespace DORLAVIO.Ctrls {
             int ptX = 0;
             int ptY = 0;
             int width = 0;
-            int height2 = 0;
+            int cellHeight = 0;
 
             foreach(GControl control in this.GControls) {
                 ptX = startPt.X;
                 ptY = startPt.Y;
                 width = itemSize.Width;
-                height2 = itemSize.Height;
+                cellHeight = itemSize.Height;
                 
                 // 下边不能超过边界，所以移动到右边的一列。
-                if(maxItemWidth > 0 && startPt.Y + height2 > clientRect.Bottom) {
+                if(maxItemWidth > 0 && startPt.Y + cellHeight > clientRect.Bottom) {
                     startPt.Y = clientRect.Top;
                     ptY = startPt.Y;
 
@@ -941,7 +941,7 @@ namespace DORLAVIO.Ctrls {
                 }
 
                 control.SetBoundsInternal(ptX, ptY, itemSize.Width, itemSize.Height);
-                startPt.Y += height2 + this.iconSpacing.Height;
+                startPt.Y += cellHeight + this.iconSpacing.Height;
                 maxItemWidth = Math.Max(width, maxItemWidth);
             }
 
@@ -1071,9 +1071,9 @@ namespace DORLAVIO.Ctrls {
         }
 
         protected override void OnPaintItem(GCustomListItem item, SkinPaintEventArgs e, Rectangle destRect, Rectangle clipRect) {
-            GPhotoListItem item2 = (GPhotoListItem)item; // 参数有重合，消除掉
-            if(item2.CanBuildThumb) {
-                this.AddToThumbTask(item2);
+            GPhotoListItem photoItem = (GPhotoListItem)item; // 参数有重合，消除掉
+            if(photoItem.CanBuildThumb) {
+                this.AddToThumbTask(photoItem);
             }
 
             base.OnPaintItem(item, e, destRect, clipRect);
@@ -1392,10 +1392,10 @@ namespace DORLAVIO.Ctrls {
                 localSize.Height += this.iconBorder * 2;
 
                 if(!this.HideLabels) {
-                    Size size2 = GDITextRenderer.MeasureText("O", this.Font, this.ActualTextRenderingHint);
-                    size2.Width *= 6;
-                    localSize.Height += (size2.Height * 2)  + this.textIconSpacing;
-                    localSize.Width = Math.Max(localSize.Width, size2.Width);
+                    Size labelSize = GDITextRenderer.MeasureText("O", this.Font, this.ActualTextRenderingHint);
+                    labelSize.Width *= 6;
+                    localSize.Height += (labelSize.Height * 2)  + this.textIconSpacing;
+                    localSize.Width = Math.Max(localSize.Width, labelSize.Width);
                 }
 
                 this.itemSizeCache = localSize;

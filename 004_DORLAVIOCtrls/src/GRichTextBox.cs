@@ -1579,17 +1579,17 @@ namespace DORLAVIO.Ctrls
                     }
                     else
                     {
-                        int start2;
-                        int end2;
+                        int unionStart;
+                        int unionEnd;
                         int len = 0;
                         // When the release lands on a different range, the selection is extended
                         // to cover both the current selection and the released link range. For
                         // example, a selection of 5..8 and a link at 10..15 give Select(5, 10).
-                        end2 = this.SelectionStart + this.SelectionLength;
-                        end2 = Math.Max(end2, enlink.charrange.cpMax);
-                        start2 = Math.Min(this.SelectionStart, enlink.charrange.cpMin);
-                        len = end2 - start2;
-                        this.Select(start2, len);
+                        unionEnd = this.SelectionStart + this.SelectionLength;
+                        unionEnd = Math.Max(unionEnd, enlink.charrange.cpMax);
+                        unionStart = Math.Min(this.SelectionStart, enlink.charrange.cpMin);
+                        len = unionEnd - unionStart;
+                        this.Select(unionStart, len);
                     }
                     // Cleared after every release, so a later release without a press never
                     // matches.
@@ -4917,26 +4917,26 @@ namespace DORLAVIO.Ctrls
                 if (IntPtr.Size == 8)
                 {
                     Win32NativeMethods.EDITSTREAM64 es64 = ConvertToEDITSTREAM64(es);
-                    IntPtr p1 = Marshal.AllocCoTaskMem(Marshal.SizeOf(es64));
-                    Marshal.StructureToPtr(es64, p1, false);
+                    IntPtr esPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(es64));
+                    Marshal.StructureToPtr(es64, esPtr, false);
 
-                    SendMessage(1098, (IntPtr)flags, p1);
+                    SendMessage(1098, (IntPtr)flags, esPtr);
 
                     // Copies the native struct back so that es64 carries the error value written
                     // during the stream.
-                    Marshal.PtrToStructure(p1, es64);
-                    Marshal.FreeCoTaskMem(p1);
+                    Marshal.PtrToStructure(esPtr, es64);
+                    Marshal.FreeCoTaskMem(esPtr);
                     es.dwError = GetErrorValue64(es64);
                 }
                 else
                 {
-                    IntPtr p1 = Marshal.AllocCoTaskMem(Marshal.SizeOf(es));
-                    Marshal.StructureToPtr(es, p1, false);
+                    IntPtr esPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(es));
+                    Marshal.StructureToPtr(es, esPtr, false);
 
-                    SendMessage(1098, (IntPtr)flags, p1);
+                    SendMessage(1098, (IntPtr)flags, esPtr);
 
-                    Marshal.PtrToStructure(p1, es);
-                    Marshal.FreeCoTaskMem(p1);
+                    Marshal.PtrToStructure(esPtr, es);
+                    Marshal.FreeCoTaskMem(esPtr);
                 }
 
                 // A non-zero error comes from EditStreamProc returning 1 on an IOException, or
@@ -5449,26 +5449,26 @@ namespace DORLAVIO.Ctrls
                 if (IntPtr.Size == 8)
                 {
                     Win32NativeMethods.EDITSTREAM64 es64 = ConvertToEDITSTREAM64(es);
-                    IntPtr p1 = Marshal.AllocCoTaskMem(Marshal.SizeOf(es64));
-                    Marshal.StructureToPtr(es64, p1, false);
+                    IntPtr esPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(es64));
+                    Marshal.StructureToPtr(es64, esPtr, false);
 
-                    SendMessage(1097, (IntPtr)flags, p1);
+                    SendMessage(1097, (IntPtr)flags, esPtr);
 
                     // Copies the native struct back so that es64 carries the error value written
                     // during the stream.
-                    Marshal.PtrToStructure(p1, es64);
-                    Marshal.FreeCoTaskMem(p1);
+                    Marshal.PtrToStructure(esPtr, es64);
+                    Marshal.FreeCoTaskMem(esPtr);
                     es.dwError = GetErrorValue64(es64);
                 }
                 else
                 {
-                    IntPtr p1 = Marshal.AllocCoTaskMem(Marshal.SizeOf(es));
-                    Marshal.StructureToPtr(es, p1, false);
+                    IntPtr esPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(es));
+                    Marshal.StructureToPtr(es, esPtr, false);
 
-                    SendMessage(1097, (IntPtr)flags, p1);
+                    SendMessage(1097, (IntPtr)flags, esPtr);
 
-                    Marshal.PtrToStructure(p1, es);
-                    Marshal.FreeCoTaskMem(p1);
+                    Marshal.PtrToStructure(esPtr, es);
+                    Marshal.FreeCoTaskMem(esPtr);
                 }
                 UpdateMaxLength();
 

@@ -892,11 +892,11 @@ namespace DORLAVIO.Ctrls
 			DoEndScrollTick();
 
 			//处理鼠标出去后，停止重绘的问题
-			int old1 = downBtn;
-			int old2 = enterBtn;
+			int oldDownBtn = downBtn;
+			int oldEnterBtn = enterBtn;
 			this.enterBtn = -1;
 
-			if (downBtn != old1 || enterBtn != old2)
+			if (downBtn != oldDownBtn || enterBtn != oldEnterBtn)
 			{
 				Invalidate();
 			}
@@ -1015,23 +1015,23 @@ namespace DORLAVIO.Ctrls
 			else
 			{
 				//滚动条背景，垂直
-				SkinItemState state2 = skinHelper.LoadSkinState(SkinScrollBarRender.VerBackground, 0);
-				if (state2 != null)
+				SkinItemState backgroundState = skinHelper.LoadSkinState(SkinScrollBarRender.VerBackground, 0);
+				if (backgroundState != null)
 				{
-					state2.Draw(args.WinGraphics, rt);
+					backgroundState.Draw(args.WinGraphics, rt);
 				}
 			}
 
 			rt = rect;
-			Rectangle rect2 = rect;
+			Rectangle endArrowRect = rect;
 
 			if (Kind == SkinScrollBarKind.Horizontal)
 			{
 				arrowSize = Math.Min(arrowSize, (rect.Right - rect.Left) / 2);
 				rt.Width = arrowSize;
 
-				rect2.Offset(rect2.Width - arrowSize, 0);
-				rect2.Width = arrowSize;
+				endArrowRect.Offset(endArrowRect.Width - arrowSize, 0);
+				endArrowRect.Width = arrowSize;
 
 				//箭头按钮，水平左箭头
 				state = skinHelper.LoadSkinState(SkinScrollBarRender.HorLeftArrow,
@@ -1057,11 +1057,11 @@ namespace DORLAVIO.Ctrls
 					downBtn == (int)ScrollEventType.SmallIncrement, false);
 				if (state != null)
 				{
-					var stretchRect = rect2;
+					var stretchRect = endArrowRect;
 					int stateWidth = state.Owner.Position.DisplayWidth; //要用display宽度
-					if (stateWidth > rect2.Width)
+					if (stateWidth > endArrowRect.Width)
 					{
-						stretchRect.X = rect2.Right - stateWidth;
+						stretchRect.X = endArrowRect.Right - stateWidth;
 						stretchRect.Width = stateWidth;
 					}
 					state.Draw(args.WinGraphics, stretchRect);
@@ -1084,7 +1084,7 @@ namespace DORLAVIO.Ctrls
 					downBtn == (int)ScrollEventType.SmallIncrement, false);
 				if (state != null)
 				{
-					state.Draw(args.WinGraphics, rect2, 0, SkinStretchMode.None, true, false);
+					state.Draw(args.WinGraphics, endArrowRect, 0, SkinStretchMode.None, true, false);
 				}
 
 			}
@@ -1093,8 +1093,8 @@ namespace DORLAVIO.Ctrls
 				arrowSize = Math.Min(arrowSize, (rect.Bottom - rect.Top) / 2);
 				rt.Height = arrowSize;
 
-				rect2.Offset(0, rect2.Height - arrowSize);
-				rect2.Height = arrowSize;
+				endArrowRect.Offset(0, endArrowRect.Height - arrowSize);
+				endArrowRect.Height = arrowSize;
 
 				//箭头按钮，垂直上箭头
 				state = skinHelper.LoadSkinState(SkinScrollBarRender.VerTopArrow,
@@ -1117,11 +1117,11 @@ namespace DORLAVIO.Ctrls
 					downBtn == (int)ScrollEventType.SmallIncrement, false);
 				if (state != null)
 				{
-					var stretchRect = rect2;
+					var stretchRect = endArrowRect;
 					int stateHeight = state.Owner.Position.DisplayHeight;  //要用display高度
-					if (stateHeight > rect2.Height)
+					if (stateHeight > endArrowRect.Height)
 					{
-						stretchRect.Y = rect2.Bottom - stateHeight;
+						stretchRect.Y = endArrowRect.Bottom - stateHeight;
 						stretchRect.Height = stateHeight;
 					}
 					state.Draw(args.WinGraphics, stretchRect);
@@ -1142,7 +1142,7 @@ namespace DORLAVIO.Ctrls
 					downBtn == (int)ScrollEventType.SmallIncrement, false);
 				if (state != null)
 				{
-					state.Draw(args.WinGraphics, rect2, 0, SkinStretchMode.None, true, false);
+					state.Draw(args.WinGraphics, endArrowRect, 0, SkinStretchMode.None, true, false);
 				}
 			}
 

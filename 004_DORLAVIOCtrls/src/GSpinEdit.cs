@@ -187,7 +187,7 @@ namespace DORLAVIO.Ctrls
 			}
 			set
 			{
-				bool flag = false;
+				bool valueChanged = false;
 				if (value < Minimum)
 				{
 					value = Minimum;
@@ -199,16 +199,16 @@ namespace DORLAVIO.Ctrls
 				if (_Value != value)
 				{
 					_Value = value;
-					flag = true;
+					valueChanged = true;
 				}
-				BtnUpDown btnUpDown = pressedBtnID;
+				BtnUpDown savedPressedBtn = pressedBtnID;
 				// The field is set directly, not through PressedBtnID, so the timer is left alone.
 				// While base.Text is rewritten it holds a non-None value, so OnLostFocus does not
 				// re-parse the text. It is then restored.
 				pressedBtnID = BtnUpDown.Up;
 				base.Text = _Value.ToString();
-				pressedBtnID = btnUpDown;
-				if (flag)
+				pressedBtnID = savedPressedBtn;
+				if (valueChanged)
 				{
 					OnValueChanged(this, EventArgs.Empty);
 				}
@@ -384,14 +384,14 @@ namespace DORLAVIO.Ctrls
 				skinItemState = skinHelper.LoadSkinState(ABasePartId + 1, Enabled, isHot, isPressed);
 				if (skinItemState != null)
 				{
-					int num = (ARect.Width - skinItemState.Width) / 2 + ARect.Left;
-					int num2 = (ARect.Height - skinItemState.Height) / 2 + ARect.Top;
+					int glyphX = (ARect.Width - skinItemState.Width) / 2 + ARect.Left;
+					int glyphY = (ARect.Height - skinItemState.Height) / 2 + ARect.Top;
 					if (btnupdown == BtnUpDown.Down)
 					{
 						// The down glyph is moved 1 pixel lower than centred.
-						num2++;
+						glyphY++;
 					}
-					skinItemState.Draw(args.WinGraphics, num, num2, 0, (SkinStretchMode)0);
+					skinItemState.Draw(args.WinGraphics, glyphX, glyphY, 0, (SkinStretchMode)0);
 				}
 			}
 			else if (Application.RenderWithVisualStyles)
@@ -535,10 +535,10 @@ namespace DORLAVIO.Ctrls
 
 		private void CheckWhenMouseDown()
 		{
-			int num = SkinUtils.StrToIntDef(base.Text, Value);
-			if (num != Value)
+			int parsedValue = SkinUtils.StrToIntDef(base.Text, Value);
+			if (parsedValue != Value)
 			{
-				Value = num;
+				Value = parsedValue;
 			}
 		}
 
@@ -590,10 +590,10 @@ namespace DORLAVIO.Ctrls
 			// unsubscribes does not disturb the loop.
 			if (((EventHandler)base.Events[EVENT_VALUECHANGED])?.GetInvocationList() is Delegate[] invocationList)
 			{
-				Delegate[] array = invocationList;
-				for (int i = 0; i < array.Length; i++)
+				Delegate[] handlers = invocationList;
+				for (int i = 0; i < handlers.Length; i++)
 				{
-					((EventHandler)array[i])(this, e);
+					((EventHandler)handlers[i])(this, e);
 				}
 			}
 		}

@@ -661,11 +661,11 @@ namespace DORLAVIO.Ctrls
             {
                 get
                 {
-                    var obj = Properties.GetObject(PropFixSize);
-                    if (obj == null)
+                    var storedSize = Properties.GetObject(PropFixSize);
+                    if (storedSize == null)
                         return Size.Empty;
                     else
-                        return (Size)obj;
+                        return (Size)storedSize;
                 }
                 set
                 {
@@ -2090,10 +2090,10 @@ namespace DORLAVIO.Ctrls
                 }
                 // This is applied only in single-line mode. In wrap mode the buttons and
                 // rectangles were already moved by the same amount before the reordering.
-                Point offset1 = new Point(dockingClientRect.Left - (dockingStart.X - maxWidth), 0);
+                Point lineOffset = new Point(dockingClientRect.Left - (dockingStart.X - maxWidth), 0);
                 if (!wrapContents)
                     foreach (Line line in lines)
-                        line.Offset(offset1);
+                        line.Offset(lineOffset);
                 return new Size(dockingClientRect.Right - dockingStart.X + maxWidth, dockingStart.Y - dockingClientRect.Y);
             }
             /// <summary>
@@ -2961,11 +2961,11 @@ namespace DORLAVIO.Ctrls
             {
                 get
                 {
-                    object obj = Properties.GetObject(PropScrollBtnStyle);
-                    if (obj == null)
+                    object storedStyle = Properties.GetObject(PropScrollBtnStyle);
+                    if (storedStyle == null)
                         return DefaultScrollBtnStyle;
                     else
-                        return (TabScrollBtnStyle)obj;
+                        return (TabScrollBtnStyle)storedStyle;
                 }
                 set
                 {
@@ -3222,12 +3222,12 @@ namespace DORLAVIO.Ctrls
             {
                 if (imageList != value && this.imageList != value)
                 {
-                    EventHandler handler1 = new EventHandler(ImageListRecreateHandle);
-                    EventHandler handler2 = new EventHandler(DetachImageList);
+                    EventHandler recreateHandler = new EventHandler(ImageListRecreateHandle);
+                    EventHandler disposedHandler = new EventHandler(DetachImageList);
                     if (imageList != null)
                     {
-                        imageList.RecreateHandle -= handler1;
-                        imageList.Disposed -= handler2;
+                        imageList.RecreateHandle -= recreateHandler;
+                        imageList.Disposed -= disposedHandler;
                     }
                     imageList = value;
                     IniImageList();
@@ -3238,10 +3238,10 @@ namespace DORLAVIO.Ctrls
                     this.header.ResumeLayout(true);
                     if (value != null)
                     {
-                        value.RecreateHandle -= handler1;
-                        value.Disposed -= handler2;
-                        value.RecreateHandle += handler1;
-                        value.Disposed += handler2;
+                        value.RecreateHandle -= recreateHandler;
+                        value.Disposed -= disposedHandler;
+                        value.RecreateHandle += recreateHandler;
+                        value.Disposed += disposedHandler;
                     }
                 }
             }
@@ -3443,8 +3443,8 @@ namespace DORLAVIO.Ctrls
             set
             {
                 GTabPage page = value;
-                int num = this.TabPages.IndexOf(page);
-                this.SelectedIndex = num;
+                int pageIndex = this.TabPages.IndexOf(page);
+                this.SelectedIndex = pageIndex;
             }
         }
 
@@ -3481,10 +3481,10 @@ namespace DORLAVIO.Ctrls
         {
             if (this.ImageList != null)
             {
-                EventHandler handler1 = new EventHandler(ImageListRecreateHandle);
-                EventHandler handler2 = new EventHandler(DetachImageList);
-                this.ImageList.RecreateHandle += handler1;
-                this.ImageList.Disposed += handler2;
+                EventHandler recreateHandler = new EventHandler(ImageListRecreateHandle);
+                EventHandler disposedHandler = new EventHandler(DetachImageList);
+                this.ImageList.RecreateHandle += recreateHandler;
+                this.ImageList.Disposed += disposedHandler;
             }
         }
         private void ImageListRecreateHandle(object sender, EventArgs e)

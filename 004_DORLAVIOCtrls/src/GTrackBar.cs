@@ -375,8 +375,8 @@ namespace DORLAVIO.Ctrls
                 {
                     return;
                 }
-                int num = SystemInformation.MouseWheelScrollLines;
-                if (num == 0)
+                int wheelLines = SystemInformation.MouseWheelScrollLines;
+                if (wheelLines == 0)
                 {
                     return;
                 }
@@ -384,28 +384,28 @@ namespace DORLAVIO.Ctrls
                 this.cumulativeWheelData += e.Delta;
                 // Notches are 120 units each. Partial rotations accumulate so high-resolution
                 // wheels still step eventually.
-                float num2 = ((float)this.cumulativeWheelData) / 120f;
+                float notches = ((float)this.cumulativeWheelData) / 120f;
                 // -1 means scroll a page per notch, so TickFrequency is used as the step size.
-                if (num == -1)
+                if (wheelLines == -1)
                 {
-                    num = this.TickFrequency;
+                    wheelLines = this.TickFrequency;
                 }
-                int num3 = (int)(num * num2);
-                if (num3 != 0)
+                int scrollAmount = (int)(wheelLines * notches);
+                if (scrollAmount != 0)
                 {
-                    if (num3 > 0)
+                    if (scrollAmount > 0)
                     {
-                        int num4 = num3;
-                        ChangeValue(Math.Min(num4 + Value, Maximum));
+                        int step = scrollAmount;
+                        ChangeValue(Math.Min(step + Value, Maximum));
                         //清空以便下次记录
-                        cumulativeWheelData -= (int)(num3 * (120f / ((float)num)));
+                        cumulativeWheelData -= (int)(scrollAmount * (120f / ((float)wheelLines)));
                     }
                     else
                     {
-                        int num4 = -num3;
-                        ChangeValue(Math.Max(Value - num4, Minimum));
+                        int step = -scrollAmount;
+                        ChangeValue(Math.Max(Value - step, Minimum));
                         //清空以便下次记录
-                        cumulativeWheelData -= (int)(num3 * (120f / ((float)num)));
+                        cumulativeWheelData -= (int)(scrollAmount * (120f / ((float)wheelLines)));
                     }
                 }
             }
@@ -572,13 +572,13 @@ namespace DORLAVIO.Ctrls
         }
         protected override bool IsInputKey(Keys keyData)
         {
-            bool flag1 = base.IsInputKey(keyData);
+            bool isInput = base.IsInputKey(keyData);
             // Any Alt combination is left for menu handling and is never treated as input here.
             if ((keyData & Keys.Alt) == Keys.Alt)
             {
                 return false;
             }
-            if (!flag1)
+            if (!isInput)
             {
                 // Navigation keys are claimed as input so the form does not use them for focus
                 // movement.
@@ -592,11 +592,11 @@ namespace DORLAVIO.Ctrls
                     case Keys.Up:
                     case Keys.Right:
                     case Keys.Down:
-                        flag1 = true;
+                        isInput = true;
                         break;
                 }
             }
-            return flag1;
+            return isInput;
         }
         ///<summary>
         ///hangdle key down
@@ -733,10 +733,10 @@ namespace DORLAVIO.Ctrls
             {
                 // Thumb length is 4/3 of the scroll bar height and its width is half of that
                 // forced odd. With 17 px: length 22, width 11.
-                int num = SystemInformation.HorizontalScrollBarHeight;
-                int num2 = (num * 4) / 3;
-                int num3 = (num2 / 2) | 1;
-                return new Size(num3, num2);
+                int scrollBarHeight = SystemInformation.HorizontalScrollBarHeight;
+                int thumbLength = (scrollBarHeight * 4) / 3;
+                int thumbWidth = (thumbLength / 2) | 1;
+                return new Size(thumbWidth, thumbLength);
             }
         }
         /// <summary>

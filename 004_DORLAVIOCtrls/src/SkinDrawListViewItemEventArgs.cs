@@ -204,9 +204,9 @@ namespace DORLAVIO.Ctrls
 		public void DrawFocusRectangle()
 		{
 			if ((state & ListViewItemStates.Focused) == ListViewItemStates.Focused) {
-				Rectangle r2 = bounds;
-				r2.Inflate(-1, -1);
-				GControlPaint.DrawFocusRectangle(DC, UpdateBounds(r2, false));
+				Rectangle focusRect = bounds;
+				focusRect.Inflate(-1, -1);
+				GControlPaint.DrawFocusRectangle(DC, UpdateBounds(focusRect, false));
 			}
 		}
 

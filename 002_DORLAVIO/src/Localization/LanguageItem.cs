@@ -668,7 +668,7 @@ public class LanguageItem
 	        ArrayList arrUsedCtls = new ArrayList(collection);
 	        int index = 0;
 	        list.Clear();
-	        foreach (object obj2 in arrUsedCtls)
+	        foreach (object item in arrUsedCtls)
 	        {
 	            if(index < compTag.ChildNodes.Count)
 	            {
@@ -676,11 +676,11 @@ public class LanguageItem
 	                if (node.NodeType == XmlNodeType.Element)
 	                {
 	                    string ctlTagName = node.Name;
-	                    if (!SendCustomComponentLanguage(AFormOrFrame, obj2, ref ctlTagName))
-	                        res = LoadComponentTag(AFormOrFrame, obj2, (XmlElement)node, withChild, withCustom);
+	                    if (!SendCustomComponentLanguage(AFormOrFrame, item, ref ctlTagName))
+	                        res = LoadComponentTag(AFormOrFrame, item, (XmlElement)node, withChild, withCustom);
 	                }
 	            }
-	            list.Add(obj2);
+	            list.Add(item);
 	            index++;
 	        }
         }
@@ -753,18 +753,18 @@ public class LanguageItem
                 if (node.NodeType == XmlNodeType.Element)
                 {
                     XmlElement tag = node as XmlElement;
-                    object obj = null;
+                    object childObject = null;
                     string ctlTagName = GetTagComponentName(tag);
                     // A child element is resolved first as a member of the component, then as a
                     // named control anywhere in the container.
-                    obj = GetObjectProp(component,ctlTagName);
-                    if (obj == null)
+                    childObject = GetObjectProp(component,ctlTagName);
+                    if (childObject == null)
                     {
-                        obj = FindSubControl(AFormOrFrame,ctlTagName);
+                        childObject = FindSubControl(AFormOrFrame,ctlTagName);
                     }
-                    if (obj != null)
+                    if (childObject != null)
                     {
-                        ICollection collection = obj as ICollection;
+                        ICollection collection = childObject as ICollection;
                         if (collection != null)
                         {
                             res = LoadCollectionTag(AFormOrFrame,collection,tag,withChild,withCustom);
@@ -772,7 +772,7 @@ public class LanguageItem
                         else
                         {
                             string realCompName = ctlTagName;
-                            if (!SendCustomComponentLanguage(AFormOrFrame,obj,ref realCompName))
+                            if (!SendCustomComponentLanguage(AFormOrFrame,childObject,ref realCompName))
                             {
                             	// If the custom handler renamed the child, the sibling element
                             	// with the new name is used. When no such element exists, the
@@ -780,7 +780,7 @@ public class LanguageItem
                             	if (String.Compare(realCompName,ctlTagName,true) != 0)
                             		tag = FindChildNode(compTag,realCompName) as XmlElement;
                             	if (tag != null )
-                                	res = LoadComponentTag(AFormOrFrame,obj,tag,withChild,withCustom);
+                                	res = LoadComponentTag(AFormOrFrame,childObject,tag,withChild,withCustom);
                             }
                         }
                     }
@@ -808,24 +808,24 @@ public class LanguageItem
     public bool LoadFormLangRes(ILocalizationContainer AFormOrFrame)
     {
         Color cr = AFormOrFrame.ForeColor;
-        Color color2= cr;
+        Color foreColor= cr;
         Font oldFont = AFormOrFrame.Font;
-        Font font2 = this.defaultFont.GetDefaultFormFont(oldFont, ref color2);
+        Font formFont = this.defaultFont.GetDefaultFormFont(oldFont, ref foreColor);
         // The font is only assigned when GetDefaultFormFont built a new instance, so an unchanged
         // font is never reassigned.
-        if (!ReferenceEquals(font2,oldFont))
-            AFormOrFrame.Font = font2;	
-        if (!color2.Equals(cr))
-            AFormOrFrame.ForeColor = color2;
+        if (!ReferenceEquals(formFont,oldFont))
+            AFormOrFrame.Font = formFont;	
+        if (!foreColor.Equals(cr))
+            AFormOrFrame.ForeColor = foreColor;
         bool res = false;
         XmlElement formNode = this.QueryFormTag(AFormOrFrame);
         if (formNode != null)
         {
-            string name1 = formNode.Name;
-            string componentName = name1;
+            string formNodeName = formNode.Name;
+            string componentName = formNodeName;
             if (!SendCustomComponentLanguage(AFormOrFrame,AFormOrFrame,ref componentName))
             {
-                if (String.Compare(componentName,name1,true) != 0)
+                if (String.Compare(componentName,formNodeName,true) != 0)
                     formNode = QueryFormTag(AFormOrFrame,componentName);
                 if (formNode!= null)
                     LoadComponentTag(AFormOrFrame,AFormOrFrame,formNode,true,true);
@@ -843,8 +843,8 @@ public class LanguageItem
         XmlElement formNode = this.QueryFormComponentTag(AFormOrFrame,component);
         if (formNode != null)
         {
-            string name1 = formNode.Name;
-            string componentName = name1;
+            string formNodeName = formNode.Name;
+            string componentName = formNodeName;
             if (!SendCustomComponentLanguage(AFormOrFrame,component,ref componentName))
             {
                 if (componentName != formNode.Name && !String.IsNullOrEmpty(componentName))
@@ -1042,35 +1042,35 @@ public class LanguageItem
         /// </summary>
         public Font GetDefaultFormFont(Font oldFont, ref Color foreColor)
         {
-            Font font2 = oldFont;
-            string text3 = this.Name;
-            if (String.IsNullOrEmpty(text3))
-                text3 = oldFont.Name;
-            float num1 = this.Size;
-            if (num1 == 0)
-                num1 = oldFont.Size;
-            FontStyle style2 = this.Style;
-            if (style2 == FontStyle.Regular)
-                style2 = oldFont.Style;
+            Font resultFont = oldFont;
+            string fontName = this.Name;
+            if (String.IsNullOrEmpty(fontName))
+                fontName = oldFont.Name;
+            float fontSize = this.Size;
+            if (fontSize == 0)
+                fontSize = oldFont.Size;
+            FontStyle fontStyle = this.Style;
+            if (fontStyle == FontStyle.Regular)
+                fontStyle = oldFont.Style;
             // The charset is truncated to a byte, as GDI charsets are 0 to 255.
-            byte bytes1 = (byte) this.Charset;
-            if (bytes1 == 0)
-                bytes1 = oldFont.GdiCharSet;
-            if (String.Compare(text3, oldFont.Name) != 0 || (num1 != oldFont.Size) || (style2 != oldFont.Style) || bytes1 != oldFont.GdiCharSet)
+            byte gdiCharSet = (byte) this.Charset;
+            if (gdiCharSet == 0)
+                gdiCharSet = oldFont.GdiCharSet;
+            if (String.Compare(fontName, oldFont.Name) != 0 || (fontSize != oldFont.Size) || (fontStyle != oldFont.Style) || gdiCharSet != oldFont.GdiCharSet)
             {
                 try
                 {
-                    font2 = new Font(text3, num1, style2, GraphicsUnit.Point, bytes1);
+                    resultFont = new Font(fontName, fontSize, fontStyle, GraphicsUnit.Point, gdiCharSet);
                 }
-                catch (Exception exception1)
+                catch (Exception ex)
                 {
-                    Trace.Write(exception1.ToString());
-                    font2 = oldFont;
+                    Trace.Write(ex.ToString());
+                    resultFont = oldFont;
                 }
             }
             if (!this.color.IsEmpty)
                 foreColor = this.color;
-            return font2;
+            return resultFont;
         }
 
         private static int StrToGdiCharset(string Value)

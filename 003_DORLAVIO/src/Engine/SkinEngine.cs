@@ -1136,9 +1136,9 @@ namespace DORLAVIO.Engine
 			{
 				try
 				{
-					foreach (FileInfo info2 in dir.GetFiles(String.Format("*.{0}", this._skinPackageExt)))
+					foreach (FileInfo packageFile in dir.GetFiles(String.Format("*.{0}", this._skinPackageExt)))
 					{
-						if (PackageSkinReader.CheckIsPackageFile(info2.FullName) && this.ChangeSkin(info2, activeSkin))
+						if (PackageSkinReader.CheckIsPackageFile(packageFile.FullName) && this.ChangeSkin(packageFile, activeSkin))
 						{
 							return true;
 						}
@@ -1182,15 +1182,15 @@ namespace DORLAVIO.Engine
 
 		public override int EnumSkin(EnumSkinCallback ACallback, object wParam, object lParam)
 		{
-			int num = 0;
+			int skinCount = 0;
 			DirectoryInfo dir = new DirectoryInfo(this._skinDir);
 			if (dir.Exists)
 			{
-				foreach (FileInfo info2 in dir.GetFiles(String.Format("*.{0}", this._skinPackageExt)))
+				foreach (FileInfo packageFile in dir.GetFiles(String.Format("*.{0}", this._skinPackageExt)))
 				{
-					if (PackageSkinReader.CheckIsPackageFile(info2.FullName))
+					if (PackageSkinReader.CheckIsPackageFile(packageFile.FullName))
 					{
-						using (ZipInputStream stream = new ZipInputStream(info2.OpenRead()))
+						using (ZipInputStream stream = new ZipInputStream(packageFile.OpenRead()))
 						{
 							ZipEntry entry;
 
@@ -1211,24 +1211,24 @@ namespace DORLAVIO.Engine
 										// A callback returning false stops the whole enumeration,
 										// including packages not yet opened, and the count so far
 										// is returned.
-										return num;
+										return skinCount;
 									}
-									num++;
+									skinCount++;
 								}
 							}
 						}
 					}
 				}
 			}
-			return num;
+			return skinCount;
 		}
 
 		public override int EnumSkinFile(EnumSkinFileCallback ACallback, object wParam, object lParam)
 		{
-			int num = 0;
+			int fileCount = 0;
 			if (string.IsNullOrEmpty(this._skinPackageName))
 			{
-				return num;
+				return fileCount;
 			}
 			FileInfo info = new FileInfo(this._skinPackageName);
 			if (info.Exists)
@@ -1254,13 +1254,13 @@ namespace DORLAVIO.Engine
 								{
 									break;
 								}
-								num++;
+								fileCount++;
 							}
 						}
 					}
 				}
 			}
-			return num;
+			return fileCount;
 		}
 
 		public override bool LoadSkinFile(ref string FileName, ref XmlDocument doc)

@@ -38,17 +38,17 @@ namespace DORLAVIO.Forms
                 int r = color.R;
                 int g = color.G;
                 int b = color.B;
-                int num = Math.Max(Math.Max(r, g), b);
-                int num2 = Math.Min(Math.Min(r, g), b);
-                int num3 = num + num2;
+                int maxChannel = Math.Max(Math.Max(r, g), b);
+                int minChannel = Math.Min(Math.Min(r, g), b);
+                int channelSum = maxChannel + minChannel;
                 // Luminosity is scaled from the 0..510 sum of max and min to 0..240, with
                 // rounding. Example: pure red (255,0,0) gives (255*240 + 255)/510 = 120. Mid grey
                 // (128,128,128) gives (256*240 + 255)/510 = 120.
-                luminosity = ((num3 * 240 + 255) / 510);
-                int num4 = num - num2;
+                luminosity = ((channelSum * 240 + 255) / 510);
+                int channelRange = maxChannel - minChannel;
                 // Greys have no hue, so saturation is 0 and hue is set to 160. ColorFromHLS checks
                 // for that pair.
-                if (num4 == 0)
+                if (channelRange == 0)
                 {
                     saturation = 0;
                     hue = 160;
@@ -59,34 +59,34 @@ namespace DORLAVIO.Forms
                 // 127)/255 = 240.
                 if (luminosity <= 120)
                 {
-                    saturation = (num4 * 240 + num3 / 2) / num3;
+                    saturation = (channelRange * 240 + channelSum / 2) / channelSum;
                 }
                 else
                 {
-                    saturation = (num4 * 240 + (510 - num3) / 2) / (510 - num3);
+                    saturation = (channelRange * 240 + (510 - channelSum) / 2) / (510 - channelSum);
                 }
                 // Each value is the distance of a channel from the maximum, scaled to 40 units, a
                 // sixth of the 240-unit hue circle. The branches below then place the hue in the
                 // red, green or blue third.
-                int num5 = ((num - r) * 40 + num4 / 2) / num4;
-                int num6 = ((num - g) * 40 + num4 / 2) / num4;
-                int num7 = ((num - b) * 40 + num4 / 2) / num4;
-                if (r == num)
+                int redDistance = ((maxChannel - r) * 40 + channelRange / 2) / channelRange;
+                int greenDistance = ((maxChannel - g) * 40 + channelRange / 2) / channelRange;
+                int blueDistance = ((maxChannel - b) * 40 + channelRange / 2) / channelRange;
+                if (r == maxChannel)
                 {
-                    hue = num7 - num6;
+                    hue = blueDistance - greenDistance;
                 }
                 else
                 {
-                    if (g == num)
+                    if (g == maxChannel)
                     {
-                        hue = 80 + num5 - num7;
+                        hue = 80 + redDistance - blueDistance;
                     }
                     else
                     {
-                        hue = 160 + num6 - num5;
+                        hue = 160 + greenDistance - redDistance;
                     }
                 }
-                // Keeps hue within 0..240. Example: for pure red num7 = num6 = 40, so hue = 0 and
+                // Keeps hue within 0..240. Example: for pure red blueDistance = greenDistance = 40, so hue = 0 and
                 // no wrap is needed.
                 if (hue < 0)
                 {
@@ -119,13 +119,13 @@ namespace DORLAVIO.Forms
                     {
                         return SystemColors.ControlDarkDark;
                     }
-                    Color c1 = SystemColors.ControlDark;
-                    Color c2 = SystemColors.ControlDarkDark;
-                    int R = c1.R - c2.R;
-                    int G = c1.G - c2.G;
-                    int B = c1.B - c2.B;
-                    return Color.FromArgb((byte)(c1.R - (byte)(R * percDarker)),
-                        (byte)(c1.G - (byte)(G * percDarker)), (byte)(c1.B - (byte)(B * percDarker)));
+                    Color controlDark = SystemColors.ControlDark;
+                    Color controlDarkDark = SystemColors.ControlDarkDark;
+                    int R = controlDark.R - controlDarkDark.R;
+                    int G = controlDark.G - controlDarkDark.G;
+                    int B = controlDark.B - controlDarkDark.B;
+                    return Color.FromArgb((byte)(controlDark.R - (byte)(R * percDarker)),
+                        (byte)(controlDark.G - (byte)(G * percDarker)), (byte)(controlDark.B - (byte)(B * percDarker)));
                 }
                 const int lum = 0;
                 // Darker first scales luminosity down by 333/1000, then moves it toward 0 by
@@ -176,13 +176,13 @@ namespace DORLAVIO.Forms
                     {
                         return SystemColors.ControlLightLight;
                     }
-                    Color c1 = SystemColors.ControlLight;
-                    Color c2 = SystemColors.ControlLightLight;
-                    int R = c1.R - c2.R;
-                    int G = c1.G - c2.G;
-                    int B = c1.B - c2.B;
-                    return Color.FromArgb((byte)(c1.R - (byte)(R * percLighter)),
-                        (byte)(c1.G - (byte)(G * percLighter)), (byte)(c1.B - (byte)(B * percLighter)));
+                    Color controlLight = SystemColors.ControlLight;
+                    Color controlLightLight = SystemColors.ControlLightLight;
+                    int R = controlLight.R - controlLightLight.R;
+                    int G = controlLight.G - controlLightLight.G;
+                    int B = controlLight.B - controlLightLight.B;
+                    return Color.FromArgb((byte)(controlLight.R - (byte)(R * percLighter)),
+                        (byte)(controlLight.G - (byte)(G * percLighter)), (byte)(controlLight.B - (byte)(B * percLighter)));
                 }
                 // Lighter moves from the current luminosity toward a highlight level 500/1000 of
                 // the way to the top. Example: luminosity 120 gives newLum (120*500 +
@@ -217,17 +217,17 @@ namespace DORLAVIO.Forms
                 }
                 // Unscaled mode adds n thousandths of the full 240 range and clamps to 0..240.
                 // Example: 120 with +500 gives 240.
-                int num = luminosity;
-                num += (int)(n * 240L / 1000L);
-                if (num < 0)
+                int adjustedLuminosity = luminosity;
+                adjustedLuminosity += (int)(n * 240L / 1000L);
+                if (adjustedLuminosity < 0)
                 {
-                    num = 0;
+                    adjustedLuminosity = 0;
                 }
-                if (num > 240)
+                if (adjustedLuminosity > 240)
                 {
-                    num = 240;
+                    adjustedLuminosity = 240;
                 }
-                return num;
+                return adjustedLuminosity;
             }
             private Color ColorFromHLS(int hue, int luminosity, int saturation)
             {
@@ -249,23 +249,23 @@ namespace DORLAVIO.Forms
                 }
                 else
                 {
-                    int num3, num2;
-                    // num2 is the upper channel level and num3 the lower. Red and blue are read a
+                    int lowLevel, highLevel;
+                    // highLevel is the upper channel level and lowLevel the lower. Red and blue are read a
                     // third of the circle (80) either side of green. Example: luminosity 120,
-                    // saturation 240, hue 0 gives num2 240 and num3 0, so red 255, green 0, blue
+                    // saturation 240, hue 0 gives highLevel 240 and lowLevel 0, so red 255, green 0, blue
                     // 0.
                     if (luminosity <= 120)
                     {
-                        num2 = (luminosity * (240 + saturation) + 120) / 240;
+                        highLevel = (luminosity * (240 + saturation) + 120) / 240;
                     }
                     else
                     {
-                        num2 = luminosity + saturation - ((luminosity * saturation) + 120) / 240;
+                        highLevel = luminosity + saturation - ((luminosity * saturation) + 120) / 240;
                     }
-                    num3 = 2 * luminosity - num2;
-                    red = (byte)((this.HueToRGB(num3, num2, hue + 80) * 255 + 120) / 240);
-                    green = (byte)((this.HueToRGB(num3, num2, hue) * 255 + 120) / 240);
-                    blue = (byte)((this.HueToRGB(num3, num2, hue - 80) * 255 + 120) / 240);
+                    lowLevel = 2 * luminosity - highLevel;
+                    red = (byte)((this.HueToRGB(lowLevel, highLevel, hue + 80) * 255 + 120) / 240);
+                    green = (byte)((this.HueToRGB(lowLevel, highLevel, hue) * 255 + 120) / 240);
+                    blue = (byte)((this.HueToRGB(lowLevel, highLevel, hue - 80) * 255 + 120) / 240);
                 }
                 return Color.FromArgb((int)red, (int)green, (int)blue);
             }
@@ -413,7 +413,7 @@ namespace DORLAVIO.Forms
             IntPtr dc = DC.GetHdc();
             try
             {
-                using (WindowsGraphics graphics0 = WindowsGraphics.FromHdc(dc))
+                using (WindowsGraphics windowsGraphics = WindowsGraphics.FromHdc(dc))
                 {
                     int right;
                     Rectangle rect;
@@ -432,32 +432,32 @@ namespace DORLAVIO.Forms
                         // rectangle is then 27 wide, inflated to 25 inside the frame.
                         right = (int)Math.Round((double)(ARect.Width - 2) * (double)(APosition - AMin) / (AMax - AMin));
                         rect = ARect;
-                        using (WindowsPen pen = new WindowsPen(graphics0.DeviceContext, SystemColors.WindowFrame))
+                        using (WindowsPen pen = new WindowsPen(windowsGraphics.DeviceContext, SystemColors.WindowFrame))
                         {
-                            graphics0.DrawRectangle(pen, rect);
+                            windowsGraphics.DrawRectangle(pen, rect);
                         }
                         rect = ARect;
                         rect.Width = right + 2;
                         rect.Inflate(-1, -1);
                         if (rect.Width != 0)
                         {
-                            using (WindowsBrush br = new WindowsSolidBrush(graphics0.DeviceContext, ForeColor))
+                            using (WindowsBrush br = new WindowsSolidBrush(windowsGraphics.DeviceContext, ForeColor))
                             {
-                                graphics0.FillRectangle(br, rect);
+                                windowsGraphics.FillRectangle(br, rect);
                             }
                             if (ADrawPercentText)
                             {
                                 // The percent text is clipped to the filled part and drawn in a
                                 // contrasting color. A fully transparent BackColor falls back to
                                 // the per-channel inversion of ForeColor.
-                                graphics0.DeviceContext.IntersectClip(rect);
+                                windowsGraphics.DeviceContext.IntersectClip(rect);
                                 Color c = BackColor;
                                 if (c.A == 0)
                                 {
                                     c = GetInvertColor(ForeColor);
                                 }
                                 DrawPercentText(DC, font, c, ARect, szPercentText);
-                                graphics0.DeviceContext.ResetClip();
+                                windowsGraphics.DeviceContext.ResetClip();
                             }
                         }
 
@@ -469,15 +469,15 @@ namespace DORLAVIO.Forms
                         rect.Inflate(-1, -1);
                         if (rect.Width != 0)
                         {
-                            using (WindowsBrush br = new WindowsSolidBrush(graphics0.DeviceContext, BackColor))
+                            using (WindowsBrush br = new WindowsSolidBrush(windowsGraphics.DeviceContext, BackColor))
                             {
-                                graphics0.FillRectangle(br, rect);
+                                windowsGraphics.FillRectangle(br, rect);
                             }
                             if (ADrawPercentText)
                             {
-                                graphics0.DeviceContext.IntersectClip(rect);
+                                windowsGraphics.DeviceContext.IntersectClip(rect);
                                 DrawPercentText(DC, font, ForeColor, ARect, szPercentText);
-                                graphics0.DeviceContext.ResetClip();
+                                windowsGraphics.DeviceContext.ResetClip();
                             }
                         }
                         return;
@@ -494,30 +494,30 @@ namespace DORLAVIO.Forms
                         // and under the right clip in the empty state AState1. The text is drawn
                         // again under each clip, so where it crosses the boundary each half takes
                         // the color from its own state.
-                        graphics0.DeviceContext.IntersectClip(rect);
+                        windowsGraphics.DeviceContext.IntersectClip(rect);
                         AState2.Draw(DC, ARect);
                         Color c = ForeColor;
                         if (ADrawPercentText)
                         {
                             // GetFont may also change the color through c. The font it returns is
                             // disposed here once the text is drawn.
-                            Font f1 = AState2.GetFont(font, ref c);
-                            DrawPercentText(DC, f1, c, ARect, szPercentText);
-                            f1.Dispose();
+                            Font filledFont = AState2.GetFont(font, ref c);
+                            DrawPercentText(DC, filledFont, c, ARect, szPercentText);
+                            filledFont.Dispose();
                         }
-                        graphics0.DeviceContext.ResetClip();
+                        windowsGraphics.DeviceContext.ResetClip();
                         rect = ARect;
                         rect.Offset(right, 0);
-                        graphics0.DeviceContext.IntersectClip(rect);
+                        windowsGraphics.DeviceContext.IntersectClip(rect);
                         AState1.Draw(DC, ARect);
                         if (ADrawPercentText)
                         {
                             // The color is reset before asking the second state, so the first
                             // state's change to it does not carry over.
                             c = ForeColor;
-                            Font f1 = AState1.GetFont(font, ref c);
-                            DrawPercentText(DC, f1, c, ARect, szPercentText);
-                            f1.Dispose();
+                            Font emptyFont = AState1.GetFont(font, ref c);
+                            DrawPercentText(DC, emptyFont, c, ARect, szPercentText);
+                            emptyFont.Dispose();
                         }
                     }
                 }
@@ -1070,7 +1070,7 @@ namespace DORLAVIO.Forms
                     // The clip is applied after the origin shift, so the rectangle is in parent
                     // coordinates, the same space as Control.Bounds.
                     DC.IntersectClip(rect);
-                    HandleRef dc1 = new HandleRef(parent, parent.Handle);
+                    HandleRef parentHandle = new HandleRef(parent, parent.Handle);
                     // A parent that can print its client area is asked directly. Skinned parents
                     // are sent WM_ERASEBKGND and then WM_PAINT with the HDC as wParam. Any other
                     // parent gets WM_PRINT.
@@ -1082,12 +1082,12 @@ namespace DORLAVIO.Forms
                     {
                         if (parent is DORLAVIO.Engine.ISkinControl)
                         {
-                            Win32NativeMethods.SendMessage(dc1, Win32NativeMethods.WM_ERASEBKGND, dc, (int)dc.Handle);
-                            Win32NativeMethods.SendMessage(dc1, Win32NativeMethods.WM_PAINT, dc, 0);
+                            Win32NativeMethods.SendMessage(parentHandle, Win32NativeMethods.WM_ERASEBKGND, dc, (int)dc.Handle);
+                            Win32NativeMethods.SendMessage(parentHandle, Win32NativeMethods.WM_PAINT, dc, 0);
                         }
                         else
                         {
-                            Win32NativeMethods.SendMessage(dc1, Win32NativeMethods.WM_PRINT, dc, Win32NativeMethods.PRF_NONCLIENT | Win32NativeMethods.PRF_ERASEBKGND | Win32NativeMethods.PRF_CHILDREN);
+                            Win32NativeMethods.SendMessage(parentHandle, Win32NativeMethods.WM_PRINT, dc, Win32NativeMethods.PRF_NONCLIENT | Win32NativeMethods.PRF_ERASEBKGND | Win32NativeMethods.PRF_CHILDREN);
                         }
                     }
                 }
@@ -1118,10 +1118,10 @@ namespace DORLAVIO.Forms
         public static void FillRectangle(IDeviceContext dc, Rectangle rect, Color color)
         {
             // The HDC is always released in the finally block, even if the fill throws.
-            IntPtr dc1 = dc.GetHdc();
+            IntPtr hdc = dc.GetHdc();
             try
             {
-                using (WindowsGraphics BufferGraphics = WindowsGraphics.FromHdc(dc1))
+                using (WindowsGraphics BufferGraphics = WindowsGraphics.FromHdc(hdc))
                 {
                     Color c = BufferGraphics.GetNearestColor(color);
                     using (WindowsBrush br = new WindowsSolidBrush(BufferGraphics.DeviceContext, c))
@@ -1615,9 +1615,9 @@ namespace DORLAVIO.Forms
         /// </summary>
         public static bool IsDarker(Color c1, Color c2)
         {
-            SkinControlPaint.HLSColor c11 = new SkinControlPaint.HLSColor(c1);
-            SkinControlPaint.HLSColor c22 = new SkinControlPaint.HLSColor(c2);
-            return c11.Luminosity < c22.Luminosity;
+            SkinControlPaint.HLSColor firstHls = new SkinControlPaint.HLSColor(c1);
+            SkinControlPaint.HLSColor secondHls = new SkinControlPaint.HLSColor(c2);
+            return firstHls.Luminosity < secondHls.Luminosity;
         }
     }
 }

@@ -588,7 +588,7 @@ namespace DORLAVIO.Forms
 			Rectangle bottomRect = this.formBounds;
 			Point topPoint = Point.Empty;
 			Point bottomPoint = Point.Empty;
-			bool flag = false;
+			bool isSplitWipe = false;
 
 			switch(dir)
 			{
@@ -646,7 +646,7 @@ namespace DORLAVIO.Forms
 					// Vertical and Horizontal wipes open or close two halves from the two ends.
 					// These cases are composed in sceneBuffer, which is cleared to transparent
 					// before each frame.
-					flag = true;
+					isSplitWipe = true;
 
 					if(action == WindowAnimateAction.Show)
 					{
@@ -667,7 +667,7 @@ namespace DORLAVIO.Forms
 					break;
 
 				case WindowAnimateDirection.Horizontal:
-					flag = true;
+					isSplitWipe = true;
 
 					if(action == WindowAnimateAction.Show)
 					{
@@ -686,7 +686,7 @@ namespace DORLAVIO.Forms
 					break;
 			}
 
-			if(!flag)
+			if(!isSplitWipe)
 			{
 				this.formBuffer.RenderLayeredWindow(this.targetFormHandle, uiRect, srcPoint, this.formAlpha);
 			}

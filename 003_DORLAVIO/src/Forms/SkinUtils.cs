@@ -1248,15 +1248,15 @@ namespace DORLAVIO.Forms
 		public static Image GetThumbnailImage(Image image, Size thumbSize)
 		{
 			Size orig = image.Size;
-			int num = orig.Width * thumbSize.Height;
-			int num2 = orig.Height * thumbSize.Width;
+			int widthTimesThumbHeight = orig.Width * thumbSize.Height;
+			int heightTimesThumbWidth = orig.Height * thumbSize.Width;
 
 			/* auto adjust dimensions */
-			if (num != num2 && thumbSize.Width > 0 && thumbSize.Height > 0) {
-				if (num < num2) {
-					thumbSize.Width = num / orig.Height;
+			if (widthTimesThumbHeight != heightTimesThumbWidth && thumbSize.Width > 0 && thumbSize.Height > 0) {
+				if (widthTimesThumbHeight < heightTimesThumbWidth) {
+					thumbSize.Width = widthTimesThumbHeight / orig.Height;
 				} else {
-					thumbSize.Height = num2 / orig.Width;
+					thumbSize.Height = heightTimesThumbWidth / orig.Width;
 				}
 			}
 			return image.GetThumbnailImage(thumbSize.Width, thumbSize.Height, null, IntPtr.Zero);

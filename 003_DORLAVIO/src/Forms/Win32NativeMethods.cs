@@ -444,12 +444,12 @@ namespace DORLAVIO.Forms
             }
 
             // The rectangles start directly after the header in the native layout.
-            int size2 = Marshal.SizeOf(typeof(Win32NativeMethods.RGNDATAHEADER));
+            int headerSize = Marshal.SizeOf(typeof(Win32NativeMethods.RGNDATAHEADER));
 
             for (i = 0; i < lpRgnData.rdh.nCount; i++)
             {
 
-                Win32NativeMethods.RECT* pArray = (Win32NativeMethods.RECT*)((long)pByte + size2);
+                Win32NativeMethods.RECT* pArray = (Win32NativeMethods.RECT*)((long)pByte + headerSize);
                 lpRgnData.Buffer[i] = pArray[i];
             }
 
@@ -754,14 +754,14 @@ namespace DORLAVIO.Forms
         {
             Win32NativeMethods.POINT p = new Win32NativeMethods.POINT(destRect.X, destRect.Y);
             Win32NativeMethods.SIZE s = null;
-            Win32NativeMethods.POINT p1 = null;
+            Win32NativeMethods.POINT srcPoint = null;
 
             if (hdcSrc != IntPtr.Zero)
             {
                 s = new Win32NativeMethods.SIZE(destRect.Width, destRect.Height);
-                p1 = new Win32NativeMethods.POINT(pptSrc.X, pptSrc.Y);
+                srcPoint = new Win32NativeMethods.POINT(pptSrc.X, pptSrc.Y);
             }
-            return UpdateLayeredWindow(hwnd, hdcDst, p, s, hdcSrc, p1, crKey, ref pblend, dwFlags);
+            return UpdateLayeredWindow(hwnd, hdcDst, p, s, hdcSrc, srcPoint, crKey, ref pblend, dwFlags);
         }
 
         /// <summary>

@@ -119,7 +119,7 @@ namespace DORLAVIO.GDI
 			if (bits > 0)
 			{
 				// Monochorme and indexed images are limited here neither ...
-				int num = (((width * bits) + 0x1f) & -32) >> 3;
+				int stride = (((width * bits) + 0x1f) & -32) >> 3;
 				DORLAVIO.Forms.Win32NativeMethods.BITMAPINFO_FLAT bmi = new DORLAVIO.Forms.Win32NativeMethods.BITMAPINFO_FLAT();
 				bmi.bmiHeader_biSize = Marshal.SizeOf(typeof(DORLAVIO.Forms.Win32NativeMethods.BITMAPINFO_FLAT));
 				bmi.bmiHeader_biWidth = width;
@@ -132,7 +132,7 @@ namespace DORLAVIO.GDI
 				bmi.bmiHeader_biClrUsed = 0;
 				// Each row is padded to a multiple of 4 bytes. For example, 10 pixels at 24 bits
 				// give 240 + 31 = 271, masked to 256 bits, which is 32 bytes per row.
-				bmi.bmiHeader_biSizeImage = num * height;
+				bmi.bmiHeader_biSizeImage = stride * height;
 				IntPtr bits_ptr;
 				IntPtr hbitmap = DORLAVIO.Forms.Win32NativeMethods.CreateDIBSection(DORLAVIO.Forms.Win32NativeMethods.NullHandleRef, ref bmi, 0, out bits_ptr, IntPtr.Zero, 0);
 				// The Handle setter reloads bmpinfo and derives pixelFormat again from the bit
@@ -301,12 +301,12 @@ namespace DORLAVIO.GDI
 		public object Clone()
 		{
 			WindowsBitmap bitmap = new WindowsBitmap(this.Width, this.Height, this.pixelFormat);
-			using (DeviceContext dc1 = DeviceContext.FromCompatibleDC(IntPtr.Zero))
+			using (DeviceContext targetDc = DeviceContext.FromCompatibleDC(IntPtr.Zero))
 			{
-				using (DeviceContext dc2 = DeviceContext.FromCompatibleDC(IntPtr.Zero))
+				using (DeviceContext sourceDc = DeviceContext.FromCompatibleDC(IntPtr.Zero))
 				{
-					IntPtr old1 = dc1.SelectObject(bitmap);
-					IntPtr old2 = dc2.SelectObject(this);
+					IntPtr oldTargetBitmap = targetDc.SelectObject(bitmap);
+					IntPtr oldSourceBitmap = sourceDc.SelectObject(this);
 
 					Rectangle rect = new Rectangle(0, 0, this.Width, this.Height);
 					// 32-bit formats are copied with AlphaBlend; all other formats use a plain
@@ -314,15 +314,15 @@ namespace DORLAVIO.GDI
 					if (pixelFormat == GDIPixelFormat.Format32bppArgb
 						|| pixelFormat == GDIPixelFormat.Format32bppPArgb)
 					{
-						dc1.AlphaBlend(rect, new HandleRef(dc2, dc2.Hdc), rect, 0x00, 0xFF, 0x00);
+						targetDc.AlphaBlend(rect, new HandleRef(sourceDc, sourceDc.Hdc), rect, 0x00, 0xFF, 0x00);
 					}
 					else
 					{
-						dc1.Blt(rect, new HandleRef(dc2, dc2.Hdc), rect.Location, TernaryRasterOperations.SRCCOPY);
+						targetDc.Blt(rect, new HandleRef(sourceDc, sourceDc.Hdc), rect.Location, TernaryRasterOperations.SRCCOPY);
 					}
 					// The original objects are restored before both DCs are disposed.
-					dc1.SelectObject(old1, GdiObjectType.Bitmap);
-					dc2.SelectObject(old2, GdiObjectType.Bitmap);
+					targetDc.SelectObject(oldTargetBitmap, GdiObjectType.Bitmap);
+					sourceDc.SelectObject(oldSourceBitmap, GdiObjectType.Bitmap);
 				}
 			}
 			return bitmap;

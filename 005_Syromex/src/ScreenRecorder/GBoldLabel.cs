@@ -290,28 +290,28 @@ namespace Syromex.ScreenRecorder
                 while (true)
                 {
                     int len;
-                    int index0 = text.IndexOf("<b>", textIndex);
-                    int index1 = text.IndexOf("</b>", textIndex);
+                    int boldStart = text.IndexOf("<b>", textIndex);
+                    int boldEnd = text.IndexOf("</b>", textIndex);
 
-                    if (textIndex == index0)
+                    if (textIndex == boldStart)
                     {
                         // A <b> with no closing </b> makes the length negative and Substring
                         // throws. The catch keeps the runs built so far.
-                        len = index1 - textIndex - 3;
+                        len = boldEnd - textIndex - 3;
                         s = text.Substring(textIndex + 3, len) + "=1";
                         strings.Add(s);
-                        textIndex = index1 + 4;
+                        textIndex = boldEnd + 4;
                         continue;
                     }
-                    else if (index0 == -1)
+                    else if (boldStart == -1)
                     {
                         break;
                     }
 
-                    len = index0 - textIndex;
+                    len = boldStart - textIndex;
                     s = text.Substring(textIndex, len) + "=0";
                     strings.Add(s);
-                    textIndex = index0;
+                    textIndex = boldStart;
                 }
 
                 if (textIndex < text.Length)
@@ -428,7 +428,7 @@ namespace Syromex.ScreenRecorder
         {
             GLabel label;
             int left = 0;
-            int h0 = labels.Count > 0 ? labels[0].Height : 0;
+            int lineHeight = labels.Count > 0 ? labels[0].Height : 0;
             int i;
 
             if (AutoSize)
@@ -557,20 +557,20 @@ namespace Syromex.ScreenRecorder
                 {
                     for (int j = 0; j <= lineCount - 1; j++)
                     {
-                        int left0 = 0;
+                        int lineWidth = 0;
                         for (i = 0; i <= labels.Count - 1; i++)
                         {
                             label = (GLabel)labels[i];
                             if ((int)label.Tag == j)
                             {
-                                left0 += label.Width - 7;
+                                lineWidth += label.Width - 7;
                             }
                         }
                         // Shifts every label on line j by half the free width. A 120 px line in
                         // 196 px moves right by 38.
-                        if (maxLabelWidth > left0)
+                        if (maxLabelWidth > lineWidth)
                         {
-                            int dLeft = (maxLabelWidth - left0) / 2;
+                            int dLeft = (maxLabelWidth - lineWidth) / 2;
                             for (i = 0; i <= labels.Count - 1; i++)
                             {
                                 label = (GLabel)labels[i];
@@ -588,7 +588,7 @@ namespace Syromex.ScreenRecorder
                 if (!autoHeight)
                 {
                     // Every line is assumed to be as tall as the first label.
-                    int totalHeight = lineCount * h0 + (lineCount - 1) * lineSpace;
+                    int totalHeight = lineCount * lineHeight + (lineCount - 1) * lineSpace;
                     if (Height > totalHeight)
                     {
                         int dTop = (Height - totalHeight) / 2;
