@@ -25,7 +25,7 @@ namespace DORLAVIO.Ctrls
             // Use key/char routines for ProcessKeyMessage events that the 
             // derived control isn't handling itself.
 
-            if (m.Msg == 0x102 || m.Msg == 0x106) {
+            if (m.Msg == WM.CHAR || m.Msg == WM.SYSCHAR) {
                 // A positive ImeWmCharsToIgnore means this WM_CHAR or WM_SYSCHAR echoes an IME
                 // char already raised as KeyPress. It is consumed here without a second KeyPress,
                 // and one is taken off the count.
@@ -142,7 +142,7 @@ namespace DORLAVIO.Ctrls
                 // The modifier state is read at dispatch time and ORed into the key code, so
                 // KeyData reflects Shift, Ctrl and Alt as they stand when the message is handled.
                 ke = new KeyEventArgs((Keys)((int)m.WParam | (int)Control.ModifierKeys));
-                if (m.Msg == 0x100 || m.Msg == 0x104) // WM_KEYDOWN || WM_SYSKEYDOWN
+                if (m.Msg == WM.KEYDOWN || m.Msg == WM.SYSKEYDOWN)
                     OnKeyDown(ke);
                 else
                     OnKeyUp(ke);

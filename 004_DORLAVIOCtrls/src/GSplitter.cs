@@ -905,9 +905,8 @@ namespace DORLAVIO.Ctrls
                 {
                     return false;
                 }
-                // 0x0100 is a key-down. WParam is narrowed through long so the cast does not throw
-                // on 64-bit.
-                if (m.Msg == 0x0100 && unchecked((int)(long)m.WParam) == (int)KeysHelper.Escape)
+                // WParam is narrowed through long so the cast does not throw on 64-bit.
+                if (m.Msg == WM.KEYDOWN && unchecked((int)(long)m.WParam) == (int)KeysHelper.Escape)
                 {
                     owner.SplitEnd(false);
                 }
