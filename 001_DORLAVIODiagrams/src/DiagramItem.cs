@@ -1932,7 +1932,7 @@ namespace DORLAVIO.Diagrams
             int message = m.Msg;
             switch (message)
             {
-                case (int)WM.MOUSEACTIVATE:
+                case WM.MOUSEACTIVATE:
                     WmMouseActivate(ref m);
                     break;
                 default:

@@ -197,7 +197,7 @@ namespace DORLAVIO.Diagrams
 					case WM_CAPTURECHANGED:
 						// Capture moving to another window drops the item capture; capture staying
 						// on this host keeps it.
-						if ((IntPtr)m.LParam != parent.ContainerHandle)
+						if (m.LParam != parent.ContainerHandle)
 							GraphicObject.CapturedObject = null;
 						break;
 				}

@@ -628,7 +628,7 @@ public class GCheckBox : GControl, Engine.ISkinControl
 	private void SetStates(GCheckBoxStates mask, bool value)
 	{
 		// Sets or clears every bit in mask together.
-		states = (GCheckBoxStates)(value ? (states | mask) : (states & ~mask));
+		states = value ? (states | mask) : (states & ~mask);
 	}
 
 	private bool GetStates(GCheckBoxStates mask)

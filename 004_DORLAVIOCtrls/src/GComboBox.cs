@@ -1239,7 +1239,7 @@ namespace DORLAVIO.Ctrls
                 {
                     Rectangle focusBounds = textRect;
 
-                    SkinControlPaint.DrawFocusRectangle((System.Drawing.IDeviceContext)args.WinGraphics, focusBounds);
+                    SkinControlPaint.DrawFocusRectangle(args.WinGraphics, focusBounds);
                 }
             }
             else

@@ -333,7 +333,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
 
             if (!smoothScroll)
             {
-                ((IControl)owner).Invalidate();
+                owner.Invalidate();
             }
         }
     }
@@ -550,7 +550,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
 
         if (done)
         {
-            ((IControl)owner).Invalidate();
+            owner.Invalidate();
         }
     }
 
@@ -835,7 +835,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
                 finally
                 {
                     dockingLevel--;
-                    ((IControl)owner).Invalidate();
+                    owner.Invalidate();
                 }
             }
         }
@@ -1219,7 +1219,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
                 // the new control, so shared ancestors keep focus without leave or enter events.
                 for (IFocusableGControl scan = oldControl; scan != null; scan = scan.Parent as IFocusableGControl)
                 {
-                    IFocusableGControl focusableScan = scan as IFocusableGControl;
+                    IFocusableGControl focusableScan = scan;
                     if (focusableScan != null)
                     {
                         if (newControl == null || !focusableScan.IsDescendant(newControl))
@@ -1239,7 +1239,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
 
             for (IFocusableGControl scan = newControl; scan != null; scan = scan.Parent as IFocusableGControl)
             {
-                IFocusableGControl focusableScan = scan as IFocusableGControl;
+                IFocusableGControl focusableScan = scan;
                 if (focusableScan != null)
                 {
                     if (oldControl == null || !focusableScan.IsDescendant(oldControl))
@@ -1353,7 +1353,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
                     if (subContainer != null)
                     {
                         Point childPt = new Point(pt.X - control.Left, pt.Y - control.Top);
-                        IGControl subRet = ControlAtPoint(subContainer, childPt, recursive) as IGControl;
+                        IGControl subRet = ControlAtPoint(subContainer, childPt, recursive);
                         if (subRet != null)
                         {
                             return subRet;
@@ -1488,7 +1488,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
         IControl target = ControlAtScreenPoint(container, drgevent.X, drgevent.Y);
         if (target != null)
         {
-            IDropTarget ctl = target as IDropTarget;
+            IDropTarget ctl = target;
 
             //若有限一控件和当前控件一样,就不切换了
             if (target != currentDropControl)
@@ -1515,7 +1515,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
     {
         if (currentDropControl != null)
         {
-            IDropTarget ctl = currentDropControl as IDropTarget;
+            IDropTarget ctl = currentDropControl;
 
             ctl.OnDragLeave(drgevent);
 
@@ -1546,7 +1546,7 @@ public sealed class GContainerAgent : IDisposable, IGControlContainerAgent
         IControl target = ControlAtScreenPoint(container, drgevent.X, drgevent.Y);
         if (target != null)
         {
-            IDropTarget ctl = target as IDropTarget;
+            IDropTarget ctl = target;
 
             if (target != currentDropControl)
             {

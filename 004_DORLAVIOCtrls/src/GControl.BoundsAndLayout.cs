@@ -1057,7 +1057,7 @@ namespace DORLAVIO.Ctrls
 
 		#region Misc
 		internal bool GetAnyDisposingInHierarchy() {
-			IGControl ctl = (IGControl)this;
+			IGControl ctl = this;
 			bool disposing = false;
 			while (ctl != null) {
 				if (ctl.Disposing) {

@@ -136,7 +136,7 @@ namespace DORLAVIO.Ctrls
                     else wParam = m.WParam;
                 }
                 else
-                    wParam = new IntPtr((int)kpe.KeyChar);
+                    wParam = new IntPtr(kpe.KeyChar);
             }
             else {
                 // The modifier state is read at dispatch time and ORed into the key code, so

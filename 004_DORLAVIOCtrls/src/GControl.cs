@@ -759,7 +759,7 @@ namespace DORLAVIO.Ctrls
         {
             IGControlTopContainer topContainer = TopContainer;
             IGControl capturedControl = CapturedControl;
-            if (capturedControl == this || IsDescendant((IControl)capturedControl))
+            if (capturedControl == this || IsDescendant(capturedControl))
             {
                 CapturedControl = null;
                 if (topContainer != null)
@@ -776,7 +776,7 @@ namespace DORLAVIO.Ctrls
                 IGControl focusedControl = parent.FocusedControl;
                 // Focus is dropped when this control or one of its descendants holds it; the
                 // IsDescendant test runs even when the parent reports no focused control.
-                if (focusedControl != null && focusedControl == this || IsDescendant((IControl)focusedControl))
+                if (focusedControl != null && focusedControl == this || IsDescendant(focusedControl))
                 {
                     parent.FocusedControl = null;
                 }
@@ -843,7 +843,7 @@ namespace DORLAVIO.Ctrls
                 }
                 if (focusChanged)
                 {
-                    GContainerAgent.UpdateActiveControlInner((IFocusableGControl)null, this);
+                    GContainerAgent.UpdateActiveControlInner(null, this);
                 }
             }
         }

@@ -130,7 +130,7 @@ namespace DORLAVIO.Ctrls
 		}
 		public virtual GControl GetControlAtPoint(Point pt, bool allLevel)
 		{
-            return (GControl)containerAgent.ControlAtPoint(pt, allLevel);
+            return containerAgent.ControlAtPoint(pt, allLevel);
 		}
 
 		/// <summary>

@@ -677,7 +677,7 @@ namespace DORLAVIO.Ctrls
             }
             else
             {
-                GDITextRenderer.DrawText((IDeviceContext)args.WinGraphics, text, font, bounds, foreColor, flags);
+                GDITextRenderer.DrawText(args.WinGraphics, text, font, bounds, foreColor, flags);
             }
         }
 

@@ -3486,7 +3486,7 @@ namespace DORLAVIO.Ctrls
 		{
 			base.OnGotFocus(e);
 
-			GCustomListSelectItemEventArgs arg = new GCustomListSelectItemEventArgs((GCustomListItem) null, true);
+			GCustomListSelectItemEventArgs arg = new GCustomListSelectItemEventArgs(null, true);
 			// Every selected item is told of the owner's focus change through a single shared
 			// argument object.
 			foreach (GCustomListItem item in SelectedItems)
@@ -3504,7 +3504,7 @@ namespace DORLAVIO.Ctrls
 		{
 			base.OnLostFocus(e);
 
-			GCustomListSelectItemEventArgs arg = new GCustomListSelectItemEventArgs((GCustomListItem) null, false);
+			GCustomListSelectItemEventArgs arg = new GCustomListSelectItemEventArgs(null, false);
 			foreach (GCustomListItem item in SelectedItems)
 			{
 				arg.Item = item;
@@ -5251,7 +5251,7 @@ namespace DORLAVIO.Ctrls
 			set
 			{
 				// Assigning a new comparer re-sorts at once, but only if Sorted is on.
-				if ((value as IComparer) != ListBoxItemSorter) 
+				if (value != ListBoxItemSorter) 
 				{
 					Properties.SetObject(KeyItemSorter, value);
 					Sort();

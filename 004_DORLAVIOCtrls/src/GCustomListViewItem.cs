@@ -1308,7 +1308,7 @@ namespace DORLAVIO.Ctrls
 
 			if ( p.CheckBoxes )
 			{
-				Rectangle r = new Rectangle( portionTmp, itemRect.Y + ( itemRect.Height - p.idealCheckHeight ) / 2, (int)p.idealCheckWidth, (int)p.idealCheckHeight );
+				Rectangle r = new Rectangle( portionTmp, itemRect.Y + ( itemRect.Height - p.idealCheckHeight ) / 2, p.idealCheckWidth, p.idealCheckHeight );
 				return r;
 			}
 			return Rectangle.Empty;

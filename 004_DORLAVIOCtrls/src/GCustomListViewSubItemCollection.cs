@@ -102,7 +102,7 @@ namespace DORLAVIO.Ctrls
 
 			public IEnumerator GetEnumerator( )
 			{
-				return ( (IEnumerator)list.GetEnumerator( ) );
+				return list.GetEnumerator( );
 			}
 
 			public GCustomListViewSubItem this[int index]

@@ -225,14 +225,14 @@ namespace DORLAVIO.Ctrls {
 			
 			GCustomTreeView treeView = this.TreeView;
 			if (treeView != null) {
-				treeView.DoAddNode((GCustomTreeNode)item);
+				treeView.DoAddNode(item);
 				ShownIndexDirty(treeView);
 
-				UpdateMaxItemWidth(treeView, (GCustomTreeNode)item, false);
+				UpdateMaxItemWidth(treeView, item, false);
 			}
 			
 			if (owner != null) {
-				owner.InvokeNodeAdded((GCustomTreeNode)item);
+				owner.InvokeNodeAdded(item);
 			}
 			return result;
 		}
@@ -253,13 +253,13 @@ namespace DORLAVIO.Ctrls {
 
 			GCustomTreeView treeView = this.TreeView;
 			if (treeView != null) {
-				treeView.DoAddNode((GCustomTreeNode)item);
+				treeView.DoAddNode(item);
 				ShownIndexDirty(treeView);
 
-				UpdateMaxItemWidth(treeView, (GCustomTreeNode)item, false);
+				UpdateMaxItemWidth(treeView, item, false);
 			}
 			if (owner != null) {
-				owner.InvokeNodeAdded((GCustomTreeNode)item);
+				owner.InvokeNodeAdded(item);
 			}
 		}
 
@@ -350,7 +350,7 @@ namespace DORLAVIO.Ctrls {
 			FixCachedIndexes();
 			// The value is read straight from the node without checking membership, so a node that
 			// is not in this list returns whatever index it last held.
-			return ((GCustomTreeNode)item).cachedIndex;
+			return item.cachedIndex;
 		}
 		
 		internal void Dispose() {
@@ -411,7 +411,7 @@ namespace DORLAVIO.Ctrls {
 						}
 
 						if (value != null) {
-							treeView.DoAddNode((GCustomTreeNode)value);
+							treeView.DoAddNode(value);
 						}
 						ShownIndexDirty();
 					}

@@ -287,9 +287,9 @@ namespace DORLAVIO.Ctrls
             Point autoScrollPosition = this.AutoScrollPosition;
             int y;
             if (this.VirtualScroll) {
-                y = (int)(this.topNodeOffset + autoScrollPosition.Y);
+                y = this.topNodeOffset + autoScrollPosition.Y;
             } else {
-                y = (int)this.topNodeOffset;
+                y = this.topNodeOffset;
             }
             int height;
             if (this.sizeMode != TreeViewSizeMode.Fixed && node != null) {
@@ -325,9 +325,9 @@ namespace DORLAVIO.Ctrls
                         // With virtual scrolling the node positions are kept in unscrolled
                         // coordinates, so the scroll position is added back to get a client-area
                         // rectangle; hit tests therefore shift the mouse point the same way.
-                        y = (int)(this.topNodeOffset + autoScrollPosition.Y);
+                        y = this.topNodeOffset + autoScrollPosition.Y;
                     } else {
-                        y = (int)this.topNodeOffset;
+                        y = this.topNodeOffset;
                     }
                     if (this.sizeMode != TreeViewSizeMode.Fixed && this.topNode != null) {
                         nodeHeight = this.topNode.Height;
@@ -783,7 +783,7 @@ namespace DORLAVIO.Ctrls
                         this.plusMinusHeight = (short)glyphSize.Height;
                     }
                 }
-                return new Size((int)this.plusMinusWidth, (int)this.plusMinusHeight);
+                return new Size(this.plusMinusWidth, this.plusMinusHeight);
             }
         }
         /// <summary>获取CheckBox的大小。</summary>
@@ -800,7 +800,7 @@ namespace DORLAVIO.Ctrls
                         this.checkBoxHeight = (short)glyphSize.Height;
                     }
                 }
-                return new Size((int)this.checkBoxWidth, (int)this.checkBoxHeight);
+                return new Size(this.checkBoxWidth, this.checkBoxHeight);
             }
         }
         /// <summary>获取或设置一个值，该值指示单击复选框时是否可以切换到不确定状态。</summary>
@@ -1655,8 +1655,8 @@ namespace DORLAVIO.Ctrls
             // The indent is made at least one image width plus the icon spacing, so images of
             // neighboring levels do not overlap. With the -1 default this always raises the indent
             // once an image list is set.
-            if (this.imageList != null && this.indent < this.imageList.ImageSize.Width + (int)this.iconSpacing) {
-                this.indent = (short)(this.imageList.ImageSize.Width + (int)this.iconSpacing);
+            if (this.imageList != null && this.indent < this.imageList.ImageSize.Width + this.iconSpacing) {
+                this.indent = (short)(this.imageList.ImageSize.Width + this.iconSpacing);
             }
             this.maxWidth = -1;
             this.UpdateExtent();

@@ -100,7 +100,7 @@ namespace DORLAVIO.Ctrls
             HorizontalAlignment mAlign = alignment;
             // In right-to-left layout a left alignment is mirrored to the right, matching the
             // RightToLeft flag added to the format flags.
-            if ((RightToLeft == RightToLeft.Yes) && (((int)mAlign) == ((int)HorizontalAlignment.Left)))
+            if ((RightToLeft == RightToLeft.Yes) && (mAlign == ((int)HorizontalAlignment.Left)))
             {
                 mAlign = HorizontalAlignment.Right;
             }

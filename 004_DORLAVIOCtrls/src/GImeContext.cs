@@ -74,7 +74,7 @@ namespace DORLAVIO.Ctrls{
 			}
 
 			// A mode value of 0 is ignored just like Inherit.
-			if( (int)imeMode == 0 )	{
+			if( imeMode == 0 )	{
 				return;
 			}
 

@@ -14,7 +14,7 @@ namespace DORLAVIO.Ctrls
 		/// Shared instance with no affected component or property. The cast selects the IGControl
 		/// overload, because a bare null would be ambiguous.
 		/// </summary>
-		public static readonly GLayoutEventArgs Empty = new GLayoutEventArgs((IGControl)null, null);
+		public static readonly GLayoutEventArgs Empty = new GLayoutEventArgs(null, null);
 
 		public GLayoutEventArgs(IComponent affectedComponent, string affectedProperty)
 		{

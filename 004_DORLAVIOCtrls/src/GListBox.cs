@@ -121,7 +121,7 @@ namespace DORLAVIO.Ctrls
                 }
                 else if ((this.count + elements) >= this.entries.Length)
                 {
-                    int length = Math.Max((int)(this.entries.Length * 2), (int)(this.entries.Length + elements));
+                    int length = Math.Max(this.entries.Length * 2, this.entries.Length + elements);
                     Entry[] destinationArray = new Entry[length];
                     this.entries.CopyTo(destinationArray, 0);
                     this.entries = destinationArray;
@@ -1947,19 +1947,19 @@ namespace DORLAVIO.Ctrls
         private SelectedIndexCollection selectedIndices;
         private CheckedItemCollection checkedItemCollection;
         private CheckedIndexCollection checkedIndexCollection;
-        private short checkboxSpacing = (short)4;
-        private short leftborder = (short)2;
+        private short checkboxSpacing = 4;
+        private short leftborder = 2;
         private IComparer listItemSorter;
         private GListBoxStyles listBoxtyles;
         private HorizontalAlignment textAlign;
         private EllipsisPosition ellipsisPosition;
-        private short horizontalExtent = (short)0;
+        private short horizontalExtent = 0;
         /// <summary>
         /// Nesting depth of BeginUpdate. While it is above zero, extent updates and invalidation
         /// are suppressed.
         /// </summary>
-        private short updateCount = (short)0;
-        private short rightborder = (short)2;
+        private short updateCount = 0;
+        private short rightborder = 2;
         internal const string DefaultSkin = "ListBox";
         internal const string DefaultCheckBoxSkin = "CheckBox";
         private const string InvalidArgument = "Value of '{1}' is not valid for '{0}'.";

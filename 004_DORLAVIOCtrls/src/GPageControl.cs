@@ -425,7 +425,7 @@ namespace DORLAVIO.Ctrls
             {
                 get
                 {
-                    return (GControl)this.owner.GControls[index];
+                    return this.owner.GControls[index];
                 }
             }
 

@@ -763,7 +763,7 @@ namespace DORLAVIO.Ctrls {
 
             public GPhotoItem Add(string text, string fileName) {
                 GPhotoItem item = new GPhotoItem(text, fileName);
-                Add((GCustomListViewItem)item);
+                Add(item);
                 return item;
             }
 

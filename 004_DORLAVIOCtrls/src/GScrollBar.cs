@@ -939,13 +939,13 @@ namespace DORLAVIO.Ctrls
 			// second press.
 			switch (m.Msg)
 			{
-				case (int)Win32NativeMethods.WM.LBUTTONDOWN:
+				case Win32NativeMethods.WM.LBUTTONDOWN:
 					WMLButtonDown(ref m, 1);
 					break;
-				case (int)Win32NativeMethods.WM.LBUTTONDBLCLK:
+				case Win32NativeMethods.WM.LBUTTONDBLCLK:
 					WMLButtonDown(ref m, 2);
 					break;
-				case (int)Win32NativeMethods.WM.LBUTTONUP:
+				case Win32NativeMethods.WM.LBUTTONUP:
 					WMLButtonUp(ref m);
 					break;
 				default:

@@ -2247,7 +2247,7 @@ namespace DORLAVIO.Ctrls {
             }
             set{
                 // Only the four defined AutoScaleMode values are accepted.
-                if (!ClientUtils.IsEnumValid((Enum)value, (int)value, 0, 3))
+                if (!ClientUtils.IsEnumValid(value, (int)value, 0, 3))
                     throw new InvalidEnumArgumentException("value", (int)value, typeof(AutoScaleMode));
                 bool layoutNeeded = false;
                 if (value != autoScaleMode){

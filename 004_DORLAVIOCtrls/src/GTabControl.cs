@@ -62,7 +62,7 @@ namespace DORLAVIO.Ctrls
             {
                 base.OnMouseDown(e);
                 if (e.Button == MouseButtons.Left && this.Owner != null)
-                    (this.Owner as Header).SelectControl(this);
+                    this.Owner.SelectControl(this);
             }
             private Size GetBordersAndPadding()
             {
@@ -2945,7 +2945,7 @@ namespace DORLAVIO.Ctrls
                     {
                         GControl oldControl = this.focusedControl;
                         this.focusedControl = value;
-                        GContainerAgent.UpdateActiveControlInner(oldControl as IFocusableGControl, value as IFocusableGControl);
+                        GContainerAgent.UpdateActiveControlInner(oldControl, value);
 
                     }
 

@@ -183,7 +183,7 @@ namespace DORLAVIO.Ctrls
                 Timer timer = (Timer)sender;
                 timer.Dispose();
                 Win32NativeMethods.AnimateWindow(new HandleRef(this, this.Handle), 80, AW_BLEND);
-                Win32NativeMethods.InvalidateRect(new HandleRef(null, this.wndTrident), (Win32NativeMethods.COMRECT)null, true);
+                Win32NativeMethods.InvalidateRect(new HandleRef(null, this.wndTrident), null, true);
                 this.Visible = true;
             }
 
@@ -195,8 +195,8 @@ namespace DORLAVIO.Ctrls
             {
                 nm.Result =
                      Win32NativeMethods.SendMessage(
-                     (HandleRef)new HandleRef(owner, nm.HWnd), nm.Msg,
-                   (IntPtr)nm.WParam, (IntPtr)nm.LParam);
+                     new HandleRef(owner, nm.HWnd), nm.Msg,
+                   nm.WParam, nm.LParam);
             }
 
             /// <summary>

@@ -700,7 +700,7 @@ public class LanguageItem
         Interlocked.Increment(ref sendCustomLangLevel);
         try
         {
-            ILocalizationContainer container = AFormOrFrame as ILocalizationContainer;
+            ILocalizationContainer container = AFormOrFrame;
             if (container != null)
             {
                 CustomComponentLanguageEventArgs E = new CustomComponentLanguageEventArgs(component,componentName);
@@ -832,7 +832,7 @@ public class LanguageItem
                 res = true;
             }
         }
-        ILocalizationContainer contaner = AFormOrFrame as ILocalizationContainer;
+        ILocalizationContainer contaner = AFormOrFrame;
         if (contaner != null)
             contaner.OnLanguageChanged(EventArgs.Empty);
         return res;

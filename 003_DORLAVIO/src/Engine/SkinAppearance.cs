@@ -992,7 +992,7 @@ namespace DORLAVIO.Engine
         {
             for (int i = 0; i < this.Count; ++i)
             {
-                SkinItemPart tmp = (SkinItemPart)this[i];
+                SkinItemPart tmp = this[i];
                 if (tmp.Id == id)
                 {
                     return i;

@@ -258,7 +258,7 @@ namespace DORLAVIO.Engine
                 Rectangle rect = new Rectangle(0, 0, bitmapSize.Width, bitmapSize.Height);
                 using(var bmpDC = new DORLAVIO.GDI.BufferedDeviceContext(IntPtr.Zero ,rect, DORLAVIO.GDI.GDIPixelFormat.Format32bppArgb,false))
                 {
-                    Draw((IDeviceContext)bmpDC.DC, rect);
+                    Draw(bmpDC.DC, rect);
                     // The bitmap is detached from the buffered context before the context is
                     // disposed, so the caller owns and must dispose the returned bitmap.
                     return bmpDC.ReleaseBitmap();

@@ -201,7 +201,7 @@ namespace DORLAVIO.Engine
                 IntPtr MainWindow = IntPtr.Zero;
                 // GWL_HWNDPARENT returns the owner window of a top-level window, so zero means
                 // there is no owner.
-                MainWindow = Win32NativeMethods.GetWindowLong(new HandleRef(this, form.Handle), (int)Win32Constants.GWL_HWNDPARENT);
+                MainWindow = Win32NativeMethods.GetWindowLong(new HandleRef(this, form.Handle), Win32Constants.GWL_HWNDPARENT);
                 if (MainWindow != IntPtr.Zero)
                 {
                     Screen MainScreen = Screen.FromHandle(MainWindow);
@@ -256,7 +256,7 @@ namespace DORLAVIO.Engine
                 if (form.TopLevel)
                 {
                     MainWindow = Win32NativeMethods.GetWindowLong(new HandleRef(this, form.Handle),
-                        (int)Win32Constants.GWL_HWNDPARENT);
+                        Win32Constants.GWL_HWNDPARENT);
                 }
                 if (MainWindow != IntPtr.Zero)
                 {

@@ -28,7 +28,7 @@ namespace DORLAVIO.Forms
         private static uint DispatchMessageAHookProc(ref Win32NativeMethods.MSG lpMsg)
         {
             const int WM_TIMER = 0x0113;
-            int msg = (int)lpMsg.message;
+            int msg = lpMsg.message;
             // Only timer messages with a nonzero lParam, meaning they carry a timer callback, go
             // through the locked path.
             if (msg == WM_TIMER)
@@ -60,7 +60,7 @@ namespace DORLAVIO.Forms
         private static uint DispatchMessageWHookProc(ref Win32NativeMethods.MSG lpMsg)
         {
             const int WM_TIMER = 0x0113;
-            int msg = (int)lpMsg.message;
+            int msg = lpMsg.message;
             if (msg == WM_TIMER)
                 if (lpMsg.lParam != System.IntPtr.Zero)
                 {

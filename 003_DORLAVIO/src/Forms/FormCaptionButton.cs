@@ -313,7 +313,7 @@ namespace DORLAVIO.Forms {
 							if ( _sysIcon == null ) {
 								// The icon is built once at the current bounds size and cached.
 								// Later size changes reuse it unless Icon is reset.
-								_sysIcon = new Icon( (_owner as Form).Icon, Bounds.Size );
+								_sysIcon = new Icon( _owner.Icon, Bounds.Size );
 							}
 							args.WinGraphics.DrawIcon( _sysIcon, Bounds );
 						}

@@ -104,7 +104,7 @@ namespace DORLAVIO.Forms
             _blendfunc.SourceConstantAlpha = sourceConstantAlpha;
             // AlphaFormat 1 makes AlphaBlend use the per-pixel alpha, so the source bitmap is
             // expected to hold premultiplied 32-bit pixels.
-            _blendfunc.AlphaFormat = (byte)1;
+            _blendfunc.AlphaFormat = 1;
             break;
 
           case SkinTransMode.None:

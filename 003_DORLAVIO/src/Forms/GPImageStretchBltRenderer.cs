@@ -329,13 +329,13 @@ namespace DORLAVIO.Forms
 			// use RectangleF.Round()... if there is a serious rendering problem.
 			if( _ImageAttr != null )
 			{
-				_DestGP.DrawImage( (Image)_srcImage, iRectDest,
+				_DestGP.DrawImage( _srcImage, iRectDest,
 					_srcRect.Left + XSrc, _srcRect.Top + YSrc, SrcWidth, SrcHeight,
 					System.Drawing.GraphicsUnit.Pixel, _ImageAttr );
 			}
 			else
 			{
-				_DestGP.DrawImage( (Image)_srcImage, iRectDest,
+				_DestGP.DrawImage( _srcImage, iRectDest,
 					_srcRect.Left + XSrc, _srcRect.Top + YSrc, SrcWidth, SrcHeight,
 					System.Drawing.GraphicsUnit.Pixel );
 			}

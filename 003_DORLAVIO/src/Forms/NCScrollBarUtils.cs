@@ -50,8 +50,8 @@ namespace DORLAVIO.Forms
             Rect.Offset(-Rect.Left, -Rect.Top);
             bool bHBar; 
             
-            bool bVBar = ((int)(nExStyle & Win32NativeMethods.WS_VSCROLL) != 0);
-            bHBar = ((int)(nExStyle & Win32NativeMethods.WS_HSCROLL) != 0);
+            bool bVBar = ((nExStyle & Win32NativeMethods.WS_VSCROLL) != 0);
+            bHBar = ((nExStyle & Win32NativeMethods.WS_HSCROLL) != 0);
             
             // The outputs are zeroed only after both queries succeed, so a window without bars
             // yields empty rectangles.
@@ -59,7 +59,7 @@ namespace DORLAVIO.Forms
             VBarRect = new Rectangle(0, 0, 0, 0);
             cornerRect = new Rectangle(0, 0, 0, 0);
 
-            if ((StyleEx & (int)Win32NativeMethods.WS_EX_LEFTSCROLLBAR) == 0)
+            if ((StyleEx & Win32NativeMethods.WS_EX_LEFTSCROLLBAR) == 0)
             {
                 if (bHBar)
                     if (bVBar)
@@ -184,8 +184,8 @@ namespace DORLAVIO.Forms
 
             bool bHBar, bVBar;
             System.IntPtr nExStyle = Win32NativeMethods.GetWindowLong(hRef, Win32NativeMethods.GWL_STYLE);
-            bVBar = ((int)((int)nExStyle & Win32NativeMethods.WS_VSCROLL) != 0);
-            bHBar = ((int)((int)nExStyle & Win32NativeMethods.WS_HSCROLL) != 0);
+            bVBar = (((int)nExStyle & Win32NativeMethods.WS_VSCROLL) != 0);
+            bHBar = (((int)nExStyle & Win32NativeMethods.WS_HSCROLL) != 0);
 
             // Each bar is removed only if its style bit is set. The corner is removed only when
             // both bars are present.
@@ -260,8 +260,8 @@ namespace DORLAVIO.Forms
             System.IntPtr nExStyle = Win32NativeMethods.GetWindowLong(new HandleRef(null, HWnd),
                 Win32NativeMethods.GWL_STYLE);
 
-            bool bVBar = ((int)((int)nExStyle & Win32NativeMethods.WS_VSCROLL) != 0);
-            bool bHBar = ((int)((int)nExStyle & Win32NativeMethods.WS_HSCROLL) != 0);
+            bool bVBar = (((int)nExStyle & Win32NativeMethods.WS_VSCROLL) != 0);
+            bool bHBar = (((int)nExStyle & Win32NativeMethods.WS_HSCROLL) != 0);
 
             HandleRef hRef = new HandleRef(null, DC);
             if (bHBar) Win32NativeMethods.ExcludeClipRect(hRef,

@@ -244,7 +244,7 @@ namespace DORLAVIO.Forms
                     red = b;
                     if (hue == 160)
                     {
-                        return Color.FromArgb((int)red, (int)green, (int)blue);
+                        return Color.FromArgb(red, green, blue);
                     }
                 }
                 else
@@ -267,7 +267,7 @@ namespace DORLAVIO.Forms
                     green = (byte)((this.HueToRGB(lowLevel, highLevel, hue) * 255 + 120) / 240);
                     blue = (byte)((this.HueToRGB(lowLevel, highLevel, hue - 80) * 255 + 120) / 240);
                 }
-                return Color.FromArgb((int)red, (int)green, (int)blue);
+                return Color.FromArgb(red, green, blue);
             }
             /// <summary>
             /// Returns a level between n1 and n2 for a hue wrapped into 0..240. It ramps up over
@@ -598,20 +598,20 @@ namespace DORLAVIO.Forms
                     case ContentAlignment.TopLeft:
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.TopRight:
-                        ACapY = Padding.Top + (int)pressOffset.Y;
-                        AGlY = Padding.Top + (int)pressOffset.Y;
+                        ACapY = Padding.Top + pressOffset.Y;
+                        AGlY = Padding.Top + pressOffset.Y;
                         break;
                     case ContentAlignment.MiddleLeft:
                     case ContentAlignment.MiddleCenter:
                     case ContentAlignment.MiddleRight:
-                        ACapY = (Height - ACaptionHeight) / 2 + (int)pressOffset.Y;
-                        AGlY = (Height - AGlyphHeight) / 2 + (int)pressOffset.Y;
+                        ACapY = (Height - ACaptionHeight) / 2 + pressOffset.Y;
+                        AGlY = (Height - AGlyphHeight) / 2 + pressOffset.Y;
                         break;
                     case ContentAlignment.BottomLeft:
                     case ContentAlignment.BottomCenter:
                     case ContentAlignment.BottomRight:
-                        ACapY = (Height - ACaptionHeight - Padding.Bottom) + (int)pressOffset.Y;
-                        AGlY = (Height - AGlyphHeight - Padding.Bottom) + (int)pressOffset.Y;
+                        ACapY = (Height - ACaptionHeight - Padding.Bottom) + pressOffset.Y;
+                        AGlY = (Height - AGlyphHeight - Padding.Bottom) + pressOffset.Y;
                         break;
                 }
                 switch (Alignment)
@@ -619,14 +619,14 @@ namespace DORLAVIO.Forms
                     case ContentAlignment.TopLeft:
                     case ContentAlignment.MiddleLeft:
                     case ContentAlignment.BottomLeft:
-                        ACapX = Padding.Left + (int)pressOffset.X + ASpacing + AGlyphWidth;
-                        AGlX = Padding.Left + (int)pressOffset.X;
+                        ACapX = Padding.Left + pressOffset.X + ASpacing + AGlyphWidth;
+                        AGlX = Padding.Left + pressOffset.X;
                         break;
                     case ContentAlignment.TopRight:
                     case ContentAlignment.MiddleRight:
                     case ContentAlignment.BottomRight:
-                        ACapX = Width - ACaptionWidth + (int)pressOffset.X - Padding.Right;
-                        AGlX = Width - ACaptionWidth - AGlyphWidth + (int)pressOffset.X - Padding.Right - ASpacing;
+                        ACapX = Width - ACaptionWidth + pressOffset.X - Padding.Right;
+                        AGlX = Width - ACaptionWidth - AGlyphWidth + pressOffset.X - Padding.Right - ASpacing;
                         break;
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.MiddleCenter:
@@ -634,8 +634,8 @@ namespace DORLAVIO.Forms
                         // Glyph, spacing and caption are centered as one block. Example: width
                         // 100, glyph 16, caption 40, spacing 4 leaves (100-40-16-4)/2 = 20, so the
                         // glyph is at 20 and the caption at 40.
-                        ACapX = (Width - ACaptionWidth - AGlyphWidth - ASpacing) / 2 + AGlyphWidth + ASpacing + (int)pressOffset.X;
-                        AGlX = (Width - ACaptionWidth - AGlyphWidth - ASpacing) / 2 + (int)pressOffset.X;
+                        ACapX = (Width - ACaptionWidth - AGlyphWidth - ASpacing) / 2 + AGlyphWidth + ASpacing + pressOffset.X;
+                        AGlX = (Width - ACaptionWidth - AGlyphWidth - ASpacing) / 2 + pressOffset.X;
                         break;
                 }
             }
@@ -646,20 +646,20 @@ namespace DORLAVIO.Forms
                     case ContentAlignment.TopLeft:
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.TopRight:
-                        ACapY = Padding.Top + (int)pressOffset.Y;
-                        AGlY = Padding.Top + (int)pressOffset.Y;
+                        ACapY = Padding.Top + pressOffset.Y;
+                        AGlY = Padding.Top + pressOffset.Y;
                         break;
                     case ContentAlignment.MiddleLeft:
                     case ContentAlignment.MiddleCenter:
                     case ContentAlignment.MiddleRight:
-                        ACapY = (Height - ACaptionHeight) / 2 + (int)pressOffset.Y;
-                        AGlY = (Height - AGlyphHeight) / 2 + (int)pressOffset.Y;
+                        ACapY = (Height - ACaptionHeight) / 2 + pressOffset.Y;
+                        AGlY = (Height - AGlyphHeight) / 2 + pressOffset.Y;
                         break;
                     case ContentAlignment.BottomLeft:
                     case ContentAlignment.BottomCenter:
                     case ContentAlignment.BottomRight:
-                        ACapY = (Height - ACaptionHeight - Padding.Bottom) + (int)pressOffset.Y;
-                        AGlY = (Height - AGlyphHeight - Padding.Bottom) + (int)pressOffset.Y;
+                        ACapY = (Height - ACaptionHeight - Padding.Bottom) + pressOffset.Y;
+                        AGlY = (Height - AGlyphHeight - Padding.Bottom) + pressOffset.Y;
                         break;
                 }
                 switch (Alignment)
@@ -667,22 +667,22 @@ namespace DORLAVIO.Forms
                     case ContentAlignment.TopLeft:
                     case ContentAlignment.MiddleLeft:
                     case ContentAlignment.BottomLeft:
-                        ACapX = Padding.Left + (int)pressOffset.X;
-                        AGlX = Padding.Left + ACaptionWidth + (int)pressOffset.X + ASpacing;
+                        ACapX = Padding.Left + pressOffset.X;
+                        AGlX = Padding.Left + ACaptionWidth + pressOffset.X + ASpacing;
                         break;
                     case ContentAlignment.TopRight:
                     case ContentAlignment.MiddleRight:
                     case ContentAlignment.BottomRight:
-                        ACapX = Width - ACaptionWidth - AGlyphWidth + (int)pressOffset.X - Padding.Right - ASpacing;
-                        AGlX = Width - AGlyphWidth + (int)pressOffset.X - Padding.Right;
+                        ACapX = Width - ACaptionWidth - AGlyphWidth + pressOffset.X - Padding.Right - ASpacing;
+                        AGlX = Width - AGlyphWidth + pressOffset.X - Padding.Right;
                         break;
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.MiddleCenter:
                     case ContentAlignment.BottomCenter:
-                        ACapX = (Width - ACaptionWidth - AGlyphWidth - ASpacing) / 2 + (int)pressOffset.X;
+                        ACapX = (Width - ACaptionWidth - AGlyphWidth - ASpacing) / 2 + pressOffset.X;
                         // Example: width 100, caption 40, glyph 16, spacing 4 puts the caption at
                         // 20 and the glyph at 20 + 40 + 4 = 64.
-                        AGlX = (Width - ACaptionWidth - AGlyphWidth - ASpacing) / 2 + ACaptionWidth + ASpacing + (int)pressOffset.X;
+                        AGlX = (Width - ACaptionWidth - AGlyphWidth - ASpacing) / 2 + ACaptionWidth + ASpacing + pressOffset.X;
                         break;
                 }
             }
@@ -693,22 +693,22 @@ namespace DORLAVIO.Forms
                     case ContentAlignment.TopLeft:
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.TopRight:
-                        AGlY = Padding.Top + (int)pressOffset.Y;
-                        ACapY = AGlY + AGlyphHeight + (int)pressOffset.Y + ASpacing;
+                        AGlY = Padding.Top + pressOffset.Y;
+                        ACapY = AGlY + AGlyphHeight + pressOffset.Y + ASpacing;
                         break;
                     case ContentAlignment.MiddleLeft:
                     case ContentAlignment.MiddleCenter:
                     case ContentAlignment.MiddleRight:
                         // The caption and glyph heights plus spacing are centered as one block,
                         // with the glyph on top.
-                        ACapY = (Height - ACaptionHeight - AGlyphHeight - ASpacing) / 2 + AGlyphHeight + (int)pressOffset.Y + ASpacing;
-                        AGlY = (Height - ACaptionHeight - AGlyphHeight - ASpacing) / 2 + (int)pressOffset.Y;
+                        ACapY = (Height - ACaptionHeight - AGlyphHeight - ASpacing) / 2 + AGlyphHeight + pressOffset.Y + ASpacing;
+                        AGlY = (Height - ACaptionHeight - AGlyphHeight - ASpacing) / 2 + pressOffset.Y;
                         break;
                     case ContentAlignment.BottomLeft:
                     case ContentAlignment.BottomCenter:
                     case ContentAlignment.BottomRight:
-                        ACapY = Height - ACaptionHeight - Padding.Bottom + (int)pressOffset.Y;
-                        AGlY = Height - AGlyphHeight - ACaptionHeight - Padding.Bottom - ASpacing + (int)pressOffset.Y;
+                        ACapY = Height - ACaptionHeight - Padding.Bottom + pressOffset.Y;
+                        AGlY = Height - AGlyphHeight - ACaptionHeight - Padding.Bottom - ASpacing + pressOffset.Y;
                         break;
                 }
                 switch (Alignment)
@@ -716,20 +716,20 @@ namespace DORLAVIO.Forms
                     case ContentAlignment.TopLeft:
                     case ContentAlignment.MiddleLeft:
                     case ContentAlignment.BottomLeft:
-                        ACapX = Padding.Left + (int)pressOffset.X;
-                        AGlX = Padding.Left + (int)pressOffset.X;
+                        ACapX = Padding.Left + pressOffset.X;
+                        AGlX = Padding.Left + pressOffset.X;
                         break;
                     case ContentAlignment.TopRight:
                     case ContentAlignment.MiddleRight:
                     case ContentAlignment.BottomRight:
-                        ACapX = Width - Padding.Right - ACaptionWidth + (int)pressOffset.X;
-                        AGlX = Width - Padding.Right - AGlyphWidth + (int)pressOffset.X;
+                        ACapX = Width - Padding.Right - ACaptionWidth + pressOffset.X;
+                        AGlX = Width - Padding.Right - AGlyphWidth + pressOffset.X;
                         break;
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.MiddleCenter:
                     case ContentAlignment.BottomCenter:
-                        ACapX = (Width - ACaptionWidth) / 2 + (int)pressOffset.X;
-                        AGlX = (Width - AGlyphWidth) / 2 + (int)pressOffset.X;
+                        ACapX = (Width - ACaptionWidth) / 2 + pressOffset.X;
+                        AGlX = (Width - AGlyphWidth) / 2 + pressOffset.X;
                         break;
                 }
             }
@@ -740,22 +740,22 @@ namespace DORLAVIO.Forms
                     case ContentAlignment.TopLeft:
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.TopRight:
-                        AGlY = Padding.Top + (int)pressOffset.Y + ACaptionHeight + ASpacing;
-                        ACapY = Padding.Top + (int)pressOffset.Y;
+                        AGlY = Padding.Top + pressOffset.Y + ACaptionHeight + ASpacing;
+                        ACapY = Padding.Top + pressOffset.Y;
                         break;
                     case ContentAlignment.MiddleLeft:
                     case ContentAlignment.MiddleCenter:
                     case ContentAlignment.MiddleRight:
                         // The caption and glyph heights plus spacing are centered as one block,
                         // with the caption on top.
-                        ACapY = (Height - ACaptionHeight - AGlyphHeight - ASpacing) / 2 + (int)pressOffset.Y;
-                        AGlY = (Height - ACaptionHeight - AGlyphHeight - ASpacing) / 2 + ACaptionHeight + (int)pressOffset.Y + ASpacing;
+                        ACapY = (Height - ACaptionHeight - AGlyphHeight - ASpacing) / 2 + pressOffset.Y;
+                        AGlY = (Height - ACaptionHeight - AGlyphHeight - ASpacing) / 2 + ACaptionHeight + pressOffset.Y + ASpacing;
                         break;
                     case ContentAlignment.BottomLeft:
                     case ContentAlignment.BottomCenter:
                     case ContentAlignment.BottomRight:
-                        ACapY = Height - ACaptionHeight - AGlyphHeight - ASpacing - Padding.Bottom + (int)pressOffset.Y;
-                        AGlY = (Height - AGlyphHeight - Padding.Bottom) + (int)pressOffset.Y;
+                        ACapY = Height - ACaptionHeight - AGlyphHeight - ASpacing - Padding.Bottom + pressOffset.Y;
+                        AGlY = (Height - AGlyphHeight - Padding.Bottom) + pressOffset.Y;
                         break;
                 }
                 switch (Alignment)
@@ -763,20 +763,20 @@ namespace DORLAVIO.Forms
                     case ContentAlignment.TopLeft:
                     case ContentAlignment.MiddleLeft:
                     case ContentAlignment.BottomLeft:
-                        ACapX = Padding.Left + (int)pressOffset.X;
-                        AGlX = Padding.Left + (int)pressOffset.X;
+                        ACapX = Padding.Left + pressOffset.X;
+                        AGlX = Padding.Left + pressOffset.X;
                         break;
                     case ContentAlignment.TopRight:
                     case ContentAlignment.MiddleRight:
                     case ContentAlignment.BottomRight:
-                        ACapX = Width - Padding.Right - ACaptionWidth + (int)pressOffset.X;
-                        AGlX = Width - Padding.Right - AGlyphWidth + (int)pressOffset.X;
+                        ACapX = Width - Padding.Right - ACaptionWidth + pressOffset.X;
+                        AGlX = Width - Padding.Right - AGlyphWidth + pressOffset.X;
                         break;
                     case ContentAlignment.TopCenter:
                     case ContentAlignment.MiddleCenter:
                     case ContentAlignment.BottomCenter:
-                        ACapX = (Width - ACaptionWidth) / 2 + (int)pressOffset.X;
-                        AGlX = (Width - AGlyphWidth) / 2 + (int)pressOffset.X;
+                        ACapX = (Width - ACaptionWidth) / 2 + pressOffset.X;
+                        AGlX = (Width - AGlyphWidth) / 2 + pressOffset.X;
                         break;
                 }
             }

@@ -216,7 +216,7 @@ namespace DORLAVIO.Forms
         // Measured from the far edge, so the trailing margin stays pinned to the destination's
         // right or bottom side.
         Value = AMargins.SourceLeft + AMargins.SourceWidth + AMargins.SourceRight - Value;
-        Result = AMargins.DestLeft + AMargins.DestWidth + AMargins.DestRight - (int)(int)Math.Round(Value * AMargins.RightRate);
+        Result = AMargins.DestLeft + AMargins.DestWidth + AMargins.DestRight - (int)Math.Round(Value * AMargins.RightRate);
       }
       return Result;
     }

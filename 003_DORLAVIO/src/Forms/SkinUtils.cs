@@ -391,7 +391,7 @@ namespace DORLAVIO.Forms
 					int rgb = Int32.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
 					// A plain decimal number is treated as an opaque Win32 colour when its top
 					// byte is zero. Otherwise that top byte is taken as the alpha.
-					if (((long)rgb & 0xff000000) == 0) {
+					if ((rgb & 0xff000000) == 0) {
 						return ColorTranslator.FromWin32(rgb);
 					} else {
 						return ColorFrombgra(rgb);

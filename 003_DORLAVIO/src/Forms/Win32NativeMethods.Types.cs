@@ -160,7 +160,7 @@ namespace DORLAVIO.Forms
 
             public static int SignedHIWORD(int n)
             {
-                return (int)(short)((n >> 16) & 0xffff);
+                return (short)((n >> 16) & 0xffff);
             }
 
             public static int SignedHIWORD(IntPtr n)
@@ -170,7 +170,7 @@ namespace DORLAVIO.Forms
 
             public static int SignedLOWORD(int n)
             {
-                return (int)(short)(n & 0xffff);
+                return (short)(n & 0xffff);
             }
 
             public static int SignedLOWORD(IntPtr n)

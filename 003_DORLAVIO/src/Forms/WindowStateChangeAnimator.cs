@@ -85,7 +85,7 @@ namespace DORLAVIO.Forms
 
             // The scene form shows the old window image while the real window changes state
             // beneath it.
-            formBuffer.RenderLayeredWindow(sceneForm.Handle, formBounds, (int)formAlpha);
+            formBuffer.RenderLayeredWindow(sceneForm.Handle, formBounds, formAlpha);
 
             Win32NativeMethods.BLENDFUNCTION blend = Win32NativeMethods.BLENDFUNCTION.GetBlend(0);
             if (form.AllowTransparency)
@@ -165,7 +165,7 @@ namespace DORLAVIO.Forms
             IntPtr desktopDC = Win32NativeMethods.GetWindowDC(hWnd);
             // The window DC includes the non-client area, so the whole new-state image is drawn
             // from the window's top-left.
-            newStateBuffer.Render(desktopDC, new Rectangle(0, 0, form.Width, form.Height), (int)formAlpha);
+            newStateBuffer.Render(desktopDC, new Rectangle(0, 0, form.Width, form.Height), formAlpha);
             Win32NativeMethods.ReleaseDC(hWnd, new HandleRef(null, desktopDC));
         }
 
@@ -212,11 +212,11 @@ namespace DORLAVIO.Forms
             if (newState == FormWindowState.Minimized)
             {
                 //using scene form
-                sceneBuffer.RenderLayeredWindow(sceneForm.Handle, currBounds, (int)formAlpha);
+                sceneBuffer.RenderLayeredWindow(sceneForm.Handle, currBounds, formAlpha);
             }
             else
             {
-                sceneBuffer.RenderLayeredWindow(targetFormHandle, currBounds, (int)formAlpha);
+                sceneBuffer.RenderLayeredWindow(targetFormHandle, currBounds, formAlpha);
 
                 // With transparency, later frames go straight to the form itself and the scene
                 // form is released.

@@ -136,7 +136,7 @@ namespace DORLAVIO.GDI {
 			bufferedDC.fillColor = fillColor;
 			// Blends this buffer onto the copy, both in target coordinates, with constant alpha
 			// 255.
-			bufferedDC.memDC.AlphaBlend(targetRect, new HandleRef(memDC, memDC.Hdc), targetRect, (byte)0, (byte)255, (byte)0);
+			bufferedDC.memDC.AlphaBlend(targetRect, new HandleRef(memDC, memDC.Hdc), targetRect, 0, 255, 0);
 			return bufferedDC;
 		}
 
@@ -156,9 +156,9 @@ namespace DORLAVIO.GDI {
 				// ARGB bitmaps are blended so per-pixel alpha carries over; other formats are
 				// copied with SRCCOPY.
 				if (format == GDIPixelFormat.Format32bppArgb) {
-					dc.AlphaBlend(rect, new HandleRef(DC, DC.Hdc), targetRect, (byte)0, (byte)255, (byte)0);
+					dc.AlphaBlend(rect, new HandleRef(DC, DC.Hdc), targetRect, 0, 255, 0);
 				} else {
-					dc.Blt(rect, new HandleRef(DC, DC.Hdc), targetRect.Location, (int)TernaryRasterOperations.SRCCOPY);
+					dc.Blt(rect, new HandleRef(DC, DC.Hdc), targetRect.Location, TernaryRasterOperations.SRCCOPY);
 				}
 				// The original bitmap is selected back before the DC is disposed, so windowsBitmap
 				// stays valid for the caller.
@@ -196,7 +196,7 @@ namespace DORLAVIO.GDI {
 		/// <param name="targetDC"></param>
 		public void Render(IntPtr targetDC) {
 			if (memDC != null)
-				memDC.BltTo(new HandleRef(null, targetDC), targetRect, targetRect.Location, (int)TernaryRasterOperations.SRCCOPY);
+				memDC.BltTo(new HandleRef(null, targetDC), targetRect, targetRect.Location, TernaryRasterOperations.SRCCOPY);
 		}
 
 		/// <summary>
@@ -206,7 +206,7 @@ namespace DORLAVIO.GDI {
 		/// <param name="targetRect"></param>
 		public void Render(IntPtr targetDC, Rectangle targetRect) {
 			if (memDC != null) {
-				memDC.StretchBltTo(new HandleRef(null, targetDC), targetRect, this.targetRect, (int)TernaryRasterOperations.SRCCOPY);
+				memDC.StretchBltTo(new HandleRef(null, targetDC), targetRect, this.targetRect, TernaryRasterOperations.SRCCOPY);
 			}
 		}
 
@@ -294,7 +294,7 @@ namespace DORLAVIO.GDI {
 				RestoreAlphaChannel();
 				// The last argument 1 asks for per-pixel source alpha, while RenderCopy passes 0
 				// and uses only the constant alpha.
-				memDC.AlphaBlendTo(new HandleRef(null, targetDC), targetRect, this.targetRect, (byte)0, (byte)alpha, (byte)1);
+				memDC.AlphaBlendTo(new HandleRef(null, targetDC), targetRect, this.targetRect, 0, (byte)alpha, 1);
 			}
 		}
 
@@ -306,7 +306,7 @@ namespace DORLAVIO.GDI {
 		public void RenderCopy(IntPtr targetDC, int alpha) {
 			if (memDC != null) {
 				RestoreAlphaChannel();
-				memDC.AlphaBlendTo(new HandleRef(null, targetDC), targetRect, targetRect, (byte)0, (byte)alpha, (byte)0);
+				memDC.AlphaBlendTo(new HandleRef(null, targetDC), targetRect, targetRect, 0, (byte)alpha, 0);
 			}
 		}
 
@@ -319,7 +319,7 @@ namespace DORLAVIO.GDI {
 		public void RenderCopy(IntPtr targetDC, Rectangle targetRect, int alpha) {
 			if (memDC != null) {
 				RestoreAlphaChannel();
-				memDC.AlphaBlendTo(new HandleRef(null, targetDC), targetRect, this.targetRect, (byte)0, (byte)alpha, (byte)0);
+				memDC.AlphaBlendTo(new HandleRef(null, targetDC), targetRect, this.targetRect, 0, (byte)alpha, 0);
 			}
 		}
 
@@ -352,7 +352,7 @@ namespace DORLAVIO.GDI {
 					targetDC.StretchBltMode = DeviceContextStretchBltMode.COLORONCOLOR;
 					targetDC.GraphicsMode = DeviceContextGraphicsMode.Advanced;
 					targetDC.SetWorldTransform(matrix);
-					memDC.AlphaBlendTo(new HandleRef(null, targetDC.Hdc), targetRect, targetRect, (byte) 0, (byte) (opacity*255), (byte) 1);
+					memDC.AlphaBlendTo(new HandleRef(null, targetDC.Hdc), targetRect, targetRect, 0, (byte) (opacity*255), 1);
 				} finally {
 					targetDC.RestoreHdc();
 				}

@@ -174,10 +174,10 @@ namespace DORLAVIO.GDI
 					if (src_stride < 0)
 					{
 						int dst_offset = 0;
-						byte* src_scan = (byte*)(void*)(IntPtr)bitmapData.Scan0;
+						byte* src_scan = (byte*)(void*)bitmapData.Scan0;
 						for (int y = 0; y < height; y++)
 						{
-							DORLAVIO.Forms.Win32NativeMethods.CopyMemory((IntPtr)(((byte*)(void*)(IntPtr)bitmapData2.Scan0) + dst_offset), (IntPtr)src_scan, src_abs_stride);
+							DORLAVIO.Forms.Win32NativeMethods.CopyMemory((IntPtr)(((byte*)(void*)bitmapData2.Scan0) + dst_offset), (IntPtr)src_scan, src_abs_stride);
 							dst_offset += src_abs_stride;
 							src_scan -= src_abs_stride;
 						}
@@ -247,7 +247,7 @@ namespace DORLAVIO.GDI
 			try
 			{
 				// for each line
-				byte* scan = (byte*)(void*)(IntPtr)bitmapData.Scan0;
+				byte* scan = (byte*)(void*)bitmapData.Scan0;
 				for (int y = 0; y < this.Height; y++)
 				{
 					// pointer to the first pixel position of the scanline.
@@ -282,7 +282,7 @@ namespace DORLAVIO.GDI
 
 								// Set the new Color.
 								*((int*)pixel) = (int)(((color & 0xff000000) |
-									((uint)red << 16) | ((uint)green << 8) | ((uint)blue)));
+									((uint)red << 16) | ((uint)green << 8) | blue));
 							}
 							// Move the pointer to the next pixel.
 							pixel++;
@@ -341,7 +341,7 @@ namespace DORLAVIO.GDI
 		{
 			// This is only meaningful for a DIB. For a compatible bitmap bmBits is zero and the
 			// returned pointer is just an offset from zero.
-			return new IntPtr(((byte*)(void*)(IntPtr)bmpinfo.bmBits) + (row * WindowsBitmap.BytesPerScanline(bmpinfo.bmWidth, bmpinfo.bmBitsPixel, 32)));
+			return new IntPtr(((byte*)(void*)bmpinfo.bmBits) + (row * WindowsBitmap.BytesPerScanline(bmpinfo.bmWidth, bmpinfo.bmBitsPixel, 32)));
 		}
 		/// <summary>
 		/// Lock the bits.
@@ -391,7 +391,7 @@ namespace DORLAVIO.GDI
 				&& this.pixelFormat != GDIPixelFormat.Format32bppPArgb)
 				return;
 			BitmapData bitmapData = this.LockBits();
-			byte* addr = (byte*)(void*)(IntPtr)bitmapData.Scan0;
+			byte* addr = (byte*)(void*)bitmapData.Scan0;
 			if (addr != null)
 			{
 				int icolor = color.ToArgb();
@@ -419,7 +419,7 @@ namespace DORLAVIO.GDI
 				&& this.pixelFormat != GDIPixelFormat.Format32bppPArgb)
 				return;
 			BitmapData bitmapData = this.LockBits();
-			byte* addr = (byte*)(void*)(IntPtr)bitmapData.Scan0;
+			byte* addr = (byte*)(void*)bitmapData.Scan0;
 			if (addr != null)
 			{
 				int icolor = color.ToArgb();
@@ -456,7 +456,7 @@ namespace DORLAVIO.GDI
 			// Here you can monkey around with the alpha values in the bitmap
 			BitmapData bitmapData = this.LockBits();
 
-			byte* addr = (byte*)(void*)(IntPtr)bitmapData.Scan0;
+			byte* addr = (byte*)(void*)bitmapData.Scan0;
 			if (addr != null)
 			{
 				int stride = bitmapData.Stride;
@@ -465,7 +465,7 @@ namespace DORLAVIO.GDI
 				for (int y = 0; y < bitmapData.Height; y++)
 				{
 					// pointer to the alpha of the first pixel of the scanline
-					byte* pixel = (byte*)(addr + stride * y + 3);
+					byte* pixel = addr + stride * y + 3;
 					// for each pixel of the line.
 
 					for (int x = 0; x < bitmapData.Width; x++)
@@ -497,7 +497,7 @@ namespace DORLAVIO.GDI
 			// Here you can monkey around with the alpha values in the bitmap
 			BitmapData bitmapData = this.LockBits();
 
-			byte* addr = (byte*)(void*)(IntPtr)bitmapData.Scan0;
+			byte* addr = (byte*)(void*)bitmapData.Scan0;
 			if (addr != null)
 			{
 				int stride = bitmapData.Stride;
@@ -506,9 +506,9 @@ namespace DORLAVIO.GDI
 				for (int y = 0; y < bitmapData.Height; y++)
 				{
 					// pointer to the first pixel of the scanline
-					byte* pixeli = (byte*)(addr + stride * y);
+					byte* pixeli = addr + stride * y;
 					int* pixel = (int*)pixeli;
-					byte* pixela = (byte*)(pixeli + 3);
+					byte* pixela = pixeli + 3;
 					// for each pixel of the line.
 
 					for (int x = 0; x < bitmapData.Width; x++)
@@ -542,7 +542,7 @@ namespace DORLAVIO.GDI
 				return;
 			BitmapData bitmapData = this.LockBits();
 
-			byte* addr = (byte*)(void*)(IntPtr)bitmapData.Scan0;
+			byte* addr = (byte*)(void*)bitmapData.Scan0;
 			if (addr != null)
 			{
 				int stride = bitmapData.Stride;
@@ -551,7 +551,7 @@ namespace DORLAVIO.GDI
 				for (int y = 0; y < bitmapData.Height; y++)
 				{
 					// pointer to the alpha of the first pixel of the scanline
-					byte* alphapixel = (byte*)(addr + stride * y + 3);
+					byte* alphapixel = addr + stride * y + 3;
 					// for each pixel of the line.
 
 					for (int x = 0; x < bitmapData.Width; x++)
@@ -581,7 +581,7 @@ namespace DORLAVIO.GDI
 				return;
 			BitmapData bitmapData = this.LockBits();
 
-			byte* addr = (byte*)(void*)(IntPtr)bitmapData.Scan0;
+			byte* addr = (byte*)(void*)bitmapData.Scan0;
 			if (addr != null)
 			{
 				int stride = bitmapData.Stride;
@@ -594,7 +594,7 @@ namespace DORLAVIO.GDI
 				for (int y = top; y < bottom; y++)
 				{
 					// pointer to the alpha of the first pixel of the scanline
-					byte* alphapixel = (byte*)(addr + (stride * y) + (left * 4) + 3);
+					byte* alphapixel = addr + (stride * y) + (left * 4) + 3;
 					// for each pixel of the line.
 
 					for (int x = left; x < right; x++)

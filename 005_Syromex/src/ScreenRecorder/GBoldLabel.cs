@@ -435,7 +435,7 @@ namespace Syromex.ScreenRecorder
             {
                 for (i = 0; i <= labels.Count - 1; i++)
                 {
-                    label = (GLabel)labels[i];
+                    label = labels[i];
                     AddLabel(label, left, 0);
                     // Each label advances left by its width less 7, so neighbouring labels overlap
                     // by 7 px. The same rule is used for all fit tests and centring.
@@ -455,7 +455,7 @@ namespace Syromex.ScreenRecorder
             // laid out next, in order.
             for (i = 0; i <= labels.Count - 1; i++)
             {
-                label = (GLabel)labels[i];
+                label = labels[i];
                 if (left + label.Width - 7 <= maxLabelWidth && label.Text.IndexOf("<br>") == -1)
                 {
                     AddLabel(label, left, top);
@@ -560,7 +560,7 @@ namespace Syromex.ScreenRecorder
                         int lineWidth = 0;
                         for (i = 0; i <= labels.Count - 1; i++)
                         {
-                            label = (GLabel)labels[i];
+                            label = labels[i];
                             if ((int)label.Tag == j)
                             {
                                 lineWidth += label.Width - 7;
@@ -573,7 +573,7 @@ namespace Syromex.ScreenRecorder
                             int dLeft = (maxLabelWidth - lineWidth) / 2;
                             for (i = 0; i <= labels.Count - 1; i++)
                             {
-                                label = (GLabel)labels[i];
+                                label = labels[i];
                                 if ((int)label.Tag == j)
                                 {
                                     label.Left += dLeft;
@@ -599,7 +599,7 @@ namespace Syromex.ScreenRecorder
 
                         for (i = 0; i <= labels.Count - 1; i++)
                         {
-                            label = (GLabel)labels[i];
+                            label = labels[i];
                             label.Top += dTop;
                         }
                     }
@@ -611,7 +611,7 @@ namespace Syromex.ScreenRecorder
                 return;
             }
 
-            label = (GLabel)labels[labels.Count - 1];
+            label = labels[labels.Count - 1];
             // EndPoint is where the text ends, at the right edge of the last label and on its
             // line's top.
             endPoint = new Point(label.Left + label.Width, label.Top);
