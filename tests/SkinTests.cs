@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
+using DORLAVIO.Ctrls;
 using DORLAVIO.Engine;
 using DORLAVIO.Forms;
 using Xunit;
@@ -13,8 +14,11 @@ namespace Syromex.Tests
 {
     public class SkinTests
     {
-        [Fact]
-        public void SkinEngineLoadsAnItemWithItsMarginsColoursAndSlices()
+        /// <summary>
+        /// A skin folder with a 4x2 Panel.png, red with a blue right half, and one file per
+        /// named item drawing from it.
+        /// </summary>
+        static string SkinFolder(string itemBody, params string[] names)
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Blue");
             Directory.CreateDirectory(dir);
@@ -27,11 +31,19 @@ namespace Syromex.Tests
                 }
                 image.Save(Path.Combine(dir, "Panel.png"), System.Drawing.Imaging.ImageFormat.Png);
             }
-            File.WriteAllText(Path.Combine(dir, "Panel.xml"),
-                "<Skin><Item Name='Panel'><Graphic Name='Panel.png'/>" +
+            foreach (string name in names)
+                File.WriteAllText(Path.Combine(dir, name + ".xml"),
+                    "<Skin><Item Name='" + name + "'><Graphic Name='Panel.png'/>" + itemBody + "</Item></Skin>");
+            return dir;
+        }
+
+        [Fact]
+        public void SkinEngineLoadsAnItemWithItsMarginsColoursAndSlices()
+        {
+            string dir = SkinFolder(
                 "<Part id='0'><Font Color='#00FF00'/><State Left='0' Top='0' Width='4' Height='2'>" +
                 "<Margins Left='1' Top='2' Right='3'/><Color>#FF0000</Color></State></Part>" +
-                "<Slice Id='right' rect='2,0,2,2'/></Item></Skin>");
+                "<Slice Id='right' rect='2,0,2,2'/>", "Panel");
 
             Assert.True(SkinEngine.ChangeSkin(dir));
             SkinItemState state = SkinEngine.LoadSkinPart("Panel").GetSkinState(0);
@@ -42,6 +54,39 @@ namespace Syromex.Tests
             Assert.Equal(Color.FromArgb(0, 255, 0).ToArgb(), state.ForeColor.ToArgb());
             Assert.Equal(new Size(2, 2), slice.Size);
             Assert.Equal(Color.Blue.ToArgb(), slice.GetPixel(0, 1).ToArgb());
+        }
+
+        [Fact]
+        public void ASkinHelperGivenANewNameLoadsItEvenWhenAHandlerReloadsOnTheChange()
+        {
+            Assert.True(SkinEngine.ChangeSkin(SkinFolder("<Part id='0'><State Left='0' Top='0' Width='4' Height='2'/></Part>", "First", "Second")));
+            var helper = new GControlSkinHelper(null, "First");
+            var smart = new GSmartSkinHelper(null, "First");
+            helper.SkinChanged += (s, e) => helper.LoadSkin();
+            smart.SkinChanged += (s, e) => smart.LoadSkin();
+            Assert.True(helper.LoadSkin() && smart.LoadSkin());
+
+            helper.LoadSkin("Second");
+            smart.LoadSkin("Second");
+
+            Assert.Equal("Second", helper.SkinPart.Owner.Name);
+            Assert.Equal("Second", smart.SkinPart.Owner.Name);
+        }
+
+        [Fact]
+        public void AMaskedSliceLetsTheCanvasShowThroughItsKeyColour()
+        {
+            Assert.True(SkinEngine.ChangeSkin(SkinFolder("<Slice Id='all' rect='0,0,4,2' TransparentColor='#0000FF'/>", "Panel")));
+            using (Bitmap canvas = new Bitmap(4, 2))
+            {
+                using (Graphics g = Graphics.FromImage(canvas))
+                {
+                    g.Clear(Color.Green);
+                    SkinEngine.LoadSkinItem("Panel").GetSlice("all").Draw(g, new Rectangle(0, 0, 4, 2), 255);
+                }
+                Assert.Equal(Color.Red.ToArgb(), canvas.GetPixel(0, 0).ToArgb());
+                Assert.Equal(Color.Green.ToArgb(), canvas.GetPixel(3, 1).ToArgb());
+            }
         }
 
         [Fact]

@@ -77,8 +77,8 @@ namespace DORLAVIO.Ctrls
         /// <returns>True if successed.</returns>
         public bool LoadSkin(string SkinName)
         {
-            ClearCache();
             _skinName = SkinName;
+            ClearCache();
             return LoadSkin();
         }
 
@@ -802,8 +802,8 @@ namespace DORLAVIO.Ctrls
         /// <returns>True if successed.</returns>
         public bool LoadSkin(string SkinName)
         {
-            ClearCache();
             _skinName = SkinName;
+            ClearCache();
             return LoadSkin();
         }
 

@@ -256,18 +256,17 @@ namespace DORLAVIO.Forms
 						case SkinTransMode.None:
 							_DestGP.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
 							break;
-						// Pixels that exactly match _transColor become transparent. SourceCopy is
-						// still used, so the remaining pixels overwrite the destination without
-						// blending.
+						// Pixels that exactly match _transColor become transparent and are blended
+						// over the destination, so it shows through them.
 						case SkinTransMode.Mask:
-							_DestGP.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
+							_DestGP.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
 							if( _ImageAttr == null )
 								_ImageAttr = new System.Drawing.Imaging.ImageAttributes();
 							_ImageAttr.SetColorKey( _transColor, _transColor );
 
 							break;
 						case SkinTransMode.Alpha:
-							// Only this mode blends the image over what is already on the canvas.
+							// The image blends over what is already on the canvas by its alpha.
 							_DestGP.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
 							break;
 					}

@@ -107,8 +107,8 @@ namespace DORLAVIO.Forms
         // turned around.
         if (bitmapData.Stride < 0)
         {
-          Column = _bounds.Bottom - AHeight - Column - 1;
-          stride = -stride;
+          Column = bitmapData.Height - Column - 1;
+          stride = -bitmapData.Stride;
         }
 
         int* srcRow = (int*)((byte*)bitmapData.Scan0 + (stride * Column));
