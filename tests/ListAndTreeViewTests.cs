@@ -180,6 +180,78 @@ namespace Syromex.Tests
             }
         }
 
+        [Fact]
+        public void ExpandingANodeWidensTheExtentToItsWidestChild()
+        {
+            var root = new GCustomTreeNode("Root", new[] { new GCustomTreeNode("A"), new GCustomTreeNode("A child wider than the view itself") });
+            var tree = new GCustomTreeView { Bounds = new Rectangle(10, 10, 100, 150), HorizontalScrollbar = true };
+            tree.Nodes.Add(root);
+            using (ShowFocused(tree))
+            {
+                int collapsed = tree.AutoScrollMinSize.Width;
+                root.Expand();
+                int expanded = tree.AutoScrollMinSize.Width;
+                tree.UpdateExtent(true);
+
+                Assert.True(expanded > collapsed);
+                Assert.Equal(tree.AutoScrollMinSize.Width, expanded);
+            }
+        }
+
+        [Fact]
+        public void InsertKeepsTheGivenPositionAndRemovingAHiddenItemKeepsTheSelection()
+        {
+            var list = new GCustomListBox { Bounds = new Rectangle(10, 10, 150, 100) };
+            for (int i = 0; i < 3; i++)
+                list.Items.Add(new GCustomListItem { Text = "i" + i, Height = 20 });
+            var hidden = new GCustomListItem { Text = "hidden", Height = 20, Visible = false };
+            using (ShowFocused(list))
+            {
+                list.Items.Insert(3, new GCustomListItem { Text = "last", Height = 20 });
+                list.Items.Insert(1, hidden);
+                hidden.Visible = true;
+                Assert.Equal(new[] { "i0", "hidden", "i1", "i2", "last" }, list.Items.Cast<GCustomListItem>().Select(item => item.Text));
+
+                hidden.Visible = false;
+                list.SelectedIndex = 2;
+                list.Items.Remove(hidden);
+                Assert.Equal("i2", list.SelectedItem.Text);
+            }
+        }
+
+        sealed class ScrollingList : GCustomListBox
+        {
+            public int Snap(int oldValue, int newValue)
+            {
+                var se = new ScrollEventArgs(ScrollEventType.ThumbTrack, oldValue, newValue, ScrollOrientation.HorizontalScroll);
+                OnScrolling(se);
+                return se.NewValue;
+            }
+        }
+
+        [Fact]
+        public void ALeftAlignedListCountsItsTopItemAndLineScrollsByItemWidths()
+        {
+            var fixedSize = new GCustomListBox { Bounds = new Rectangle(10, 10, 100, 100), Alignment = GListBoxAlignment.Left, FixedItemSize = 30, LineScroll = false };
+            var variable = new ScrollingList { Bounds = new Rectangle(120, 10, 150, 100), Alignment = GListBoxAlignment.Left, LineScroll = true };
+            for (int i = 0; i < 10; i++)
+            {
+                fixedSize.Items.Add(new GCustomListItem { Text = "f" + i });
+                variable.Items.Add(new GCustomListItem { Text = "v" + i, Width = 30 });
+            }
+            using (var form = ShowFocused(fixedSize))
+            {
+                form.GControls.Add(variable);
+                fixedSize.AutoScrollPosition = new Point(65, 0);
+                // Item 2 starts at 60, 5 pixels left of the view's 2-pixel padding.
+                Assert.Equal(2, fixedSize.TopIndex);
+                Assert.Equal(new Point(-3, 2), fixedSize.TopItemLocation);
+
+                // A drag from 0 to 40 stops at the start of item 1.
+                Assert.Equal(30, variable.Snap(0, 40));
+            }
+        }
+
         /// <summary>
         /// A press and release on a header column, sent to the host window, which passes them to
         /// the list view and the list view to its non-client header.

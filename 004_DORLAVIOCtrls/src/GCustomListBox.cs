@@ -364,15 +364,18 @@ namespace DORLAVIO.Ctrls
 			public void Insert(int index, GCustomListItem value)
 			{
 				EnsureUpToDate();
-				int realIndex = 0;
+				int realIndex = owner.GControls.Count;
 				// Insertion maps a list index to the control index of the item currently there. An
-				// index past the end, or a hidden item, goes to control position 0.
-				if (value.VisibleCore && index >= 0 && index < cacheList.Count)
+				// index past the end goes after the last control, and a hidden item is not cached.
+				if (index >= 0 && index < cacheList.Count)
 				{
 					GCustomListItem item = this[index];
 					realIndex = item.cachedControlIndex;
-					value.cachedIndex = index;
-					cacheList.Insert (index, value);
+					if (value.VisibleCore)
+					{
+						value.cachedIndex = index;
+						cacheList.Insert (index, value);
+					}
 					stateDirty = true;
 				}
 				owner.GControls.Insert(realIndex, value);
@@ -1466,7 +1469,7 @@ namespace DORLAVIO.Ctrls
 					{
 						this.topIndex = Math.Max(Math.Min((rect.Left - offsetX) / fixedItemSize, count - 1), 0);
 						this.topIndexDirty = false;
-						this.topItemLocation = new Point(padRect.Top, padRect.Left - autoPos.X + fixedItemSize * this.topIndex);
+						this.topItemLocation = new Point(padRect.Left - autoPos.X + fixedItemSize * this.topIndex, padRect.Top);
 						return this.topIndex;
 					}
 					else
@@ -3736,7 +3739,7 @@ namespace DORLAVIO.Ctrls
 					refreshSelectItem = true;
 					this.selectedIndex = -1;
 				}
-				else if (index < selectedIndex)
+				else if (index >= 0 && index < selectedIndex)
 				{
 					this.selectedIndex --;
 				}
@@ -3846,11 +3849,11 @@ namespace DORLAVIO.Ctrls
 						// it, because that is the item about to come into view.
 						if (se.NewValue >= se.OldValue)
 						{
-							lineHeight = GetItemHeight (index);
+							lineHeight = GetItemArrangeSize (index);
 						}
 						else
 						{
-							lineHeight = GetItemHeight (index - 1);
+							lineHeight = GetItemArrangeSize (index - 1);
 						}
 					}
 				}

@@ -119,13 +119,12 @@ namespace DORLAVIO.Ctrls {
 						max = width;
 					}
 
-					firstVisible = firstVisible.NextVisibleNode;
-					// The loop stops once it reaches the last child, so that node is never
-					// measured itself; any expanded descendants of earlier children that come
-					// before it are measured.
+					// The loop stops once the last child is measured; any expanded descendants of
+					// earlier children that come before it are measured too.
 					if (firstVisible == lastVisible) {
 						break;
 					}
+					firstVisible = firstVisible.NextVisibleNode;
 				}
 
 				// The width can only grow here, so a caller that passes 0 gets this collection's

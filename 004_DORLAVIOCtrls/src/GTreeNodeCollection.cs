@@ -168,8 +168,8 @@ namespace DORLAVIO.Ctrls
                     {
                         maxItemWidth = visWidth;
                     }
-                    current = current.NextVisibleNode;
                     if (current == lastNode) break;
+                    current = current.NextVisibleNode;
                 }
                 return Math.Max(oldMax, maxItemWidth);
             }

@@ -61,6 +61,7 @@ namespace DORLAVIO.Ctrls {
     private TreeViewSizeMode sizeMode = TreeViewSizeMode.Fixed;
 
     private static int MinIndent = 5;
+    private static bool staticSizesScaled;
     protected static int InsertMarkSize = 6;
 
     // NODES
@@ -3270,9 +3271,8 @@ namespace DORLAVIO.Ctrls {
     protected override void ScaleControl( SizeF factor, BoundsSpecified specified ) {
       base.ScaleControl( factor, specified );
 
-      // InsertMarkSize and MinIndent are static, so scaling one view changes them for every
-      // GTreeView in the process. The height, extent and indent are rescaled through their setters
-      // so the scroll extent follows. Unset values (-1 or 0) are left unscaled.
+      // The height, extent and indent are rescaled through their setters so the scroll extent
+      // follows. Unset values (-1 or 0) are left unscaled.
       checkBoxSpacing = (short) Math.Round( checkBoxSpacing * factor.Width );
       if( itemHeight > 0 ) {
         ItemHeight = (short) Math.Round( itemHeight * factor.Height );
@@ -3285,8 +3285,13 @@ namespace DORLAVIO.Ctrls {
       }
       iconSpacing = (byte) Math.Round( iconSpacing * factor.Width );
 
-      InsertMarkSize = (int) Math.Round( InsertMarkSize * factor.Width );
-      MinIndent = (int) Math.Round( MinIndent * factor.Width );
+      // InsertMarkSize and MinIndent are static and shared by all tree views in the process, so
+      // they are scaled only once.
+      if( !staticSizesScaled ) {
+        staticSizesScaled = true;
+        InsertMarkSize = (int) Math.Round( InsertMarkSize * factor.Width );
+        MinIndent = (int) Math.Round( MinIndent * factor.Width );
+      }
     }
 
     protected override void OnGetToolTip( GControlToolTipEventArgs e ) {
