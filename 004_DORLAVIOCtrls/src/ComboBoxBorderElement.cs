@@ -73,13 +73,10 @@ namespace DORLAVIO.Ctrls {
       static VisualStyleElement pressed;
       static VisualStyleElement disabled;
 
-      /// <summary>
-      /// Normal uses state 2, the same as Hot, so Normal and Hot give the same look.
-      /// </summary>
       public static VisualStyleElement Normal {
         get {
           if (normal == null) {
-            normal = VisualStyleElement.CreateElement(ComboBoxBorderElement.className, part, 2);
+            normal = VisualStyleElement.CreateElement(ComboBoxBorderElement.className, part, 1);
           }
           return normal;
         }

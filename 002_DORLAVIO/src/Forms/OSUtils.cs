@@ -101,6 +101,17 @@ namespace DORLAVIO.Forms
 			{
 				OSType = FriendlyOSType.Windows;
 
+				// The product type is read first, since InitOSVersion tells workstations from
+				// servers by it.
+				OSVERSIONINFOEX versionInfo = new OSVERSIONINFOEX();
+				versionInfo.dwOSVersionInfoSize = (uint)Marshal.SizeOf(versionInfo);
+				if (GetVersionEx(ref versionInfo))
+					WindowsProductType = (WindowsProductType)versionInfo.wProductType;
+
+				SYSTEM_INFO systemInfo = new SYSTEM_INFO();
+				GetNativeSystemInfo(ref systemInfo);
+				ProcessorArchitecture = (ProcessorArchitecture)systemInfo.wProcessorArchitecture;
+
 				// Must run after IsWindows is set, because InitOSVersion reads it to decide
 				// whether to call RtlGetVersion.
 				InitOSVersion(ref OSVersion);
@@ -222,9 +233,8 @@ namespace DORLAVIO.Forms
 									break;
 								default:
 
-									// WindowsProductType is never assigned here, so it keeps its
-									// default of 0. That never equals NTWorkStation, and the
-									// server branch is always taken.
+									// Only the workstation product type is XP x64; the rest are
+									// Server 2003.
 									if (WindowsProductType == WindowsProductType.NTWorkStation)
 									{
 										/* This 64-bit edition of Windows XP is 
@@ -315,8 +325,8 @@ namespace DORLAVIO.Forms
 
 			int res;
 
-			// ProcessorArchitecture is never assigned in this class, so it holds the default 0
-			// (X86) and this method returns 0.
+			// ProcessorArchitecture is read on Windows only; elsewhere it stays X86 (0), so this
+			// method returns 0.
 			switch (ProcessorArchitecture)
 			{
 				case ProcessorArchitecture.IA64:
@@ -358,11 +368,11 @@ namespace DORLAVIO.Forms
 		public static readonly bool IsWoW64;
         public static readonly bool PlatformIsUnicode;
 		/// <summary>
-		/// Defaults to X86 (0) unless some other code assigns it.
+		/// Read from GetNativeSystemInfo on Windows; elsewhere it stays X86 (0).
 		/// </summary>
 		public static readonly ProcessorArchitecture ProcessorArchitecture;
 		/// <summary>
-		/// Defaults to 0, which matches no named member.
+		/// Read from GetVersionEx on Windows; elsewhere it stays 0, which matches no named member.
 		/// </summary>
 		public static readonly WindowsProductType WindowsProductType;
 
