@@ -196,6 +196,22 @@ namespace Syromex.Tests
         }
 
         [Fact]
+        public void AFailedCheckAnsweredOnAnotherThreadIsShownFromTheFormsThread()
+        {
+            using (var form = NewForm())
+            {
+                GLabel message = Field<GLabel>(form, "lblProgressMsg");
+                int textThread = 0;
+                message.TextChanged += (s, e) => textThread = Thread.CurrentThread.ManagedThreadId;
+                var answer = new Thread(() => form.OnGetUpdate(null, true, new UpdateResponse()));
+                answer.Start();
+                PumpUntil(() => !answer.IsAlive);
+
+                Assert.Equal(Thread.CurrentThread.ManagedThreadId, textThread);
+            }
+        }
+
+        [Fact]
         public void AutomaticCheckShowsTheBuyAnswer()
         {
             var doc = new XmlDocument();

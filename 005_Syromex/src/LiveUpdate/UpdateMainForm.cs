@@ -583,6 +583,12 @@ namespace Syromex.LiveUpdate
 		/// </summary>
         public void OnGetUpdate(object sender, bool exception, UpdateResponse response)
 		{
+            // An answer that comes on another thread is handled on the form's own.
+            if (InvokeRequired)
+            {
+                SafeInvoke(new LiveUpdateMgr.LiveUpdateDoneHandler(OnGetUpdate), sender, exception, response);
+                return;
+            }
             if (exception && !CheckNewAppVersion("1.0.0.0"))
             {
                 lblProgressMsg.Text = ML.GetText("INF_UpdateFaildToDownloadXML", "Update failed.Please check if the Internet connection is correct.");
